@@ -1,0 +1,12 @@
+namespace Ralbevel.ApplicationAssembly
+{
+    /// <summary>
+    /// Holds no state or members yet.
+    /// </summary>
+    public class ProfilesUpdater
+    {
+        public ProfilesUpdater()
+        {
+        }
+    }
+}

@@ -1,0 +1,266 @@
+using System;
+using System.IO;
+using System.Windows;
+using System.Windows.Controls;
+using System.Windows.Shell;
+
+using ExtensionMethods;
+using System.Diagnostics;
+using System.Security.Principal;
+using Ralbevel.ApplicationUtils;
+
+namespace FreeTunes4
+{
+    /// <summary>
+    /// Interaction logic for _2_Convert.xaml
+    /// </summary>
+    public partial class ucConvert : UserControl
+    {
+        // Description: Called when MediaConverter Convert Progress Event is fired
+        public void OnConvertProgress(int iProgressValue, string outputfile)
+        {
+            // Remembered so OnConvertStop can tag the file that just finished.
+            sCurrentOutputFile = outputfile;
+            AppHelper.Instance.WriteToLog(TraceEventType.Information, string.Format("Output file: {0}", outputfile));
+
+            string sTempFile = Path.GetFileName(outputfile);
+            AppHelper.Instance.WriteToLog(TraceEventType.Information, string.Format("File name: {0}", sTempFile));
+
+            // iCurrentFile is already 1-based, so it is shown as the count of the file in
+            // progress.
+            int iDone = iCurrentFile;
+
+            txtConvertFile.Text = iDone + "/" + iNumberOfFiles + " | " + sTempFile;
+
+            progressCurrent.Value = iProgressValue;
+            progressAll.Minimum = 0;
+            progressAll.Maximum = iNumberOfFiles * 100;
+            // Overall bar counts 100 units per file, and iCurrentFile is 1-based. With 4 files,
+            // file 3 at 40% gives 2 * 100 + 40 = 240 of 400.
+            progressAll.Value = (iCurrentFile - 1) * 100 + iProgressValue;
+
+            // Dividing by the file count turns the 0..N*100 scale back into a 0..100 percentage;
+            // with 240 of 400 this shows 60%.
+            txtProgressAll.Text = ((int)(progressAll.Value / iNumberOfFiles)) + "%";
+
+            currentTime = DateTime.Now;
+            TimeSpan elapsed = currentTime.Subtract(startConvert);
+            double dElapsedSeconds = elapsed.TotalSeconds;
+            double dPercent = progressAll.Value / iNumberOfFiles;
+
+            if (dPercent > 0)
+            {
+                // Linear extrapolation from the average rate so far: at 25% after 60 s, 60 / 25 *
+                // 75 = 180 s remain. Skipped at 0% to avoid dividing by zero.
+                double dRemainingSeconds = dElapsedSeconds / dPercent * (100 - dPercent);
+                txtTimeRemaining.Text = new TimeSpan(0, 0, (int)dRemainingSeconds).ToString();
+            }
+
+            try
+            {
+                FreeTunesWindow.TaskbarItemInfo.ProgressState = TaskbarItemProgressState.Normal;
+                // TaskbarItemInfo expects 0.0 to 1.0, so the percentage is divided by 100 again
+                // (240 / 4 / 100 = 0.6). A failure here is only logged so the progress update
+                // itself still completes.
+                FreeTunesWindow.TaskbarItemInfo.ProgressValue = progressAll.Value / iNumberOfFiles / 100;
+            }
+            catch (Exception ex)
+            {
+                AppHelper.Instance.WriteToLog(TraceEventType.Error, ex.ToString());
+            }
+            
+        }
+
+
+        // Description: Called when MediaConverter Convert Stop Event is fired
+        public void OnConvertStop()
+        {
+            progressCurrent.Value = 0;
+
+            iFilesConverted++;
+
+            if (!bSkipTagging)
+            {
+                EncapsulateAlbumArt(sCurrentOutputFile);
+            }
+
+            // Tag fields are cleared after each file so values from one track never carry into the
+            // next.
+            AlbumArtist = null;
+            album = null;
+            Artists = null;
+            Title = null;
+            TrackNum = null;
+            YearString = null;
+            raw_Image = null;
+
+            // Tagging must finish before the next conversion starts, because it reads
+            // sCurrentOutputFile and the tag fields that the next file will overwrite.
+            ConvertNextFile();
+        }
+
+        // Description: Writes tag information and album art into the file
+        private void EncapsulateAlbumArt(string iFile)
+        {
+            TagLib.File fTagFile;
+            try
+            {
+                fTagFile = TagLib.File.Create(iFile);
+            }
+            catch (Exception ex)
+            {
+                AppHelper.Instance.WriteToLog(TraceEventType.Error, ex.ToString());
+                // If the file cannot be opened for tagging it is left untagged.
+                return;
+            }
+            
+
+            string[] AlbumArtists = new string[1];
+            TagLib.Picture pic = null;
+            TagLib.IPicture[] pictures;
+
+            /* Album Artist */
+            AlbumArtists[0] = AlbumArtist;
+            // Only non-null fields overwrite tags; null leaves any existing value in place.
+            if (AlbumArtist != null) { fTagFile.Tag.AlbumArtists = AlbumArtists; }
+
+            if (album != null) { fTagFile.Tag.Album = album; }
+
+            if (Artists != null) { fTagFile.Tag.Performers = Artists; }
+
+            try
+            {
+                // A missing or non-numeric track number throws and is logged, leaving the track
+                // tag unchanged; the year below behaves the same way.
+                int iTrack = Convert.ToInt32(TrackNum, 10);
+                fTagFile.Tag.Track = (uint)iTrack;
+            }
+            catch (Exception ex)
+            {
+                AppHelper.Instance.WriteToLog(TraceEventType.Error, ex.ToString());
+            }
+            try
+            {
+                int year = Convert.ToInt32(YearString, 10);
+                fTagFile.Tag.Year = (uint)year;
+            }
+            catch (Exception ex)
+            {
+                AppHelper.Instance.WriteToLog(TraceEventType.Error, ex.ToString());
+            }
+            
+            if (Title != null)
+            {
+                fTagFile.Tag.Title = Title;
+            }
+
+            /* Album Art */
+            if (raw_Image != null)
+            {
+                pic = new TagLib.Picture(raw_Image);
+                pictures = new TagLib.IPicture[] { pic };
+                // Replaces every existing picture with the single cover image.
+                fTagFile.Tag.Pictures = pictures;
+            }
+            
+            try
+            {
+                fTagFile.Save();
+            }
+            catch (Exception ex)
+            {
+                AppHelper.Instance.WriteToLog(TraceEventType.Error, ex.ToString());   
+            }   
+        }
+
+        private void BtnOutput_OpenFolder_Click(object sender, RoutedEventArgs e)
+        {
+            try
+            {
+                // Quoted so paths containing spaces reach Explorer as one argument.
+                Process.Start("explorer.exe", "\"" + FreeTunesWindow.ctrlInputList.txtOutputPath.Text + "\"");
+            }
+            catch(Exception ex)
+            {
+                AppHelper.Instance.WriteToLog(TraceEventType.Error, ex.ToString());
+            }            
+        }
+
+        private void BtnDone_Click(object sender, RoutedEventArgs e)
+        {
+            bConverting = false;
+
+            bool? bSystemSounds = FreeTunesWindow.ctrlSettings.checkSystemSounds.IsChecked;
+            if (bSystemSounds == true && File.Exists(FreeTunesWindow.g_sSoundPath))
+            {
+                soundRegWrapper.SaveSystemSound(FreeTunesWindow.g_sSoundPath);
+                soundRegWrapper.GetSystemSound();
+            }
+
+            // Enable "Done" button
+            FreeTunesWindow.btnSettings.IsEnabled = true;
+            FreeTunesWindow.btnBurn.IsEnabled = true;
+
+            // Returns to the input list; the settings and burn buttons are re-enabled first.
+            FreeTunesWindow.Content = FreeTunesWindow.ctrlInputList;
+        }
+        
+        private void BtnCancel_Click(object sender, RoutedEventArgs e)
+        {
+            CancelConvert();
+            FreeTunesWindow.Content = FreeTunesWindow.ctrlInputList;
+        }
+
+        public void InitializeComponent()
+        {
+            UserControl = this;
+
+            LayoutRoot = new Grid();
+            StackPanel panel = new StackPanel();
+
+            txtConvertFile = new TextBlock();
+            txtConvertFormat = new TextBlock();
+            progressCurrent = new ProgressBar();
+            progressAll = new ProgressBar();
+            txtProgressAll = new TextBlock();
+            txtTimeStart = new TextBlock();
+            txtTimeRemaining = new TextBlock();
+            checkBoxShutdown = new CheckBox();
+
+            gridBtnOpenOutput = new Grid();
+            Button btnOpenOutput = new Button();
+            btnOpenOutput.Click += new RoutedEventHandler(BtnOutput_OpenFolder_Click);
+            gridBtnOpenOutput.Children.Add(btnOpenOutput);
+
+            gridBtnDone = new Grid();
+            BtnDone = new Button();
+            BtnDone.Click += new RoutedEventHandler(BtnDone_Click);
+            gridBtnDone.Children.Add(BtnDone);
+            Button btnDoneSecondary = new Button();
+            btnDoneSecondary.Click += new RoutedEventHandler(BtnDone_Click);
+            gridBtnDone.Children.Add(btnDoneSecondary);
+
+            gridBtnCancel = new Grid();
+            BtnCancel = new Button();
+            BtnCancel.Click += new RoutedEventHandler(BtnCancel_Click);
+            gridBtnCancel.Children.Add(BtnCancel);
+
+            panel.Children.Add(txtConvertFile);
+            panel.Children.Add(txtConvertFormat);
+            panel.Children.Add(progressCurrent);
+            panel.Children.Add(progressAll);
+            panel.Children.Add(txtProgressAll);
+            panel.Children.Add(txtTimeStart);
+            panel.Children.Add(txtTimeRemaining);
+            panel.Children.Add(checkBoxShutdown);
+            panel.Children.Add(gridBtnOpenOutput);
+            panel.Children.Add(gridBtnDone);
+            panel.Children.Add(gridBtnCancel);
+
+            LayoutRoot.Children.Add(panel);
+            Content = LayoutRoot;
+        }
+
+    }
+
+}

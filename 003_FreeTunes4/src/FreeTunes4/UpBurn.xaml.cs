@@ -1,0 +1,224 @@
+using System;
+using System.IO;
+using System.Windows;
+using System.Windows.Controls;
+using System.Windows.Threading;
+using IMAPI2.Interop;
+using HDX4MediaConverter2;
+
+namespace FreeTunes4
+{
+	/// <summary>
+	/// ucBurn.xaml 的交互逻辑
+	/// </summary>
+	public partial class ucBurn : UserControl
+	{
+		/// <summary>
+		/// Runs for each progress event of the track-at-once write and turns it into overall
+		/// progress, status text and an estimate of the time left.
+		/// </summary>
+		private void backgroundAudioWorker_ProgressChanged(object sender, object args)
+		{
+			// The event can arrive off the UI thread, so the handler re-enters itself through the
+			// dispatcher with the same arguments and leaves.
+			if (!this.JFAOFCGEALJMJPIBPEGMPBPKHHEGKAMHIFMC.ctrlBurnProgress.txtStatus.CheckAccess())
+			{
+				this.JFAOFCGEALJMJPIBPEGMPBPKHHEGKAMHIFMC.ctrlBurnProgress.txtStatus.Dispatcher.Invoke(DispatcherPriority.Normal, new DiscFormat2TrackAtOnce_EventHandler(this.backgroundAudioWorker_ProgressChanged), sender, new object[] { args });
+				return;
+			}
+			// While a cancel is pending, no progress is shown and the current track write is asked
+			// to stop; any error from that request is swallowed.
+			if (this.backgroundAudioWorker.CancellationPending)
+			{
+				IDiscFormat2TrackAtOnce trackAtOnce = (IDiscFormat2TrackAtOnce)sender;
+				try
+				{
+					trackAtOnce.CancelAddTrack();
+				}
+				catch
+				{
+				}
+				return;
+			}
+			IDiscFormat2TrackAtOnceEventArgs eventArgs = (IDiscFormat2TrackAtOnceEventArgs)args;
+			// Each event's values are copied into the shared progress object before the UI reads
+			// them.
+			this.GPOMMDNNOFFEJOBGIGPOEIIBKICGJMAEPCEA.task = BURN_MEDIA_TASK.BURN_MEDIA_TASK_WRITING;
+			this.GPOMMDNNOFFEJOBGIGPOEIIBKICGJMAEPCEA.currentTrackNumber = eventArgs.CurrentTrackNumber;
+			this.GPOMMDNNOFFEJOBGIGPOEIIBKICGJMAEPCEA.elapsedTime = eventArgs.ElapsedTime;
+			this.GPOMMDNNOFFEJOBGIGPOEIIBKICGJMAEPCEA.remainingTime = eventArgs.RemainingTime;
+			this.GPOMMDNNOFFEJOBGIGPOEIIBKICGJMAEPCEA.currentAction = eventArgs.CurrentAction;
+			this.GPOMMDNNOFFEJOBGIGPOEIIBKICGJMAEPCEA.startLba = eventArgs.StartLba;
+			this.GPOMMDNNOFFEJOBGIGPOEIIBKICGJMAEPCEA.sectorCount = eventArgs.SectorCount;
+			this.GPOMMDNNOFFEJOBGIGPOEIIBKICGJMAEPCEA.lastReadLba = eventArgs.LastReadLba;
+			this.GPOMMDNNOFFEJOBGIGPOEIIBKICGJMAEPCEA.lastWrittenLba = eventArgs.LastWrittenLba;
+			this.GPOMMDNNOFFEJOBGIGPOEIIBKICGJMAEPCEA.totalSystemBuffer = eventArgs.TotalSystemBuffer;
+			this.GPOMMDNNOFFEJOBGIGPOEIIBKICGJMAEPCEA.usedSystemBuffer = eventArgs.UsedSystemBuffer;
+			this.GPOMMDNNOFFEJOBGIGPOEIIBKICGJMAEPCEA.freeSystemBuffer = eventArgs.FreeSystemBuffer;
+			ucBurn.BurnAudio progress = this.GPOMMDNNOFFEJOBGIGPOEIIBKICGJMAEPCEA;
+			switch (progress.currentAction)
+			{
+				case IMAPI_FORMAT2_TAO_WRITE_ACTION.IMAPI_FORMAT2_TAO_WRITE_ACTION_FINISHING:
+					{
+						this.JFAOFCGEALJMJPIBPEGMPBPKHHEGKAMHIFMC.ctrlBurnProgress.txtStatus.Text = (string)Application.Current.FindResource(EncodedStrings.Get(3460));
+						break;
+					}
+				case IMAPI_FORMAT2_TAO_WRITE_ACTION.IMAPI_FORMAT2_TAO_WRITE_ACTION_WRITING:
+					{
+						// Sectors written so far in the current track; zero or less shows an empty
+						// status.
+						long written = progress.lastWrittenLba - progress.startLba;
+						if (written > 0L)
+						{
+							if (progress.sectorCount > 0L)
+							{
+								// Multiplying by 100 before dividing keeps integer precision, and
+								// the long math avoids overflow on large sector counts.
+								int num = (int)(100L * written / progress.sectorCount);
+								// Spreads the track percent over all tracks, e.g. track 2 of 4 at
+								// 50% gives ((2-1)*100+50)/4 = 37.
+								num = (((int)progress.currentTrackNumber - 1) * 100 + num) / progress.totalTracks;
+								this.JFAOFCGEALJMJPIBPEGMPBPKHHEGKAMHIFMC.ctrlBurnProgress.txtStatus.Text = (string)Application.Current.FindResource(EncodedStrings.Get(3810));
+								this.CNBPOPIHECFPGPACFLNACBFPHPKBGBHAIDJK = DateTime.Now;
+								TimeSpan timeSpan = this.MHEKHCKLNLIMKFJNKOOMABGBFPAENIKFDPCE - this.CNBPOPIHECFPGPACFLNACBFPHPKBGBHAIDJK;
+								double totalSeconds = timeSpan.TotalSeconds;
+								double percent = num;
+								if (percent > 0.0)
+								{
+									// Scales the elapsed seconds to the part still left, e.g. 60 s
+									// at 25% gives 60/25*75 = 180 s.
+									double num2 = totalSeconds / percent * (100.0 - percent);
+									this.JFAOFCGEALJMJPIBPEGMPBPKHHEGKAMHIFMC.ctrlBurnProgress.txtTimeRemaining.Text = new TimeSpan(0, 0, (int)num2).ToString();
+								}
+								this.JFAOFCGEALJMJPIBPEGMPBPKHHEGKAMHIFMC.ctrlBurnProgress.txtProgressAll.Text = EncodedStrings.Get(3874) + num;
+								this.JFAOFCGEALJMJPIBPEGMPBPKHHEGKAMHIFMC.ctrlBurnProgress.progressAll.Value = (double)num;
+								this.JFAOFCGEALJMJPIBPEGMPBPKHHEGKAMHIFMC.ctrlBurnProgress.progressAll.Maximum = 100.0;
+							}
+							else
+							{
+								this.JFAOFCGEALJMJPIBPEGMPBPKHHEGKAMHIFMC.ctrlBurnProgress.txtStatus.Text = "";
+							}
+						}
+						else
+						{
+							this.JFAOFCGEALJMJPIBPEGMPBPKHHEGKAMHIFMC.ctrlBurnProgress.txtStatus.Text = "";
+						}
+						break;
+					}
+			}
+		}
+
+		/// <summary>
+		/// Queues a conversion job for one item whose output goes into the cache folder.
+		/// </summary>
+		private void ConvertItem(ucBurnItem item)
+		{
+			string scriptString = string.Empty;
+			using (Stream stream = this.GetType().Assembly.GetManifestResourceStream(EncodedStrings.Get(3946)))
+			using (StreamReader streamReader = new StreamReader(stream))
+			{
+				scriptString = streamReader.ReadToEnd();
+			}
+			string extension = EncodedStrings.Get(760);
+			string outputPath = Path.Combine(this.DFMOAEAKCAFABLPBDBHDIPIDDPACCONKJBAE, item.filename + EncodedStrings.Get(320) + extension);
+			FileInfo fileInfo = new FileInfo(outputPath);
+			int i = 0;
+			// Adds a counter after the file name until the name is free (1, 2, ...), so two items
+			// with the same name never share an output file.
+			while (fileInfo.Exists)
+			{
+				i++;
+				outputPath = Path.Combine(this.DFMOAEAKCAFABLPBDBHDIPIDDPACCONKJBAE, string.Concat(new object[] { item.filename, EncodedStrings.Get(704), i, EncodedStrings.Get(320), extension }));
+				fileInfo = new FileInfo(outputPath);
+			}
+			// The burn later reads each track from this path, so it must point at the converted
+			// file.
+			item.audiosourceFormat = outputPath;
+			CHDX4MediaConverterJobImpl cHDX4MediaConverterJobImpl = new CHDX4MediaConverterJobImplClass();
+			cHDX4MediaConverterJobImpl.ScriptString = scriptString;
+			cHDX4MediaConverterJobImpl.Init(item.audiosourceFormat, item.songPath, 0.0, -1.0);
+			cHDX4MediaConverterJobImpl.SetOption(0, 0);
+			try
+			{
+				this.HHADMKPNACOKGCKGHIPJPENIDCOIJBBMHLOJ.AddJob(cHDX4MediaConverterJobImpl);
+			}
+			catch
+			{
+			}
+		}
+
+		public void StartConvert()
+		{
+			// Flags are reset first so state from an earlier run does not carry over.
+			this.bConverting = true;
+			this.bAbortConvert = false;
+			this.bErrorConvert = false;
+			try
+			{
+				this.HHADMKPNACOKGCKGHIPJPENIDCOIJBBMHLOJ.Start();
+			}
+			catch
+			{
+			}
+		}
+
+		public void CancelConvert()
+		{
+			// The abort flag is set before cancelling so code that checks it sees the abort.
+			this.bConverting = false;
+			this.bAbortConvert = true;
+			try
+			{
+				this.HHADMKPNACOKGCKGHIPJPENIDCOIJBBMHLOJ.Cancel();
+			}
+			catch
+			{
+			}
+		}
+
+		private void StartBurn()
+		{
+			bool flag = false;
+			for (int num = 0; num < this.burnList.Items.Count; num++)
+			{
+				ucBurnItem ucBurnItem = (ucBurnItem)this.burnList.Items[num];
+				if (ucBurnItem.canBurnDirectly)
+				{
+					ucBurnItem.audiosourceFormat = ucBurnItem.songPath;
+				}
+				else
+				{
+					flag = true;
+					this.ConvertItem(ucBurnItem);
+				}
+			}
+			// If any item needs converting, only the conversion starts here and the burn is not
+			// started.
+			if (flag)
+			{
+				if (Directory.Exists(this.DFMOAEAKCAFABLPBDBHDIPIDDPACCONKJBAE))
+				{
+					try
+					{
+						Directory.Delete(this.DFMOAEAKCAFABLPBDBHDIPIDDPACCONKJBAE, true);
+					}
+					catch
+					{
+					}
+				}
+				Directory.CreateDirectory(this.DFMOAEAKCAFABLPBDBHDIPIDDPACCONKJBAE);
+				this.StartConvert();
+				return;
+			}
+			// One source per list item in list order, so track numbers follow the list.
+			this.BGDKGBIAJLAGGCAKEHPAHABHNAKFHLLLBFLN = new AudioTrackSource[this.burnList.Items.Count];
+			for (int num2 = 0; num2 < this.burnList.Items.Count; num2++)
+			{
+				ucBurnItem ucBurnItem2 = (ucBurnItem)this.burnList.Items[num2];
+				this.BGDKGBIAJLAGGCAKEHPAHABHNAKFHLLLBFLN[num2] = new AudioTrackSource(ucBurnItem2.audiosourceFormat);
+			}
+			this.JFAOFCGEALJMJPIBPEGMPBPKHHEGKAMHIFMC.ctrlBurnProgress.txtStatus.Text = (string)Application.Current.FindResource(EncodedStrings.Get(3764));
+			this.backgroundAudioWorker.RunWorkerAsync(this.GPOMMDNNOFFEJOBGIGPOEIIBKICGJMAEPCEA);
+		}
+	}
+}

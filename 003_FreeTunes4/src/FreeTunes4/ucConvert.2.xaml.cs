@@ -1,0 +1,246 @@
+using System;
+using System.Diagnostics;
+using System.IO;
+using System.Windows;
+using System.Windows.Controls;
+using System.Windows.Threading;
+using Ralbevel.ApplicationUtils;
+using Freedb2;
+
+namespace FreeTunes4
+{
+    public partial class ucConvert : UserControl
+    {
+        /// <summary>
+        /// Builds an output file name from the user's '|'-separated rename pattern, filling
+        /// {Artist}, {Title}, {Year}, {Composer} and {AlbumArtist} from the input item.
+        /// </summary>
+        private string ReplaceStringWithFillIns( object d )
+        {
+            string rc = null;
+            string artist = null;
+            string title = null;
+            string composer = null;
+            string year = null;
+            string albumArtist = null;
+            string invalidChars;
+            string filenameFormat;
+            string tagFormat;
+            string[] tags;
+            bool lastWasSeparator;
+            string filename;
+
+            // Only the three input types are read, and each check matches the exact type, not
+            // subclasses. Any other object leaves every detail null, so each one becomes the
+            // "unknown" text below.
+            if ( d.GetType().Equals( typeof( ucInputItem ) ) )
+            {
+                artist = ( (ucInputItem)d ).Artist;
+                title = ( (ucInputItem)d ).Title;
+                composer = ( (ucInputItem)d ).Composer;
+                year = ( (ucInputItem)d ).Year;
+                albumArtist = ( (ucInputItem)d ).AlbumArtist;
+            }
+            if ( d.GetType().Equals( typeof( ucInputDVDTitle ) ) )
+            {
+                artist = ( (ucInputDVDTitle)d ).Artist;
+                title = ( (ucInputDVDTitle)d ).Title;
+                composer = ( (ucInputDVDTitle)d ).Composer;
+                year = ( (ucInputDVDTitle)d ).Year;
+                albumArtist = ( (ucInputDVDTitle)d ).AlbumArtist;
+            }
+            if ( d.GetType().Equals( typeof( ucInputDVDChapter ) ) )
+            {
+                artist = ( (ucInputDVDChapter)d ).Artist;
+                title = ( (ucInputDVDChapter)d ).Title;
+                composer = ( (ucInputDVDChapter)d ).Composer;
+                year = ( (ucInputDVDChapter)d ).Year;
+                albumArtist = ( (ucInputDVDChapter)d ).AlbumArtist;
+            }
+
+            // Both invalid-character sets are joined, so characters in both lists are simply
+            // removed twice with no further effect. Path separators are in the file-name set, so a
+            // detail can never add a folder level.
+            invalidChars = new string( Path.GetInvalidFileNameChars() ) + new string( Path.GetInvalidPathChars() );
+
+            // IsNullOrWhiteSpace already covers null and empty. Blank details get the localized
+            // "unknown" resource, which is inserted without the invalid-character removal applied
+            // to real values.
+            if ( string.IsNullOrEmpty( artist ) || string.IsNullOrWhiteSpace( artist ) )
+            {
+                artist = (string)Application.Current.FindResource( "strUnknown" );
+            }
+            else
+            {
+                for ( int i = 0; i < invalidChars.Length; ++i )
+                {
+                    artist = artist.Replace( invalidChars[i].ToString(), "" );
+                }
+                // Only spaces are trimmed, after removal, so "AC/DC " becomes "ACDC". Tabs and
+                // other whitespace inside or at the ends stay.
+                artist = artist.Trim( ' ' );
+            }
+
+            if ( string.IsNullOrEmpty( title ) || string.IsNullOrWhiteSpace( title ) )
+            {
+                title = (string)Application.Current.FindResource( "strUnknown" );
+            }
+            else
+            {
+                for ( int i = 0; i < invalidChars.Length; ++i )
+                {
+                    title = title.Replace( invalidChars[i].ToString(), "" );
+                }
+                title = title.Trim( ' ' );
+            }
+
+            if ( string.IsNullOrEmpty( composer ) || string.IsNullOrWhiteSpace( composer ) )
+            {
+                composer = (string)Application.Current.FindResource( "strUnknown" );
+            }
+            else
+            {
+                for ( int i = 0; i < invalidChars.Length; ++i )
+                {
+                    composer = composer.Replace( invalidChars[i].ToString(), "" );
+                }
+                composer = composer.Trim( ' ' );
+            }
+
+            if ( string.IsNullOrEmpty( year ) || string.IsNullOrWhiteSpace( year ) )
+            {
+                year = (string)Application.Current.FindResource( "strUnknown" );
+            }
+            else
+            {
+                for ( int i = 0; i < invalidChars.Length; ++i )
+                {
+                    year = year.Replace( invalidChars[i].ToString(), "" );
+                }
+                year = year.Trim( ' ' );
+            }
+
+            if ( string.IsNullOrEmpty( albumArtist ) || string.IsNullOrWhiteSpace( albumArtist ) )
+            {
+                albumArtist = (string)Application.Current.FindResource( "strUnknown" );
+            }
+            else
+            {
+                for ( int i = 0; i < invalidChars.Length; ++i )
+                {
+                    albumArtist = albumArtist.Replace( invalidChars[i].ToString(), "" );
+                }
+                albumArtist = albumArtist.Trim( ' ' );
+            }
+
+            filenameFormat = fMain.ctrlSettings.sRenameTags;
+
+            AppHelper.Instance.TraceSource.TraceEvent( TraceEventType.Information, 0, "ReplaceStringWithFillIns() - filenameFormat <{0}>", filenameFormat );
+
+            // With no pattern set the method returns null rather than an empty name, so callers
+            // must handle null before building a path.
+            if ( filenameFormat == null || filenameFormat.Length <= 0 )
+            {
+                return rc;
+            }
+
+            tagFormat = filenameFormat;
+            tags = tagFormat.Split( new char[] { '|' } );
+            lastWasSeparator = false;
+            foreach ( string tag in tags )
+            {
+                // Drops a " - " separator that directly follows another, so "{Artist}| - | -
+                // |{Title}" joins as "{Artist} - {Title}". Only exact " - " tokens count; a
+                // separator with other spacing is kept.
+                if ( tag == " - " && lastWasSeparator )
+                {
+                    continue;
+                }
+                lastWasSeparator = tag == " - ";
+                rc = rc + tag;
+            }
+
+            filename = rc;
+            // Every detail has a value by this point, so these null checks always pass.
+            // Placeholders are case-sensitive; an unknown placeholder or a different spelling is
+            // left in the name.
+            if ( artist != null )
+            {
+                filename = filename.Replace( "{Artist}", artist );
+            }
+            if ( title != null )
+            {
+                filename = filename.Replace( "{Title}", title );
+            }
+            if ( year != null )
+            {
+                filename = filename.Replace( "{Year}", year );
+            }
+            if ( composer != null )
+            {
+                filename = filename.Replace( "{Composer}", composer );
+            }
+            if ( albumArtist != null )
+            {
+                filename = filename.Replace( "{AlbumArtist}", albumArtist );
+            }
+            rc = filename;
+            return rc;
+        }
+
+        // EventHandlers
+
+        private void ConvertStopEventHandler( object d, MediaConverterWrapper.MediaConverterStopEventArgs e )
+        {
+            // Converter events may arrive on a worker thread; the handler re-invokes itself on the
+            // control's dispatcher and returns, so OnConvertStop always runs on the UI thread.
+            // Invoke blocks the caller until the UI thread has handled it.
+            if ( !fMain.ctrlConvert.CheckAccess() )
+            {
+                fMain.ctrlConvert.Dispatcher.Invoke( DispatcherPriority.Normal, new MediaConverterWrapper.MediaConverterStopEventHandler( this.ConvertStopEventHandler ), d, e );
+                return;
+            }
+            this.OnConvertStop();
+        }
+
+        private void ConvertProgressEventHandler( object d, MediaConverterWrapper.MediaConverterProgressEventArgs e )
+        {
+            // The starting value is always overwritten before use.
+            int intProgress = 1;
+
+            if ( !fMain.ctrlConvert.CheckAccess() )
+            {
+                fMain.ctrlConvert.Dispatcher.Invoke( DispatcherPriority.Normal, new MediaConverterWrapper.MediaConverterProgressEventHandler( this.ConvertProgressEventHandler ), d, e );
+                return;
+            }
+            // Converter progress is divided by ten before display, e.g. 734 becomes 73; integer
+            // division drops the remainder. Recorder progress below is passed through unscaled, so
+            // the two sources report on different ranges.
+            intProgress = e.Progress / 10;
+            this.OnConvertProgress( intProgress, e.Message );
+        }
+
+        private void AudioRecorderStopEventHandler( object d, AudioRecorderWrapper.AudioRecorderStopEventArgs e )
+        {
+            if ( !fMain.ctrlConvert.CheckAccess() )
+            {
+                fMain.ctrlConvert.Dispatcher.Invoke( DispatcherPriority.Normal, new AudioRecorderWrapper.AudioRecorderStopEventHandler( this.AudioRecorderStopEventHandler ), d, e );
+                return;
+            }
+            this.OnConvertStop();
+        }
+
+        private void AudioRecorderProgressEventHandler( object d, AudioRecorderWrapper.AudioRecorderProgressEventArgs e )
+        {
+            int intProgress;
+
+            if ( !fMain.ctrlConvert.CheckAccess() )
+            {
+                fMain.ctrlConvert.Dispatcher.Invoke( DispatcherPriority.Normal, new AudioRecorderWrapper.AudioRecorderProgressEventHandler( this.AudioRecorderProgressEventHandler ), d, e );
+                return;
+            }
+            intProgress = e.Progress;
+            this.OnConvertProgress( intProgress, e.Message );
+        }
+    }
+}

@@ -1,0 +1,185 @@
+using System;
+using System.Collections.Generic;
+using System.Diagnostics;
+using System.IO;
+using System.Linq;
+using System.Runtime.InteropServices;
+using System.Windows;
+using System.Windows.Controls;
+using System.Windows.Shapes;
+
+using Ralbevel.ApplicationUtils;
+using Ralbevel.ApplicationAssembly.SyreFenAssembly;
+
+using Ralbevel.Util;
+
+namespace FreeTunes4
+{
+	/// <summary>
+	/// Interaction logic for ucInputList.xaml
+	/// </summary>
+	public partial class ucInputList : UserControl
+	{
+		/// <summary>
+		/// Returns 0 when the item was added; 1 means an empty name, 2 a missing file, 3 a file
+		/// below MinFileSize and 4 a duplicate. Nothing is added for any non-zero code.
+		/// </summary>
+		private int addInput(string filename)
+		{
+			ucInputItem x;
+			string sTitle;
+			string sAlbum;
+
+			if (string.IsNullOrEmpty(filename))
+				return 1;
+
+			if (!File.Exists(filename))
+				return 2;
+
+			if (new FileInfo(filename).Length < Properties.Settings.Default.MinFileSize)
+				return 3;
+
+			//Doppelt abfangen
+			if (!Properties.Settings.Default.AllowDuplicates)
+			{
+				// Compares FileLink to the path as an exact, case-sensitive string, so the same
+				// file written in a different form is not caught here.
+				IQueryable<ucInputItem> v = (from c in inputList.Items.Cast<ucInputItem>().AsQueryable()
+											 where c.FileLink == filename
+											 select c);
+
+				if (v.Count() > 0)
+					return 4;
+			}
+
+			prepareInput(filename);
+
+			x = new ucInputItem();
+			x.FileLink = filename;
+
+			// This keeps everything up to and including the last dot. For C:\Music\a.mp3 it gives
+			// C:\Music\a., and the next line reduces that to \a. with the leading backslash kept.
+			sTitle = (string)filename.Substring(0, filename.LastIndexOf(".") + 1);
+			sTitle = (string)sTitle.Substring(sTitle.LastIndexOf(@"\"));
+			x.Title = sTitle;
+
+			// The trailing backslash is kept so that GetDirectoryName returns the containing
+			// folder itself. For C:\Music\a.mp3 the album becomes C:\Music.
+			sAlbum = (string)filename.Substring(0, filename.LastIndexOf(@"\") + 1);
+			x.Album = System.IO.Path.GetDirectoryName(sAlbum);
+
+			x.IsEnabled = true;
+			// Setting sFileName must come before the reads below, because they take the file's
+			// values from cMedia.
+			cMedia.sFileName = filename;
+			x.Duration = cMedia.sFileDuration;
+			x.DRM = cMedia.sDRM;
+			x.Channels = cMedia.sChannels;
+			x.BitRate = cMedia.sFileBitrate;
+			x.SampleRate = cMedia.sSampleRate;
+
+			// Wenn DRM, dann das ausgeben
+			if (x.DRM == "DRM" || x.DRM == "DRM protected")
+			{
+				x.DRM = "DRM-SCHÜTZ";
+			}
+
+			x.DurationCaption = DIGNINDBDJFIBMANDAMGFHPDJDGPPCECCAKO;
+			x.DrmCaption = JKCEFPAKLENFDNDPOFDHGFKLMIOHDBGMPCDI;
+			x.ChannelsCaption = OMKJNMPIKHNPANBEKFNGCPMINNCKIFBLLGNA;
+			x.BitRateCaption = MGIPAPKNPKKJGJGAHIMHKGIHOLKGJBHDINHN;
+			x.SampleRateCaption = GLDJEACDPGFMBJCPLMOOEKKMKLDNOGDKFJHN;
+			x.TitleCaption = HCGJKHBIEHOCCFJKCPJBONAKGDNFHINEAPEA;
+			x.AlbumCaption = FGMHBGIGFBLLGPADHABCGGNIMCOLHHAHIJFA;
+
+			inputList.Items.Add(x);
+			return 0;
+		}
+
+		private void buttonOpenFolderDlg_Click(object sender, RoutedEventArgs e)
+		{
+			//Neue Dialog-Instanz   
+			EMFolderBrowserDialog OpenFolderDlg;
+			DirectoryInfo folder;
+			FileInfo[] files = null;
+			bool hasFiles = false;
+
+			// The query is deferred, so every Count, Any and FirstOrDefault call below enumerates
+			// the drives again.
+			IEnumerable<DriveInfo> drives = DriveInfo.GetDrives().Where(drive => drive.DriveType == DriveType.CDRom);
+			if (drives.Count() <= 0)
+			{
+				JFAOFCGEALJMJPIBPEGMPBPKHHEGKAMHIFMC.appAssembly.ShowMessageDialog(Properties.Resources.ResourceManager.GetString("NoCdDrive"), EMMessageDialogButtons.OK, EMMessageBoxImage.Error);
+				return;
+			}
+
+			OpenFolderDlg = EMFolderBrowserDialog.DrivesBrowser(new DriveType[] { DriveType.CDRom });
+			OpenFolderDlg.Description = Properties.Resources.ResourceManager.GetString("FolderDialogDescription");
+			OpenFolderDlg.Title = Properties.Resources.ResourceManager.GetString("FolderDialogTitle");
+
+			if (Directory.Exists(Properties.Settings.Default.LastInputFolder))
+			{
+				OpenFolderDlg.SelectedPath = Properties.Settings.Default.LastInputFolder;
+			}
+
+			// The drive root is used as the starting folder only when no remembered folder still
+			// exists.
+			if (string.IsNullOrEmpty(OpenFolderDlg.SelectedPath) && drives.Count() > 0)
+			{
+				OpenFolderDlg.SelectedPath = drives.FirstOrDefault().Name;
+			}
+
+			AppHelper.Instance.TraceSource.TraceEvent(TraceEventType.Information, 0, "Selected folder: {0}", OpenFolderDlg.SelectedPath);
+
+			if (OpenFolderDlg.ShowDialog() != System.Windows.Forms.DialogResult.OK)
+				return;
+
+			folder = new DirectoryInfo(OpenFolderDlg.SelectedPath);
+
+			// Only folders on an optical drive are accepted. For D:\ any path starting with D:\
+			// passes.
+			if (!drives.Any(drive => OpenFolderDlg.SelectedPath.StartsWith(drive.Name)))
+			{
+				JFAOFCGEALJMJPIBPEGMPBPKHHEGKAMHIFMC.appAssembly.ShowMessageDialog(Properties.Resources.ResourceManager.GetString("FolderNotUsable"), EMMessageDialogButtons.OK, EMMessageBoxImage.Error);
+				return;
+			}
+
+			// The folder is remembered as soon as it is on an optical drive, even when it turns
+			// out to be missing or empty.
+			Properties.Settings.Default.LastInputFolder = OpenFolderDlg.SelectedPath;
+
+			if (!folder.Exists)
+			{
+				JFAOFCGEALJMJPIBPEGMPBPKHHEGKAMHIFMC.appAssembly.ShowMessageDialog(Properties.Resources.ResourceManager.GetString("FolderNotUsable"), EMMessageDialogButtons.OK, EMMessageBoxImage.Error);
+				return;
+			}
+
+			// A folder that cannot be read is treated the same as an empty folder.
+			try
+			{
+				files = folder.GetFiles("*.*");
+				hasFiles = files.Length > 0;
+			}
+			catch
+			{
+				hasFiles = false;
+			}
+
+			if (!hasFiles)
+			{
+				JFAOFCGEALJMJPIBPEGMPBPKHHEGKAMHIFMC.appAssembly.ShowMessageDialog(Properties.Resources.ResourceManager.GetString("FolderNotUsable"), EMMessageDialogButtons.OK, EMMessageBoxImage.Error);
+				return;
+			}
+
+			addFolder(OpenFolderDlg.SelectedPath);
+		}
+
+		private void FolderBrowserInitialized(EMFolderBrowserDialog d, EMFolderBrowserDialog.InitializedEventArgs e)
+		{
+			string path = "";
+			IntPtr wParam = SafeNativeMethods.GetDlgItem(new HandleRef(null, e.hwnd), 14153);
+			HandleRef lParam = new HandleRef(null, wParam);
+			SafeNativeMethods.SendMessage(lParam, 12, 0, path);
+		}
+	}
+}

@@ -1,0 +1,249 @@
+using System;
+using System.Windows;
+using System.Windows.Controls;
+
+namespace FreeTunes4
+{
+    public partial class ucSettings : UserControl, IWeakEventListener
+    {
+        MainWindow wMain;
+
+        public string sRenameTags;
+        bool bChangingAudioInput = false;
+        
+        public ucSettings()
+        {
+            InitializeComponent();
+
+            wMain = Application.Current.MainWindow as MainWindow;
+
+            for (int i = 0; 
+                i < wMain.ctrlConvert.cRecorder.iNumberOfCaptureDevices; ++i)
+            {
+                comboSoundcard.Items.Add(
+                    wMain.ctrlConvert.cRecorder.sDeviceNames[i]);
+            }
+
+            // Setting the index here raises the soundcard handler, which refills comboAudioInput
+            // for this device. That is why the devices are added first and the input index is set
+            // only afterwards.
+            comboSoundcard.SelectedIndex =
+                Properties.Settings.Default.SoundcardSelectedIndex;
+            // This assignment overrides the first line the soundcard handler picked while
+            // refilling the list, so it must come after the soundcard index is set.
+            comboAudioInput.SelectedIndex =
+                Properties.Settings.Default.AudioInputSelectedIndex;
+
+            Ralbevel.Localization.LanguageChangedEventManager
+                .AddListener(Ralbevel.Localization.TranslationManager.Instance
+                    , this);
+
+            sRenameTags = Properties.Settings.Default.OutputPattern;
+            
+            // A missing or empty saved pattern falls back to this default, which keeps the preview
+            // from being empty.
+            if (string.IsNullOrEmpty(sRenameTags))
+            {
+                sRenameTags = "%n\\%n %s.%e";
+            }
+
+            UpdatePreview();
+        }
+
+        void BtnRename_Click(object sender, RoutedEventArgs e)
+        {
+            wndRename wnd = new wndRename(sRenameTags);
+            bool? result = wnd.ShowDialog();
+
+            if (result == true)
+            {
+                // The pattern is read back from the settings, not from the dialog, so the dialog
+                // must have stored it there before closing with true.
+                sRenameTags = Properties.Settings.Default.OutputPattern;
+                UpdatePreview();
+            }  
+        }
+
+        void UpdatePreview()
+        {
+            if (sRenameTags == null)
+            {
+                return;
+            }
+
+            // The extension token is dropped first, so the preview never shows an extension.
+            string strPreview = sRenameTags.Replace("%e", "");
+
+            Ralbevel.Localization.TranslationManager translations =
+                Ralbevel.Localization.TranslationManager.Instance;
+
+            string sArtist = translations.GetString("Artist");
+            string sTitle = translations.GetString("Title");
+            string sAlbum = translations.GetString("Album");
+            string sTrackNr = translations.GetString("TrackNr");
+            string sYear = translations.GetString("Year");
+
+            strPreview = strPreview.Replace("%a", sArtist);
+            strPreview = strPreview.Replace("%t", sTitle);
+            strPreview = strPreview.Replace("%b", sAlbum);
+            strPreview = strPreview.Replace("%n", sTrackNr);
+            strPreview = strPreview.Replace("%y", sYear);
+
+            txtRename.Text = strPreview;                      
+        }
+
+        /// <summary>
+        /// The labels come from the current language, so a language change rebuilds the preview.
+        /// Returning true tells the manager the event was handled.
+        /// </summary>
+        public bool ReceiveWeakEvent(Type managerType, object sender, EventArgs e)
+        {
+            UpdatePreview();
+            return true;
+        }
+
+        private void comboSoundcard_SelectionChanged_1(object sender, SelectionChangedEventArgs e)
+        {
+            // Selection events can fire while InitializeComponent is still running, before wMain
+            // is assigned, so they are ignored until then.
+            if (!IsInitialized)
+            {
+                return;
+            }
+
+            try
+            {
+                wMain.ctrlConvert.cRecorder.DeviceSelectionChanged(
+                    comboSoundcard.SelectedIndex);
+            }
+            catch
+            {
+            }
+            // Update Line Input Port
+        {
+            try
+            {
+                comboAudioInput.Items.Clear();
+            }
+            catch
+            {
+            }
+            finally
+            {
+                for (int i = 0; 
+                    i < wMain.ctrlConvert.cRecorder.iNumberOfInputLines; ++i)
+                {
+                    comboAudioInput.Items.Add(
+                        wMain.ctrlConvert.cRecorder.sLineNames[i]);
+                }
+
+               // Resetting to the first line raises the input handler, so the new device's line
+               // and record level are applied at once.
+               comboAudioInput.SelectedIndex = 0;
+            }
+        }
+
+            // SelectedIndex is -1 when nothing is selected; that value is never stored, so the
+            // saved index stays usable.
+            if(comboSoundcard.SelectedIndex >= 0)
+            {
+                Properties.Settings.Default.SoundcardSelectedIndex =
+                    comboSoundcard.SelectedIndex;
+            }
+            else
+            {
+                return;
+            }
+        }
+
+        private void comboAudioInput_SelectionChanged_1(object sender, SelectionChangedEventArgs e)
+        {
+            if (!IsInitialized)
+            {
+                return;
+            }
+
+            try
+            {
+                wMain.ctrlConvert.cRecorder.LineSelectionChanged(
+                    comboAudioInput.SelectedIndex);
+            }
+            catch
+            {
+            }
+
+            try
+            {
+                bChangingAudioInput = true;
+                sliderRecordLevel.Value =
+                    wMain.ctrlConvert.cRecorder.iRecordLevel;
+            }
+            catch
+            {
+            }
+
+            // Only a real selection is stored; -1 from a cleared list is not saved.
+            if (comboAudioInput.SelectedIndex >= 0)
+            {
+                Properties.Settings.Default.AudioInputSelectedIndex =
+                    comboAudioInput.SelectedIndex;
+            }
+            else
+            {
+                return;
+            }
+        }
+
+        void btnB_Click(object sender, RoutedEventArgs e)
+        {
+            // Swapping the brush in the application resources recolours everything bound to
+            // colorMain. The name is stored so the scheme can be restored later.
+            Application.Current.Resources["colorMain"] =
+                (System.Windows.Media.SolidColorBrush)
+                    wMain.FindResource(
+                    "Blue");
+
+            Properties.Settings.Default.GuiMainColor = "Blue";
+        }
+
+        void btnG_Click(object sender, RoutedEventArgs e)
+        {
+            Application.Current.Resources["colorMain"] =
+                (System.Windows.Media.SolidColorBrush)
+                    wMain.FindResource(
+                    "Red");
+
+            Properties.Settings.Default.GuiMainColor = "Red";
+        }
+
+        void btnO_Click(object sender, RoutedEventArgs e)
+        {
+            Application.Current.Resources["colorMain"] =
+                (System.Windows.Media.SolidColorBrush)
+                    wMain.FindResource(
+                    "Orange");
+
+            Properties.Settings.Default.GuiMainColor = "Orange";
+        }
+
+        void btnY_Click(object sender, RoutedEventArgs e)
+        {
+            Application.Current.Resources["colorMain"] =
+                (System.Windows.Media.SolidColorBrush)
+                    wMain.FindResource(
+                    "Yellow");
+
+            Properties.Settings.Default.GuiMainColor = "Yellow";
+        }
+
+        private void Button_Settings_Click(object sender, RoutedEventArgs e)
+        {
+            // Settings changed on this page are only kept if they are saved here, before leaving
+            // the page.
+            Properties.Settings.Default.Save();
+
+            wMain.SlideTo(wMain.ctrlInputList); 
+        }
+    } 
+    
+}
