@@ -540,7 +540,7 @@ namespace Freedb2
 			// equal element sits before it. Index 0 has nothing before it and is skipped.
 			int last = collection.Count - 1;
 			while (last > 0) {
-				if (collection.IndexOf(collection[last]) < last) throw new ArgumentException("collection", "collection is already unique.");
+				if (collection.IndexOf(collection[last]) < last) throw new ArgumentException("cannot contain duplicate entries", "collection");
 				--last;
 			}
 			return new UniqueSiteCollection(collection);

@@ -57,7 +57,6 @@ namespace Freedb.Interop
 			}
 		}
 		[StructLayout(LayoutKind.Sequential)]
-		[DefaultMember("Item")]
 		public class TrackDataList
 		{
 			/// <summary>
