@@ -91,7 +91,7 @@ class EMRegSysWrapper {
         Trace.WriteLine(e.Error.Message);
       }
 
-      string result = e.Result as string;
+      string result = e.Error == null ? e.Result as string : null;
 
       if(!string.IsNullOrEmpty(result)) {
         if(result.StartsWith("") || result.StartsWith("")) {

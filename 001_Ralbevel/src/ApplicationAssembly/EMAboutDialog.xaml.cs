@@ -71,7 +71,7 @@ namespace Ralbevel.ApplicationAssembly
                 XmlElement xElm = (XmlElement)xDoc.DocumentElement;
                 // select version under <Video_Sites> <version1> in HDXSylelin.VideoSites.Instance.xml
                 XmlNode node = xElm.SelectSingleNode(@"//Video_Sites/version1");
-                appVersion = node.Value;
+                appVersion = node.InnerText;
             }
             catch
             {

@@ -6,7 +6,7 @@ using System.Windows.Media.Imaging;
 using System.Windows.Interop;
 using Ralbevel.ApplicationUtils;
 using Ralbevel.Localization;
-using SyreFenAssembly;
+using static Ralbevel.ApplicationAssembly.SyreFenAssembly;
 
 namespace Ralbevel.ApplicationAssembly
 {
@@ -91,25 +91,25 @@ namespace Ralbevel.ApplicationAssembly
 
                 case EMMessageBoxImage.Information:
                     MessageBoxImage.Visibility = System.Windows.Visibility.Visible;
-                    MessageBoxImage.Source = new BitmapImage(new System.Uri("/ApplicationAssembly/Images/information-mdpi.png", System.UriKind.RelativeOrAbsolute));
+                    MessageBoxImage.Source = new BitmapImage(new System.Uri("/Ralbevel;component/src/ApplicationAssembly/Images/information-mdpi.png", System.UriKind.RelativeOrAbsolute));
                     txtHeaderInformation.Text = TranslationManager.Instance.GetString("window.messagebox.header.information");
                     break;
 
                 case EMMessageBoxImage.Question:
                     MessageBoxImage.Visibility = System.Windows.Visibility.Visible;
-                    MessageBoxImage.Source = new BitmapImage(new System.Uri("/ApplicationAssembly/Images/question-mdpi.png", System.UriKind.RelativeOrAbsolute));
+                    MessageBoxImage.Source = new BitmapImage(new System.Uri("/Ralbevel;component/src/ApplicationAssembly/Images/question-mdpi.png", System.UriKind.RelativeOrAbsolute));
                     txtHeaderInformation.Text = TranslationManager.Instance.GetString("window.messagebox.header.question");
                     break;
 
                 case EMMessageBoxImage.Exclamation:
                     MessageBoxImage.Visibility = System.Windows.Visibility.Visible;
-                    MessageBoxImage.Source = new BitmapImage(new System.Uri("/ApplicationAssembly/Images/warning-mdpi.png", System.UriKind.RelativeOrAbsolute));
+                    MessageBoxImage.Source = new BitmapImage(new System.Uri("/Ralbevel;component/src/ApplicationAssembly/Images/warning-mdpi.png", System.UriKind.RelativeOrAbsolute));
                     txtHeaderInformation.Text = TranslationManager.Instance.GetString("window.messagebox.header.warning");
                     break;
 
                 case EMMessageBoxImage.Error:
                     MessageBoxImage.Visibility = System.Windows.Visibility.Visible;
-                    MessageBoxImage.Source = new BitmapImage(new System.Uri("/ApplicationAssembly/Images/critical-mdpi.png", System.UriKind.RelativeOrAbsolute));
+                    MessageBoxImage.Source = new BitmapImage(new System.Uri("/Ralbevel;component/src/ApplicationAssembly/Images/critical-mdpi.png", System.UriKind.RelativeOrAbsolute));
                     txtHeaderInformation.Text = TranslationManager.Instance.GetString("window.messagebox.header.error");
                     break;
             }

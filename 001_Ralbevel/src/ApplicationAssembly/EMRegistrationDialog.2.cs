@@ -10,7 +10,7 @@ using System.IO;
 using System.Text.RegularExpressions;
 using Microsoft.Win32;
 using Ralbevel.ApplicationUtils;
-using SyreFenAssembly;
+using static Ralbevel.ApplicationAssembly.SyreFenAssembly;
 
 namespace Ralbevel.ApplicationAssembly
 {
@@ -82,7 +82,7 @@ namespace Ralbevel.ApplicationAssembly
             }
             catch (Exception ex)
             {
-                AppHelper.Instance.Trace.TraceEvent(TraceEventType.Critical, 0, ex.Message);
+                AppHelper.Instance.Tracer.TraceEvent(TraceEventType.Critical, 0, ex.Message);
                 // A failed request is mapped to the same value as a server error reply, so both
                 // show the registration error message.
                 response = ResponseError;

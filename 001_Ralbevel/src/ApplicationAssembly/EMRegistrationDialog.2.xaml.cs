@@ -253,13 +253,8 @@ namespace Ralbevel.ApplicationAssembly
 
         private void btnOk_Click(object sender, RoutedEventArgs e)
         {
-            // Both Ok and Close set DialogResult to true, so the caller cannot tell which button
-            // closed the window.
-            this.DialogResult = true;
-        }
-
-        private void btnClose_Click(object sender, RoutedEventArgs e)
-        {
+            // The start buttons, shown only while a demo runs or the copy is registered, let the
+            // program go on.
             this.DialogResult = true;
         }
 

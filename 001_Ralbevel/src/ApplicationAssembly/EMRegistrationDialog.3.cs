@@ -6,7 +6,7 @@ using System.Windows.Input;
 
 using Ralbevel.ApplicationUtils;
 
-using SyreFenAssembly;
+using static Ralbevel.ApplicationAssembly.SyreFenAssembly;
 
 namespace Ralbevel.ApplicationAssembly
 {
@@ -32,15 +32,15 @@ namespace Ralbevel.ApplicationAssembly
 
             string allKey = String.Concat(keyParts);
 
-            // The pattern is not anchored, so it takes the first 5x5 group found anywhere in the
+            // The pattern is not anchored, so it takes the first key (five groups of six) found in the
             // joined text. IgnoreCase accepts lower-case input and ToUpper normalises it, so
-            // "ab12c-..." becomes "AB12C-...". When nothing matches, Value is an empty string, not
+            // "ab12cd-..." becomes "AB12CD-...". When nothing matches, Value is an empty string, not
             // null.
-            string matchedKey = Regex.Match(allKey, "[A-Z0-9]{5}-[A-Z0-9]{5}-[A-Z0-9]{5}-[A-Z0-9]{5}-[A-Z0-9]{5}", RegexOptions.IgnoreCase).Value.ToUpper();
+            string matchedKey = Regex.Match(allKey, "[A-Z0-9]{6}-[A-Z0-9]{6}-[A-Z0-9]{6}-[A-Z0-9]{6}-[A-Z0-9]{6}", RegexOptions.IgnoreCase).Value.ToUpper();
 
             if (String.IsNullOrEmpty(matchedKey))
             {
-                this.imgKeyInfo.Source = new System.Windows.Media.Imaging.BitmapImage(new Uri("Image.Resources.ResourcesComponents.warning_16.png"));
+                this.imgKeyInfo.Source = new System.Windows.Media.Imaging.BitmapImage(new Uri("pack://application:,,,/Ralbevel;component/src/ApplicationAssembly/Images/warning_16.png"));
                 this.txtKeyInfo.Content = Application.Current.TryFindResource("licensed4_text");
                 this.dockKeyInfo.Visibility = Visibility.Visible;
 
@@ -78,7 +78,7 @@ namespace Ralbevel.ApplicationAssembly
                             }
                             else
                             {
-                                EMMessageDialog dialog = new EMMessageDialog(Window.GetWindow(this), Application.Current.FindResource("licensed_toolname").ToString(), EMMessageDialogButtons.ButtonOk, EMMessageBoxImage.Error);
+                                EMMessageDialog dialog = new EMMessageDialog(System.Windows.Window.GetWindow(this), Application.Current.FindResource("licensed_toolname").ToString(), EMMessageDialogButtons.ButtonOk, EMMessageBoxImage.Error);
 
                                 dialog.ShowDialog();
                             }
@@ -131,7 +131,7 @@ namespace Ralbevel.ApplicationAssembly
 
                     if (regSysException.Error == Ralbevel.Registration.RegSys4.RegSys4Exception.REGSYS4_ERRORCODES.LICENSE_ALREADY_EXISTS)
                     {
-                        this.imgKeyInfo.Source = new System.Windows.Media.Imaging.BitmapImage(new Uri("Image.Resources.ResourcesComponents.warning_16.png"));
+                        this.imgKeyInfo.Source = new System.Windows.Media.Imaging.BitmapImage(new Uri("pack://application:,,,/Ralbevel;component/src/ApplicationAssembly/Images/warning_16.png"));
                         this.txtKeyInfo.Content = Application.Current.TryFindResource("licensed6_text_1");
                         this.dockKeyInfo.Visibility = Visibility.Visible;
 
@@ -158,7 +158,7 @@ namespace Ralbevel.ApplicationAssembly
                     }
                     else if (regSysException.Error == Ralbevel.Registration.RegSys4.RegSys4Exception.REGSYS4_ERRORCODES.NO_INTERNET_CONNECTION)
                     {
-                        this.imgKeyInfo.Source = new System.Windows.Media.Imaging.BitmapImage(new Uri("Image.Resources.ResourcesComponents.warning_16.png"));
+                        this.imgKeyInfo.Source = new System.Windows.Media.Imaging.BitmapImage(new Uri("pack://application:,,,/Ralbevel;component/src/ApplicationAssembly/Images/warning_16.png"));
                         this.txtKeyInfo.Content = Application.Current.TryFindResource("licensed7_text");
                         this.dockKeyInfo.Visibility = Visibility.Visible;
 
@@ -166,7 +166,7 @@ namespace Ralbevel.ApplicationAssembly
                     }
                     else if (regSysException.Error == Ralbevel.Registration.RegSys4.RegSys4Exception.REGSYS4_ERRORCODES.MAX_REGISTRATIONS_EXCEEDED)
                     {
-                        this.imgKeyInfo.Source = new System.Windows.Media.Imaging.BitmapImage(new Uri("Image.Resources.ResourcesComponents.warning_16.png"));
+                        this.imgKeyInfo.Source = new System.Windows.Media.Imaging.BitmapImage(new Uri("pack://application:,,,/Ralbevel;component/src/ApplicationAssembly/Images/warning_16.png"));
                         this.txtKeyInfo.Content = Application.Current.TryFindResource("licensed13_text");
                         this.dockKeyInfo.Visibility = Visibility.Visible;
 
@@ -188,7 +188,7 @@ namespace Ralbevel.ApplicationAssembly
 
                         if (state == Ralbevel.Registration.RegSys4.RegSys4.ApplicationState.FULL)
                         {
-                            this.imgKeyInfo.Source = new System.Windows.Media.Imaging.BitmapImage(new Uri("Image.Resources.ResourcesComponents.ok_16.png"));
+                            this.imgKeyInfo.Source = new System.Windows.Media.Imaging.BitmapImage(new Uri("pack://application:,,,/Ralbevel;component/src/ApplicationAssembly/Images/ok_16.png"));
                             this.txtKeyInfo.Content = Application.Current.TryFindResource("licensed_full_text");
                             this.dockKeyInfo.Visibility = Visibility.Visible;
 
@@ -204,7 +204,7 @@ namespace Ralbevel.ApplicationAssembly
                         }
                         else if (state == Ralbevel.Registration.RegSys4.RegSys4.ApplicationState.PURE_FEATURE)
                         {
-                            this.imgKeyInfo.Source = new System.Windows.Media.Imaging.BitmapImage(new Uri("Image.Resources.ResourcesComponents.ok_16.png"));
+                            this.imgKeyInfo.Source = new System.Windows.Media.Imaging.BitmapImage(new Uri("pack://application:,,,/Ralbevel;component/src/ApplicationAssembly/Images/ok_16.png"));
                             this.txtKeyInfo.Content = Application.Current.TryFindResource("licensed_plugin_text");
                             this.dockKeyInfo.Visibility = Visibility.Visible;
 
@@ -220,7 +220,7 @@ namespace Ralbevel.ApplicationAssembly
                         }
                         else if (state != Ralbevel.Registration.RegSys4.RegSys4.ApplicationState.NONE)
                         {
-                            this.imgKeyInfo.Source = new System.Windows.Media.Imaging.BitmapImage(new Uri("Image.Resources.ResourcesComponents.ok_16.png"));
+                            this.imgKeyInfo.Source = new System.Windows.Media.Imaging.BitmapImage(new Uri("pack://application:,,,/Ralbevel;component/src/ApplicationAssembly/Images/ok_16.png"));
                             this.txtKeyInfo.Content = Application.Current.TryFindResource("licensed8_text");
                             this.dockKeyInfo.Visibility = Visibility.Visible;
 
@@ -238,7 +238,7 @@ namespace Ralbevel.ApplicationAssembly
                 }
                 else if (!errorShown)
                 {
-                    this.imgKeyInfo.Source = new System.Windows.Media.Imaging.BitmapImage(new Uri("Image.Resources.ResourcesComponents.warning_16.png"));
+                    this.imgKeyInfo.Source = new System.Windows.Media.Imaging.BitmapImage(new Uri("pack://application:,,,/Ralbevel;component/src/ApplicationAssembly/Images/warning_16.png"));
                     this.txtKeyInfo.Content = Application.Current.TryFindResource("licensed4_text");
                     this.dockKeyInfo.Visibility = Visibility.Visible;
                 }
@@ -254,7 +254,7 @@ namespace Ralbevel.ApplicationAssembly
                         // success without storing the key.
                         AppHelper.Instance.WriteRegistryValue(null, "RegistrationKey", allKey);
 
-                        this.imgKeyInfo.Source = new System.Windows.Media.Imaging.BitmapImage(new Uri("Image.Resources.ResourcesComponents.ok_16.png"));
+                        this.imgKeyInfo.Source = new System.Windows.Media.Imaging.BitmapImage(new Uri("pack://application:,,,/Ralbevel;component/src/ApplicationAssembly/Images/ok_16.png"));
                         this.txtKeyInfo.Content = Application.Current.TryFindResource("licensed8_text");
                         this.dockKeyInfo.Visibility = Visibility.Visible;
 
@@ -272,7 +272,7 @@ namespace Ralbevel.ApplicationAssembly
                     case Ralbevel.Registration.RegSys.RegSys.KeyType.FULLKEY:
                         AppHelper.Instance.WriteRegistryValue(null, "RegistrationKey", allKey);
 
-                        this.imgKeyInfo.Source = new System.Windows.Media.Imaging.BitmapImage(new Uri("Image.Resources.ResourcesComponents.ok_16.png"));
+                        this.imgKeyInfo.Source = new System.Windows.Media.Imaging.BitmapImage(new Uri("pack://application:,,,/Ralbevel;component/src/ApplicationAssembly/Images/ok_16.png"));
                         this.txtKeyInfo.Content = Application.Current.TryFindResource("licensed_full_text");
                         this.dockKeyInfo.Visibility = Visibility.Visible;
 
@@ -288,19 +288,19 @@ namespace Ralbevel.ApplicationAssembly
                         break;
 
                     case Ralbevel.Registration.RegSys.RegSys.KeyType.INVALID:
-                        this.imgKeyInfo.Source = new System.Windows.Media.Imaging.BitmapImage(new Uri("Image.Resources.ResourcesComponents.warning_16.png"));
+                        this.imgKeyInfo.Source = new System.Windows.Media.Imaging.BitmapImage(new Uri("pack://application:,,,/Ralbevel;component/src/ApplicationAssembly/Images/warning_16.png"));
                         this.txtKeyInfo.Content = Application.Current.TryFindResource("licensed4_text");
                         this.dockKeyInfo.Visibility = Visibility.Visible;
                         break;
 
                     case Ralbevel.Registration.RegSys.RegSys.KeyType.ALREADYDEMO:
-                        this.imgKeyInfo.Source = new System.Windows.Media.Imaging.BitmapImage(new Uri("Image.Resources.ResourcesComponents.warning_16.png"));
+                        this.imgKeyInfo.Source = new System.Windows.Media.Imaging.BitmapImage(new Uri("pack://application:,,,/Ralbevel;component/src/ApplicationAssembly/Images/warning_16.png"));
                         this.txtKeyInfo.Content = Application.Current.TryFindResource("licensed_alreadydemo_text");
                         this.dockKeyInfo.Visibility = Visibility.Visible;
                         break;
 
                     case Ralbevel.Registration.RegSys.RegSys.KeyType.PLUGINKEY:
-                        this.imgKeyInfo.Source = new System.Windows.Media.Imaging.BitmapImage(new Uri("Image.Resources.ResourcesComponents.ok_16.png"));
+                        this.imgKeyInfo.Source = new System.Windows.Media.Imaging.BitmapImage(new Uri("pack://application:,,,/Ralbevel;component/src/ApplicationAssembly/Images/ok_16.png"));
                         this.txtKeyInfo.Content = Application.Current.TryFindResource("licensed_plugin_text");
                         this.dockKeyInfo.Visibility = Visibility.Visible;
 
@@ -318,7 +318,7 @@ namespace Ralbevel.ApplicationAssembly
                     // Offline classification can report that the key cannot be judged, and it
                     // shows the same no-connection text as the online path.
                     case Ralbevel.Registration.RegSys.RegSys.KeyType.UNKOWN_BECAUSE_OFFLINE:
-                        this.imgKeyInfo.Source = new System.Windows.Media.Imaging.BitmapImage(new Uri("Image.Resources.ResourcesComponents.warning_16.png"));
+                        this.imgKeyInfo.Source = new System.Windows.Media.Imaging.BitmapImage(new Uri("pack://application:,,,/Ralbevel;component/src/ApplicationAssembly/Images/warning_16.png"));
                         this.txtKeyInfo.Content = Application.Current.TryFindResource("licensed7_text");
                         this.dockKeyInfo.Visibility = Visibility.Visible;
                         break;
@@ -327,6 +327,7 @@ namespace Ralbevel.ApplicationAssembly
 
             // The dialog is refreshed after every outcome that reaches this point, whether success
             // or failure, on both the online and offline paths.
+            Mouse.OverrideCursor = null;
             this.RefreshRegistrationDialog();
         }
     }

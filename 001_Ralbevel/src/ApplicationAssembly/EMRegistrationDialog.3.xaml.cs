@@ -9,7 +9,7 @@ namespace Ralbevel.ApplicationAssembly
     /// <summary>
     /// Interaction logic for EMRegistrationDialog.xaml
     /// </summary>
-    public partial class EMRegistrationDialog : Window, IComponentConnector
+    public partial class EMRegistrationDialog : Window
     {
         private void buttonUnregister_Click(object sender, RoutedEventArgs e)
         {

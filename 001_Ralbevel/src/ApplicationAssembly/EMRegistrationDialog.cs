@@ -8,7 +8,7 @@ namespace Ralbevel.ApplicationAssembly
     using System.Windows;
     using System.Windows.Markup;
 
-    public partial class EMRegistrationDialog : Window, IComponentConnector
+    public partial class EMRegistrationDialog : Window
     {
         /// <summary>
         /// Every button is reset first, so a stale combination from an earlier call cannot stay

@@ -148,7 +148,7 @@ namespace Ralbevel.ApplicationAssembly
                 Trace.Write("Registration dialog error: " + ex, "Ralbevel.ApplicationAssembly.EMRegistrationDialog");
             }
 
-            string savedserial = AppHelper.Instance.GetRegistryString("", @"datensatz", null, null);
+            string savedserial = AppHelper.Instance.GetRegistryString("", @"RegistrationKey", null, null);
             // The free-license step starts automatically only when no serial is stored in the
             // registry and the button was left visible by the refresh.
             if (string.IsNullOrEmpty(savedserial) && btnGetFreeLicense.IsVisible)
@@ -192,7 +192,7 @@ namespace Ralbevel.ApplicationAssembly
         [MethodImpl(MethodImplOptions.NoInlining)]
         private void btnClose_Click(object sender, RoutedEventArgs e)
         {
-            if (m_canClose)
+            if (!m_canClose)
                 return;
 
             // For the version 4 model, the result comes from the application state. Only FULL

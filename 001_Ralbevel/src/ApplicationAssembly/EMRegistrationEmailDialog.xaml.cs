@@ -7,7 +7,7 @@ using System.Windows.Input;
 using System.Windows.Media.Imaging;
 using Ralbevel.ApplicationUtils;
 using Ralbevel.Localization;
-using SyreFenAssembly;
+using static Ralbevel.ApplicationAssembly.SyreFenAssembly;
 using System.IO;
 using System.Diagnostics;
 using System.Text.RegularExpressions;
@@ -44,7 +44,7 @@ namespace Ralbevel.ApplicationAssembly
 
 			// message box
 			MessageBoxImage.Visibility = Visibility.Visible;
-			MessageBoxImage.Source = new System.Windows.Media.Imaging.BitmapImage(new Uri("pack://application:,,,/images/question.png"));
+			MessageBoxImage.Source = new System.Windows.Media.Imaging.BitmapImage(new Uri("pack://application:,,,/Ralbevel;component/src/ApplicationAssembly/Images/question.png"));
 
 			// The URL is looked up in LocalMachine first, then CurrentUser, as the order of the
 			// array suggests.

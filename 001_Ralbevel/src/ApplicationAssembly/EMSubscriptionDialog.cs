@@ -80,7 +80,7 @@ namespace Ralbevel.ApplicationAssembly
             this.txtHeaderProduct.Text = Ralbevel.ApplicationUtils.AppHelper.Instance.ProductTitle;
 
             this.MessageBoxImage.Visibility = Visibility.Visible;
-            this.MessageBoxImage.Source = new BitmapImage(new Uri("/ApplicationAssembly;component/Resources/ProductLogo.png", UriKind.Relative));
+            this.MessageBoxImage.Source = new BitmapImage(new Uri("/Ralbevel;component/src/ApplicationAssembly/Images/ProductLogo.png", UriKind.Relative));
 
             // These three lists are created here because the click handlers add to them without a
             // null check. The feature and number lists are only created in Window_Loaded, and only

@@ -85,7 +85,7 @@ namespace Ralbevel.ApplicationAssembly
 
                 XmlElement root = xmlDoc.DocumentElement;
 
-                version = root.SelectSingleNode("ClickOnceVersion").Value;
+                version = root.SelectSingleNode("ClickOnceVersion").InnerText;
             }
             catch
             {
@@ -385,7 +385,7 @@ namespace Ralbevel.ApplicationAssembly
 
                 XmlElement root = xmlDoc.DocumentElement;
 
-                productversion = root.SelectSingleNode("ClickOnceVersion").Value;
+                productversion = root.SelectSingleNode("ClickOnceVersion").InnerText;
             }
             catch
             {

@@ -39,7 +39,7 @@ namespace Ralbevel.ApplicationAssembly
             // after appending so the translated part is covered.
             txtContent.Text = txtContent.Text.Replace("{NewLine}", Environment.NewLine);
 
-            MessageBoxImage.Source = new System.Windows.Media.Imaging.BitmapImage(new System.Uri("/Images/exclamation.png", UriKind.Relative));
+            MessageBoxImage.Source = new System.Windows.Media.Imaging.BitmapImage(new System.Uri("/Ralbevel;component/src/ApplicationAssembly/Images/exclamation.png", UriKind.Relative));
             MessageBoxImage.Visibility = Visibility.Visible;
         }
         #endregion

@@ -112,9 +112,9 @@ namespace Ralbevel.ApplicationUtils
                         try
                         {
                             // SelectSingleNode returns null when the element is missing, so
-                            // reading .Value throws and only this field stays null; the other two
+                            // reading .InnerText throws and only this field stays null; the other two
                             // are still read.
-                            productVersion = Convert.ToString(root.SelectSingleNode("/setup/product-version").Value);
+                            productVersion = Convert.ToString(root.SelectSingleNode("/setup/product-version").InnerText);
                         }
                         catch (Exception ex)
                         {
@@ -123,7 +123,7 @@ namespace Ralbevel.ApplicationUtils
 
                         try
                         {
-                            setupVersion = Convert.ToString(root.SelectSingleNode("/setup/file-version").Value);
+                            setupVersion = Convert.ToString(root.SelectSingleNode("/setup/file-version").InnerText);
                         }
                         catch (Exception ex)
                         {
@@ -132,7 +132,7 @@ namespace Ralbevel.ApplicationUtils
 
                         try
                         {
-                            setupUpgradeCode = Convert.ToString(root.SelectSingleNode("/setup/upgrade-code").Value);
+                            setupUpgradeCode = Convert.ToString(root.SelectSingleNode("/setup/upgrade-code").InnerText);
                         }
                         catch (Exception ex)
                         {
@@ -145,7 +145,7 @@ namespace Ralbevel.ApplicationUtils
                     Trace.WriteLine(string.Format("Error while reading setup file: {0}", ex.Message), "Ralbevel.ApplicationUtils.AppHelper");
                 }
             }
-            else if (!(bool)DesignerProperties.IsInDesignModeProperty.GetMetadata(typeof(DependencyObject)).DefaultValue)
+            else if (!DesignMode.IsInDesignMode(false))
             {
                 AssemblyEMRegSysVersionAttribute regsysversion = (AssemblyEMRegSysVersionAttribute)
                     Attribute.GetCustomAttribute(
@@ -261,6 +261,14 @@ namespace Ralbevel.ApplicationUtils
             [MethodImpl(MethodImplOptions.NoInlining)]
             get { return tracer; }
         }
+
+        public TraceSource TraceSource { get { return Tracer; } }
+
+        public Logger Logger { get { return new Logger(Tracer); } }
+
+        public string LogSourceName { get { return ProductTitle; } }
+
+        public void WriteToLog(TraceEventType eventType, string message) { Tracer.TraceEvent(eventType, 0, message); }
         #endregion EM Tracing
         
         #region Product Information
@@ -270,6 +278,12 @@ namespace Ralbevel.ApplicationUtils
             [MethodImpl(MethodImplOptions.NoInlining)]
             get { return ProductTitleField; }
         }
+
+        public string ProductName { get { return ProductTitle; } }
+
+        public string ProductCode { get { return SetupUpgradeCode; } }
+
+        public string GetProductVersion() { return ProductVersion; }
 
         public string ProductID
         {
@@ -324,6 +338,10 @@ namespace Ralbevel.ApplicationUtils
             [MethodImpl(MethodImplOptions.NoInlining)]
             get { return Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.ApplicationData), applicationdatapath); }
         }
+
+        public string AppDataPath { get { return ApplicationDataPath; } }
+
+        public string AppDataFolder { get { return ApplicationDataPath; } }
 
         public string CommonApplicationDataPath
         {
@@ -424,7 +442,7 @@ namespace Ralbevel.ApplicationUtils
 
             // When no roots are given, only the current user's hive is read, with no machine-wide
             // fallback.
-            if(registryRoots == null)
+            if(registryRoots == null || registryRoots.Length == 0)
             {
                 registryRoots = new RegistryKey[] { Registry.CurrentUser };
             }
@@ -482,7 +500,7 @@ namespace Ralbevel.ApplicationUtils
             {
                 // With a null section the value lands directly under UserPath; otherwise the
                 // section subkey is created if needed.
-                using (RegistryKey t = (section == null ? UserPath : UserPath.CreateSubKey(section)))
+                using (RegistryKey t = UserPath.CreateSubKey(section ?? ""))
                 {
                     t.SetValue(key, value, kind);
                 }
@@ -541,7 +559,7 @@ namespace Ralbevel.ApplicationUtils
         }
         
         [MethodImpl(MethodImplOptions.NoInlining)]
-        public string GetRegistryString(string section, string key, string defaultValue = null, RegistryKey[] registryRoots = null)
+        public string GetRegistryString(string section, string key, string defaultValue = null, params RegistryKey[] registryRoots)
         {
             return ReadFromRegistryAtSpecificLocation(section, key, RegistryValueKind.String, defaultValue, registryRoots) as String;
         }
@@ -551,6 +569,8 @@ namespace Ralbevel.ApplicationUtils
         {
             WriteToRegistryAtSpecificLocation(section, key, RegistryValueKind.String, value);
         }
+
+        public void WriteRegistryValue(string section, string key, string value) { SetRegistryString(section, key, value); }
 
         [MethodImpl(MethodImplOptions.NoInlining)]
         public int GetRegistryInt(string section, string key, int defaultValue = 0, RegistryKey[] registryRoots = null)

@@ -33,6 +33,13 @@ namespace Ralbevel.Exceptions
             componentName = "";
         }
 
+        [MethodImpl(MethodImplOptions.NoInlining)]
+        public MissingComponentException(string componentName, ActionType actionType) : base(componentName)
+        {
+            this.componentName = componentName;
+            this.actionType = actionType;
+        }
+
         public ActionType ActionType
         {
             [MethodImpl(MethodImplOptions.NoInlining)]

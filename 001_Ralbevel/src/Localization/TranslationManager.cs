@@ -110,9 +110,10 @@ namespace Ralbevel.Localization
                     return;
                 }
 
-                // The UI culture is set only on the calling thread, then saved under
-                // "UserLanguage" so the next start can restore it.
+                // The UI culture is set on the calling thread and as the default of new threads,
+                // then saved under "UserLanguage" so the next start can restore it.
                 Thread.CurrentThread.CurrentUICulture = value;
+                CultureInfo.DefaultThreadCurrentUICulture = value;
                 AppHelper.Instance.SetRegistryString("" //inner path
                     , "UserLanguage", value.Name);
 

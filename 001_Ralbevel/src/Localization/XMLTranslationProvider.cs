@@ -34,7 +34,7 @@ private void ParseLanguages()
                 languages.Clear();
                 // In the designer there are no shipped files to read, so a single culture named by
                 // the XMLPrefix resource stands in for the list.
-                if (true == (bool) DesignerProperties.IsInDesignModeProperty.GetMetadata(typeof (FrameworkElement)).DefaultValue)
+                if (true == Ralbevel.ApplicationUtils.DesignMode.IsInDesignMode(true))
                 {
                     languages.Add(new System.Globalization.CultureInfo(global::Ralbevel.Localization.Properties.Resources.XMLPrefix));
                     return;

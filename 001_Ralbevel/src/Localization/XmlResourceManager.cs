@@ -9,6 +9,11 @@ namespace Ralbevel.Localization
 {
   public sealed class XmlResourceManager : ResourceManager, IDisposable
   {
+    public XmlResourceManager(string baseName, System.Reflection.Assembly assembly, Type usingResourceSet)
+      : base(baseName, assembly, usingResourceSet)
+    {
+    }
+
     // Methods
     protected override ResourceSet InternalGetResourceSet(CultureInfo culture, bool createIfNotExists, bool tryParents)
     {

@@ -82,21 +82,14 @@ namespace Ralbevel.Localization
 
 			//	try to load the built-in resource file
 			Uri resourceLocator = new Uri("pack://application:,,,/" + assembly + ";component/Resources/" + localizedResourceFile);
-			StreamResourceInfo sri = Application.GetResourceStream(resourceLocator);
-
-			if (sri != null)
+			try
 			{
-				Stream s = sri.Stream;
-
-				if (s != null)
-				{
-					StreamReader r = new StreamReader(s);
-					string inputResourceContent = (string)r.ReadToEnd();
-					parentResourceDocument = XDocument.Parse(inputResourceContent);
-				}
+				parentResourceDocument = LoadBuiltInResource(resourceLocator);
 			}
-			else
+			catch (IOException)
 			{
+				// GetResourceStream throws IOException for a missing resource; without WPF
+				// (Mono) the built-in file cannot be read either.
 				Trace.WriteLine(string.Format(MissingResourceMessage, resourceLocator.AbsolutePath));
 			}
 
@@ -167,6 +160,31 @@ namespace Ralbevel.Localization
 					}
 				}
 			}
+		}
+
+		[System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
+		private static XDocument LoadBuiltInResource(Uri resourceLocator)
+		{
+			XDocument parentResourceDocument = null;
+			StreamResourceInfo sri = Application.GetResourceStream(resourceLocator);
+
+			if (sri != null)
+			{
+				Stream s = sri.Stream;
+
+				if (s != null)
+				{
+					StreamReader r = new StreamReader(s);
+					string inputResourceContent = (string)r.ReadToEnd();
+					parentResourceDocument = XDocument.Parse(inputResourceContent);
+				}
+			}
+			else
+			{
+				Trace.WriteLine(string.Format(MissingResourceMessage, resourceLocator.AbsolutePath));
+			}
+
+			return parentResourceDocument;
 		}
 
 		public IDictionaryEnumerator GetEnumerator()

@@ -11,6 +11,11 @@ namespace Ralbevel.Localization
   /// </summary>
   public class XmlResourceSet : ResourceSet
   {
+    public XmlResourceSet(System.Globalization.CultureInfo c)
+      : base(new XmlResourceReader(c))
+    {
+    }
+
     // Methods
 
     public override Type GetDefaultReader()

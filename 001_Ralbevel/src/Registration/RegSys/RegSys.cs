@@ -29,6 +29,7 @@ namespace Ralbevel.Registration.RegSys
 		public enum RegStates
 		{
 			REGISTERED = 0,
+			Registered = REGISTERED,
 			REGISTEREDDEMO = 1,
 			FREEDEMO = 2,
 			FREEDEMO_EXPIRED = 3,
@@ -64,6 +65,25 @@ namespace Ralbevel.Registration.RegSys
 		//		Registered
 
 		#region current_and_new
+
+		[MethodImpl(MethodImplOptions.NoInlining)]
+		public RegSys(int demoFreeDays, int demoRegDays)
+		{
+			_demoFreeDays = demoFreeDays;
+			_demoRegDays = demoRegDays;
+			_productId = AppHelper.Instance.ProductID;
+			_regSys = CreateComObject<IEMRegSys7>(typeof(EMRegSysClass));
+		}
+
+		public RegStates State { get { return RegState; } }
+
+		public int TRIALDURATION { get { return MaxRegisteredDemoDays; } }
+
+		public int GetRemainingRuntimeDays() { return RemainingUpdateDays; }
+
+		public KeyType CheckKey(string sSerial) { return registerSerial(sSerial); }
+
+		public string GetNewsFeed() { return GetNewsXML(); }
 
 		// Dispose() calls Dispose(true)
 		[MethodImpl(MethodImplOptions.NoInlining)]
@@ -467,11 +487,11 @@ namespace Ralbevel.Registration.RegSys
                 {
                     // Each missing child element becomes an empty string, so the UpdateInfo fields
                     // are never null.
-                    string shortInfo = ((infoElement.Element("shortinfo") != null) ? infoElement.Element("shortinfo").Value : "");
+                    string shortInfo = ((infoElement.Element("Version") != null) ? infoElement.Element("Version").Value : "");
                     result = new UpdateInfo(shortInfo,
-                        (infoElement.Element("downloadlocation") != null) ? infoElement.Element("downloadlocation").Value : "",
-                        (infoElement.Element("downloadsize") != null) ? infoElement.Element("downloadsize").Value : "",
-                        (infoElement.Element("date") != null) ? infoElement.Element("date").Value : "");
+                        (infoElement.Element("ClickOnceURL") != null) ? infoElement.Element("ClickOnceURL").Value : "",
+                        (infoElement.Element("ChangelogURL") != null) ? infoElement.Element("ChangelogURL").Value : "",
+                        AppHelper.Instance.SetupUpgradeCode);
                 }
                 else
                     result = new UpdateInfo();

@@ -27,6 +27,19 @@ namespace Ralbevel.Registration.RegSys4
         /// </summary>
         private IEMRegSys3 _regSys;
 
+        public RegSys4()
+        {
+            _regSys = CreateComObject<IEMRegSys3>(typeof(EMRegSysClass));
+        }
+
+        public ApplicationState State { get { return AppState; } }
+
+        public string ActivateLicense(string sSerial, string sEmail) { return PreRegisterSerial(sSerial, sEmail); }
+
+        public string ActivateLicense(string sSerial) { return RegisterSerial(sSerial); }
+
+        public string GetNewsFeed() { return GetNewsXML(); }
+
         #region Enums
         /// <summary>
         /// The numbers must match the state codes the component returns. GetApplicationState casts
@@ -39,6 +52,10 @@ namespace Ralbevel.Registration.RegSys4
             /// status unregistered
             /// </summary>
             UNREGISTERED = 0,
+
+            UNINIT = UNREGISTERED,
+
+            NONE = UNREGISTERED,
 
             /// <summary>
             /// status free demo

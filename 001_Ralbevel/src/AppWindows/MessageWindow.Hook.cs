@@ -1,0 +1,12 @@
+namespace AppWindows
+{
+    internal partial class MessageWindow
+    {
+        /// <summary>
+        /// The obfuscator's per-instance start-up hook; does nothing here.
+        /// </summary>
+        static void AENHFKOMDOELCJJKFJCDPBLMPIFDPLMEIOHL(object o)
+        {
+        }
+    }
+}
