@@ -43,7 +43,7 @@ namespace AudioRecorderWrapper
         private int								iBitrate;
         private int								iChannels;
         private int								iSampleRate;
-        private FreeTunes4.MainWindow			oMainWindow;
+        private object							oMainWindow;
 
         private AudioRecorderStartEventHandler		oStartEventHandler;
         private AudioRecorderStopEventHandler		oStopEventHandler;
@@ -69,6 +69,94 @@ namespace AudioRecorderWrapper
         [DllImport("ole32.dll", EntryPoint = "CoGetClassObject", ExactSpelling = true, CharSet = CharSet.Unicode, PreserveSig = false)]
         [return: MarshalAs(UnmanagedType.Interface)]
         private static extern object CoGetClassObject([In, MarshalAs(UnmanagedType.LPStruct)] Guid rclsid, ClassContext dwClsContext, IntPtr pServerInfo, [In, MarshalAs(UnmanagedType.LPStruct)] Guid riid);
+
+        /// <summary>
+        /// Attaches the engine's events and reads its capture devices. sLineNames gets room for the
+        /// most lines any device has; DeviceSelectionChanged fills it.
+        /// </summary>
+        public AudioRecorder()
+        {
+            oHDX4AudioRecorder.OnStart += cm_OnStart;
+            oHDX4AudioRecorder.OnStop += cm_OnStop;
+            oHDX4AudioRecorder.OnError += cm_OnError;
+
+            oHDX4AudioRecorder.GetNumberOfCaptureDevices(out iNumberOfCaptureDevices);
+            sDeviceNames = new string[iNumberOfCaptureDevices];
+            int iMaxLines = 0;
+            for (int i = 0; i < iNumberOfCaptureDevices; i++)
+            {
+                oHDX4AudioRecorder.GetCaptureDeviceInfo(i, out sDeviceNames[i]);
+                oHDX4AudioRecorder.SelectCaptureDevice(i);
+                oHDX4AudioRecorder.GetNumberOfInputLines(out iNumberOfInputLines);
+                iMaxLines = Math.Max(iMaxLines, iNumberOfInputLines);
+            }
+            sLineNames = new string[iMaxLines];
+            if (iNumberOfCaptureDevices > 0)
+            {
+                oHDX4AudioRecorder.SelectCaptureDevice(iSelectedDevice);
+            }
+        }
+
+        /// <summary>
+        /// Records the file given to AddAudioFile: it is played in the media player, whose state
+        /// changes start (playing) and stop (media ended) the capture into the output file. The
+        /// recording time, which paces the progress, is the file's duration.
+        /// </summary>
+        public void Start()
+        {
+            bIsBusy = true;
+            bErrorOccurred = false;
+            if (oMediaReveal == null)
+            {
+                oMediaReveal = GetMediaReveal();
+            }
+            oMediaReveal.AnalyzeFile(sInputFile);
+            dRecordDuration = oMediaReveal.lFileDuration;
+            oHDX4AudioRecorder.SetOutputFile(sOutputFile);
+
+            oMediaPlayer = new WindowsMediaPlayerClass();
+            oMediaPlayer.PlayStateChange += HandleCaptureCommand;
+            oMediaPlayer.URL = sInputFile;
+            oMediaPlayer.controls.play();
+        }
+
+        /// <summary>
+        /// The program's analyser is the input list's.
+        /// </summary>
+        [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
+        private MediaRevealWrapper.MediaReveal GetMediaReveal()
+        {
+            oMainWindow = System.Windows.Application.Current.MainWindow;
+            return ((FreeTunes4.MainWindow)oMainWindow).ctrlInputList.cMedia;
+        }
+
+        //
+        // The names ucConvert calls
+        //
+        public event AudioRecorderProgressEventHandler UcConvertProgress
+        {
+            add { OnAudioRecorderProgress += value; }
+            remove { OnAudioRecorderProgress -= value; }
+        }
+
+        public event AudioRecorderStopEventHandler UcConvertStop
+        {
+            add { OnAudioRecorderStop += value; }
+            remove { OnAudioRecorderStop -= value; }
+        }
+
+        public void EncodeStop()
+        {
+            Abort();
+        }
+
+        /// <summary>
+        /// ucConvert's order: artist before title, genre in the comment's place.
+        /// </summary>
+        public void AddFile(string inputfile, string filename, string outputpath, string fileextension, string sProfile, string metaartist, string metatitle, string metaalbum, string metagenre)
+        {
+            AddAudioFile(inputfile, filename, outputpath, fileextension, sProfile, metatitle, metaartist, metaalbum, metagenre);
+        }
 
         //
         // Events
@@ -205,11 +293,10 @@ namespace AudioRecorderWrapper
             this.iProgressPercent = 0;
             this.oProgressTimer = new Timer();
             this.oProgressTimer.Tick += new EventHandler(this.OnRecordProgress);
-            // The cast binds before the multiply, so fractions of dRecordDuration are dropped:
-            // 60.7 gives 60 * 10 = 600 ms per tick, and 100 ticks take 60 s, so the counter
-            // reaches 100 at about the end of the recording. If the duration is under 1, the
-            // interval is 0, which a Forms Timer rejects with an exception.
-            this.oProgressTimer.Interval = (int)this.dRecordDuration * 10;
+            // A tick every hundredth of the recording: 60.7 gives 607 ms per tick, and 100 ticks
+            // take 60.7 s, so the counter reaches 100 at about the end of the recording. A Forms
+            // Timer rejects an interval of 0, so it is at least 1 ms.
+            this.oProgressTimer.Interval = Math.Max(1, (int)(this.dRecordDuration * 10));
             this.oProgressTimer.Start();
             if (this.bLimitRecordingTime)
             {

@@ -4,7 +4,6 @@ using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Shell;
 
-using ExtensionMethods;
 using System.Diagnostics;
 using System.Security.Principal;
 using Ralbevel.ApplicationUtils;
@@ -56,6 +55,12 @@ namespace FreeTunes4
                 txtTimeRemaining.Text = new TimeSpan(0, 0, (int)dRemainingSeconds).ToString();
             }
 
+            // Only a window that has taskbar progress shows it.
+            if (FreeTunesWindow.TaskbarItemInfo == null)
+            {
+                return;
+            }
+
             try
             {
                 FreeTunesWindow.TaskbarItemInfo.ProgressState = TaskbarItemProgressState.Normal;
@@ -102,75 +107,7 @@ namespace FreeTunes4
         // Description: Writes tag information and album art into the file
         private void EncapsulateAlbumArt(string iFile)
         {
-            TagLib.File fTagFile;
-            try
-            {
-                fTagFile = TagLib.File.Create(iFile);
-            }
-            catch (Exception ex)
-            {
-                AppHelper.Instance.WriteToLog(TraceEventType.Error, ex.ToString());
-                // If the file cannot be opened for tagging it is left untagged.
-                return;
-            }
-            
-
-            string[] AlbumArtists = new string[1];
-            TagLib.Picture pic = null;
-            TagLib.IPicture[] pictures;
-
-            /* Album Artist */
-            AlbumArtists[0] = AlbumArtist;
-            // Only non-null fields overwrite tags; null leaves any existing value in place.
-            if (AlbumArtist != null) { fTagFile.Tag.AlbumArtists = AlbumArtists; }
-
-            if (album != null) { fTagFile.Tag.Album = album; }
-
-            if (Artists != null) { fTagFile.Tag.Performers = Artists; }
-
-            try
-            {
-                // A missing or non-numeric track number throws and is logged, leaving the track
-                // tag unchanged; the year below behaves the same way.
-                int iTrack = Convert.ToInt32(TrackNum, 10);
-                fTagFile.Tag.Track = (uint)iTrack;
-            }
-            catch (Exception ex)
-            {
-                AppHelper.Instance.WriteToLog(TraceEventType.Error, ex.ToString());
-            }
-            try
-            {
-                int year = Convert.ToInt32(YearString, 10);
-                fTagFile.Tag.Year = (uint)year;
-            }
-            catch (Exception ex)
-            {
-                AppHelper.Instance.WriteToLog(TraceEventType.Error, ex.ToString());
-            }
-            
-            if (Title != null)
-            {
-                fTagFile.Tag.Title = Title;
-            }
-
-            /* Album Art */
-            if (raw_Image != null)
-            {
-                pic = new TagLib.Picture(raw_Image);
-                pictures = new TagLib.IPicture[] { pic };
-                // Replaces every existing picture with the single cover image.
-                fTagFile.Tag.Pictures = pictures;
-            }
-            
-            try
-            {
-                fTagFile.Save();
-            }
-            catch (Exception ex)
-            {
-                AppHelper.Instance.WriteToLog(TraceEventType.Error, ex.ToString());   
-            }   
+            ConvertOutput.EncapsulateAlbumArt(iFile, AlbumArtist, album, Artists, TrackNum, YearString, Title, raw_Image);
         }
 
         private void BtnOutput_OpenFolder_Click(object sender, RoutedEventArgs e)
@@ -193,8 +130,8 @@ namespace FreeTunes4
             bool? bSystemSounds = FreeTunesWindow.ctrlSettings.checkSystemSounds.IsChecked;
             if (bSystemSounds == true && File.Exists(FreeTunesWindow.g_sSoundPath))
             {
-                soundRegWrapper.SaveSystemSound(FreeTunesWindow.g_sSoundPath);
-                soundRegWrapper.GetSystemSound();
+                soundRegWrapper.LoadSystemSound(FreeTunesWindow.g_sSoundPath);
+                soundRegWrapper.SetSystemSound();
             }
 
             // Enable "Done" button
@@ -202,13 +139,13 @@ namespace FreeTunes4
             FreeTunesWindow.btnBurn.IsEnabled = true;
 
             // Returns to the input list; the settings and burn buttons are re-enabled first.
-            FreeTunesWindow.Content = FreeTunesWindow.ctrlInputList;
+            FreeTunesWindow.SlideTo(FreeTunesWindow.ctrlInputList);
         }
         
         private void BtnCancel_Click(object sender, RoutedEventArgs e)
         {
             CancelConvert();
-            FreeTunesWindow.Content = FreeTunesWindow.ctrlInputList;
+            FreeTunesWindow.SlideTo(FreeTunesWindow.ctrlInputList);
         }
 
         public void InitializeComponent()
@@ -256,6 +193,39 @@ namespace FreeTunes4
             panel.Children.Add(gridBtnOpenOutput);
             panel.Children.Add(gridBtnDone);
             panel.Children.Add(gridBtnCancel);
+
+            // Sizes, captions (string resources) and labels of the elements above
+            panel.Margin = new Thickness(16);
+            txtConvertFile.TextTrimming = TextTrimming.CharacterEllipsis;
+            txtConvertFile.Margin = new Thickness(0, 0, 0, 4);
+            txtConvertFormat.Margin = new Thickness(0, 0, 0, 8);
+            progressCurrent.Minimum = 0;
+            progressCurrent.Maximum = 100;
+            progressCurrent.Height = 18;
+            progressCurrent.Margin = new Thickness(0, 0, 0, 8);
+            progressAll.Height = 18;
+            progressAll.Margin = new Thickness(0, 0, 0, 4);
+            txtProgressAll.HorizontalAlignment = HorizontalAlignment.Right;
+            TextBlock txtTimeStartLabel = new TextBlock();
+            txtTimeStartLabel.SetResourceReference(TextBlock.TextProperty, "strConvertTimeStart");
+            panel.Children.Insert(panel.Children.IndexOf(txtTimeStart), txtTimeStartLabel);
+            TextBlock txtTimeRemainingLabel = new TextBlock();
+            txtTimeRemainingLabel.SetResourceReference(TextBlock.TextProperty, "strConvertTimeRemaining");
+            panel.Children.Insert(panel.Children.IndexOf(txtTimeRemaining), txtTimeRemainingLabel);
+            // Nothing reads the box (no shutdown is done after converting), so it is not shown.
+            checkBoxShutdown.Visibility = Visibility.Collapsed;
+            btnOpenOutput.SetResourceReference(ContentControl.ContentProperty, "strConvertOpenOutput");
+            gridBtnOpenOutput.Margin = new Thickness(0, 16, 0, 0);
+            BtnDone.SetResourceReference(ContentControl.ContentProperty, "strConvertDone");
+            btnDoneSecondary.SetResourceReference(ContentControl.ContentProperty, "strConvertBack");
+            gridBtnDone.ColumnDefinitions.Add(new ColumnDefinition());
+            gridBtnDone.ColumnDefinitions.Add(new ColumnDefinition());
+            Grid.SetColumn(btnDoneSecondary, 1);
+            gridBtnDone.Margin = new Thickness(0, 8, 0, 0);
+            BtnCancel.SetResourceReference(ContentControl.ContentProperty, "strConvertCancel");
+            gridBtnCancel.Margin = new Thickness(0, 16, 0, 0);
+            gridBtnOpenOutput.Visibility = Visibility.Collapsed;
+            gridBtnDone.Visibility = Visibility.Collapsed;
 
             LayoutRoot.Children.Add(panel);
             Content = LayoutRoot;

@@ -66,7 +66,7 @@ namespace FreeTunes4
 
             appAssembly = new SyreFenAssembly(this, this.g_iMaxDemoDays, this.g_iMaxTrialDays);
 
-            AppHelper.UpdateUserProfilesFolder("FreeTunes");
+            AppHelper.UpdateUserProfilesFolder("Profiles");
 
             g_sCoverPath = Path.Combine(AppHelper.Instance.ApplicationDataPath, "Covers");
 
@@ -93,10 +93,6 @@ namespace FreeTunes4
             ctrlConvert = new ucConvert();
             ctrlSettings = new ucSettings();
             ctrlBurn = new ucBurn();
-
-            // The Burn button is hidden when no burner device is listed at startup.
-            if (ctrlBurn.devicesComboBox.HasItems == false)
-                btnBurn.Visibility = Visibility.Collapsed;
 
             ctrlBurnProgress = new ucBurnProgress();
 
@@ -196,7 +192,7 @@ namespace FreeTunes4
             // A registered copy hides the Register button. An unregistered copy that fails the
             // registration check closes the window before burners, updates or the auto-maximize
             // setting are initialized.
-            if (appAssembly.GetRegistrationState() == RegSys.RegSys.RegStates.Registered)
+            if (appAssembly.GetRegistrationState() == Ralbevel.Registration.RegSys.RegSys.RegStates.REGISTERED)
                 btnRegister.Visibility = Visibility.Collapsed;
             else if (appAssembly.CheckRegistration() == false)
             {
@@ -206,6 +202,11 @@ namespace FreeTunes4
             }
 
             this.ctrlBurn.Init();
+
+            // The Burn button is hidden when no burner device is listed at startup.
+            if (ctrlBurn.devicesComboBox.HasItems == false)
+                btnBurn.Visibility = Visibility.Collapsed;
+
             appAssembly.CheckUpgradeNotifier();
 
             if (this.WindowState != WindowState.Maximized && ctrlSettings.checkAutoMaximize.IsChecked == true)
@@ -274,10 +275,10 @@ namespace FreeTunes4
                 Settings.Default.LastHeight = this.ActualHeight;
 
                 Point tPoint = this.PointToScreen(new Point(0, 0));
-                // The border and caption sizes are subtracted from the client origin to get the
-                // outer window position. The saved X and Y are later assigned to Left and Top.
-                Settings.Default.LastX = tPoint.X - SystemParameters.ResizeFrameVerticalBorderWidth;
-                Settings.Default.LastY = tPoint.Y - SystemParameters.WindowCaptionHeight - SystemParameters.ResizeFrameHorizontalBorderHeight;
+                // The window has no caption or frame, so its position is saved as it is and
+                // later assigned to Left and Top.
+                Settings.Default.LastX = this.Left;
+                Settings.Default.LastY = this.Top;
             }
             catch
             { }
@@ -333,9 +334,7 @@ namespace FreeTunes4
                 double topOffset = Settings.Default.LastY;
 
                 this.Left = leftOffset;
-                // Top is shifted down by 22 to offset the caption height that was subtracted when
-                // saving.
-                this.Top = topOffset + 22;
+                this.Top = topOffset;
 
                 // If the saved origin lies beyond the saved monitor's extent, the window is placed
                 // at the top-left corner so it cannot open off screen.
@@ -355,6 +354,18 @@ namespace FreeTunes4
             spl.Show();
             System.Threading.Thread.Sleep(2000);
             spl.Close();
+        }
+
+        public void ShowControl(UserControl uc) { SlideTo(uc); }
+
+        /// <summary>
+        /// Closes the open context menu of the given panel, e.g. when the burn list loses the focus.
+        /// </summary>
+        public void checkOutsideContextMenu(UserControl uc)
+        {
+            ucInputList list = uc as ucInputList;
+            if (list != null && list.inputList.ContextMenu != null)
+                list.inputList.ContextMenu.IsOpen = false;
         }
 
         public void SlideTo(UserControl uc)

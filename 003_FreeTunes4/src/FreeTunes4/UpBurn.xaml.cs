@@ -60,7 +60,7 @@ namespace FreeTunes4
 			{
 				case IMAPI_FORMAT2_TAO_WRITE_ACTION.IMAPI_FORMAT2_TAO_WRITE_ACTION_FINISHING:
 					{
-						this.JFAOFCGEALJMJPIBPEGMPBPKHHEGKAMHIFMC.ctrlBurnProgress.txtStatus.Text = (string)Application.Current.FindResource(EncodedStrings.Get(3460));
+						this.JFAOFCGEALJMJPIBPEGMPBPKHHEGKAMHIFMC.ctrlBurnProgress.txtStatus.Text = (string)Application.Current.TryFindResource(EncodedStrings.Get(3460));
 						break;
 					}
 				case IMAPI_FORMAT2_TAO_WRITE_ACTION.IMAPI_FORMAT2_TAO_WRITE_ACTION_WRITING:
@@ -78,9 +78,9 @@ namespace FreeTunes4
 								// Spreads the track percent over all tracks, e.g. track 2 of 4 at
 								// 50% gives ((2-1)*100+50)/4 = 37.
 								num = (((int)progress.currentTrackNumber - 1) * 100 + num) / progress.totalTracks;
-								this.JFAOFCGEALJMJPIBPEGMPBPKHHEGKAMHIFMC.ctrlBurnProgress.txtStatus.Text = (string)Application.Current.FindResource(EncodedStrings.Get(3810));
+								this.JFAOFCGEALJMJPIBPEGMPBPKHHEGKAMHIFMC.ctrlBurnProgress.txtStatus.Text = (string)Application.Current.TryFindResource(EncodedStrings.Get(3810));
 								this.CNBPOPIHECFPGPACFLNACBFPHPKBGBHAIDJK = DateTime.Now;
-								TimeSpan timeSpan = this.MHEKHCKLNLIMKFJNKOOMABGBFPAENIKFDPCE - this.CNBPOPIHECFPGPACFLNACBFPHPKBGBHAIDJK;
+								TimeSpan timeSpan = this.CNBPOPIHECFPGPACFLNACBFPHPKBGBHAIDJK - this.MHEKHCKLNLIMKFJNKOOMABGBFPAENIKFDPCE;
 								double totalSeconds = timeSpan.TotalSeconds;
 								double percent = num;
 								if (percent > 0.0)
@@ -176,7 +176,7 @@ namespace FreeTunes4
 			}
 		}
 
-		private void StartBurn()
+		private void StartAudioBurn()
 		{
 			bool flag = false;
 			for (int num = 0; num < this.burnList.Items.Count; num++)
@@ -188,6 +188,21 @@ namespace FreeTunes4
 				}
 				else
 				{
+					// The temporary folder is emptied before the first converted name is chosen in it.
+					if (!flag)
+					{
+						if (Directory.Exists(this.DFMOAEAKCAFABLPBDBHDIPIDDPACCONKJBAE))
+						{
+							try
+							{
+								Directory.Delete(this.DFMOAEAKCAFABLPBDBHDIPIDDPACCONKJBAE, true);
+							}
+							catch
+							{
+							}
+						}
+						Directory.CreateDirectory(this.DFMOAEAKCAFABLPBDBHDIPIDDPACCONKJBAE);
+					}
 					flag = true;
 					this.ConvertItem(ucBurnItem);
 				}
@@ -196,17 +211,6 @@ namespace FreeTunes4
 			// started.
 			if (flag)
 			{
-				if (Directory.Exists(this.DFMOAEAKCAFABLPBDBHDIPIDDPACCONKJBAE))
-				{
-					try
-					{
-						Directory.Delete(this.DFMOAEAKCAFABLPBDBHDIPIDDPACCONKJBAE, true);
-					}
-					catch
-					{
-					}
-				}
-				Directory.CreateDirectory(this.DFMOAEAKCAFABLPBDBHDIPIDDPACCONKJBAE);
 				this.StartConvert();
 				return;
 			}
@@ -217,7 +221,7 @@ namespace FreeTunes4
 				ucBurnItem ucBurnItem2 = (ucBurnItem)this.burnList.Items[num2];
 				this.BGDKGBIAJLAGGCAKEHPAHABHNAKFHLLLBFLN[num2] = new AudioTrackSource(ucBurnItem2.audiosourceFormat);
 			}
-			this.JFAOFCGEALJMJPIBPEGMPBPKHHEGKAMHIFMC.ctrlBurnProgress.txtStatus.Text = (string)Application.Current.FindResource(EncodedStrings.Get(3764));
+			this.JFAOFCGEALJMJPIBPEGMPBPKHHEGKAMHIFMC.ctrlBurnProgress.txtStatus.Text = (string)Application.Current.TryFindResource(EncodedStrings.Get(3764));
 			this.backgroundAudioWorker.RunWorkerAsync(this.GPOMMDNNOFFEJOBGIGPOEIIBKICGJMAEPCEA);
 		}
 	}

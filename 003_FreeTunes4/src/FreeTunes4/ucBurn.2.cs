@@ -55,7 +55,7 @@ namespace FreeTunes4
             var burnData = NFKFMDOEGKDDIKLKFHJLAPBMBBEJHFPJFKBE;
             if (burnData.task == BURN_MEDIA_TASK.BURN_MEDIA_TASK_PREPARING)
             {
-                burnProgress.txtStatus.Content = burnData.statusMessage;
+                burnProgress.txtStatus.Text = burnData.statusMessage;
                 return;
             }
             if (burnData.task != BURN_MEDIA_TASK.BURN_MEDIA_TASK_WRITING)
@@ -66,22 +66,22 @@ namespace FreeTunes4
             switch (burnData.currentAction)
             {
                 case IMAPI2.Interop.IMAPI_FORMAT2_DATA_WRITE_ACTION.IMAPI_FORMAT2_DATA_WRITE_ACTION_FORMATTING_MEDIA:
-                    burnProgress.txtStatus.Content = timeFormat.Format(DateTime.Now, ResourceCommon.BURN_FORMMATING_MEDIA);
+                    burnProgress.txtStatus.Text = timeFormat.Format(DateTime.Now, ResourceCommon.BURN_FORMMATING_MEDIA);
                     return;
                 case IMAPI2.Interop.IMAPI_FORMAT2_DATA_WRITE_ACTION.IMAPI_FORMAT2_DATA_WRITE_ACTION_INITIALIZING_HARDWARE:
-                    burnProgress.txtStatus.Content = timeFormat.Format(DateTime.Now, ResourceCommon.BURN_INITIALIZING_HARDWARE);
+                    burnProgress.txtStatus.Text = timeFormat.Format(DateTime.Now, ResourceCommon.BURN_INITIALIZING_HARDWARE);
                     return;
                 case IMAPI2.Interop.IMAPI_FORMAT2_DATA_WRITE_ACTION.IMAPI_FORMAT2_DATA_WRITE_ACTION_COMPLETED:
-                    burnProgress.txtStatus.Content = timeFormat.Format(DateTime.Now, ResourceCommon.BURN_COMPLETED);
+                    burnProgress.txtStatus.Text = timeFormat.Format(DateTime.Now, ResourceCommon.BURN_COMPLETED);
                     return;
                 case IMAPI2.Interop.IMAPI_FORMAT2_DATA_WRITE_ACTION.IMAPI_FORMAT2_DATA_WRITE_ACTION_VALIDATING_MEDIA:
-                    burnProgress.txtStatus.Content = timeFormat.Format(DateTime.Now, ResourceCommon.BURN_VALIDATING_MEDIA);
+                    burnProgress.txtStatus.Text = timeFormat.Format(DateTime.Now, ResourceCommon.BURN_VALIDATING_MEDIA);
                     return;
                 case IMAPI2.Interop.IMAPI_FORMAT2_DATA_WRITE_ACTION.IMAPI_FORMAT2_DATA_WRITE_ACTION_CALIBRATING_POWER:
-                    burnProgress.txtStatus.Content = timeFormat.Format(DateTime.Now, ResourceCommon.BURN_CALIBRATING_POWER);
+                    burnProgress.txtStatus.Text = timeFormat.Format(DateTime.Now, ResourceCommon.BURN_CALIBRATING_POWER);
                     return;
                 case IMAPI2.Interop.IMAPI_FORMAT2_DATA_WRITE_ACTION.IMAPI_FORMAT2_DATA_WRITE_ACTION_FINALIZATION:
-                    burnProgress.txtStatus.Content = timeFormat.Format(DateTime.Now, ResourceCommon.BURN_FINISHING);
+                    burnProgress.txtStatus.Text = timeFormat.Format(DateTime.Now, ResourceCommon.BURN_FINISHING);
                     return;
                 case IMAPI2.Interop.IMAPI_FORMAT2_DATA_WRITE_ACTION.IMAPI_FORMAT2_DATA_WRITE_ACTION_WRITING_DATA:
                     long lastWrittenSector = burnData.lastWrittenLba - burnData.startLba;
@@ -90,8 +90,8 @@ namespace FreeTunes4
                     // at 0 with a running message instead.
                     if (lastWrittenSector <= 0 || burnData.sectorCount <= 0)
                     {
-                        burnProgress.txtStatus.Content = "";
-                        burnProgress.txtProgressAll.Content = ResourceCommon.BURN_RUNNING;
+                        burnProgress.txtStatus.Text = "";
+                        burnProgress.txtProgressAll.Text = ResourceCommon.BURN_RUNNING;
                         burnProgress.progressAll.Value = 0;
                         return;
                     }
@@ -100,9 +100,9 @@ namespace FreeTunes4
                     // division does not truncate to 0. For example, 150 of 600 sectors gives
                     // 100*150/600 = 25.
                     int percent = (int)(100 * lastWrittenSector / burnData.sectorCount);
-                    burnProgress.txtStatus.Content = timeFormat.Format(DateTime.Now, ResourceCommon.BURN_ERASE_COMPLETED);
+                    burnProgress.txtStatus.Text = timeFormat.Format(DateTime.Now, ResourceCommon.BURN_ERASE_COMPLETED);
                     CNBPOPIHECFPGPACFLNACBFPHPKBGBHAIDJK = DateTime.Now;
-                    var timeSpan = MHEKHCKLNLIMKFJNKOOMABGBFPAENIKFDPCE - CNBPOPIHECFPGPACFLNACBFPHPKBGBHAIDJK;
+                    var timeSpan = CNBPOPIHECFPGPACFLNACBFPHPKBGBHAIDJK - MHEKHCKLNLIMKFJNKOOMABGBFPAENIKFDPCE;
                     var timeSpendSecond = timeSpan.TotalSeconds;
                     double percentDone = percent;
                     // This guard keeps the estimate from dividing by zero. For example, 30 s spent
@@ -111,9 +111,9 @@ namespace FreeTunes4
                     {
                         double timeRemainingSecond = timeSpendSecond / percentDone * (100 - percentDone);
                         // The estimate is truncated to whole seconds.
-                        burnProgress.txtTimeRemaining.Content = new TimeSpan(0, 0, (int)timeRemainingSecond).ToString();
+                        burnProgress.txtTimeRemaining.Text = new TimeSpan(0, 0, (int)timeRemainingSecond).ToString();
                     }
-                    burnProgress.txtProgressAll.Content = string.Format(ResourceCommon.BURN_PROGRESS_FORMAT, percent);
+                    burnProgress.txtProgressAll.Text = string.Format(ResourceCommon.BURN_PROGRESS_FORMAT, percent);
                     burnProgress.progressAll.Value = percent;
                     break;
                 default:
@@ -138,7 +138,7 @@ namespace FreeTunes4
             discFormat2TrackAtOnce.ClientName = GJGOHJDAFLKNBFGIELDNHANBAMBBCKFOGOFE;
             discFormat2TrackAtOnce.Recorder = discRecorder2;
 
-            GPOMMDNNOFFEJOBGIGPOEIIBKICGJMAEPCEA.totalTracks = burnList.Items.Count;
+            GPOMMDNNOFFEJOBGIGPOEIIBKICGJMAEPCEA.totalTracks = BGDKGBIAJLAGGCAKEHPAHABHNAKFHLLLBFLN.Length;
             GPOMMDNNOFFEJOBGIGPOEIIBKICGJMAEPCEA.currentTrackNumber = 0;
             // The first pass only prepares each track's stream, before the media is prepared.
             foreach (var track in BGDKGBIAJLAGGCAKEHPAHABHNAKFHLLLBFLN)
@@ -159,22 +159,28 @@ namespace FreeTunes4
             // PrepareMedia must come before AddAudioTrack, and ReleaseMedia after the last track.
             discFormat2TrackAtOnce.PrepareMedia();
 
-            foreach (var track in BGDKGBIAJLAGGCAKEHPAHABHNAKFHLLLBFLN)
+            // The media is released and the disc ejected also when a track fails or is cancelled.
+            try
             {
-                if (backgroundAudioWorker.CancellationPending)
+                foreach (var track in BGDKGBIAJLAGGCAKEHPAHABHNAKFHLLLBFLN)
                 {
-                    e.Result = -1;
-                    break;
+                    if (backgroundAudioWorker.CancellationPending)
+                    {
+                        e.Result = -1;
+                        break;
+                    }
+                    GPOMMDNNOFFEJOBGIGPOEIIBKICGJMAEPCEA.filename = track.ToString();
+                    // AddAudioTrack takes a COM IStream, so the track stream is cast to it.
+                    IStream musicStream = (IStream)track.GetTrackStream();
+                    discFormat2TrackAtOnce.AddAudioTrack(musicStream);
                 }
-                GPOMMDNNOFFEJOBGIGPOEIIBKICGJMAEPCEA.filename = track.ToString();
-                // AddAudioTrack takes a COM IStream, so the track stream is cast to it.
-                IStream musicStream = (IStream)track.GetTrackStream();
-                discFormat2TrackAtOnce.AddAudioTrack(musicStream);
             }
-
-            discFormat2TrackAtOnce.Update -= new IMAPI2.Interop.DiscFormat2TrackAtOnce_EventHandler(POLDFAHLKODIDPKABMGFHEHDEHOEBKKDEOJC);
-            discFormat2TrackAtOnce.ReleaseMedia();
-            discRecorder2.EjectMedia();
+            finally
+            {
+                discFormat2TrackAtOnce.Update -= new IMAPI2.Interop.DiscFormat2TrackAtOnce_EventHandler(POLDFAHLKODIDPKABMGFHEHDEHOEBKKDEOJC);
+                discFormat2TrackAtOnce.ReleaseMedia();
+                discRecorder2.EjectMedia();
+            }
             discFormat2TrackAtOnce = null;
             discRecorder2 = null;
         }
@@ -192,21 +198,21 @@ namespace FreeTunes4
             var burnProgress = JFAOFCGEALJMJPIBPEGMPBPKHHEGKAMHIFMC.ctrlBurnProgress;
             if (e.Error == null && (int)e.Result == 0)
             {
-                burnProgress.txtStatus.Content = timeFormat.Format(DateTime.Now, ResourceCommon.BURN_COMPLETED);
+                burnProgress.txtStatus.Text = timeFormat.Format(DateTime.Now, ResourceCommon.BURN_COMPLETED);
             }
             else if (m_isBurningCanceled)
             {
-                burnProgress.txtStatus.Content = timeFormat.Format(DateTime.Now, ResourceCommon.BURN_CANCELED);
+                burnProgress.txtStatus.Text = timeFormat.Format(DateTime.Now, ResourceCommon.BURN_CANCELED);
             }
             else
             {
-                burnProgress.txtStatus.Content = timeFormat.Format(DateTime.Now, ResourceCommon.BURN_FAILED);
+                burnProgress.txtStatus.Text = timeFormat.Format(DateTime.Now, ResourceCommon.BURN_FAILED);
             }
 
-            burnProgress.txtProgressAll.Content = ResourceCommon.BURN_PROGRESS_DONE;
+            burnProgress.txtProgressAll.Text = ResourceCommon.BURN_PROGRESS_DONE;
             burnProgress.progressAll.Value = 0;
             m_isBurning = false;
-            burnProgress.txtTimeRemaining.Content = ResourceCommon.BURN_TIME_REMAINING;
+            burnProgress.txtTimeRemaining.Text = ResourceCommon.BURN_TIME_REMAINING;
 
             // The temporary folder is deleted recursively. A failed delete is ignored so the
             // completion UI is still updated.
@@ -219,6 +225,11 @@ namespace FreeTunes4
                 catch (Exception)
                 {
                 }
+            }
+            // The converted copies went with the folder.
+            foreach (ucBurnItem item in burnList.Items)
+            {
+                item.IsConverted = false;
             }
 
             // The Cancel button is replaced by Done once the burn has ended in any state.

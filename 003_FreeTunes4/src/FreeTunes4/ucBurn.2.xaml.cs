@@ -19,6 +19,12 @@ namespace FreeTunes4
     {
         private void GetDevices()
         {
+            // Burning stays off until a writable disc is found below and UpdateCapacity finds the
+            // list fitting on it.
+            m_mediaWritable = false;
+            txtDiscName.IsEnabled = false;
+            BtnBurn.IsEnabled = false;
+
             if (devicesComboBox.Items.Count == 0)
                 return;
 
@@ -44,6 +50,8 @@ namespace FreeTunes4
             IMAPI2.Interop.IMAPI_MEDIA_PHYSICAL_TYPE mt = dmd2.CurrentPhysicalMediaType;
 
             txtMediaType.Text = MediaTypeReader(mt);
+            m_mediaWritable = IsWritableMedia(mt);
+            txtDiscName.IsEnabled = m_mediaWritable;
 
             IMAPI2.Interop.MsftFileSystemImage fsi = new IMAPI2.Interop.MsftFileSystemImageClass();
 
@@ -93,6 +101,9 @@ namespace FreeTunes4
 
         public void UpdateCapacity()
         {
+            // Burning is on only for a non-empty list that fits on a writable disc (set at the end).
+            BtnBurn.IsEnabled = false;
+
             if (PCKIJCAECLAFFIAJIOMLMLMKCBPPONDDEJFG == 0)
             {
                 txtTotalSize.Text = "0 MB";
@@ -104,7 +115,7 @@ namespace FreeTunes4
             if (PCKIJCAECLAFFIAJIOMLMLMKCBPPONDDEJFG < 1000000000)
                 txtTotalSize.Text = string.Format("{0} MB", PCKIJCAECLAFFIAJIOMLMLMKCBPPONDDEJFG / 1000000);
             else
-                txtTotalSize.Text = string.Format("{0} GB", ((float)PCKIJCAECLAFFIAJIOMLMLMKCBPPONDDEJFG) / 1e9);
+                txtTotalSize.Text = string.Format("{0} GB", (float)(PCKIJCAECLAFFIAJIOMLMLMKCBPPONDDEJFG / 1e9));
 
             long iCurrentSize = 0;
 
@@ -166,6 +177,8 @@ namespace FreeTunes4
                 this.progressBarCapacity.Value = proz;
                 OIKOHCJAAMNKIIHBLAJIAOAIBPBNNOPAFKFD = false;
             }
+
+            BtnBurn.IsEnabled = m_mediaWritable && !OIKOHCJAAMNKIIHBLAJIAOAIBPBNNOPAFKFD;
         }
 
         private string MediaTypeReader(IMAPI2.Interop.IMAPI_MEDIA_PHYSICAL_TYPE mediaType)
@@ -246,9 +259,9 @@ namespace FreeTunes4
 
             IMAPI2.Interop.IFsiDirectoryItem rootItem = iso.Root;
 
-            LHMAOJCGJNMOCMEBHFOMNJONNJGPDPGFKEFO.PFPJPFNPFNDLAFJBBDEPEHNBDHAIJGHKMMJL[] array = KKCAKHJIDEHEJANBCEANIJLGCNMCNJHKAJDE;
+            FreeMediaObject.MediaItem[] array = mObjects;
 
-            foreach (LHMAOJCGJNMOCMEBHFOMNJONNJGPDPGFKEFO.PFPJPFNPFNDLAFJBBDEPEHNBDHAIJGHKMMJL a in array)
+            foreach (FreeMediaObject.MediaItem a in array)
             {
                 // Cancellation is checked before each item. A partly filled tree is discarded
                 // below, and the method returns false with a null stream.

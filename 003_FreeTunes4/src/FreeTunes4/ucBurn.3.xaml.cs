@@ -59,6 +59,10 @@ namespace FreeTunes4
             m_MainWindow.ctrlBurnProgress.txtTimeRemaining.Text = "00:00:00";
 
             FocusManager.SetFocusedElement(m_MainWindow, m_MainWindow.ctrlBurnProgress);
+            // The progress page shows Cancel while the burn runs; completion swaps in Done.
+            m_MainWindow.ctrlBurnProgress.gridBtnCancel.Visibility = System.Windows.Visibility.Visible;
+            m_MainWindow.ctrlBurnProgress.gridBtnDone.Visibility = System.Windows.Visibility.Collapsed;
+            m_MainWindow.SlideTo(m_MainWindow.ctrlBurnProgress);
             m_MainWindow.btnSettings.IsEnabled = false;
             m_MainWindow.btnBurn.IsEnabled = false;
 
@@ -147,63 +151,66 @@ namespace FreeTunes4
             BurnData burnData = (BurnData)e.Argument;
 
             discRecorder.InitializeDiscRecorder(burnData.uniqueRecorderId);
-            // The drive is held exclusively from here until ReleaseExclusiveAccess at the end of
-            // this method.
+            // The drive is held exclusively from here until ReleaseExclusiveAccess in the finally
+            // block, which also runs after a file system error or a failed write.
             discRecorder.AcquireExclusiveAccess(true, mstrClientName);
-
-            MsftDiscFormat2Data discFormatData = new MsftDiscFormat2DataClass();
-            discFormatData.Recorder = discRecorder;
-            discFormatData.ClientName = mstrClientName;
-            // ForceMediaToBeClosed finalizes the disc, so no further session can be appended after
-            // this burn.
-            discFormatData.ForceMediaToBeClosed = true;
-
-            object[] multisessionInterfaces = null;
-            // Only a disc that already holds data has earlier sessions to import; a blank disc
-            // passes null.
-            if (!discFormatData.MediaHeuristicallyBlank)
-                multisessionInterfaces = (object[])discFormatData.MultisessionInterfaces;
-
-            IStream fileSystem = null;
-            if (!CreateMediaFileSystem(discRecorder, multisessionInterfaces, out fileSystem))
-            {
-                // Error
-                e.Result = -1;
-                // This return skips the release and eject at the end, so the drive stays
-                // exclusively held after a file system error.
-                return;
-            }
-
-            discFormatData.Update += new DiscFormat2Data_EventHandler(discFormatData_Update);
 
             try
             {
-                // Start burn
-                discFormatData.Write(fileSystem);
-                e.Result = 0;
+                MsftDiscFormat2Data discFormatData = new MsftDiscFormat2DataClass();
+                discFormatData.Recorder = discRecorder;
+                discFormatData.ClientName = mstrClientName;
+                // ForceMediaToBeClosed finalizes the disc, so no further session can be appended after
+                // this burn.
+                discFormatData.ForceMediaToBeClosed = true;
+
+                object[] multisessionInterfaces = null;
+                // Only a disc that already holds data has earlier sessions to import; a blank disc
+                // passes null.
+                if (!discFormatData.MediaHeuristicallyBlank)
+                    multisessionInterfaces = (object[])discFormatData.MultisessionInterfaces;
+
+                IStream fileSystem = null;
+                if (!CreateMediaFileSystem(discRecorder, multisessionInterfaces, out fileSystem))
+                {
+                    // Error
+                    e.Result = -1;
+                    return;
+                }
+
+                discFormatData.Update += new DiscFormat2Data_EventHandler(discFormatData_Update);
+
+                try
+                {
+                    // Start burn
+                    discFormatData.Write(fileSystem);
+                    e.Result = 0;
+                }
+                catch (COMException ex)
+                {
+                    // Any COM failure, including one caused by cancelling, ends up as a nonzero
+                    // result; only 0 means success.
+                    e.Result = ex.ErrorCode;
+                }
+
+                // The handler is removed before the drive is released so no further progress reaches
+                // the UI.
+                discFormatData.Update -= new DiscFormat2Data_EventHandler(discFormatData_Update);
             }
-            catch (COMException ex)
+            finally
             {
-                // Any COM failure, including one caused by cancelling, ends up as a nonzero
-                // result; only 0 means success.
-                e.Result = ex.ErrorCode;
+                discRecorder.ReleaseExclusiveAccess();
+                discRecorder.EjectMedia();
             }
-
-            // The handler is removed before the drive is released so no further progress reaches
-            // the UI.
-            discFormatData.Update -= new DiscFormat2Data_EventHandler(discFormatData_Update);
-
-            discRecorder.ReleaseExclusiveAccess();
-            discRecorder.EjectMedia();
         }
         private void backgroundBurnWorker_ProgressChanged(object sender, System.ComponentModel.ProgressChangedEventArgs e)
         {
         }
         private void backgroundBurnWorker_RunWorkerCompleted(object sender, System.ComponentModel.RunWorkerCompletedEventArgs e)
         {
-            // The cast assumes DoWork set an int result; an exception other than COMException
-            // leaves e.Result unreadable here.
-            if (((int)e.Result) == 0) // Success
+            // The Error check comes first because reading e.Result throws when DoWork ended with
+            // an exception other than COMException.
+            if (e.Error == null && ((int)e.Result) == 0) // Success
             {
                 String strBurnSuccess = (String)Application.Current.FindResource("1019");
                 m_MainWindow.ctrlBurnProgress.txtStatus.Text = strBurnSuccess;

@@ -43,6 +43,35 @@ namespace FreeTunes4
         public ucBurn()
         {
             this.InitializeComponent();
+
+            // The main window is under construction and already the application's main window;
+            // a burn still running when it closes is cancelled.
+            m_mainWindow = Application.Current.MainWindow as MainWindow;
+            m_mainWindow.Closing += new CancelEventHandler(MainWindow_Closing);
+
+            backgroundBurnWorker = new BackgroundWorker();
+            backgroundBurnWorker.WorkerSupportsCancellation = true;
+            backgroundBurnWorker.DoWork += new DoWorkEventHandler(backgroundBurnWorker_DoWork);
+            backgroundBurnWorker.RunWorkerCompleted += new RunWorkerCompletedEventHandler(backgroundBurnWorker_RunWorkerCompleted);
+            backgroundAudioWorker = new BackgroundWorker();
+            backgroundAudioWorker.WorkerSupportsCancellation = true;
+            backgroundAudioWorker.DoWork += new DoWorkEventHandler(backgroundAudioWorker_DoWork);
+            backgroundAudioWorker.RunWorkerCompleted += new RunWorkerCompletedEventHandler(backgroundAudioWorker_RunWorkerCompleted);
+
+            m_burnData = new BurnData();
+            m_burnAudio = new BurnAudio();
+            // The input list's analyser (created behind the licence check) reads the audio rows.
+            m_mediaReveal = m_mainWindow.ctrlInputList.cMedia;
+            // Tracks that are not CD-format WAV are converted before an audio CD is burned; the
+            // converter's stop starts the burn.
+            m_mediaConverter = new HDX4MediaConverter2.CHDX4MediaConverterImplClass();
+            m_mediaConverter.OnStop += MediaConverter_OnStop;
+            m_mediaConverter.OnError += MediaConverter_OnError;
+
+            // The recorders are listed before MainWindow decides on the Burn button and Init reads
+            // the media; data disc is the first mode.
+            LoadRecorders();
+            formatComboBox.SelectedIndex = 0;
         }
 
         /// <summary>

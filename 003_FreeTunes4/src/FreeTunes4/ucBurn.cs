@@ -67,8 +67,9 @@ namespace FreeTunes4
                         burnItem.SetDate(OneFile.LastWriteTime);
 
                         //set size
-                        burnItem.SetSize(OneFile.Length);
-                        burnItem.SetLength(FilesizeString(OneFile.Length));
+                        long size = OneFile.Exists ? OneFile.Length : DirSize(new DirectoryInfo(path));
+                        burnItem.SetSize(size);
+                        burnItem.SetLength(FilesizeString(size));
 
                         var fileIcon = new ShellIcons.FileIcon(path);
                         Bitmap bitIcoDataFile = fileIcon.Icon.ToBitmap();
@@ -93,14 +94,16 @@ namespace FreeTunes4
                         string extension = fileInfo.Extension.ToLower();
                         burnItem.SetFormat(extension.Replace(".", ""));
                         burnItem.SetDate(fileInfo.LastWriteTime);
+                        // A CD-format WAV is burned as it is; any other file is converted first.
+                        burnItem.IsWave = global::BurnAudio.WaveTrack.IsWaveFile(path);
 
                         //data audio file duration
                         try
                         {
                             JLHKPFFNLPIDEJGNHEFCGHFMGKPKDMKAKGMG.enumAudioTrackInfo(filename);
                             burnItem.SetDurationString(JLHKPFFNLPIDEJGNHEFCGHFMGKPKDMKAKGMG.sFileDuration);
-                            // The second call overwrites the string set just before, so the
-                            // numeric duration is what remains.
+                            // The numeric duration (seconds) is kept beside the text for the
+                            // capacity sum.
                             burnItem.SetDurationString(JLHKPFFNLPIDEJGNHEFCGHFMGKPKDMKAKGMG.lFileDuration);
                         }
                         catch

@@ -217,7 +217,7 @@ namespace FreeTunes4
                         {
                             paths += HMFJCKBNIJKLMEKAFCBBIPCOPAICOOAMDMBC.KFCKCHLELBKNNGDDMNEDOACOCDOCCCBJAMCP.HNHNGNCELJDBELNECCHDBGPDNLBGFJJOMABG(980);
                         }
-                        paths += volumeName;
+                        paths += path;
                     }
 
                     string name = string.Format(HMFJCKBNIJKLMEKAFCBBIPCOPAICOOAMDMBC.KFCKCHLELBKNNGDDMNEDOACOCDOCCCBJAMCP.HNHNGNCELJDBELNECCHDBGPDNLBGFJJOMABG(2544), paths, discRecorder.ProductId);

@@ -208,7 +208,7 @@ namespace FreeTunes4
         {
             get { return _isFolder; }
             // Only the folder icon follows this flag, through the visibility converter. The other
-            // two icons stay visible and overlap it in the same column.
+            // two icons start collapsed; the burn panel shows the one its mode needs.
             set { _isFolder = value; OnPropertyChanged("IsFolder"); }
         }
 

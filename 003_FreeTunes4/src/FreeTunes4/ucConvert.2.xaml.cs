@@ -13,7 +13,8 @@ namespace FreeTunes4
     {
         /// <summary>
         /// Builds an output file name from the user's '|'-separated rename pattern, filling
-        /// {Artist}, {Title}, {Year}, {Composer} and {AlbumArtist} from the input item.
+        /// {Artist}, {Title}, {Year}, {Composer}, {AlbumArtist}, {Album}, {Track}, {Genre} and
+        /// {Comment} from the input item.
         /// </summary>
         private string ReplaceStringWithFillIns( object d )
         {
@@ -23,6 +24,10 @@ namespace FreeTunes4
             string composer = null;
             string year = null;
             string albumArtist = null;
+            string albumName = null;
+            string track = null;
+            string genre = null;
+            string comment = null;
             string invalidChars;
             string filenameFormat;
             string tagFormat;
@@ -56,6 +61,29 @@ namespace FreeTunes4
                 composer = ( (ucInputDVDChapter)d ).Composer;
                 year = ( (ucInputDVDChapter)d ).Year;
                 albumArtist = ( (ucInputDVDChapter)d ).AlbumArtist;
+            }
+
+            // The other fill-ins that the rename dialog offers (CustomTags).
+            if ( d.GetType().Equals( typeof( ucInputItem ) ) )
+            {
+                albumName = ( (ucInputItem)d ).MetaAlbum;
+                track = ( (ucInputItem)d ).MetaTrack;
+                genre = ( (ucInputItem)d ).Genre;
+                comment = ( (ucInputItem)d ).MetaComment;
+            }
+            if ( d.GetType().Equals( typeof( ucInputDVDTitle ) ) )
+            {
+                albumName = ( (ucInputDVDTitle)d ).MetaAlbum;
+                track = ( (ucInputDVDTitle)d ).MetaTrack;
+                genre = ( (ucInputDVDTitle)d ).Genre;
+                comment = ( (ucInputDVDTitle)d ).MetaComment;
+            }
+            if ( d.GetType().Equals( typeof( ucInputDVDChapter ) ) )
+            {
+                albumName = ( (ucInputDVDChapter)d ).MetaAlbum;
+                track = ( (ucInputDVDChapter)d ).MetaTrack;
+                genre = ( (ucInputDVDChapter)d ).Genre;
+                comment = ( (ucInputDVDChapter)d ).MetaComment;
             }
 
             // Both invalid-character sets are joined, so characters in both lists are simply
@@ -133,6 +161,11 @@ namespace FreeTunes4
                 albumArtist = albumArtist.Trim( ' ' );
             }
 
+            albumName = CleanFillIn( albumName, invalidChars );
+            track = CleanFillIn( track, invalidChars );
+            genre = CleanFillIn( genre, invalidChars );
+            comment = CleanFillIn( comment, invalidChars );
+
             filenameFormat = fMain.ctrlSettings.sRenameTags;
 
             AppHelper.Instance.TraceSource.TraceEvent( TraceEventType.Information, 0, "ReplaceStringWithFillIns() - filenameFormat <{0}>", filenameFormat );
@@ -144,48 +177,25 @@ namespace FreeTunes4
                 return rc;
             }
 
-            tagFormat = filenameFormat;
-            tags = tagFormat.Split( new char[] { '|' } );
-            lastWasSeparator = false;
-            foreach ( string tag in tags )
-            {
-                // Drops a " - " separator that directly follows another, so "{Artist}| - | -
-                // |{Title}" joins as "{Artist} - {Title}". Only exact " - " tokens count; a
-                // separator with other spacing is kept.
-                if ( tag == " - " && lastWasSeparator )
-                {
-                    continue;
-                }
-                lastWasSeparator = tag == " - ";
-                rc = rc + tag;
-            }
-
-            filename = rc;
-            // Every detail has a value by this point, so these null checks always pass.
-            // Placeholders are case-sensitive; an unknown placeholder or a different spelling is
-            // left in the name.
-            if ( artist != null )
-            {
-                filename = filename.Replace( "{Artist}", artist );
-            }
-            if ( title != null )
-            {
-                filename = filename.Replace( "{Title}", title );
-            }
-            if ( year != null )
-            {
-                filename = filename.Replace( "{Year}", year );
-            }
-            if ( composer != null )
-            {
-                filename = filename.Replace( "{Composer}", composer );
-            }
-            if ( albumArtist != null )
-            {
-                filename = filename.Replace( "{AlbumArtist}", albumArtist );
-            }
-            rc = filename;
+            rc = ConvertOutput.FillIn( filenameFormat, artist, title, year, composer, albumArtist, albumName, track, genre, comment );
             return rc;
+        }
+
+        /// <summary>
+        /// A blank value gives the "unknown" text; otherwise the invalid characters are removed and
+        /// the spaces trimmed, as for the details above.
+        /// </summary>
+        private static string CleanFillIn( string value, string invalidChars )
+        {
+            if ( string.IsNullOrWhiteSpace( value ) )
+            {
+                return (string)Application.Current.FindResource( "strUnknown" );
+            }
+            for ( int i = 0; i < invalidChars.Length; ++i )
+            {
+                value = value.Replace( invalidChars[i].ToString(), "" );
+            }
+            return value.Trim( ' ' );
         }
 
         // EventHandlers
@@ -241,6 +251,26 @@ namespace FreeTunes4
             }
             intProgress = e.Progress;
             this.OnConvertProgress( intProgress, e.Message );
+        }
+
+        private void ConvertErrorEventHandler( object d, MediaConverterWrapper.MediaConverterErrorEventArgs e )
+        {
+            if ( !fMain.ctrlConvert.CheckAccess() )
+            {
+                fMain.ctrlConvert.Dispatcher.Invoke( DispatcherPriority.Normal, new MediaConverterWrapper.MediaConverterErrorEventHandler( this.ConvertErrorEventHandler ), d, e );
+                return;
+            }
+            this.OnConvertError( e.ErrorText );
+        }
+
+        private void AudioRecorderErrorEventHandler( object d, AudioRecorderWrapper.AudioRecorderErrorEventArgs e )
+        {
+            if ( !fMain.ctrlConvert.CheckAccess() )
+            {
+                fMain.ctrlConvert.Dispatcher.Invoke( DispatcherPriority.Normal, new AudioRecorderWrapper.AudioRecorderErrorEventHandler( this.AudioRecorderErrorEventHandler ), d, e );
+                return;
+            }
+            this.OnConvertError( e.ErrorText );
         }
     }
 }

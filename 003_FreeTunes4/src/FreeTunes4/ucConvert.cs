@@ -8,7 +8,7 @@ using Microsoft.Win32;
 using System.IO;
 using System.Diagnostics;
 using System.Xml;
-using Ralbevel.ApplicationAssembly.SyreFenAssembly;
+using static Ralbevel.ApplicationAssembly.SyreFenAssembly;
 using RegistrySounds;
 
 
@@ -67,6 +67,34 @@ namespace FreeTunes4
 		internal Grid gridBtnCancel;
 		internal Button BtnCancel;
 		
+		//Names the other parts of the class use for the fields above
+		private MainWindow JFAOFCGEALJMJPIBPEGMPBPKHHEGKAMHIFMC { get { return mainWindow; } }
+		private MainWindow fMain { get { return mainWindow; } }
+		private MainWindow FreeTunesWindow { get { return mainWindow; } }
+		private bool bConverting { get { return isConverting; } set { isConverting = value; } }
+		private int iNumberOfFiles { get { return convertItemCount; } }
+		private int iCurrentFile { get { return currentItemIndex; } }
+		private int iFilesConverted { get { return convertedItemCount; } set { convertedItemCount = value; } }
+		private DateTime startConvert { get { return startTime; } }
+		private string AlbumArtist { get { return tagAlbumArtist; } set { tagAlbumArtist = value; } }
+		private string album { get { return tagAlbum; } set { tagAlbum = value; } }
+		private string TrackNum { get { return tagTrack; } set { tagTrack = value; } }
+		private string YearString { get { return tagYear; } set { tagYear = value; } }
+		private string HIKECMMLNAICCNGFDMCICAEGNJIANHECMJJG { get { return profileXml; } }
+		private string DAMCJBGMFAHEHHJJOBGEKNDHBKBCJKDFIMOA(object d) { return ReplaceStringWithFillIns(d); }
+		private string GetOutputFilenameConvert(object d) { return ReplaceStringWithFillIns(d); }
+		
+		//Tag fields of the item being converted, written into its output file when it stops
+		private string[] Artists;
+		private string Title;
+		private byte[] raw_Image;
+		private string sCurrentOutputFile;
+		private bool bSkipTagging = false;
+		private DateTime currentTime;
+		
+		//Extension of the output files (with the dot), read with the profile
+		private string BJABBAMFGHFFMOKPAKCMEFEDBLLJPNKLDDAJ;
+		
 		public ucConvert()
 		{
 			this.InitializeComponent();
@@ -81,6 +109,10 @@ namespace FreeTunes4
 			cRecorder.UcConvertProgress += new global::AudioRecorderWrapper.AudioRecorderProgressEventHandler(ProcessRecorderProgress);
 			cRecorder.UcConvertStop += new global::AudioRecorderWrapper.AudioRecorderStopEventHandler(ProcessRecorderStop);
 			
+			//Errors of both are collected and shown when the conversion is done
+			cEncoder.OnMediaConverterError += new global::MediaConverterWrapper.MediaConverterErrorEventHandler(ConvertErrorEventHandler);
+			cRecorder.OnAudioRecorderError += new global::AudioRecorderWrapper.AudioRecorderErrorEventHandler(AudioRecorderErrorEventHandler);
+			
 			mainWindow = Application.Current.MainWindow as MainWindow;
 			
 			//Create reg Wrapper
@@ -89,6 +121,18 @@ namespace FreeTunes4
 			// cancel.
 			soundRegWrapper.Initialize();
 			soundRegWrapper.GetSounds(mainWindow.g_sSoundPath);
+		}
+		
+		//Names the constructor subscribes the engine handlers under
+		private void ProcessEncoderProgress(object d, global::MediaConverterWrapper.MediaConverterProgressEventArgs e) { ConvertProgressEventHandler(d, e); }
+		private void ProcessEncoderStop(object d, global::MediaConverterWrapper.MediaConverterStopEventArgs e) { ConvertStopEventHandler(d, e); }
+		private void ProcessRecorderProgress(object d, global::AudioRecorderWrapper.AudioRecorderProgressEventArgs e) { AudioRecorderProgressEventHandler(d, e); }
+		private void ProcessRecorderStop(object d, global::AudioRecorderWrapper.AudioRecorderStopEventArgs e) { AudioRecorderStopEventHandler(d, e); }
+		
+		//Called as Start by the input list
+		public void Start()
+		{
+			StartConvert();
 		}
 			
 		public void StartConvert()
@@ -257,9 +301,144 @@ namespace FreeTunes4
 			// Throws if the profile has no profile_name element directly under the root.
 			name = nodeName.InnerText;
 			
+			//Extension of the output files, e.g. ".mp3"
+			BJABBAMFGHFFMOKPAKCMEFEDBLLJPNKLDDAJ = root.SelectSingleNode("Extension").InnerText.Trim();
+			
 			profileXml = doc.OuterXml;
 			
 			profileName = name;
+		}
+		
+		//Called when the converter or the recorder stops: the next item follows
+		private void ConvertNextFile()
+		{
+			ConvertNextItem();
+		}
+		
+		//Starts the next selected item of the input list; when none is left, the conversion is done
+		private void ConvertNextItem()
+		{
+			int z;
+			int selectedCount = 0;
+			object item = null;
+			object row;
+			bool? systemSounds;
+			
+			// The stop raised by a cancel must not start the next item.
+			if (isCancelled)
+			{
+				return;
+			}
+			
+			//Find the first selected item not yet started; the items count as in StartConvert
+			for (z = 0; z < mainWindow.ctrlInputList.inputList.Items.Count && item == null; z++)
+			{
+				row = mainWindow.ctrlInputList.inputList.Items[z];
+				if ((row.GetType() == typeof(ucInputItem) && ((ucInputItem)row).isSelected)
+					|| (row.GetType() == typeof(ucInputDVDTitle) && ((ucInputDVDTitle)row).isSelected)
+					|| (row.GetType() == typeof(ucInputDVDChapter) && ((ucInputDVDChapter)row).isSelected))
+				{
+					if (selectedCount == currentItemIndex)
+					{
+						item = row;
+					}
+					selectedCount++;
+				}
+			}
+			
+			if (item == null || currentItemIndex >= convertItemCount)
+			{
+				//Conversion done
+				isConverting = false;
+				gridBtnCancel.Visibility = Visibility.Collapsed;
+				gridBtnDone.Visibility = Visibility.Visible;
+				gridBtnOpenOutput.Visibility = Visibility.Visible;
+				txtTimeRemaining.Text = "00:00:00";
+				
+				if (mainWindow.TaskbarItemInfo != null)
+				{
+					mainWindow.TaskbarItemInfo.ProgressState = System.Windows.Shell.TaskbarItemProgressState.None;
+				}
+				
+				systemSounds = mainWindow.ctrlSettings.checkSystemSounds.IsChecked;
+				if (systemSounds == true && System.IO.File.Exists(mainWindow.g_sSoundPath))
+				{
+					//do the system sounds
+					soundRegWrapper.LoadSystemSound(mainWindow.g_sSoundPath);
+					soundRegWrapper.SetSystemSound();
+				}
+				
+				if (errorText != null)
+				{
+					mainWindow.appAssembly.ShowMessageDialog(errorText, EMMessageDialogButtons.OK, EMMessageBoxImage.Error);
+				}
+				return;
+			}
+			
+			currentItemIndex++;
+			sCurrentOutputFile = null;
+			
+			try
+			{
+				if (item.GetType() == typeof(ucInputItem))
+				{
+					ucInputItem inputItem = (ucInputItem)item;
+					SetTagFields(inputItem.MetaArtist, inputItem.MetaTitle, inputItem.MetaAlbum, inputItem.MetaYear, inputItem.MetaTrack, inputItem.CoverLink);
+					
+					//DRM protected files are recorded while they play
+					if (inputItem.IsDRM)
+					{
+						beginRecordingProcess(inputItem);
+					}
+					else
+					{
+						beginConvertingProcess(inputItem);
+					}
+				}
+				else if (item.GetType() == typeof(ucInputDVDTitle))
+				{
+					ucInputDVDTitle titleItem = (ucInputDVDTitle)item;
+					SetTagFields(titleItem.MetaArtist, titleItem.MetaTitle, titleItem.MetaAlbum, titleItem.MetaYear, titleItem.MetaTrack, titleItem.CoverLink);
+					ConvertItem(titleItem);
+				}
+				else
+				{
+					ucInputDVDChapter chapterItem = (ucInputDVDChapter)item;
+					SetTagFields(chapterItem.MetaArtist, chapterItem.MetaTitle, chapterItem.MetaAlbum, chapterItem.MetaYear, chapterItem.MetaTrack, chapterItem.CoverLink);
+					ConvertItem(chapterItem);
+				}
+			}
+			catch (Exception ex)
+			{
+				// The item could not be queued: its error is shown at the end, and the next item
+				// follows.
+				OnConvertError(ex.Message);
+				ConvertNextItem();
+			}
+		}
+		
+		//Fills the tag fields that OnConvertStop writes into the output file
+		private void SetTagFields(string artist, string title, string albumName, string year, string track, string coverLink)
+		{
+			tagArtist = artist;
+			Artists = artist != null ? new string[] { artist } : null;
+			Title = title;
+			AlbumArtist = artist;
+			album = albumName;
+			YearString = year;
+			TrackNum = track;
+			raw_Image = null;
+			if (!string.IsNullOrEmpty(coverLink) && File.Exists(coverLink))
+			{
+				raw_Image = File.ReadAllBytes(coverLink);
+			}
+		}
+		
+		//Keeps an error of the converter or the recorder to show when the conversion is done
+		private void OnConvertError(string text)
+		{
+			Trace.WriteLine(text, "ucConvert");
+			errorText = errorText == null ? text : errorText + Environment.NewLine + text;
 		}
 	}
 }

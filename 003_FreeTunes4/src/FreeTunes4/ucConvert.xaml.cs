@@ -4,9 +4,7 @@ using System.IO;
 using System.Linq;
 using System.Windows;
 using System.Windows.Controls;
-using de.lanvibex.freeTunes;
 using MediaConverterWrapper;
-using MaxRev.MediaReveal;
 using Ralbevel.ApplicationUtils;
 using System.Windows.Forms;
 
@@ -104,7 +102,7 @@ namespace FreeTunes4
                 // The division runs before the value is stored in a double. If the fields are
                 // integers, the fraction is lost: 25,000,000 gives 2, not 2.5.
                 startTime = input.uiStartCutTime / 10000000L;
-                duration = (input.uiStartCutTime + input.uiStopCutTime) / 10000000L;
+                duration = input.uiStopCutTime / 10000000L;
             }
 
             // The chosen stream number is capped at the stream count: number 5 with count 3 gives

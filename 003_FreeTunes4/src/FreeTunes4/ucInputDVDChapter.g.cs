@@ -20,36 +20,16 @@ namespace FreeTunes4 {
     /// <summary>
     /// ucInputDVDChapter
     /// </summary>
-    public class ucInputDVDChapter : System.Windows.Controls.UserControl, System.ComponentModel.INotifyPropertyChanged, System.Windows.Markup.IComponentConnector {
+    public partial class ucInputDVDChapter : System.Windows.Controls.UserControl, System.ComponentModel.INotifyPropertyChanged {
         
         
-        #line 14 "..\..\ucInputDVDChapter.xaml"
-        internal FreeTunes4.ucInputDVDChapter UserControl;
-        
-        #line default
-        #line hidden
-        
-        
-        #line 15 "..\..\ucInputDVDChapter.xaml"
-        internal System.Windows.Controls.Grid LayoutRoot;
-        
-        #line default
-        #line hidden
-        
-        
-        #line 44 "..\..\ucInputDVDChapter.xaml"
-        internal System.Windows.Controls.TextBlock txtItemTitle;
-        
-        #line default
-        #line hidden
-        private bool _contentLoaded;
 
         #region INotifyPropertyChanged implementation
         public event PropertyChangedEventHandler PropertyChanged;
         #endregion
 
         private MainWindow mwMainWindow;
-        private string sFileName;
+        internal string sFileName;
         private string sFileLink;
         private string sFileDuration;
         private string sFileBitrate;
@@ -421,6 +401,42 @@ namespace FreeTunes4 {
                 colSubpictureIDs = value;
             }
         }
+        public string Genre { get; set; }
+        public string Composer { get; set; }
+
+        // Names other parts of the program use for the properties above.
+        public string Title { get { return MetaTitle; } set { MetaTitle = value; } }
+        public string Artist { get { return MetaArtist; } set { MetaArtist = value; } }
+        public string Album { get { return MetaAlbum; } set { MetaAlbum = value; } }
+        public string Year { get { return MetaYear; } set { MetaYear = value; } }
+        public string AlbumArtist { get { return MetaArtist; } }
+        public string Path { get { return CoverLink; } }
+        public string CurrentCover { get { return CoverLink; } set { CoverLink = value; } }
+        public string PathName { get { return FileLink; } }
+        public bool isSelected { get { return IsItemSelected; } }
+        public string sFilePath { get { return FileLink; } }
+        public string sCoverFile { get { return CoverLink; } }
+        public int uiTitle { get { return iTitle; } }
+        public int uiStreamNumberAudio { get { return iSelectedLanguage >= 0 && iSelectedLanguage < ColLanguageIDs.Count ? (int)ColLanguageIDs[iSelectedLanguage] : 0; } }
+        public int uiStreamCountAudio { get { return ColLanguageIDs.Count; } }
+        public int uiStreamNumberSubtitle { get { return iSelectedSubpicture; } }
+        public int uiStreamCountSubtitle { get { return ColSubpictureIDs.Count; } }
+        public double dPlayTime { get; set; }
+        public string sPropertiesAudio { get; set; }
+        public string sPropertiesVideo { get; set; }
+
+        public void SetState(bool state)
+        {
+            IsItemSelected = state;
+        }
+
+        public void UpdateState(bool state)
+        {
+            IsItemSelected = state;
+        }
+        public bool blChecked { get { return IsItemSelected; } }
+        public long uiStartTime { get { return lStartTime; } }
+        public long uiDuration { get { return lDuration; } }
         #endregion
 
         /// <summary>
@@ -438,43 +454,6 @@ namespace FreeTunes4 {
             InitializeComponent();
         }
 
-        /// <summary>
-        /// InitializeComponent
-        /// </summary>
-        [System.Diagnostics.DebuggerNonUserCodeAttribute()]
-        [System.CodeDom.Compiler.GeneratedCodeAttribute("PresentationBuildTasks", "4.0.0.0")]
-        public void InitializeComponent() {
-            if (_contentLoaded) {
-                return;
-            }
-            _contentLoaded = true;
-            System.Uri resourceLocater = new System.Uri("/freeTunes4;component/ucinputdvdchapter.xaml", System.UriKind.Relative);
-            
-            #line 1 "..\..\ucInputDVDChapter.xaml"
-            System.Windows.Application.LoadComponent(this, resourceLocater);
-            
-            #line default
-            #line hidden
-        }
-        
-        [System.Diagnostics.DebuggerNonUserCodeAttribute()]
-        [System.CodeDom.Compiler.GeneratedCodeAttribute("PresentationBuildTasks", "4.0.0.0")]
-        [System.ComponentModel.EditorBrowsableAttribute(System.ComponentModel.EditorBrowsableState.Never)]
-        void System.Windows.Markup.IComponentConnector.Connect(int connectionId, object target) {
-            switch (connectionId)
-            {
-            case 1:
-            this.UserControl = ((FreeTunes4.ucInputDVDChapter)(target));
-            return;
-            case 2:
-            this.LayoutRoot = ((System.Windows.Controls.Grid)(target));
-            return;
-            case 3:
-            this.txtItemTitle = ((System.Windows.Controls.TextBlock)(target));
-            return;
-            }
-            this._contentLoaded = true;
-        }
     }
 }
 

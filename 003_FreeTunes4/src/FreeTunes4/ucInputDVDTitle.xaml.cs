@@ -430,6 +430,43 @@ namespace FreeTunes4
             get { return m_colSubpictureIDs; }
             set { m_colSubpictureIDs = value; }
         }
+        public string Genre { get; set; }
+        public string Composer { get; set; }
+
+        // Names other parts of the program use for the properties above.
+        public string Title { get { return MetaTitle; } set { MetaTitle = value; } }
+        public string Artist { get { return MetaArtist; } set { MetaArtist = value; } }
+        public string Album { get { return MetaAlbum; } set { MetaAlbum = value; } }
+        public string Year { get { return MetaYear; } set { MetaYear = value; } }
+        public string AlbumArtist { get { return MetaArtist; } }
+        public string Path { get { return CoverLink; } }
+        public string CurrentCover { get { return CoverLink; } set { CoverLink = value; } }
+        public string PathName { get { return FileLink; } }
+        public bool isSelected { get { return IsItemSelected; } }
+        public string sFilePath { get { return FileLink; } }
+        public string sCoverFile { get { return CoverLink; } }
+        public int uiTitle { get { return iTitle; } }
+        public int uiStreamNumberAudio { get { return iSelectedLanguage >= 0 && iSelectedLanguage < ColLanguageIDs.Count ? (int)ColLanguageIDs[iSelectedLanguage] : 0; } }
+        public int uiStreamCountAudio { get { return ColLanguageIDs.Count; } }
+        public int uiStreamNumberSubtitle { get { return iSelectedSubpicture; } }
+        public int uiStreamCountSubtitle { get { return ColSubpictureIDs.Count; } }
+        public double dPlayTime { get; set; }
+        public string sPropertiesAudio { get; set; }
+        public string sPropertiesVideo { get; set; }
+
+        public void SetState(bool state)
+        {
+            IsItemSelected = state;
+        }
+
+        public void UpdateState(bool state)
+        {
+            IsItemSelected = state;
+        }
+        public string sFileName { get { return FileName; } }
+        public int iChapterCount { get { return iNumberOfChapters; } }
+        public long uiStartCutTime { get { return (long)(dCutStartPosition * 10000000); } }
+        public long uiStopCutTime { get { return (long)(dCutStopPosition * 10000000); } }
         #endregion
         #region Methode
 
@@ -491,6 +528,8 @@ namespace FreeTunes4
             catch (Exception ex)
             { }
         }
+
+        public void btnRemove_Click(object sender, RoutedEventArgs e) => BtnDelete_Click(sender, e);
 
         /// <summary>
         /// This Method opens a window to search for coverart

@@ -9,7 +9,7 @@ using System.Windows.Controls;
 using System.Windows.Shapes;
 
 using Ralbevel.ApplicationUtils;
-using Ralbevel.ApplicationAssembly.SyreFenAssembly;
+using static Ralbevel.ApplicationAssembly.SyreFenAssembly;
 
 using Ralbevel.Util;
 
@@ -20,6 +20,10 @@ namespace FreeTunes4
 	/// </summary>
 	public partial class ucInputList : UserControl
 	{
+		private void prepareInput(string filename) => ReadTags(filename);
+
+		private void addFolder(string d) => CreateInputItem(d);
+
 		/// <summary>
 		/// Returns 0 when the item was added; 1 means an empty name, 2 a missing file, 3 a file
 		/// below MinFileSize and 4 a duplicate. Nothing is added for any non-zero code.
@@ -44,7 +48,7 @@ namespace FreeTunes4
 			{
 				// Compares FileLink to the path as an exact, case-sensitive string, so the same
 				// file written in a different form is not caught here.
-				IQueryable<ucInputItem> v = (from c in inputList.Items.Cast<ucInputItem>().AsQueryable()
+				IQueryable<ucInputItem> v = (from c in inputList.Items.OfType<ucInputItem>().AsQueryable()
 											 where c.FileLink == filename
 											 select c);
 
@@ -61,14 +65,14 @@ namespace FreeTunes4
 			// C:\Music\a., and the next line reduces that to \a. with the leading backslash kept.
 			sTitle = (string)filename.Substring(0, filename.LastIndexOf(".") + 1);
 			sTitle = (string)sTitle.Substring(sTitle.LastIndexOf(@"\"));
-			x.Title = sTitle;
+			x.FileName = sTitle;
 
 			// The trailing backslash is kept so that GetDirectoryName returns the containing
 			// folder itself. For C:\Music\a.mp3 the album becomes C:\Music.
 			sAlbum = (string)filename.Substring(0, filename.LastIndexOf(@"\") + 1);
 			x.Album = System.IO.Path.GetDirectoryName(sAlbum);
 
-			x.IsEnabled = true;
+			x.IsItemSelected = true;
 			// Setting sFileName must come before the reads below, because they take the file's
 			// values from cMedia.
 			cMedia.sFileName = filename;
@@ -84,19 +88,19 @@ namespace FreeTunes4
 				x.DRM = "DRM-SCHÜTZ";
 			}
 
-			x.DurationCaption = DIGNINDBDJFIBMANDAMGFHPDJDGPPCECCAKO;
-			x.DrmCaption = JKCEFPAKLENFDNDPOFDHGFKLMIOHDBGMPCDI;
-			x.ChannelsCaption = OMKJNMPIKHNPANBEKFNGCPMINNCKIFBLLGNA;
-			x.BitRateCaption = MGIPAPKNPKKJGJGAHIMHKGIHOLKGJBHDINHN;
-			x.SampleRateCaption = GLDJEACDPGFMBJCPLMOOEKKMKLDNOGDKFJHN;
-			x.TitleCaption = HCGJKHBIEHOCCFJKCPJBONAKGDNFHINEAPEA;
-			x.AlbumCaption = FGMHBGIGFBLLGPADHABCGGNIMCOLHHAHIJFA;
+			x.MetaArtist = DIGNINDBDJFIBMANDAMGFHPDJDGPPCECCAKO;
+			x.MetaAlbum = JKCEFPAKLENFDNDPOFDHGFKLMIOHDBGMPCDI;
+			x.MetaTitle = OMKJNMPIKHNPANBEKFNGCPMINNCKIFBLLGNA;
+			x.MetaYear = MGIPAPKNPKKJGJGAHIMHKGIHOLKGJBHDINHN;
+			x.MetaTrack = GLDJEACDPGFMBJCPLMOOEKKMKLDNOGDKFJHN;
+			x.CoverLink = HCGJKHBIEHOCCFJKCPJBONAKGDNFHINEAPEA;
+			x.Genre = FGMHBGIGFBLLGPADHABCGGNIMCOLHHAHIJFA;
 
 			inputList.Items.Add(x);
 			return 0;
 		}
 
-		private void buttonOpenFolderDlg_Click(object sender, RoutedEventArgs e)
+		private void BtnOpenCD_Click(object sender, RoutedEventArgs e)
 		{
 			//Neue Dialog-Instanz   
 			EMFolderBrowserDialog OpenFolderDlg;

@@ -8,7 +8,7 @@ namespace FreeTunes4
 {
     public partial class ucInputList : UserControl
     {
-        private void ContextMenu_ContextMenuOpening(object sender, ContextMenuEventArgs e)
+        private void inputList_ContextMenuOpening(object sender, ContextMenuEventArgs e)
         {
             bool enabled = false;
             object o = null;
@@ -108,7 +108,7 @@ namespace FreeTunes4
             SearchArtist(artist);
         }
 
-        private void menuMetaTags_Click(object sender, RoutedEventArgs e)
+        private void menuInformation_Click(object sender, RoutedEventArgs e)
         {
             if (inputList.SelectedItem != null)
             {
@@ -185,13 +185,13 @@ namespace FreeTunes4
 
             if (o.GetType() == typeof(ucInputDVDTitle))
             {
-                if (((ucInputDVDTitle)o).Name != null && ((ucInputDVDTitle)o).Album != null) s = ((ucInputDVDTitle)o).Name + "-" + ((ucInputDVDTitle)o).Album;
+                if (((ucInputDVDTitle)o).MetaArtist != null && ((ucInputDVDTitle)o).Album != null) s = ((ucInputDVDTitle)o).MetaArtist + "-" + ((ucInputDVDTitle)o).Album;
                 else s = ((ucInputDVDTitle)o).FileName;
             }
 
             if (o.GetType() == typeof(ucInputDVDChapter))
             {
-                if (((ucInputDVDChapter)o).Name != null && ((ucInputDVDChapter)o).Album != null) s = ((ucInputDVDChapter)o).Name + "-" + ((ucInputDVDChapter)o).Album;
+                if (((ucInputDVDChapter)o).MetaArtist != null && ((ucInputDVDChapter)o).Album != null) s = ((ucInputDVDChapter)o).MetaArtist + "-" + ((ucInputDVDChapter)o).Album;
                 else s = ((ucInputDVDChapter)o).FileName;
             }
 
@@ -225,6 +225,26 @@ namespace FreeTunes4
             }
 
             ((Image)JFAOFCGEALJMJPIBPEGMPBPKHHEGKAMHIFMC.ctrlInputList.ctrlMediaPlayer.borderPlayer.Child).Source = null;
+        }
+
+        private void menuActivate_Click(object sender, RoutedEventArgs e)
+        {
+            foreach (object o in inputList.SelectedItems)
+            {
+                if (o is ucInputItem) ((ucInputItem)o).SetState(true);
+                if (o is ucInputDVDTitle) ((ucInputDVDTitle)o).SetState(true);
+                if (o is ucInputDVDChapter) ((ucInputDVDChapter)o).SetState(true);
+            }
+        }
+
+        private void menuDeactivate_Click(object sender, RoutedEventArgs e)
+        {
+            foreach (object o in inputList.SelectedItems)
+            {
+                if (o is ucInputItem) ((ucInputItem)o).SetState(false);
+                if (o is ucInputDVDTitle) ((ucInputDVDTitle)o).SetState(false);
+                if (o is ucInputDVDChapter) ((ucInputDVDChapter)o).SetState(false);
+            }
         }
 
         private void menuActivateAll_Click(object sender, RoutedEventArgs e)

@@ -67,6 +67,10 @@ namespace FreeTunes4
 
         }
 
+        private void menuDelete_Click(object sender, RoutedEventArgs e) => RemoveSelected(sender, e);
+
+        private void SearchArtist(string artist) => ApplyFilter(artist);
+
         private void RemoveSelected(object sender, RoutedEventArgs e)
         {
             IList items;
@@ -95,12 +99,12 @@ namespace FreeTunes4
             }
         }
 
-        private void btnClear_Click(object sender, RoutedEventArgs e)
+        private void BtnClearList_Click(object sender, RoutedEventArgs e)
         {
             inputList.Items.Clear();
         }
 
-        private void inputList_KeyUp(object sender, KeyEventArgs e)
+        private void inputList_PreviewKeyDown(object sender, KeyEventArgs e)
         {
             //Delete to Remove
             if (e.Key == Key.Delete)
@@ -110,7 +114,7 @@ namespace FreeTunes4
             }
         }
 
-        private void btnBrowseOutput_Click(object sender, RoutedEventArgs e)
+        private void BtnOutputPath_Click(object sender, RoutedEventArgs e)
         {
             System.Windows.Forms.FolderBrowserDialog FBD = new System.Windows.Forms.FolderBrowserDialog();
 
@@ -125,12 +129,12 @@ namespace FreeTunes4
             {
                 // The choice is written to the settings as well as the text box, so that both hold
                 // the same path.
-                Properties.Settings.Default.OutputPath = FBD.SelectedPath;
+                Properties.Settings.Default.LastOutputPath = FBD.SelectedPath;
                 txtOutputPath.Text = FBD.SelectedPath;
             }
         }
 
-        private void btnConvert_Click(object sender, RoutedEventArgs e)
+        private void BtnStartConvert_Click(object sender, RoutedEventArgs e)
         {
             System.IO.DirectoryInfo decodeDirectoryInfo = null;
             try
@@ -252,7 +256,7 @@ namespace FreeTunes4
             catch { }
         }
 
-        private void btnReset_Click(object sender, RoutedEventArgs e)
+        private void BtnOutputFormat_Click(object sender, RoutedEventArgs e)
         {
             // Clearing the selection before switching controls means no entry stays selected when
             // the output format panel is shown.
@@ -288,6 +292,19 @@ namespace FreeTunes4
             {
                 cv.Filter = null;
             }
+        }
+    }
+
+    /// <summary>
+    /// Filter for the list view: an entry passes when its artist is the one searched for.
+    /// </summary>
+    public class ArtistFilter
+    {
+        public string ArtistString { get; set; }
+
+        public bool Matches(object o)
+        {
+            return o is ucInputItem && ((ucInputItem)o).MetaArtist == ArtistString;
         }
     }
 }

@@ -47,6 +47,23 @@ namespace FreeTunes4
             this.menuDeactivateAll.Click += new RoutedEventHandler(menuDeactivateAll_Click);
             this.menuDelete.Click += new RoutedEventHandler(menuDelete_Click);
             this.menuDeleteAll.Click += new RoutedEventHandler(menuDeleteAll_Click);
+
+            LoadOutputPath();
+        }
+
+        private void UserControl_Initialized(object sender, EventArgs e)
+        {
+
+        }
+
+        private void ListboxItem_MouseDoubleClick(object sender, MouseButtonEventArgs e)
+        {
+            try
+            {
+                ucInputItem i = (ucInputItem)inputList.SelectedItem;
+                System.Diagnostics.Process.Start(i.FileLink);
+            }
+            catch (Exception ex) { }
         }
 
         /// <summary>

@@ -14,18 +14,18 @@ namespace FreeTunes4;
 
 public partial class ucInputList : UserControl {
   private MainWindow mainWindow;
+  private MainWindow JFAOFCGEALJMJPIBPEGMPBPKHHEGKAMHIFMC => mainWindow;
   public string stdFileFilter = "Windows Media Audio File (*.wma)|*.wma|Windows Media File (*.wmv)|*.wmv|Wave (WAV-Standard) (*.wav)|*.wav|MP3-Audio/Media File (*.mp3)|*.mp3|MPEG-4 Audio-/Mediafile (AAC) (*.m4a)|*.m4a|MPEG-4 Apple Lossless Audio-/Mediafile (AAC) (*.m4a)|*.m4a|Windows DVD-Video File (*.vob)|*.vob|MPEG 2 (*.mpg)|*.mpg|Windows Audio File (*.avi)|*.avi|MPEG 4 (*.mp4)|*.mp4|VCD-MPEG (*.mpg)|*.mpg|SVCD-MPEG (*.mpg)|*.mpg|MacroMedia Flash File (*.swf)|*.swf|Ogg Vorbis (*.ogg)|*.ogg";
   public MediaReveal cMedia = new MediaReveal();
-  private string cachedText1;
-  private string cachedText2;
-  private string cachedText3;
-  private string cachedText4;
-  private string cachedText5;
-  private string cachedText6;
-  private string cachedText7;
+  private string DIGNINDBDJFIBMANDAMGFHPDJDGPPCECCAKO;
+  private string JKCEFPAKLENFDNDPOFDHGFKLMIOHDBGMPCDI;
+  private string OMKJNMPIKHNPANBEKFNGCPMINNCKIFBLLGNA;
+  private string MGIPAPKNPKKJGJGAHIMHKGIHOLKGJBHDINHN;
+  private string GLDJEACDPGFMBJCPLMOOEKKMKLDNOGDKFJHN;
+  private string HCGJKHBIEHOCCFJKCPJBONAKGDNFHINEAPEA;
+  private string FGMHBGIGFBLLGPADHABCGGNIMCOLHHAHIJFA;
 
-  public ucInputList() {
-    this.InitializeComponent();
+  private void LoadOutputPath() {
     this.mainWindow = Application.Current.MainWindow as MainWindow;
 
     var musicFolder = (string)null;
@@ -66,6 +66,8 @@ public partial class ucInputList : UserControl {
     this.ctrlMediaPlayer.borderPlayer.Child = new Image();
   }
 
+  private int GetMediaKind(string filename) => addInput(filename);
+
   private void inputList_Drop(object sender, DragEventArgs e) {
     if (!e.Data.GetDataPresent(DataFormats.FileDrop))
       return;
@@ -100,8 +102,8 @@ public partial class ucInputList : UserControl {
       }
     }
 
-    // Accepted files are never added to the list; a nonempty result only raises the warning
-    // notice.
+    // Accepted files are added by GetMediaKind; the list holds the refused duplicates, and a
+    // nonempty result raises the warning notice.
     if (list.Count > 0)
     {
       var message = (string)Application.Current.FindResource(EncryptedStrings.Get(9486));

@@ -4,6 +4,7 @@ using System.Windows.Controls;
 using Ralbevel.ApplicationUtils;
 using System.IO;
 using System.Diagnostics;
+using CDTextReader = FreeTunes4.AudioCD.CDInfo;
 
 namespace FreeTunes4
 {
@@ -83,6 +84,8 @@ namespace FreeTunes4
                         item.Genre = cdText.Genre;
                         item.Year = cdText.Year;
                         item.Composer = cdText.Composer;
+                        item.MetaComment = cdText.Comment;
+                        item.MetaTrack = cdText.TrackNo;
                         item.DisplayName = item.Artist + StringTable.Get(7182) + item.Title;
                     }
                 }
@@ -93,12 +96,13 @@ namespace FreeTunes4
                 item.Duration = cMedia.sFileDuration;
 
                 inputList.Items.Add(item);
+                item.IsItemSelected = true;
 
                 nTrack++;
             }
         }
 
-        private void btnAdd_Click(object sender, RoutedEventArgs e)
+        private void BtnOpenDVD_Click(object sender, RoutedEventArgs e)
         {
             System.Windows.Forms.FolderBrowserDialog dlg = new System.Windows.Forms.FolderBrowserDialog();
             dlg.ShowNewFolderButton = false;
@@ -189,7 +193,7 @@ namespace FreeTunes4
             cMedia.AddTitles(inputList, sSource);
         }
 
-        private void btnDelete_Click(object sender, RoutedEventArgs e)
+        private void menuDeleteAll_Click(object sender, RoutedEventArgs e)
         {
             // Removes every item, not just the selected one.
             inputList.Items.Clear();
@@ -206,12 +210,12 @@ namespace FreeTunes4
                 return;
             }
 
-            // Selecting a chapter hides every chapter in the list, including the selected one.
+            // Selecting a chapter hides every other chapter in the list.
             if (inputList.SelectedItem.GetType() == typeof(ucInputDVDChapter))
             {
                 for (int i = 0; i < JFAOFCGEALJMJPIBPEGMPBPKHHEGKAMHIFMC.ctrlInputList.inputList.Items.Count; i++)
                 {
-                    if (JFAOFCGEALJMJPIBPEGMPBPKHHEGKAMHIFMC.ctrlInputList.inputList.Items.GetItemAt(i).GetType() == typeof(ucInputDVDChapter))
+                    if (JFAOFCGEALJMJPIBPEGMPBPKHHEGKAMHIFMC.ctrlInputList.inputList.Items.GetItemAt(i).GetType() == typeof(ucInputDVDChapter) && inputList.Items.GetItemAt(i) != inputList.SelectedItem)
                     {
                         ((ucInputDVDChapter)inputList.Items.GetItemAt(i)).Visibility = Visibility.Collapsed;
                     }

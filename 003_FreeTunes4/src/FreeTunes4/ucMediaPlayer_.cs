@@ -6,7 +6,7 @@ namespace FreeTunes4
 	using System.Windows.Controls;
 	using System.Windows.Input;
 	using System.Windows.Media.Imaging;
-	using HDX4MediaPlayer2;
+	using HDX4MediaPlayer2Lib;
 
 	public partial class ucMediaPlayer : System.Windows.Controls.UserControl
 	{
@@ -30,6 +30,34 @@ namespace FreeTunes4
 		[DllImport("ole32.dll", EntryPoint = "CoGetClassObject", ExactSpelling = true, CharSet = CharSet.Unicode, PreserveSig = false)]
 		[return: MarshalAs(UnmanagedType.Interface)]
 		private static extern object CoGetClassObject([In] [MarshalAs(UnmanagedType.LPStruct)] Guid rclsid, CLSCTX dwClsContext, IntPtr pServerInfo, [In] [MarshalAs(UnmanagedType.LPStruct)] Guid riid);
+
+		/// <summary>
+		/// Creates the licensed player through its class factory, as MediaReveal creates the
+		/// analyser; the factory's runtime key is passed on as it comes. Any failure is reported as
+		/// a MissingComponentException.
+		/// </summary>
+		private static void InitializePlayer(ucMediaPlayer player)
+		{
+			try
+			{
+				IClassFactory2 objClassFactory2 = CoGetClassObject(typeof(HDX4MediaPlayer2ImplClass).GUID, CLSCTX.CLSCTX_INPROC_SERVER, IntPtr.Zero, typeof(IClassFactory2).GUID) as IClassFactory2;
+				string licKey = objClassFactory2.RequestLicKey(0);
+				player.mediaPlayer = (HDX4MediaPlayer2Impl)objClassFactory2.CreateInstanceLic(null, null, typeof(IHDX4MediaPlayer2).GUID, licKey);
+			}
+			catch (Exception ex)
+			{
+				Ralbevel.ApplicationUtils.AppHelper.Instance.Tracer.TraceEvent(System.Diagnostics.TraceEventType.Critical, 0, ex.Message);
+				throw new Ralbevel.Exceptions.MissingComponentException("HDX4 Dynamite", Ralbevel.Exceptions.ActionType.BurningProcess);
+			}
+		}
+
+		private enum CLSCTX
+		{
+			CLSCTX_INPROC_SERVER = 0x1,
+			CLSCTX_INPROC_HANDLER = 0x2,
+			CLSCTX_LOCAL_SERVER = 0x4,
+			CLSCTX_REMOTE_SERVER = 0x10
+		}
 
 		public ucMediaPlayer()
 		{
@@ -82,7 +110,7 @@ namespace FreeTunes4
 				ucInputDVDTitle title = (ucInputDVDTitle)currentItem;
 				// The item's start time is divided by 10,000,000, so a start of 600,000,000
 				// becomes 60 seconds; -1 leaves the subpicture stream unselected.
-				OpenDVD(title.FileLink, title.iTitle, (int)title.ColLanguageIDs[title.iSelectedLanguage], -1, title.lStartTime / 10000000L);
+				OpenDVD(title.FileLink, title.iTitle, title.iSelectedLanguage >= 0 && title.iSelectedLanguage < title.ColLanguageIDs.Count ? (int)title.ColLanguageIDs[title.iSelectedLanguage] : -1, -1, title.lStartTime / 10000000L);
 				txtTitle.Text = title.FileName;
 				((Image)borderPlayer.Child).Source = null;
 				if (title.CoverLink != null)
@@ -100,7 +128,7 @@ namespace FreeTunes4
 			if (currentItem.GetType() == typeof(ucInputDVDChapter))
 			{
 				ucInputDVDChapter chapter = (ucInputDVDChapter)currentItem;
-				OpenDVD(chapter.FileLink, chapter.iTitle, (int)chapter.ColLanguageIDs[chapter.iSelectedLanguage], -1, chapter.lStartTime / 10000000L);
+				OpenDVD(chapter.FileLink, chapter.iTitle, chapter.iSelectedLanguage >= 0 && chapter.iSelectedLanguage < chapter.ColLanguageIDs.Count ? (int)chapter.ColLanguageIDs[chapter.iSelectedLanguage] : -1, -1, chapter.lStartTime / 10000000L);
 				txtTitle.Text = chapter.FileName;
 				((Image)borderPlayer.Child).Source = null;
 				if (chapter.CoverLink != null)
@@ -117,6 +145,10 @@ namespace FreeTunes4
 			}
 		}
 
+		public void Preview(object inputItem) => Open(inputItem);
+
+		public void Stop() => ClosePlayer();
+
 		public void OpenFile(string filename)
 		{
 			sliderPlayer.Value = 0.0;
@@ -127,6 +159,7 @@ namespace FreeTunes4
 				((IHDX4MediaPlayer2)mediaPlayer).Open(filename);
 				double duration = 0.0;
 				((IHDX4MediaPlayer2)mediaPlayer).GetPlayDuration(out duration);
+				sliderPlayer.Maximum = duration;
 				// Splits whole seconds into hours, minutes and seconds; 3725.6 seconds gives 1, 2
 				// and 5, with the fraction dropped.
 				int seconds = (int)duration;
@@ -160,6 +193,7 @@ namespace FreeTunes4
 				((IHDX4MediaPlayer2)mediaPlayer).OpenDVD(dvdpath, titel);
 				double duration = 0.0;
 				((IHDX4MediaPlayer2)mediaPlayer).GetPlayDuration(out duration);
+				sliderPlayer.Maximum = duration;
 				int seconds = (int)duration;
 				int minutes = seconds / 60;
 				seconds %= 60;

@@ -1,4 +1,5 @@
 using System;
+using System.Globalization;
 using System.Windows;
 using System.Windows.Controls;
 
@@ -38,13 +39,18 @@ namespace FreeTunes4
                 .AddListener(Ralbevel.Localization.TranslationManager.Instance
                     , this);
 
+            // The languages that have a translation file; choosing one switches the program to it.
+            foreach (CultureInfo language in Ralbevel.Localization.TranslationManager.Instance.Languages)
+                comboLanguage.Items.Add(language);
+            comboLanguage.SelectedItem = Ralbevel.Localization.TranslationManager.Instance.CurrentLanguage;
+
             sRenameTags = Properties.Settings.Default.OutputPattern;
             
             // A missing or empty saved pattern falls back to this default, which keeps the preview
             // from being empty.
             if (string.IsNullOrEmpty(sRenameTags))
             {
-                sRenameTags = "%n\\%n %s.%e";
+                sRenameTags = CustomTags.Artist + "| |-| |" + CustomTags.Titel;
             }
 
             UpdatePreview();
@@ -71,8 +77,8 @@ namespace FreeTunes4
                 return;
             }
 
-            // The extension token is dropped first, so the preview never shows an extension.
-            string strPreview = sRenameTags.Replace("%e", "");
+            // The "|" between the pattern's parts is dropped first, so the preview shows one name.
+            string strPreview = sRenameTags.Replace("|", "");
 
             Ralbevel.Localization.TranslationManager translations =
                 Ralbevel.Localization.TranslationManager.Instance;
@@ -83,11 +89,11 @@ namespace FreeTunes4
             string sTrackNr = translations.GetString("TrackNr");
             string sYear = translations.GetString("Year");
 
-            strPreview = strPreview.Replace("%a", sArtist);
-            strPreview = strPreview.Replace("%t", sTitle);
-            strPreview = strPreview.Replace("%b", sAlbum);
-            strPreview = strPreview.Replace("%n", sTrackNr);
-            strPreview = strPreview.Replace("%y", sYear);
+            strPreview = strPreview.Replace(CustomTags.Artist, sArtist);
+            strPreview = strPreview.Replace(CustomTags.Titel, sTitle);
+            strPreview = strPreview.Replace(CustomTags.Album, sAlbum);
+            strPreview = strPreview.Replace(CustomTags.Track, sTrackNr);
+            strPreview = strPreview.Replace(CustomTags.Year, sYear);
 
             txtRename.Text = strPreview;                      
         }
@@ -181,6 +187,7 @@ namespace FreeTunes4
             catch
             {
             }
+            bChangingAudioInput = false;
 
             // Only a real selection is stored; -1 from a cleared list is not saved.
             if (comboAudioInput.SelectedIndex >= 0)
@@ -194,11 +201,38 @@ namespace FreeTunes4
             }
         }
 
+        /// <summary>
+        /// A level set by the user goes to the recorder; the level read back after a line change
+        /// (bChangingAudioInput) does not.
+        /// </summary>
+        private void sliderRecordLevel_ValueChanged(object sender, RoutedPropertyChangedEventArgs<double> e)
+        {
+            if (!IsInitialized || bChangingAudioInput)
+            {
+                return;
+            }
+
+            try
+            {
+                wMain.ctrlConvert.cRecorder.RecordLevelChanged((int)sliderRecordLevel.Value);
+            }
+            catch
+            {
+            }
+        }
+
+        private void comboLanguage_SelectionChanged(object sender, SelectionChangedEventArgs e)
+        {
+            // The manager saves the choice and raises LanguageChanged, which rebuilds the preview.
+            Ralbevel.Localization.TranslationManager.Instance.CurrentLanguage =
+                comboLanguage.SelectedItem as CultureInfo;
+        }
+
         void btnB_Click(object sender, RoutedEventArgs e)
         {
             // Swapping the brush in the application resources recolours everything bound to
-            // colorMain. The name is stored so the scheme can be restored later.
-            Application.Current.Resources["colorMain"] =
+            // GuiMainColorBrush. The name is stored so the scheme can be restored later.
+            Application.Current.Resources["GuiMainColorBrush"] =
                 (System.Windows.Media.SolidColorBrush)
                     wMain.FindResource(
                     "Blue");
@@ -208,7 +242,7 @@ namespace FreeTunes4
 
         void btnG_Click(object sender, RoutedEventArgs e)
         {
-            Application.Current.Resources["colorMain"] =
+            Application.Current.Resources["GuiMainColorBrush"] =
                 (System.Windows.Media.SolidColorBrush)
                     wMain.FindResource(
                     "Red");
@@ -218,7 +252,7 @@ namespace FreeTunes4
 
         void btnO_Click(object sender, RoutedEventArgs e)
         {
-            Application.Current.Resources["colorMain"] =
+            Application.Current.Resources["GuiMainColorBrush"] =
                 (System.Windows.Media.SolidColorBrush)
                     wMain.FindResource(
                     "Orange");
@@ -228,7 +262,7 @@ namespace FreeTunes4
 
         void btnY_Click(object sender, RoutedEventArgs e)
         {
-            Application.Current.Resources["colorMain"] =
+            Application.Current.Resources["GuiMainColorBrush"] =
                 (System.Windows.Media.SolidColorBrush)
                     wMain.FindResource(
                     "Yellow");

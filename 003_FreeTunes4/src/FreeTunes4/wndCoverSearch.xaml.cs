@@ -9,6 +9,7 @@ using System.Windows.Input;
 using Ralbevel.ApplicationUtils;
 using Freedb2;
 using System.Collections;
+using System.Linq;
 using System.ComponentModel;
 using Image = System.Windows.Controls.Image;
 
@@ -54,7 +55,7 @@ namespace FreeTunes4
 
         private void btnClose_Click(object sender, RoutedEventArgs e)
         {
-
+            DialogResult = false;
         }
 
         private void BtnSearch_Click(object sender, RoutedEventArgs e)
@@ -153,8 +154,8 @@ namespace FreeTunes4
 
         private void SaveImage()
         {
-            // At this point sCurCoverPath is the downloaded temp file when the download succeeded;
-            // if it failed, it still holds the search result URI, which FromFile cannot load.
+            // At this point sCurCoverPath is the downloaded temp file; a failed download returns
+            // before SaveImage.
             System.Drawing.Image fullSizeImage = System.Drawing.Image.FromFile(sCurCoverPath);
 
             // CoverSize is expected as "HxW", e.g. "300x300"; a value without 'x' or with
@@ -200,6 +201,7 @@ namespace FreeTunes4
                 catch (Exception ex)
                 {
                     AppHelper.Instance.Tracer.TraceEvent(TraceEventType.Error, 0, ex.Message);
+                    return;
                 }
             }
             SaveImage();
@@ -214,11 +216,11 @@ namespace FreeTunes4
                 {
                     // Besides the chosen track, every item from the same CD drive and every other
                     // selected item gets the same cover.
-                    foreach (ucInputItem item in App.ctrlInputList.inputList.Items)
+                    foreach (ucInputItem item in App.ctrlInputList.inputList.Items.OfType<ucInputItem>())
                     {
                         if (item == objInputItem)
                             continue;
-                        if (item.CDDrive == sDrive || App.ctrlInputList.inputList.SelectedItems.Contains(item))
+                        if ((sDrive != null && item.CDDrive == sDrive) || App.ctrlInputList.inputList.SelectedItems.Contains(item))
                         {
                             item.CoverLink = sCurCoverPath;
                         }

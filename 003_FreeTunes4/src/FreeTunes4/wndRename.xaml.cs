@@ -116,7 +116,7 @@ namespace FreeTunes4
 
             currentitem = new ucTagItem(this);
             // Unlike the entries above, year and track have no angle brackets in their text. The
-            // preview therefore shows their Tag value instead of this label.
+            // preview shows this label as it stands.
             currentitem.txtTagName.Text = TranslationManager.Instance.GetString("wndrename.year");
             currentitem.Tag = CustomTags.Year;
             this.listboxAvailableTags.Items.Add(currentitem);
@@ -268,11 +268,11 @@ namespace FreeTunes4
                 {
                     tagName = ((ucTagItem)this.listboxSelectedTags.Items.GetItemAt(i)).txtTagName.Text;
                     tagPart = (string)((ucTagItem)this.listboxSelectedTags.Items.GetItemAt(i)).Tag;
-                    // Placeholder tags start with "<", so the preview shows the translated label
+                    // Placeholder tags start with "{", so the preview shows the translated label
                     // for them, while separators and other tags go in as their stored value. The
                     // saved pattern always holds the raw tag values, so changing the display
                     // language does not change a stored pattern.
-                    if (tagPart.StartsWith("<"))
+                    if (tagPart.StartsWith("{"))
                         tmpout += tagName;
                     else
                         tmpout += tagPart;

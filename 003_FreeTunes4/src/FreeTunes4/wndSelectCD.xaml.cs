@@ -58,6 +58,7 @@ namespace FreeTunes4
         }
 
         private void btnClose_Click(object sender, RoutedEventArgs e) {
+            this.DialogResult = new bool?(false);
         }
 
         private void BtnCancel_Click(object sender, RoutedEventArgs e) {

@@ -58,33 +58,35 @@ namespace MediaConverterWrapper {
 
             // All engine progress values are forwarded unchanged, in the same order, to the
             // progress event.
-            m_encoder.OnProgress += delegate(int jobProgress,
-                                            int totalJobProgress,
-                                            int jobsProcessed,
-                                            int totalJobsProcessed,
-                                            int processingTime,
-                                            long expectedFilesize,
-                                            long currentFilesize,
-                                            string currentInputFile,
-                                            string currentOutputFile,
-                                            int currentConvertIndex,
-                                            int beginTimestamp,
-                                            int endTimestamp,
-                                            int rate)
+            m_encoder.OnProgress += delegate(int jobsProgress,
+                                            int jobProgress,
+                                            int segmentProgress,
+                                            int jobNumber,
+                                            int jobsCount,
+                                            long destFileSize,
+                                            long fullDestSize,
+                                            string destFileName,
+                                            string sourceFileName,
+                                            int isMediaFile,
+                                            int isDVD,
+                                            int passIndex,
+                                            int totalPassNumber)
             {
-                OnMediaConverterProgress(this, new MediaConverterProgressEventArgs(jobProgress,
-                                            totalJobProgress,
-                                            jobsProcessed,
-                                            totalJobsProcessed,
-                                            processingTime,
-                                            expectedFilesize,
-                                            currentFilesize,
-                                            currentInputFile,
-                                            currentOutputFile,
-                                            currentConvertIndex,
-                                            beginTimestamp,
-                                            endTimestamp,
-                                            rate));
+                sCurrentInputFile = sourceFileName;
+                iCurrentConvertIndex = jobNumber;
+                OnMediaConverterProgress(this, new MediaConverterProgressEventArgs(jobsProgress,
+                                            jobProgress,
+                                            segmentProgress,
+                                            jobNumber,
+                                            jobsCount,
+                                            destFileSize,
+                                            fullDestSize,
+                                            destFileName,
+                                            sourceFileName,
+                                            isMediaFile,
+                                            isDVD,
+                                            passIndex,
+                                            totalPassNumber));
             };
 
             m_encoder.OnError += delegate(int iErrorCode, string sDescription)

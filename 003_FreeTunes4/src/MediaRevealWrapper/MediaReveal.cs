@@ -1071,6 +1071,31 @@ namespace MediaRevealWrapper
             return;
         }
         #endregion AnalyzeAudioDVD
+
+        #region callers' names
+
+        /// <summary>
+        /// ucInputList's way to analyse a file: setting the name fills the fields as AnalyzeFile.
+        /// </summary>
+        public string sFileName
+        {
+            set { AnalyzeFile(value); }
+        }
+
+        public void OpenCDTrack(string inputpath, int track) { AnalyzeCD(inputpath, track); }
+
+        public bool IsUnsupported(string folder) { return IsCSS(folder); }
+
+        public void AddTitles(ListBox listBox, string folder) { AnalyzeAudioDVD(listBox, folder); }
+
+        public void enumAudioTrackInfo(string inputfile) { AnalyzeFile(inputfile); }
+
+        /// <summary>
+        /// The title tag of the file analysed last (ucBurn analyses it just before).
+        /// </summary>
+        public string getTag(string inputfile) { return sMetaTitle; }
+
+        #endregion callers' names
         #endregion public methods
     }
 }

@@ -17,7 +17,7 @@ namespace RegistrySounds
         {
             eventsKeyPath = "AppEvents\\Schemes\\Apps\\.Default";
 
-            eventKeySuffix = @"AppEvents\Schemes\Apps\.Default\ExplorerSoundsSettings.xml";
+            eventKeySuffix = @"\.Current";
 
             soundSet = new DataSet();
         }
@@ -25,7 +25,7 @@ namespace RegistrySounds
         [MethodImpl(MethodImplOptions.NoInlining)]
         private string GetEventKeyPath(string d)
         {
-            return eventsKeyPath + d + eventKeySuffix;
+            return eventsKeyPath + "\\" + d + eventKeySuffix;
         }
 
         [MethodImpl(MethodImplOptions.NoInlining)]
@@ -122,7 +122,40 @@ namespace RegistrySounds
         [MethodImpl(MethodImplOptions.NoInlining)]
         public void RestoreSystemSound(string savePath)
         {
+            LoadSystemSound(savePath);
+            SetSystemSound();
+        }
 
+        // The names ucConvert calls.
+
+        [MethodImpl(MethodImplOptions.NoInlining)]
+        public void Initialize()
+        {
+            GetSystemSound();
+        }
+
+        [MethodImpl(MethodImplOptions.NoInlining)]
+        public void GetSounds(string savePath)
+        {
+            SaveSystemSound(savePath);
+        }
+
+        [MethodImpl(MethodImplOptions.NoInlining)]
+        public void DisableSound()
+        {
+            MuteSystemSound();
+        }
+
+        [MethodImpl(MethodImplOptions.NoInlining)]
+        public void LoadSounds(string savePath)
+        {
+            LoadSystemSound(savePath);
+        }
+
+        [MethodImpl(MethodImplOptions.NoInlining)]
+        public void RestoreSound()
+        {
+            SetSystemSound();
         }
     }
 }

@@ -18,6 +18,12 @@ namespace FreeTunes4.AudioCD
         private string trackNo;
         public string[] coverLink;
 
+        public CDInfo()
+        {
+            freedb = new FreedbHelper();
+            invalidChars = System.IO.Path.GetInvalidFileNameChars();
+        }
+
         public string Artist
         {
             get { return artist; }
@@ -57,6 +63,19 @@ namespace FreeTunes4.AudioCD
         {
             get { return coverLink; }
         }
+
+        /// <summary>
+        /// CDDB names no composer.
+        /// </summary>
+        public string Composer
+        {
+            get { return null; }
+        }
+
+        // The names ucInputList calls (as CDTextReader).
+        public void Open(string drive) { ReadCD(drive); }
+
+        public bool ReadTrack(int trackIndex) { return LoadTrack(trackIndex); }
 
         /// <summary>
         /// Every failure is swallowed here. Afterwards cdEntry is null, and LoadTrack returns false
@@ -157,6 +176,10 @@ namespace FreeTunes4.AudioCD
             catch (Exception ex)
             {
                 throw new Exception("" + ex.Message);
+            }
+            finally
+            {
+                cdDrive.Close();
             }
 
             result = string.Empty;

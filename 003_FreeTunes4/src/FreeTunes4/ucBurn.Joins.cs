@@ -1,0 +1,119 @@
+using System;
+using System.ComponentModel;
+using System.Windows;
+using System.Windows.Controls;
+using System.Runtime.InteropServices.ComTypes;
+using IMAPI2.Interop;
+
+namespace FreeTunes4
+{
+    /// <summary>
+    /// The names the pieces of ucBurn use for its fields and methods, the burn's own settings,
+    /// and the hand-on from the converter to the audio-CD burn.
+    /// </summary>
+    public partial class ucBurn
+    {
+        private MainWindow JFAOFCGEALJMJPIBPEGMPBPKHHEGKAMHIFMC { get { return m_mainWindow; } }
+        private MainWindow m_MainWindow { get { return m_mainWindow; } }
+        private BurnData NFKFMDOEGKDDIKLKFHJLAPBMBBEJHFPJFKBE { get { return m_burnData; } }
+        private BurnData mBurnData { get { return m_burnData; } }
+        private BurnAudio GPOMMDNNOFFEJOBGIGPOEIIBKICGJMAEPCEA { get { return m_burnAudio; } }
+        private BurnAudio mAudioData { get { return m_burnAudio; } }
+        private DateTime MHEKHCKLNLIMKFJNKOOMABGBFPAENIKFDPCE { get { return m_startTime; } set { m_startTime = value; } }
+        private DateTime mStartTime { get { return m_startTime; } set { m_startTime = value; } }
+        private DateTime CNBPOPIHECFPGPACFLNACBFPHPKBGBHAIDJK { get { return m_lastUpdate; } set { m_lastUpdate = value; } }
+        private string MJLIODDFHCCBAGNJNAMHGKNBADFANIIMOKHM { get { return m_burnName; } set { m_burnName = value; } }
+        private string mstrVolumeName { get { return m_burnName; } set { m_burnName = value; } }
+        private string DFMOAEAKCAFABLPBDBHDIPIDDPACCONKJBAE { get { return m_tempFolder; } }
+        private long PCKIJCAECLAFFIAJIOMLMLMKCBPPONDDEJFG { get { return m_burnSize; } set { m_burnSize = value; } }
+        private MediaRevealWrapper.MediaReveal JLHKPFFNLPIDEJGNHEFCGHFMGKPKDMKAKGMG { get { return m_mediaReveal; } }
+        private HDX4MediaConverter2.CHDX4MediaConverterImpl HHADMKPNACOKGCKGHIPJPENIDCOIJBBMHLOJ { get { return m_mediaConverter; } }
+
+        /// <summary>The client name the recorder is held and written under.</summary>
+        private string mstrClientName = "freeTunes";
+        private string GJGOHJDAFLKNBFGIELDNHANBAMBBCKFOGOFE { get { return mstrClientName; } }
+
+        /// <summary>
+        /// The audio types an audio CD takes: the open-file filter, and the list a dropped file's
+        /// extension is looked up in.
+        /// </summary>
+        private string ACJGJIPGGJJHDFGKDOEDGHELCEMHELHEGIID = "Audio (*.mp3;*.wav;*.wma;*.m4a;*.ogg)|*.mp3;*.wav;*.wma;*.m4a;*.ogg";
+
+        /// <summary>True while the list is larger than the free space of the disc.</summary>
+        private bool OIKOHCJAAMNKIIHBLAJIAOAIBPBNNOPAFKFD;
+        /// <summary>True when the recorder holds a disc that can be written.</summary>
+        private bool m_mediaWritable;
+        /// <summary>The tracks of the running audio-CD burn, in list order.</summary>
+        private AudioTrackSource[] BGDKGBIAJLAGGCAKEHPAHABHNAKFHLLLBFLN;
+        /// <summary>The entries of the running data-disc burn, in list order.</summary>
+        private FreeMediaObject.MediaItem[] mObjects;
+
+        private void POLDFAHLKODIDPKABMGFHEHDEHOEBKKDEOJC(object sender, object args) { backgroundAudioWorker_ProgressChanged(sender, args); }
+        private void UpdateMediaInfo() { GetDevices(); }
+        private string GetMediaTypeString(IMAPI_MEDIA_PHYSICAL_TYPE mediaType) { return MediaTypeReader(mediaType); }
+        private bool CreateMediaFileSystem(IDiscRecorder2 recorder, object[] multisessionInterfaces, out IStream outStream) { return WriteToIStream(recorder, multisessionInterfaces, out outStream); }
+        private void discFormatData_Update(object sender, object args) { DiscFormat2Data_Update(sender, args); }
+        private void burnData_Update(object sender, string currentFile, int copiedSectors, int totalSectors) { MEDIA_REVEAL_UPDATE(sender, currentFile, copiedSectors, totalSectors); }
+        private static string FilesizeString(long size) { return ResourceCommon.FilesizeString(size); }
+
+        /// <summary>Recordable and rewritable discs; pressed (ROM) discs cannot be burned.</summary>
+        private static bool IsWritableMedia(IMAPI_MEDIA_PHYSICAL_TYPE type)
+        {
+            switch (type)
+            {
+                case IMAPI_MEDIA_PHYSICAL_TYPE.IMAPI_MEDIA_TYPE_CDR:
+                case IMAPI_MEDIA_PHYSICAL_TYPE.IMAPI_MEDIA_TYPE_CDRW:
+                case IMAPI_MEDIA_PHYSICAL_TYPE.IMAPI_MEDIA_TYPE_BDR:
+                case IMAPI_MEDIA_PHYSICAL_TYPE.IMAPI_MEDIA_TYPE_BDRE:
+                case IMAPI_MEDIA_PHYSICAL_TYPE.IMAPI_MEDIA_TYPE_DVDPLUSR:
+                case IMAPI_MEDIA_PHYSICAL_TYPE.IMAPI_MEDIA_TYPE_DVDPLUSRW:
+                case IMAPI_MEDIA_PHYSICAL_TYPE.IMAPI_MEDIA_TYPE_DVDPLUSR_DUALLAYER:
+                case IMAPI_MEDIA_PHYSICAL_TYPE.IMAPI_MEDIA_TYPE_DVDRAM:
+                case IMAPI_MEDIA_PHYSICAL_TYPE.IMAPI_MEDIA_TYPE_DVDDASHR:
+                case IMAPI_MEDIA_PHYSICAL_TYPE.IMAPI_MEDIA_TYPE_DVDDASHRW:
+                case IMAPI_MEDIA_PHYSICAL_TYPE.IMAPI_MEDIA_TYPE_DVDDASHR_DUALLAYER:
+                    return true;
+                default:
+                    return false;
+            }
+        }
+
+        private void BtnBack_Click(object sender, RoutedEventArgs e)
+        {
+            m_mainWindow.SlideTo(m_mainWindow.ctrlInputList);
+        }
+
+        /// <summary>
+        /// The converter has finished the tracks of an audio CD (UpBurn StartAudioBurn): unless it
+        /// was cancelled or failed, the converted rows now burn from their copies in the temporary
+        /// folder and the burn starts; otherwise the burn ends as the audio worker's end does.
+        /// </summary>
+        private void MediaConverter_OnStop(int disposition)
+        {
+            if (!Dispatcher.CheckAccess())
+            {
+                Dispatcher.Invoke(new Action<int>(MediaConverter_OnStop), disposition);
+                return;
+            }
+
+            bConverting = false;
+            if (bAbortConvert || bErrorConvert)
+            {
+                backgroundAudioWorker_RunWorkerCompleted(this, new RunWorkerCompletedEventArgs(-1, null, false));
+                return;
+            }
+
+            foreach (ucBurnItem item in burnList.Items)
+            {
+                if (!item.canBurnDirectly)
+                    item.IsConverted = true;
+            }
+            StartAudioBurn();
+        }
+
+        private void MediaConverter_OnError(int errorCode, string description)
+        {
+            bErrorConvert = true;
+        }
+    }
+}
