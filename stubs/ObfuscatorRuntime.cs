@@ -57,7 +57,8 @@ namespace HMFJCKBNIJKLMEKAFCBBIPCOPAICOOAMDMBC
     }
 }
 
-namespace ProtectionRuntime
+// FreeTunes4.cs calls this hook in the program's own namespace.
+namespace FreeTunes4.ProtectionRuntime
 {
     public static class Loader
     {

@@ -153,10 +153,6 @@ namespace FreeTunes4
             profileXml.Load(profile);
             rootElement = (XmlElement)profileXml.DocumentElement;
 
-            // The output file extension (e.g. ".mp3") the convert panel gives its files.
-            XmlNode extensionNode = rootElement.SelectSingleNode("/FreeTunesPro4AudioProfile/Extension");
-            currentFormat = extensionNode != null ? extensionNode.InnerText.Trim() : null;
-
             sampleType = rootElement.SelectSingleNode("/FreeTunesPro4AudioProfile");
             sampleType = sampleType.FirstChild;
             try

@@ -2,6 +2,8 @@ using System;
 using System.Globalization;
 using System.Windows;
 using System.Windows.Controls;
+using System.Windows.Controls.Primitives;
+using System.Windows.Data;
 
 namespace FreeTunes4
 {
@@ -40,9 +42,30 @@ namespace FreeTunes4
                     , this);
 
             // The languages that have a translation file; choosing one switches the program to it.
+            comboLanguage.DisplayMemberPath = "NativeName";
             foreach (CultureInfo language in Ralbevel.Localization.TranslationManager.Instance.Languages)
                 comboLanguage.Items.Add(language);
             comboLanguage.SelectedItem = Ralbevel.Localization.TranslationManager.Instance.CurrentLanguage;
+            comboLanguage.SelectionChanged += comboLanguage_SelectionChanged;
+
+            // The options show and change the settings of the same meaning, which are saved when
+            // the page is left and when the program closes.
+            BindSetting(checkAutoMaximize, ToggleButton.IsCheckedProperty, "StartMaximized");
+            BindSetting(checkAutoUpdate, ToggleButton.IsCheckedProperty, "AutoUpdate");
+            BindSetting(checkAllowDuplicateInputFiles, ToggleButton.IsCheckedProperty, "AllowDuplicates");
+            BindSetting(checkRename, ToggleButton.IsCheckedProperty, "Rename");
+            BindSetting(checkCoverAutoSearch, ToggleButton.IsCheckedProperty, "CoverAutoSearch");
+            BindSetting(checkEmbedCoverIntoID3Tag, ToggleButton.IsCheckedProperty, "EmbedCover");
+            BindSetting(checkBoxSaveCover, ToggleButton.IsCheckedProperty, "SaveCover");
+            BindSetting(txtCoverName, TextBox.TextProperty, "CoverFileName");
+            BindSetting(checkSystemSounds, ToggleButton.IsCheckedProperty, "SystemSounds");
+            foreach (string size in new string[] { "300x300", "400x400", "500x500", "600x600", "800x800" })
+                comboCoverSize.Items.Add(size);
+            BindSetting(comboCoverSize, Selector.SelectedItemProperty, "CoverSize");
+
+            // The recorder's level range; a level the user sets goes to the recorder.
+            sliderRecordLevel.Maximum = 100;
+            sliderRecordLevel.ValueChanged += sliderRecordLevel_ValueChanged;
 
             sRenameTags = Properties.Settings.Default.OutputPattern;
             
@@ -219,6 +242,15 @@ namespace FreeTunes4
             catch
             {
             }
+        }
+
+        void BindSetting(FrameworkElement element, DependencyProperty property, string setting)
+        {
+            Binding binding = new Binding(setting);
+            binding.Source = Properties.Settings.Default;
+            binding.Mode = BindingMode.TwoWay;
+            binding.UpdateSourceTrigger = UpdateSourceTrigger.PropertyChanged;
+            element.SetBinding(property, binding);
         }
 
         private void comboLanguage_SelectionChanged(object sender, SelectionChangedEventArgs e)
