@@ -353,12 +353,42 @@ namespace FreeTunes4
             this.mainWindow.SlideTo(this.mainWindow.ctrlInputList);
         }
         /// <summary>
-        /// Back, "&lt;" and Cancel all save through BtnSave_Click. Leaving this panel always writes
+        /// Back and "&lt;" save through BtnSave_Click. Leaving this panel always writes
         /// the current choices to the file.
         /// </summary>
         private void BtnBack_Click(object sender, RoutedEventArgs e)
         {
             this.BtnSave_Click(null, null);
+        }
+        /// <summary>
+        /// Cancel writes nothing: the saved profile is checked and shown again, as at the start,
+        /// and the panel is left.
+        /// </summary>
+        private void BtnCancel_Click(object sender, RoutedEventArgs e)
+        {
+            foreach (UIElement rb in this.panelAudioProfiles.Children)
+            {
+                if (rb.GetType() == typeof(ToggleButton))
+                    ((ToggleButton)rb).IsChecked = false;
+            }
+            int i = 0;
+            try
+            {
+                foreach (UIElement rb in this.panelAudioProfiles.Children)
+                {
+                    if (rb.GetType() == typeof(ToggleButton) && ++i == Properties.Settings.Default.CurrentAudioProfileIndex)
+                    {
+                        this.UpdateAudioAttributes((string)((ToggleButton)rb).Tag);
+                        ((ToggleButton)rb).IsChecked = true;
+                        break;
+                    }
+                }
+            }
+            catch (Exception ex)
+            {
+                Trace.WriteLine(ex.Message, this.GetType().ToString());
+            }
+            this.mainWindow.SlideTo(this.mainWindow.ctrlInputList);
         }
         /// <summary>
         /// This rebuilds the slider from the checked profile's file each time, so the three-of-six
