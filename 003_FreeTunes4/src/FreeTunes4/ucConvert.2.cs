@@ -167,10 +167,10 @@ namespace FreeTunes4
                 }
             }
             this.cRecorder.AddFile(item.FilePath, outputFileName, outputPath, this.BJABBAMFGHFFMOKPAKCMEFEDBLLJPNKLDDAJ, this.HIKECMMLNAICCNGFDMCICAEGNJIANHECMJJG, item.Artist, item.Title, item.Album, item.Genre);
-            // Index 0 of the channel list means mono; every other selection is recorded as two
+            // Index 1 of the channel list means mono; every other selection is recorded as two
             // channels.
             int numChannel = 2;
-            if (this.JFAOFCGEALJMJPIBPEGMPBPKHHEGKAMHIFMC.ctrlOutputFormat.comboChannelsAudio.SelectedIndex == 0)
+            if (this.JFAOFCGEALJMJPIBPEGMPBPKHHEGKAMHIFMC.ctrlOutputFormat.comboChannelsAudio.SelectedIndex == 1)
             {
                 numChannel = 1;
             }
