@@ -724,6 +724,9 @@ namespace HDX4MediaConverter2
                     args.AddRange(new[] { "-ar", job.SampleRate.ToString(CultureInfo.InvariantCulture) });
                 args.AddRange(new[] { "-progress", "pipe:1", "-nostats", job.Destination });
 
+                // The destination's folder is made first: a DVD chapter's output name holds its
+                // title as a folder ("<disc> Title 1\Chapter 2").
+                Directory.CreateDirectory(Path.GetDirectoryName(Path.GetFullPath(job.Destination)));
                 StringBuilder errors = new StringBuilder();
                 Process process;
                 lock (sync)
