@@ -78,6 +78,8 @@ namespace FreeTunes4
 			cMedia.sFileName = filename;
 			x.Duration = cMedia.sFileDuration;
 			x.DRM = cMedia.sDRM;
+			// A protected file is recorded while it plays instead of converted (ucConvert).
+			x.IsDRM = cMedia.IsDRM(filename);
 			x.Channels = cMedia.sChannels;
 			x.BitRate = cMedia.sFileBitrate;
 			x.SampleRate = cMedia.sSampleRate;
