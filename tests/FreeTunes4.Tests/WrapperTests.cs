@@ -178,21 +178,24 @@ namespace FreeTunes4.Tests
             Assert.False(File.Exists(Path.Combine(dir, "out.mp3")));
         }
 
-        [Fact]
-        public void Converter_DvdTitle_ConvertsThatTitlesAudio()
+        [Theory]
+        [InlineData(0.0, -1.0, 2.0)]   // a whole title
+        [InlineData(0.0, 0.0, 2.0)]    // a title without a cut (ucConvert passes start 0, stop 0)
+        [InlineData(0.5, 1.5, 1.0)]    // a chapter: its start to start + duration
+        public void Converter_DvdTitle_ConvertsThatTitlesAudio(double start, double stop, double seconds)
         {
             string dvd = Dvd(1.0, 2.0);
             MediaConverter converter = new MediaConverter();
             ConverterEvents events = new ConverterEvents(converter);
 
-            // ucConvert's call for a DVD title: the second title (index 1), first audio stream.
-            converter.encodeDVD(dvd, 1, dir, 0, -1, 0, -1, "title", ".wav", "", null, null);
+            // ucConvert's call for a DVD title or chapter: the second title (index 1), first audio stream.
+            converter.encodeDVD(dvd, 1, dir, start, stop, 0, -1, "title", ".wav", "", null, null);
             converter.Start();
             events.Wait();
 
             int channels, rate;
             Assert.Equal(0, events.StopCode);
-            Assert.InRange(WavSeconds(Path.Combine(dir, "title.wav"), out channels, out rate), 1.9, 2.1);
+            Assert.InRange(WavSeconds(Path.Combine(dir, "title.wav"), out channels, out rate), seconds - 0.1, seconds + 0.1);
         }
 
         // ---- MediaReveal with the ffprobe stand-in ----
