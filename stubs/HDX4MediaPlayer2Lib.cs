@@ -46,12 +46,12 @@ namespace HDX4MediaPlayer2Lib
     [Guid("6A1E0C52-3B8D-4E0F-9B64-2D7C4F1A8E02")]
     public class HDX4MediaPlayer2ImplClass : HDX4MediaPlayer2Impl, HDX4MediaPlayer2
     {
-        public string OpenedItem { get; private set; }
-        public int OpenedTitle { get; private set; }
-        public HDX4PlayState State { get; private set; }
-        public double Position { get; private set; }
-        public int AudioStream { get; private set; }
-        public int SubpictureStream { get; private set; }
+        private string OpenedItem { get; set; }
+        private int OpenedTitle { get; set; }
+        private HDX4PlayState State { get; set; }
+        private double Position { get; set; }
+        private int AudioStream { get; set; }
+        private int SubpictureStream { get; set; }
         private double duration;
 
         public void Open(string filename)

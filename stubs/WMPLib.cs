@@ -1,7 +1,7 @@
 // Stand-in for WMPLib, the Windows Media Player host program (COM), which cannot be had here.
-// Plain stand-in: it keeps the URL and the play state and plays nothing; play() raises
+// Plain stand-in: it keeps the URL and plays nothing; play() raises
 // PlayStateChange Playing (3) and, once the file's duration (read with ffprobe) has passed,
-// MediaEnded (8); stop() raises Stopped (1). Only the members the program calls
+// MediaEnded (8). Only the members the program calls
 // (AudioRecorder.cs; ucBurn.xaml.cs names the type).
 using System;
 using System.Threading;
@@ -12,7 +12,6 @@ namespace WMPLib
     {
         wmppsUndefined = 0,
         wmppsStopped = 1,
-        wmppsPaused = 2,
         wmppsPlaying = 3,
         wmppsMediaEnded = 8
     }
@@ -22,15 +21,12 @@ namespace WMPLib
     public interface IWMPControls
     {
         void play();
-        void pause();
-        void stop();
     }
 
     public interface WindowsMediaPlayer
     {
         string URL { get; set; }
         IWMPControls controls { get; }
-        WMPPlayState playState { get; }
         void close();
         event _WMPOCXEvents_PlayStateChangeEventHandler PlayStateChange;
     }
@@ -38,7 +34,6 @@ namespace WMPLib
     public class WindowsMediaPlayerClass : WindowsMediaPlayer, IWMPControls
     {
         private string url = "";
-        private WMPPlayState state = WMPPlayState.wmppsUndefined;
         private Timer endTimer;
 
         public event _WMPOCXEvents_PlayStateChangeEventHandler PlayStateChange;
@@ -59,11 +54,6 @@ namespace WMPLib
             get { return this; }
         }
 
-        public WMPPlayState playState
-        {
-            get { return state; }
-        }
-
         public void play()
         {
             if (url.Length == 0)
@@ -75,26 +65,10 @@ namespace WMPLib
                 (long)(seconds * 1000.0), Timeout.Infinite);
         }
 
-        public void pause()
-        {
-            if (state == WMPPlayState.wmppsPlaying)
-            {
-                StopTimer();
-                SetState(WMPPlayState.wmppsPaused);
-            }
-        }
-
-        public void stop()
-        {
-            StopTimer();
-            SetState(WMPPlayState.wmppsStopped);
-        }
-
         public void close()
         {
             StopTimer();
             url = "";
-            state = WMPPlayState.wmppsUndefined;
         }
 
         private void StopTimer()
@@ -106,7 +80,6 @@ namespace WMPLib
 
         private void SetState(WMPPlayState newState)
         {
-            state = newState;
             _WMPOCXEvents_PlayStateChangeEventHandler handler = PlayStateChange;
             if (handler != null)
                 handler((int)newState);
