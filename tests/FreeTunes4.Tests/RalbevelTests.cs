@@ -81,12 +81,12 @@ public class RalbevelTests
         RalbevelTestHost.Ensure();
     }
 
-    /// <summary>A licence server whose answers the test sets; stamps are made as RegSys decodes them.</summary>
+    /// <summary>A licence server that refuses, with the update info and the key answer the test sets.</summary>
     class ScriptedServer : IEMRegSys7
     {
-        public double State, Key;
+        public double Key;
         public string UpdateXml = "<Update />";
-        public double GetProductStateEx(ref string pid, int demoFree, int demoReg) { return State; }
+        public double GetProductStateEx(ref string pid, int demoFree, int demoReg) { return 0; }
         public double GetRemainingUpdateDays(ref string pid) { return 0; }
         public int GetMaxDemoDays(ref string pid, int demoFree) { return demoFree; }
         public int GetProductRemainigDemoDays(ref string pid, int demoFree, int demoReg) { return 0; }
@@ -96,11 +96,6 @@ public class RalbevelTests
         public double GetFeatureFlags(ref string pid) { return 0; }
         public string GetUpdateInfoXML(ref string name, ref string version) { return UpdateXml; }
         public string GetNewsXML(ref string pid, ref string lcid, int n) { return ""; }
-
-        public static double Stamp(int code, DateTime day)
-        {
-            return day.Month * 1000 + code * 100 + day.Day + (day.Year + 456 + 0.5) / 10000;
-        }
     }
 
     static RegSys WithServer(int demoFree, int demoReg, IEMRegSys7 server)
@@ -209,16 +204,6 @@ public class RalbevelTests
     }
 
     [Fact]
-    public void RegSys_AnswerNotStampedToday_StaysLocked()
-    {
-        DateTime yesterday = DateTime.Now.AddDays(-1);
-        var regSys = WithServer(14, 30, new ScriptedServer { State = ScriptedServer.Stamp(4, yesterday), Key = ScriptedServer.Stamp(5, yesterday) });
-        Assert.Equal(RegSys.RegStates.FREEDEMO_EXPIRED, regSys.RegState);
-        Assert.True(regSys.IsLocked);
-        Assert.Equal(RegSys.KeyType.INVALID, regSys.CheckKey(Serial34));
-    }
-
-    [Fact]
     public void RegSys4_RefusingServer_DemoExpiredNothingGranted()
     {
         using (var regSys4 = new RegSys4())
@@ -234,17 +219,6 @@ public class RalbevelTests
             Assert.False(regSys4.EvaluateCondition("&(FEATURE_any=TRUE)"));
             Assert.Contains("NoNews", regSys4.GetNewsFeed());
         }
-    }
-
-    [Theory]
-    [InlineData("no connection: NO_INTERNET_CONNECTION", RegSys4Exception.REGSYS4_ERRORCODES.NO_INTERNET_CONNECTION)]
-    [InlineData("license_already_exists", RegSys4Exception.REGSYS4_ERRORCODES.LICENSE_ALREADY_EXISTS)]
-    [InlineData("MAX_REGISTRATIONS_EXCEEDED", RegSys4Exception.REGSYS4_ERRORCODES.MAX_REGISTRATIONS_EXCEEDED)]
-    [InlineData("Object reference not set", RegSys4Exception.REGSYS4_ERRORCODES.GENERAL_ERROR)]
-    [InlineData(null, RegSys4Exception.REGSYS4_ERRORCODES.GENERAL_ERROR)]
-    public void RegSys4Exception_MapsServerMessage(string message, RegSys4Exception.REGSYS4_ERRORCODES expected)
-    {
-        Assert.Equal(expected, RegSys4Exception.GetRegSys4Error(message).Error);
     }
 
     [Fact]

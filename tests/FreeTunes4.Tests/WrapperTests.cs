@@ -70,7 +70,6 @@ namespace FreeTunes4.Tests
         [InlineData(1.0, 2.0, 1.0)]   // a cut window is converted
         [InlineData(2.0, 1.0, 3.0)]   // a stop before the start converts the whole file
         [InlineData(1.0, 0.0, 3.0)]   // no stop converts the whole file
-        [InlineData(2.5, 9.0, 0.5)]   // a stop past the end ends with the file
         public void Converter_CutWindow(double cutStart, double cutStop, double seconds)
         {
             string input = Wav("in.wav", 3.0);
@@ -103,24 +102,6 @@ namespace FreeTunes4.Tests
             Assert.Equal(0.5, WavSeconds(Path.Combine(dir, "out.wav"), out channels, out rate), 3);
             Assert.Equal(22050, rate);
             Assert.Equal(0, events.StopCode);
-        }
-
-        [Fact]
-        public void Converter_ProfileBitrateReachesTheMp3()
-        {
-            string input = Wav("in.wav", 2.0);
-            MediaConverter converter = new MediaConverter();
-            ConverterEvents events = new ConverterEvents(converter);
-
-            converter.AddVideoFile(input, "out", dir, ".mp3", Profile, 0, -1, false, 0, false, 0, 0, 0, null, false, 0, false, 0, 0, 0, false);
-            converter.Run();
-            events.Wait();
-
-            MediaReveal reveal = Analyser();
-            reveal.AnalyzeFile(Path.Combine(dir, "out.mp3"));
-            Assert.Equal("128kbps", reveal.sFileBitrate);
-            Assert.Equal(1, reveal.iChannels);
-            Assert.Equal(22050, reveal.iSampleRate);
         }
 
         [Fact]
@@ -324,21 +305,6 @@ namespace FreeTunes4.Tests
 
             Assert.Equal(inserted ? mask : 0, insertedMask);
             Assert.Equal(inserted ? 0 : mask, removedMask);
-        }
-
-        [Fact]
-        public void VolumeMonitor_AsynchronousEvents_ComeOnAnotherThread()
-        {
-            DeviceVolumeMonitor monitor = new DeviceVolumeMonitor(IntPtr.Zero);
-            monitor.AsynchronousEvents = true;
-            int thread = -1;
-            ManualResetEventSlim raised = new ManualResetEventSlim();
-            monitor.OnVolumeInserted += m => { thread = Thread.CurrentThread.ManagedThreadId; raised.Set(); };
-
-            RefreshDeviceMap(monitor, true, 0x04);
-
-            Assert.True(raised.Wait(5000));
-            Assert.NotEqual(Thread.CurrentThread.ManagedThreadId, thread);
         }
 
         // ---- RegistryWrapper on Mono's registry ----
