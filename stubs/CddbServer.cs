@@ -5,7 +5,6 @@
 //   <CddbPath>?cmd=cddb+query+<discid> <n> <offsets...> <seconds>&hello=...&proto=...
 //       from xmcd files <xmcd folder>/<category>/<discid>: one file 200, several 210 list, none 202
 //   <CddbPath>?cmd=cddb+read+<category>+<discid>   210 + the file + ".", or 401
-//   <CddbPath>?cmd=sites                           210 + this server's own line + "."
 //   anything else on <CddbPath>                    500
 //   /cover?q=<words>[&ratio=<width/height>]        one absolute picture address a line: the image
 //       files of the cover folder whose names hold every word (and, with a ratio, whose
@@ -156,13 +155,6 @@ namespace Stubs
                     reply.AddRange(File.ReadAllLines(file, Encoding.UTF8));
                     reply.Add(".");
                 }
-                return reply;
-            }
-            else if (words.Length == 1 && words[0].Equals("sites", StringComparison.OrdinalIgnoreCase))
-            {
-                reply.Add("210 OK, site information follows (until terminating `.')");
-                reply.Add("127.0.0.1 http " + Port + " " + CddbPath + " N000.00 W000.00 CDDB stand-in on this machine");
-                reply.Add(".");
                 return reply;
             }
             reply.Add("500 Command syntax error.");
