@@ -125,7 +125,6 @@ namespace FreeTunes4.Tests
             CDEntry entry = Read(Sonatas);
             Assert.Equal("Sonata No. 1 in C major: I. Allegro con brio, II. Andante cantabile, III. Rondo", entry.Tracks[0].Title);
             Assert.Equal("Sonata No. 2\tin A minor", entry.Tracks[1].Title);
-            Assert.Equal("Recorded live.\nSecond line. Back slash: \\", entry.ExtendedData);
         }
 
         [Fact]

@@ -38,11 +38,9 @@ public class CDEntry
 		Title = title;
 		Year = Get(values, "DYEAR");
 		Genre = Get(values, "DGENRE");
-		ExtendedData = Get(values, "EXTD");
-		PlayOrder = Get(values, "PLAYORDER");
 		Tracks = new List<Track>();
 		for (int i = 0; i < trackCount; i++)
-			Tracks.Add(new Track(Get(values, "TTITLE" + i), Get(values, "EXTT" + i)));
+			Tracks.Add(new Track(Get(values, "TTITLE" + i)));
 	}
 
 	public string Category { get; }
@@ -56,10 +54,6 @@ public class CDEntry
 	public string Year { get; }
 
 	public string Genre { get; }
-
-	public string ExtendedData { get; }
-
-	public string PlayOrder { get; }
 
 	/// <summary>
 	/// The tracks in disc order, from TTITLE0 on.
@@ -120,13 +114,10 @@ public class CDEntry
 /// </summary>
 public class Track
 {
-	public Track(string title, string extendedData)
+	public Track(string title)
 	{
 		Title = title;
-		ExtendedData = extendedData;
 	}
 
 	public string Title { get; }
-
-	public string ExtendedData { get; }
 }
