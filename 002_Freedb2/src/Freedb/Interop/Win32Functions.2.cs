@@ -22,10 +22,6 @@ namespace Freedb.Interop
 		public const uint OPEN_EXISTING = 3;
 		public const uint IOCTL_STORAGE_CHECK_VERIFY = 0x2D4800;
 		public const uint IOCTL_CDROM_READ_TOC = 0x24000;
-		/// <summary>
-		/// TrackNumber of the lead-out entry that follows the last track in a CdromToc.
-		/// </summary>
-		public const byte LEADOUT_TRACK = 0xAA;
 		public static readonly IntPtr INVALID_HANDLE_VALUE = (IntPtr)(-1);
 
 		/// <summary>
