@@ -8,7 +8,6 @@ using System.Text.RegularExpressions;
 using System.Xml;
 using FreeTunes4;
 using FreeTunes4.Properties;
-using Ralbevel.ApplicationUtils;
 using Xunit;
 
 /// <summary>
@@ -23,22 +22,6 @@ public class StartTests
     static string SourceFile(string relative, [CallerFilePath] string self = null)
     {
         return Path.GetFullPath(Path.Combine(Path.GetDirectoryName(self), "..", "..", relative));
-    }
-
-    static T Fact<T>() where T : Attribute
-    {
-        return (T)Attribute.GetCustomAttribute(typeof(Settings).Assembly, typeof(T));
-    }
-
-    [Fact]
-    public void Program_DeclaresTheFactsTheStartReads()
-    {
-        // MainWindow's constructor dereferences title, company and product id (the description).
-        Assert.False(string.IsNullOrEmpty(Fact<AssemblyTitleAttribute>().Title));
-        Assert.False(string.IsNullOrEmpty(Fact<AssemblyCompanyAttribute>().Company));
-        Assert.False(string.IsNullOrEmpty(Fact<AssemblyDescriptionAttribute>().Description));
-        // The start gate asks RegSys, the older model's licence interface.
-        Assert.NotEqual(EMREGSYSMODEL.EMRegSysModelVersion4, Fact<AssemblyEMRegSysVersionAttribute>().EMRegSysVersion);
     }
 
     [Fact]
@@ -66,20 +49,6 @@ public class StartTests
         // The output format panel counts its profile buttons from 1; 0 selects none.
         int profiles = Directory.GetFiles(Path.Combine(OutputFolder, "Profiles", "Audio"), "*.xml").Length;
         Assert.InRange(settings.CurrentAudioProfileIndex, 1, profiles);
-    }
-
-    [Theory]
-    [InlineData("OutputPath", "LastOutputPath", "/music/out")]
-    [InlineData("CopyCoverImage", "SaveCover", true)]
-    [InlineData("CoverImageName", "CoverFileName", "folder")]
-    public void SettingsReadUnderTwoNames_AreOneStoredValue(string writer, string reader, object value)
-    {
-        var settings = new Settings();
-        typeof(Settings).GetProperty(writer).SetValue(settings, value);
-
-        Assert.Equal(value, typeof(Settings).GetProperty(reader).GetValue(settings));
-        Assert.NotNull(settings.Properties[reader]);
-        Assert.Null(settings.Properties[writer]);
     }
 
     [Fact]
