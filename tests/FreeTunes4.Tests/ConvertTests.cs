@@ -1,5 +1,4 @@
 using System;
-using System.Diagnostics;
 using System.IO;
 using Xunit;
 
@@ -91,26 +90,15 @@ namespace FreeTunes4.Tests
         private string Mp3(string name)
         {
             string file = Path.Combine(dir, name);
-            Ffmpeg("-f", "lavfi", "-i", "anullsrc=r=44100:cl=stereo", "-t", "1", "-c:a", "libmp3lame", file);
+            WrapperTests.Ffmpeg("-f", "lavfi", "-i", "anullsrc=r=44100:cl=stereo", "-t", "1", "-c:a", "libmp3lame", file);
             return file;
         }
 
         private byte[] Cover()
         {
             string file = Path.Combine(dir, "cover.png");
-            Ffmpeg("-f", "lavfi", "-i", "color=c=red:s=8x8", "-frames:v", "1", file);
+            WrapperTests.Ffmpeg("-f", "lavfi", "-i", "color=c=red:s=8x8", "-frames:v", "1", file);
             return File.ReadAllBytes(file);
-        }
-
-        private static void Ffmpeg(params string[] args)
-        {
-            ProcessStartInfo info = new ProcessStartInfo("ffmpeg", "-hide_banner -loglevel error -nostdin -y \"" + string.Join("\" \"", args) + "\"");
-            info.UseShellExecute = false;
-            using (Process process = Process.Start(info))
-            {
-                process.WaitForExit();
-                Assert.Equal(0, process.ExitCode);
-            }
         }
     }
 }

@@ -498,7 +498,7 @@ namespace FreeTunes4.Tests
             return dvd;
         }
 
-        private static void Ffmpeg(params string[] args)
+        internal static void Ffmpeg(params string[] args)
         {
             ProcessStartInfo info = new ProcessStartInfo("ffmpeg", "-hide_banner -loglevel error -nostdin -y \"" + string.Join("\" \"", args) + "\"");
             info.UseShellExecute = false;
