@@ -638,6 +638,7 @@ namespace HDX4MediaConverter2
             code = MediaTools.E_FAIL;
             string format = null;
             string input = job.Source;
+            string[] vobs = null;
             double offset = 0;
             double end = -1;
             bool isDvd = job.Kind == "DVD";
@@ -658,7 +659,8 @@ namespace HDX4MediaConverter2
                         code = MediaTools.E_INVALIDARG;
                         return "The DVD has no title " + job.Index;
                     }
-                    input = MediaTools.ConcatInput(titles[job.Index]);
+                    vobs = titles[job.Index];
+                    input = MediaTools.ConcatInput(vobs);
                 }
                 else if (job.Kind == "CD")
                 {
@@ -676,7 +678,7 @@ namespace HDX4MediaConverter2
                     return "Input file not found: " + job.Source;
                 }
 
-                MediaTitle probe = MediaTools.Probe(format, input);
+                MediaTitle probe = vobs != null ? MediaTools.ProbeDvdTitle(vobs) : MediaTools.Probe(format, input);
                 double length = probe.Duration;
                 if (job.Kind == "CD" && probe.Chapters.Count > 0)
                 {
@@ -700,11 +702,18 @@ namespace HDX4MediaConverter2
                 List<string> args = new List<string> { "-hide_banner", "-nostdin", "-y", "-loglevel", "error" };
                 if (format != null)
                     args.AddRange(new[] { "-f", format });
+                List<string> cut = new List<string>();
                 if (offset + start > 0)
-                    args.AddRange(new[] { "-ss", Seconds(offset + start) });
+                    cut.AddRange(new[] { "-ss", Seconds(offset + start) });
                 if (job.Stop > start || offset > 0)
-                    args.AddRange(new[] { "-t", Seconds(duration) });
+                    cut.AddRange(new[] { "-t", Seconds(duration) });
+                // A DVD title's parts each restart their timestamps, so a seek into the joined
+                // input lands wrong: its cut is taken from the decoded sound instead.
+                if (vobs == null)
+                    args.AddRange(cut);
                 args.AddRange(new[] { "-i", input });
+                if (vobs != null)
+                    args.AddRange(cut);
                 int audioCount = probe.Streams.Count(s => s.Type == "audio");
                 if (job.Video && probe.Streams.Any(s => s.Type == "video"))
                     args.AddRange(new[] { "-map", "0:v:0" });

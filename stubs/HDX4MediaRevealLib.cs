@@ -114,7 +114,7 @@ namespace HDX4MediaRevealLib
                 if (dvdTitles != null)
                 {
                     foreach (string[] vobs in dvdTitles)
-                        opened.Add(MediaTools.Probe(null, MediaTools.ConcatInput(vobs)));
+                        opened.Add(MediaTools.ProbeDvdTitle(vobs));
                 }
                 else if (File.Exists(path))
                     opened.Add(MediaTools.Probe(null, path));
@@ -431,6 +431,18 @@ namespace HDX4MediaRevealLib
         public static string ConcatInput(string[] files)
         {
             return files.Length == 1 ? files[0] : "concat:" + string.Join("|", files);
+        }
+
+        /// <summary>
+        /// A DVD title: its VOB parts probed as one input, its length the sum of the parts' lengths
+        /// (ffprobe gives the joined input the length of one part only).
+        /// </summary>
+        public static MediaTitle ProbeDvdTitle(string[] files)
+        {
+            MediaTitle title = Probe(null, ConcatInput(files));
+            if (files.Length > 1)
+                title.Duration = files.Sum(file => Probe(null, file).Duration);
+            return title;
         }
 
         /// <summary>The drive of an audio CD path, e.g. "D:" for "D:\" or "D:\Track01.cda".</summary>

@@ -35,11 +35,14 @@ namespace FreeTunes4.Tests
             Assert.Equal(expected, ConvertOutput.FillIn(pattern, "Artist", "Title", "1999", "Composer", "Album Artist", "Album", "07", "Pop", "Note"));
         }
 
-        [Fact]
-        public void EncapsulateAlbumArt_WritesTagsAndCoverIntoTheConvertedFile()
+        [Theory]
+        [InlineData(true)]
+        [InlineData(false)]
+        public void EncapsulateAlbumArt_WritesTagsAndCover_TheCoverOnlyWithTheEmbedOption(bool embedCover)
         {
             string file = Mp3("out.mp3");
             byte[] cover = Cover();
+            Properties.Settings.Default.EmbedCover = embedCover;
 
             ConvertOutput.EncapsulateAlbumArt(file, "Album Artist", "Album", new[] { "Artist" }, "7", "1999", "Title", cover);
 
@@ -51,8 +54,7 @@ namespace FreeTunes4.Tests
                 Assert.Equal(7u, tags.Tag.Track);
                 Assert.Equal(1999u, tags.Tag.Year);
                 Assert.Equal("Title", tags.Tag.Title);
-                Assert.Single(tags.Tag.Pictures);
-                Assert.Equal(cover, tags.Tag.Pictures[0].Data.Data);
+                Assert.Equal(embedCover ? new[] { cover } : new byte[0][], Array.ConvertAll(tags.Tag.Pictures, p => p.Data.Data));
             }
         }
 
@@ -61,6 +63,7 @@ namespace FreeTunes4.Tests
         {
             string file = Mp3("kept.mp3");
             byte[] cover = Cover();
+            Properties.Settings.Default.EmbedCover = true;
             ConvertOutput.EncapsulateAlbumArt(file, "Album Artist", "Album", new[] { "Artist" }, "7", "1999", "Title", cover);
 
             ConvertOutput.EncapsulateAlbumArt(file, null, null, null, "7/12", "", null, null);

@@ -160,12 +160,13 @@ namespace FreeTunes4.Tests
         }
 
         [Theory]
-        [InlineData(0.0, -1.0, 2.0)]   // a whole title
-        [InlineData(0.0, 0.0, 2.0)]    // a title without a cut (ucConvert passes start 0, stop 0)
-        [InlineData(0.5, 1.5, 1.0)]    // a chapter: its start to start + duration
+        [InlineData(0.0, -1.0, 5.0)]   // a whole title
+        [InlineData(0.0, 0.0, 5.0)]    // a title without a cut (ucConvert passes start 0, stop 0)
+        [InlineData(3.0, 5.0, 2.0)]    // a chapter: its start to start + duration, here in the title's second part
         public void Converter_DvdTitle_ConvertsThatTitlesAudio(double start, double stop, double seconds)
         {
-            string dvd = Dvd(1.0, 2.0);
+            // The second title is two VOB parts of 3 s and 2 s.
+            string dvd = Dvd(new[] { 1.0 }, new[] { 3.0, 2.0 });
             MediaConverter converter = new MediaConverter();
             ConverterEvents events = new ConverterEvents(converter);
 
@@ -197,6 +198,19 @@ namespace FreeTunes4.Tests
             Assert.Equal("16", reveal.sBitsPerSample);
             Assert.Equal("", reveal.sScreenSize);
             Assert.Null(reveal.sFramerate);
+        }
+
+        [Fact]
+        public void MediaReveal_BurnListTitle_IsTheFilesTitleTag()
+        {
+            string file = Path.Combine(dir, "song.mp3");
+            Ffmpeg("-f", "lavfi", "-i", "sine=duration=1", "-metadata", "title=Probe Song", file);
+            MediaReveal reveal = Analyser();
+
+            // As ucBurn lists an audio file: analysed, then its title asked for.
+            reveal.enumAudioTrackInfo(file);
+
+            Assert.Equal("Probe Song", reveal.getTag(file));
         }
 
         [Fact]
@@ -232,7 +246,7 @@ namespace FreeTunes4.Tests
         [Fact]
         public void MediaReveal_CssCheck_OpensTheDvdFolder()
         {
-            string dvd = Dvd(1.0);
+            string dvd = Dvd(new[] { 1.0 });
             MediaReveal reveal = Analyser();
 
             Assert.False(reveal.IsUnsupported(dvd));
@@ -484,16 +498,22 @@ namespace FreeTunes4.Tests
             }
         }
 
-        /// <summary>A DVD folder with one title set per length: VIDEO_TS/VTS_nn_1.VOB, MPEG-2 video and AC-3 sound.</summary>
-        private string Dvd(params double[] lengths)
+        /// <summary>
+        /// A DVD folder with one title set per title, one part per length: VIDEO_TS/VTS_nn_k.VOB,
+        /// MPEG-2 video and AC-3 sound, each part's timestamps from 0.
+        /// </summary>
+        private string Dvd(params double[][] titles)
         {
             string dvd = Path.Combine(dir, "DVD");
             Directory.CreateDirectory(Path.Combine(dvd, "VIDEO_TS"));
-            for (int i = 0; i < lengths.Length; i++)
+            for (int i = 0; i < titles.Length; i++)
             {
-                string seconds = lengths[i].ToString(System.Globalization.CultureInfo.InvariantCulture);
-                Ffmpeg("-f", "lavfi", "-i", "testsrc=size=160x120:rate=25:duration=" + seconds, "-f", "lavfi", "-i", "sine=duration=" + seconds,
-                    "-c:v", "mpeg2video", "-c:a", "ac3", "-f", "vob", Path.Combine(dvd, "VIDEO_TS", string.Format("VTS_{0:00}_1.VOB", i + 1)));
+                for (int k = 0; k < titles[i].Length; k++)
+                {
+                    string seconds = titles[i][k].ToString(System.Globalization.CultureInfo.InvariantCulture);
+                    Ffmpeg("-f", "lavfi", "-i", "testsrc=size=160x120:rate=25:duration=" + seconds, "-f", "lavfi", "-i", "sine=duration=" + seconds,
+                        "-c:v", "mpeg2video", "-c:a", "ac3", "-f", "vob", Path.Combine(dvd, "VIDEO_TS", string.Format("VTS_{0:00}_{1}.VOB", i + 1, k + 1)));
+                }
             }
             return dvd;
         }

@@ -138,7 +138,8 @@ namespace FreeTunes4
             }
 
             /* Album Art */
-            if (raw_Image != null)
+            // The cover goes into the tags only when the settings' embed-cover option is on.
+            if (raw_Image != null && Properties.Settings.Default.EmbedCover)
             {
                 pic = new TagLib.Picture(raw_Image);
                 pictures = new TagLib.IPicture[] { pic };

@@ -61,10 +61,9 @@ namespace FreeTunes4
 			x = new ucInputItem();
 			x.FileLink = filename;
 
-			// This keeps everything up to and including the last dot. For C:\Music\a.mp3 it gives
-			// C:\Music\a., and the next line reduces that to \a. with the leading backslash kept.
-			sTitle = (string)filename.Substring(0, filename.LastIndexOf(".") + 1);
-			sTitle = (string)sTitle.Substring(sTitle.LastIndexOf(@"\"));
+			// The name between the last backslash and the last dot: C:\Music\a.mp3 gives "a".
+			sTitle = (string)filename.Substring(0, filename.LastIndexOf("."));
+			sTitle = (string)sTitle.Substring(sTitle.LastIndexOf(@"\") + 1);
 			x.FileName = sTitle;
 
 			// The trailing backslash is kept so that GetDirectoryName returns the containing

@@ -1091,9 +1091,20 @@ namespace MediaRevealWrapper
         public void enumAudioTrackInfo(string inputfile) { AnalyzeFile(inputfile); }
 
         /// <summary>
-        /// The title tag of the file analysed last (ucBurn analyses it just before).
+        /// The file's own title tag, read as ucInputList reads tags; null when it has none or cannot be read.
         /// </summary>
-        public string getTag(string inputfile) { return sMetaTitle; }
+        public string getTag(string inputfile)
+        {
+            try
+            {
+                using (TagLib.File file = TagLib.File.Create(inputfile))
+                    return file.Tag.Title;
+            }
+            catch
+            {
+                return null;
+            }
+        }
 
         #endregion callers' names
         #endregion public methods
