@@ -1,11 +1,13 @@
 // Freedb2 example: from a disc's table of contents to its artist, title and tracks.
 //
 //   mono Freedb2Example.exe [--server <CDDB address>] [<track start frame>... <lead-out frame>]
+//   mono Freedb2Example.exe --serve <port>
 //
 // Frames are 1/75 s from the start of the disc, the 2-second lead-in included (the first track
 // usually starts at 150). Without frames a built-in 4-track disc is used. Without --server the
 // CDDB server stand-in (stubs/CddbServer.cs) is started on a free loopback port over the data
-// folder data/cddb beside this program.
+// folder data/cddb beside this program. With --serve the stand-in answers on that port (8880 is
+// the program's CddbServer setting) until Enter is pressed.
 using System;
 using System.Collections.Generic;
 using System.IO;
@@ -19,13 +21,26 @@ internal static class Program
 	private static int Main(string[] args)
 	{
 		string server = null;
+		int serve = -1;
 		List<int> frames = new List<int>();
 		for (int i = 0; i < args.Length; i++)
 		{
 			if (args[i] == "--server" && i + 1 < args.Length)
 				server = args[++i];
+			else if (args[i] == "--serve" && i + 1 < args.Length)
+				serve = int.Parse(args[++i]);
 			else
 				frames.Add(int.Parse(args[i]));
+		}
+		string data = Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "data", "cddb");
+		if (serve >= 0)
+		{
+			using (CddbServer served = new CddbServer(Path.Combine(data, "xmcd"), Path.Combine(data, "covers"), serve))
+			{
+				Console.WriteLine("CDDB stand-in at " + served.CddbUrl + "; press Enter to end it.");
+				Console.ReadLine();
+			}
+			return 0;
 		}
 		if (frames.Count == 0)
 			frames.AddRange(new[] { 150, 18000, 33500, 52000, 70000 });
@@ -38,7 +53,6 @@ internal static class Program
 		CddbServer standIn = null;
 		if (server == null)
 		{
-			string data = Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "data", "cddb");
 			standIn = new CddbServer(Path.Combine(data, "xmcd"), Path.Combine(data, "covers"), 0);
 			server = standIn.CddbUrl;
 			Console.WriteLine("CDDB stand-in at " + server);
