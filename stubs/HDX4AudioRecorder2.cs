@@ -17,12 +17,7 @@ namespace HDX4AudioRecorder2
         private static readonly string[] deviceNames = { "Capture device" };
         private static readonly string[] lineNames = { "Line in" };
 
-        private int selectedDevice;
-        private int selectedLine;
         private int recordLevel = 50;
-        private int bitrate;
-        private int channels;
-        private int sampleRate;
         private string outputFile;
         private bool capturing;
 
@@ -42,8 +37,7 @@ namespace HDX4AudioRecorder2
 
         public void SelectCaptureDevice(int index)
         {
-            selectedDevice = Check(index, deviceNames.Length);
-            selectedLine = 0;
+            Check(index, deviceNames.Length);
         }
 
         public void GetNumberOfInputLines(out int count)
@@ -58,7 +52,7 @@ namespace HDX4AudioRecorder2
 
         public void SelectInputLine(int index)
         {
-            selectedLine = Check(index, lineNames.Length);
+            Check(index, lineNames.Length);
         }
 
         public void GetRecordLevel(out int level)
@@ -73,17 +67,14 @@ namespace HDX4AudioRecorder2
 
         public void SetBitrate(int value)
         {
-            bitrate = value;
         }
 
         public void SetChannels(int value)
         {
-            channels = value;
         }
 
         public void SetSampleRate(int value)
         {
-            sampleRate = value;
         }
 
         public void SetOutputFile(string file)

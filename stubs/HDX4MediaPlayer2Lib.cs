@@ -1,22 +1,11 @@
 // Stand-in for HDX4MediaPlayer2Lib, the maker's video/audio renderer (COM), which cannot be had
-// here. Plain stand-in: it keeps the opened item, the play state and the position; it shows and
-// plays nothing. The duration of an opened file is read with ffprobe (Debian package ffmpeg).
+// here. Plain stand-in: it keeps the opened item; it shows and plays nothing. The duration of an
+// opened file is read with ffprobe (Debian package ffmpeg).
 // Only the members the program calls (ucMediaPlayer_.cs; ucBurn.xaml.cs names the type).
-using System;
-using System.Diagnostics;
-using System.Globalization;
 using System.Runtime.InteropServices;
 
 namespace HDX4MediaPlayer2Lib
 {
-    public enum HDX4PlayState
-    {
-        Closed = 0,
-        Stopped = 1,
-        Paused = 2,
-        Playing = 3
-    }
-
     [Guid("6A1E0C52-3B8D-4E0F-9B64-2D7C4F1A8E01")]
     [InterfaceType(ComInterfaceType.InterfaceIsIUnknown)]
     public interface IHDX4MediaPlayer2
@@ -47,18 +36,13 @@ namespace HDX4MediaPlayer2Lib
     public class HDX4MediaPlayer2ImplClass : HDX4MediaPlayer2Impl, HDX4MediaPlayer2
     {
         private string OpenedItem { get; set; }
-        private int OpenedTitle { get; set; }
-        private HDX4PlayState State { get; set; }
-        private double Position { get; set; }
-        private int AudioStream { get; set; }
-        private int SubpictureStream { get; set; }
         private double duration;
 
         public void Open(string filename)
         {
             if (string.IsNullOrEmpty(filename) || !System.IO.File.Exists(filename))
                 throw new COMException("File not found: " + filename, unchecked((int)0x80070002));
-            Reset(filename, -1);
+            OpenedItem = filename;
             duration = ProbeDuration(filename);
         }
 
@@ -66,7 +50,7 @@ namespace HDX4MediaPlayer2Lib
         {
             if (string.IsNullOrEmpty(dvdpath) || !System.IO.Directory.Exists(dvdpath))
                 throw new COMException("Folder not found: " + dvdpath, unchecked((int)0x80070003));
-            Reset(dvdpath, title);
+            OpenedItem = dvdpath;
             duration = 0.0;
         }
 
@@ -79,62 +63,36 @@ namespace HDX4MediaPlayer2Lib
         public void SelectAudioStream(int index)
         {
             RequireOpen();
-            AudioStream = index;
         }
 
         public void SelectSubpictureStream(int index)
         {
             RequireOpen();
-            SubpictureStream = index;
         }
 
         public void SetPlayPosition(double position)
         {
             RequireOpen();
-            if (position < 0.0)
-                position = 0.0;
-            if (duration > 0.0 && position > duration)
-                position = duration;
-            Position = position;
         }
 
         public void Play()
         {
             RequireOpen();
-            State = HDX4PlayState.Playing;
         }
 
         public void Pause()
         {
             RequireOpen();
-            State = HDX4PlayState.Paused;
         }
 
         public void Stop()
         {
-            if (OpenedItem == null)
-                return;
-            State = HDX4PlayState.Stopped;
-            Position = 0.0;
         }
 
         public void Close()
         {
             OpenedItem = null;
-            OpenedTitle = -1;
-            State = HDX4PlayState.Closed;
-            Position = 0.0;
             duration = 0.0;
-        }
-
-        private void Reset(string item, int title)
-        {
-            OpenedItem = item;
-            OpenedTitle = title;
-            State = HDX4PlayState.Stopped;
-            Position = 0.0;
-            AudioStream = 0;
-            SubpictureStream = -1;
         }
 
         private void RequireOpen()
@@ -148,25 +106,12 @@ namespace HDX4MediaPlayer2Lib
         {
             try
             {
-                var info = new ProcessStartInfo("ffprobe",
-                    "-v error -show_entries format=duration -of default=noprint_wrappers=1:nokey=1 \"" + filename + "\"");
-                info.UseShellExecute = false;
-                info.RedirectStandardOutput = true;
-                info.RedirectStandardError = true;
-                info.CreateNoWindow = true;
-                using (Process process = Process.Start(info))
-                {
-                    string output = process.StandardOutput.ReadToEnd();
-                    process.WaitForExit();
-                    double seconds;
-                    if (double.TryParse(output.Trim(), NumberStyles.Float, CultureInfo.InvariantCulture, out seconds))
-                        return seconds;
-                }
+                return HDX4MediaRevealLib.MediaTools.Probe(null, filename).Duration;
             }
-            catch (Exception)
+            catch (System.Exception)
             {
+                return 0.0;
             }
-            return 0.0;
         }
     }
 }

@@ -360,8 +360,6 @@ namespace HDX4MediaRevealLib
     /// <summary>One title: one input as ffprobe saw it.</summary>
     internal class MediaTitle
     {
-        public string Format;
-        public string Input;
         public double Duration;
         public long BitRate;
         public List<MediaStream> Streams = new List<MediaStream>();
@@ -470,8 +468,6 @@ namespace HDX4MediaRevealLib
                 throw new COMException("Cannot open " + input + ": " + error, E_FAIL);
 
             MediaTitle title = new MediaTitle();
-            title.Format = format;
-            title.Input = input;
             Dictionary<int, MediaStream> streams = new Dictionary<int, MediaStream>();
             SortedDictionary<int, double[]> chapters = new SortedDictionary<int, double[]>();
             foreach (string line in lines)

@@ -108,7 +108,7 @@ namespace Ralbevel.ApplicationAssembly
             this.DialogResult = false;
         }
 
-        private bool IsInternetAvailable() {
+        internal static bool IsInternetAvailable() {
             try {
                 // Connectivity is judged only by a DNS lookup of this host succeeding; it blocks
                 // the UI thread and does not test that the registration server is reachable.

@@ -283,8 +283,6 @@ namespace Ralbevel.ApplicationUtils
 
         public string ProductCode { get { return SetupUpgradeCode; } }
 
-        public string GetProductVersion() { return ProductVersion; }
-
         public string ProductID
         {
             [MethodImpl(MethodImplOptions.NoInlining)]

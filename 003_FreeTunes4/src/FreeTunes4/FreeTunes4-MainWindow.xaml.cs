@@ -274,7 +274,6 @@ namespace FreeTunes4
                 Settings.Default.LastWidth = this.ActualWidth;
                 Settings.Default.LastHeight = this.ActualHeight;
 
-                Point tPoint = this.PointToScreen(new Point(0, 0));
                 // The window has no caption or frame, so its position is saved as it is and
                 // later assigned to Left and Top.
                 Settings.Default.LastX = this.Left;

@@ -154,7 +154,7 @@ namespace FreeTunes4
         }
     }
 
-    /// <summary>Server contexts of CoGetClassObject (ucBurn, ucMediaPlayer), as in MediaReveal.</summary>
+    /// <summary>Server contexts of CoGetClassObject (ucBurn, ucMediaPlayer, MediaConverter), as in MediaReveal.</summary>
     [Flags]
     internal enum CLSCTX
     {

@@ -110,12 +110,7 @@ namespace FreeTunes4
                 return;
             }
 
-            // Sizes below 1,000,000,000 bytes show as whole decimal MB, truncated. Larger sizes
-            // show as fractional GB, so 4,700,000,000 bytes shows as "4.7 GB".
-            if (PCKIJCAECLAFFIAJIOMLMLMKCBPPONDDEJFG < 1000000000)
-                txtTotalSize.Text = string.Format("{0} MB", PCKIJCAECLAFFIAJIOMLMLMKCBPPONDDEJFG / 1000000);
-            else
-                txtTotalSize.Text = string.Format("{0} GB", (float)(PCKIJCAECLAFFIAJIOMLMLMKCBPPONDDEJFG / 1e9));
+            txtTotalSize.Text = FilesizeString(PCKIJCAECLAFFIAJIOMLMLMKCBPPONDDEJFG);
 
             long iCurrentSize = 0;
 

@@ -95,7 +95,7 @@ namespace FreeTunes4
                         burnItem.SetFormat(extension.Replace(".", ""));
                         burnItem.SetDate(fileInfo.LastWriteTime);
                         // A CD-format WAV is burned as it is; any other file is converted first.
-                        burnItem.IsWave = global::BurnAudio.WaveTrack.IsWaveFile(path);
+                        burnItem.IsWave = IsWaveFile(path);
 
                         //data audio file duration
                         try

@@ -30,10 +30,6 @@ namespace FreeTunes4
             string comment = null;
             string invalidChars;
             string filenameFormat;
-            string tagFormat;
-            string[] tags;
-            bool lastWasSeparator;
-            string filename;
 
             // Only the three input types are read, and each check matches the exact type, not
             // subclasses. Any other object leaves every detail null, so each one becomes the
@@ -45,6 +41,10 @@ namespace FreeTunes4
                 composer = ( (ucInputItem)d ).Composer;
                 year = ( (ucInputItem)d ).Year;
                 albumArtist = ( (ucInputItem)d ).AlbumArtist;
+                albumName = ( (ucInputItem)d ).MetaAlbum;
+                track = ( (ucInputItem)d ).MetaTrack;
+                genre = ( (ucInputItem)d ).Genre;
+                comment = ( (ucInputItem)d ).MetaComment;
             }
             if ( d.GetType().Equals( typeof( ucInputDVDTitle ) ) )
             {
@@ -53,6 +53,10 @@ namespace FreeTunes4
                 composer = ( (ucInputDVDTitle)d ).Composer;
                 year = ( (ucInputDVDTitle)d ).Year;
                 albumArtist = ( (ucInputDVDTitle)d ).AlbumArtist;
+                albumName = ( (ucInputDVDTitle)d ).MetaAlbum;
+                track = ( (ucInputDVDTitle)d ).MetaTrack;
+                genre = ( (ucInputDVDTitle)d ).Genre;
+                comment = ( (ucInputDVDTitle)d ).MetaComment;
             }
             if ( d.GetType().Equals( typeof( ucInputDVDChapter ) ) )
             {
@@ -61,25 +65,6 @@ namespace FreeTunes4
                 composer = ( (ucInputDVDChapter)d ).Composer;
                 year = ( (ucInputDVDChapter)d ).Year;
                 albumArtist = ( (ucInputDVDChapter)d ).AlbumArtist;
-            }
-
-            // The other fill-ins that the rename dialog offers (CustomTags).
-            if ( d.GetType().Equals( typeof( ucInputItem ) ) )
-            {
-                albumName = ( (ucInputItem)d ).MetaAlbum;
-                track = ( (ucInputItem)d ).MetaTrack;
-                genre = ( (ucInputItem)d ).Genre;
-                comment = ( (ucInputItem)d ).MetaComment;
-            }
-            if ( d.GetType().Equals( typeof( ucInputDVDTitle ) ) )
-            {
-                albumName = ( (ucInputDVDTitle)d ).MetaAlbum;
-                track = ( (ucInputDVDTitle)d ).MetaTrack;
-                genre = ( (ucInputDVDTitle)d ).Genre;
-                comment = ( (ucInputDVDTitle)d ).MetaComment;
-            }
-            if ( d.GetType().Equals( typeof( ucInputDVDChapter ) ) )
-            {
                 albumName = ( (ucInputDVDChapter)d ).MetaAlbum;
                 track = ( (ucInputDVDChapter)d ).MetaTrack;
                 genre = ( (ucInputDVDChapter)d ).Genre;

@@ -51,14 +51,6 @@ namespace FreeTunes4
 			}
 		}
 
-		private enum CLSCTX
-		{
-			CLSCTX_INPROC_SERVER = 0x1,
-			CLSCTX_INPROC_HANDLER = 0x2,
-			CLSCTX_LOCAL_SERVER = 0x4,
-			CLSCTX_REMOTE_SERVER = 0x10
-		}
-
 		public ucMediaPlayer()
 		{
 			// Runs before the player and the XAML are set up, so whatever it prepares is in place

@@ -21,6 +21,13 @@ namespace FreeTunes4
             this.InitializeComponent();
             this.mainWindow = Application.Current.MainWindow as MainWindow;
             this.LoadAudioProfiles();
+            this.CheckSavedProfile();
+        }
+        /// <summary>
+        /// Checks and shows the saved profile.
+        /// </summary>
+        private void CheckSavedProfile()
+        {
             // The stored index is 1-based over ToggleButtons only, matching the count written in
             // BtnSave_Click. A value of 0 or one larger than the profile count leaves nothing
             // checked and shows no attributes.
@@ -371,23 +378,7 @@ namespace FreeTunes4
                 if (rb.GetType() == typeof(ToggleButton))
                     ((ToggleButton)rb).IsChecked = false;
             }
-            int i = 0;
-            try
-            {
-                foreach (UIElement rb in this.panelAudioProfiles.Children)
-                {
-                    if (rb.GetType() == typeof(ToggleButton) && ++i == Properties.Settings.Default.CurrentAudioProfileIndex)
-                    {
-                        this.UpdateAudioAttributes((string)((ToggleButton)rb).Tag);
-                        ((ToggleButton)rb).IsChecked = true;
-                        break;
-                    }
-                }
-            }
-            catch (Exception ex)
-            {
-                Trace.WriteLine(ex.Message, this.GetType().ToString());
-            }
+            this.CheckSavedProfile();
             this.mainWindow.SlideTo(this.mainWindow.ctrlInputList);
         }
         /// <summary>

@@ -8,19 +8,10 @@ namespace MediaConverterWrapper
     public delegate void MediaConverterErrorEventHandler(object sender, MediaConverterErrorEventArgs e);
 
     /// <summary>
-    /// The context flags for CoGetClassObject, and the names under which ucConvert calls the
-    /// wrapper.
+    /// The names under which ucConvert calls the wrapper.
     /// </summary>
     public partial class MediaConverter
     {
-        private enum CLSCTX
-        {
-            CLSCTX_INPROC_SERVER = 0x1,
-            CLSCTX_INPROC_HANDLER = 0x2,
-            CLSCTX_LOCAL_SERVER = 0x4,
-            CLSCTX_REMOTE_SERVER = 0x10
-        }
-
         public event MediaConverterProgressEventHandler UcConvertProgress
         {
             add { OnMediaConverterProgress += value; }

@@ -5,6 +5,7 @@ using System.IO;
 using HDX4MediaConverter2;
 using System.Windows.Threading;
 using Ralbevel.ApplicationUtils;
+using CLSCTX = FreeTunes4.CLSCTX;
 
 namespace MediaConverterWrapper {
     #region CHDX4MediaConverterImpl

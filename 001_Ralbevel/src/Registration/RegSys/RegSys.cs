@@ -29,7 +29,6 @@ namespace Ralbevel.Registration.RegSys
 		public enum RegStates
 		{
 			REGISTERED = 0,
-			Registered = REGISTERED,
 			REGISTEREDDEMO = 1,
 			FREEDEMO = 2,
 			FREEDEMO_EXPIRED = 3,

@@ -239,7 +239,7 @@ namespace FreeTunes4.Properties
             }
         }
 
-        // the output folder (also read and written as OutputPath)
+        // the output folder
         [global::System.Configuration.UserScopedSettingAttribute()]
         [global::System.Diagnostics.DebuggerNonUserCodeAttribute()]
         [global::System.Configuration.DefaultSettingValueAttribute("")]
@@ -463,7 +463,6 @@ namespace FreeTunes4.Properties
         }
 
         // Second names under which some files read and write the settings above.
-        public string OutputPath { get { return LastOutputPath; } set { LastOutputPath = value; } }
         public bool CopyCoverImage { get { return SaveCover; } set { SaveCover = value; } }
         public string CoverImageName { get { return CoverFileName; } set { CoverFileName = value; } }
     }
