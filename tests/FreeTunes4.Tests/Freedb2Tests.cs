@@ -145,6 +145,10 @@ namespace FreeTunes4.Tests
             QueryResultCollection list = new QueryResultCollection(new[] { a });
             Assert.Throws<NotSupportedException>(() => QueryResultCollection.ReadOnly(list).Add(b));
             Assert.Throws<NotSupportedException>(() => QueryResultCollection.Unique(list).Add(a));
+            // a range that holds one item twice is refused whole
+            Assert.Throws<NotSupportedException>(() => QueryResultCollection.Unique(list).AddRange(new[] { b, b }));
+            Assert.Throws<NotSupportedException>(() => QueryResultCollection.Unique(list).AddRange(new QueryResultCollection(new[] { b, b })));
+            Assert.Equal(1, list.Count);
             list.Add(a);
             Assert.Equal("collection", Assert.Throws<ArgumentException>(() => QueryResultCollection.Unique(list)).ParamName);
         }
@@ -156,6 +160,9 @@ namespace FreeTunes4.Tests
             SiteCollection list = new SiteCollection(new[] { a });
             Assert.Throws<NotSupportedException>(() => SiteCollection.ReadOnly(list).Add(b));
             Assert.Throws<NotSupportedException>(() => SiteCollection.Unique(list).Add(a));
+            Assert.Throws<NotSupportedException>(() => SiteCollection.Unique(list).AddRange(new[] { b, b }));
+            Assert.Throws<NotSupportedException>(() => SiteCollection.Unique(list).AddRange(new SiteCollection(new[] { b, b })));
+            Assert.Equal(1, list.Count);
             list.Add(a);
             Assert.Equal("collection", Assert.Throws<ArgumentException>(() => SiteCollection.Unique(list)).ParamName);
         }

@@ -140,6 +140,10 @@ public class RalbevelTests
         app.SetRegistryString("test", "value", "two");
         Assert.Equal("two", app.GetRegistryString("test", "value"));
         Assert.Equal("top", app.GetRegistryString("", "testTop"));
+
+        // a number stored as text is not a number: the default comes back
+        app.SetRegistryString("test", "level", "3");
+        Assert.Equal(7, app.GetRegistryInt("test", "level", 7));
     }
 
     [Fact]
@@ -325,6 +329,7 @@ public class RalbevelTests
     [InlineData(@"\\server\share\dir", true)]
     [InlineData(@"dir\sub", false)]
     [InlineData(@"C:\dir?\x", false)]
+    [InlineData(@"C:\dir\aaaaaaaaaaaaaaaaaaaaaaaaaaaaaaaaaaaaaaaaaaaaaaaa?", false)]
     [InlineData("", false)]
     public void StringExtensions_IsValidPath(string path, bool expected)
     {

@@ -17,9 +17,9 @@ namespace AppWindows
             InitializeRuntime();
             AENHFKOMDOELCJJKFJCDPBLMPIFDPLMEIOHL(this);
 
-            // The pattern matches one digit from 0 to 5, and Regex.Match returns the first one
-            // found, so "a7x3" yields "3".
-            matchResult = (Match)MatchPattern(message, "[0-5]{1}");
+            // The pattern captures one digit from 0 to 5 as group 1, and Regex.Match returns the
+            // first one found, so "a7x3" yields "3".
+            matchResult = (Match)MatchPattern(message, "([0-5]{1})");
 
             // ReturnsTrue always returns true, so the left operand is always false and the body
             // runs only when the match succeeded.

@@ -63,39 +63,55 @@ namespace Ralbevel.ApplicationAssembly
 			int num = 0;
 			string text = null;
 			string link = null;
-			while (xmlTextReader.Read())
+			// After ReadElementContentAsString the reader already stands on the next node, which
+			// the next pass takes without reading on.
+			bool onNextNode = false;
+			try
 			{
-				if (xmlTextReader.NodeType == XmlNodeType.Element && xmlTextReader.Name.Equals(HMFJCKBNIJKLMEKAFCBBIPCOPAICOOAMDMBC.KFCKCHLELBKNNGDDMNEDOACOCDOCCCBJAMCP.HNHNGNCELJDBELNECCHDBGPDNLBGFJJOMABG(5516)))
+				while (onNextNode || xmlTextReader.Read())
 				{
-					num++;
-				}
-				if (xmlTextReader.NodeType == XmlNodeType.Element && xmlTextReader.Name.Equals(HMFJCKBNIJKLMEKAFCBBIPCOPAICOOAMDMBC.KFCKCHLELBKNNGDDMNEDOACOCDOCCCBJAMCP.HNHNGNCELJDBELNECCHDBGPDNLBGFJJOMABG(14088)))
-				{
-					// ReadElementContentAsString moves the reader past the end tag, so the next
-					// checks in the same pass look at the following node.
-					text = xmlTextReader.ReadElementContentAsString();
-				}
-				if (xmlTextReader.NodeType == XmlNodeType.Element && xmlTextReader.Name.Equals(HMFJCKBNIJKLMEKAFCBBIPCOPAICOOAMDMBC.KFCKCHLELBKNNGDDMNEDOACOCDOCCCBJAMCP.HNHNGNCELJDBELNECCHDBGPDNLBGFJJOMABG(14100)))
-				{
-					link = xmlTextReader.ReadElementContentAsString();
-				}
-				if (num == 1)
-				{
-					this.txtNews1.Text = text;
-					this.btnNews1.Tag = link;
-				}
-				else if (num == 2)
-				{
-					this.txtNews2.Text = text;
-					this.btnNews2.Tag = link;
-				}
-				else if (num == 3)
-				{
-					this.txtNews3.Text = text;
-					this.btnNews3.Tag = link;
+					onNextNode = false;
+					if (xmlTextReader.NodeType == XmlNodeType.Element && xmlTextReader.Name.Equals(HMFJCKBNIJKLMEKAFCBBIPCOPAICOOAMDMBC.KFCKCHLELBKNNGDDMNEDOACOCDOCCCBJAMCP.HNHNGNCELJDBELNECCHDBGPDNLBGFJJOMABG(5516)))
+					{
+						num++;
+					}
+					if (xmlTextReader.NodeType == XmlNodeType.Element && xmlTextReader.Name.Equals(HMFJCKBNIJKLMEKAFCBBIPCOPAICOOAMDMBC.KFCKCHLELBKNNGDDMNEDOACOCDOCCCBJAMCP.HNHNGNCELJDBELNECCHDBGPDNLBGFJJOMABG(14088)))
+					{
+						// ReadElementContentAsString moves the reader past the end tag, so the next
+						// checks in the same pass look at the following node.
+						text = xmlTextReader.ReadElementContentAsString();
+						onNextNode = true;
+					}
+					if (xmlTextReader.NodeType == XmlNodeType.Element && xmlTextReader.Name.Equals(HMFJCKBNIJKLMEKAFCBBIPCOPAICOOAMDMBC.KFCKCHLELBKNNGDDMNEDOACOCDOCCCBJAMCP.HNHNGNCELJDBELNECCHDBGPDNLBGFJJOMABG(14100)))
+					{
+						link = xmlTextReader.ReadElementContentAsString();
+						onNextNode = true;
+					}
+					if (num == 1)
+					{
+						this.txtNews1.Text = text;
+						this.btnNews1.Tag = link;
+					}
+					else if (num == 2)
+					{
+						this.txtNews2.Text = text;
+						this.btnNews2.Tag = link;
+					}
+					else if (num == 3)
+					{
+						this.txtNews3.Text = text;
+						this.btnNews3.Tag = link;
+					}
 				}
 			}
-			xmlTextReader.Close();
+			catch (XmlException)
+			{
+				// A broken feed keeps the slots filled so far.
+			}
+			finally
+			{
+				xmlTextReader.Close();
+			}
 		}
 
 		private void btnNews1_Click(object sender, RoutedEventArgs e)

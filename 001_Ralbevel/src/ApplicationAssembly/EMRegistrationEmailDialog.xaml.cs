@@ -206,11 +206,12 @@ namespace Ralbevel.ApplicationAssembly
 			try {
                 // OpenRead issues a GET, so all data travels in the URL and the Content-Type
                 // header carries no body.
-                System.Net.WebClient client = new System.Net.WebClient();
-                client.Headers.Add("Content-Type", "application/x-www-form-urlencoded");
-                System.IO.Stream stream2 = client.OpenRead(url);
-                StreamReader reader = new StreamReader(stream2);
-                response = reader.ReadToEnd();
+                using (System.Net.WebClient client = new System.Net.WebClient()) {
+                    client.Headers.Add("Content-Type", "application/x-www-form-urlencoded");
+                    System.IO.Stream stream2 = client.OpenRead(url);
+                    using (StreamReader reader = new StreamReader(stream2))
+                        response = reader.ReadToEnd();
+                }
             } catch (Exception exception) {
 				AppHelper.Instance.Tracer.TraceEvent(TraceEventType.Critical, 0, exception.Message);
 				response = "";

@@ -398,7 +398,7 @@ namespace Ralbevel.ApplicationAssembly
             }
 
             if (!String.IsNullOrEmpty(this.updateURL)
-                && (this.updateURL.StartsWith("http://") || this.updateURL.StartsWith("https://"))
+                && this.updateURL.StartsWith("https://")
                 && update)
             {
                 // Message for Updates available

@@ -167,6 +167,7 @@ namespace Ralbevel.ApplicationAssembly
             {
                 result = null;
             }
+            webClient.Dispose();
             return result;
         }
 

@@ -372,7 +372,10 @@ namespace Ralbevel.ApplicationUtils
 
             // The value may be stored with its environment variables unexpanded; subfolder and
             // create are ignored here.
-            return personalKey.GetValue("Video", personalpath) as string;
+            using (personalKey)
+            {
+                return personalKey.GetValue("Video", personalpath) as string;
+            }
         }
 
         /// <summary>
@@ -573,9 +576,10 @@ namespace Ralbevel.ApplicationUtils
         [MethodImpl(MethodImplOptions.NoInlining)]
         public int GetRegistryInt(string section, string key, int defaultValue = 0, RegistryKey[] registryRoots = null)
         {
-            // The unboxing cast needs an int; the DWord kind and the int default make sure of that
-            // on the normal paths.
-            return (int)ReadFromRegistryAtSpecificLocation(section, key, RegistryValueKind.DWord, defaultValue, registryRoots);
+            // A value of another kind in every root (the last one read comes back) gives the
+            // default, as the trace's "using fallback" says.
+            object value = ReadFromRegistryAtSpecificLocation(section, key, RegistryValueKind.DWord, defaultValue, registryRoots);
+            return value is int ? (int)value : defaultValue;
         }
 
         [MethodImpl(MethodImplOptions.NoInlining)]

@@ -103,7 +103,7 @@ namespace Ralbevel.ApplicationUtils
 			// Only drive-rooted paths such as "C:\dir" or paths starting with two backslashes
 			// match; relative paths are rejected.
 			var regex =
-				new Regex(@"^(([a-zA-Z]:\\)|(\\\\[^\/:*?""'<>|]*))([^\/:*?""'<>|]*([^\/:*?""'<>|]+\\)?)*$");
+				new Regex(@"^(([a-zA-Z]:\\)|(\\\\))[^\/:*?""'<>|]*$");
 
 			return regex.IsMatch(path);
 		}

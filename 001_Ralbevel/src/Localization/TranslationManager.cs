@@ -66,8 +66,9 @@ namespace Ralbevel.Localization
         
         private void OnLanguageChanged()
         {
-            if (_languageChanged != null)
-                _languageChanged(this, EventArgs.Empty);
+            EventHandler languageChanged = _languageChanged;
+            if (languageChanged != null)
+                languageChanged(this, EventArgs.Empty);
         }
 
         public CultureInfo CurrentLanguage
@@ -143,6 +144,9 @@ namespace Ralbevel.Localization
                 {
                     lock (_syncRoot)
                     {
+                        // Another thread may have built the instance while this one waited.
+                        if (_instance != null && _instance.TranslationProvider != null)
+                            return _instance;
                         // _instance must be assigned and its provider set before CurrentLanguage
                         // is assigned below, because the setter reads
                         // _instance.TranslationProvider.Languages.

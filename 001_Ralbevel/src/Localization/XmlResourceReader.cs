@@ -101,7 +101,7 @@ namespace Ralbevel.Localization
 
 					// Within the built-in file the first element with a given name wins. Values
 					// starting with "@" are set aside and never enter the table.
-					if (!_fileToResourceName.ContainsKey(s))
+					if (!_fileToResourceName.ContainsKey(s) && !referencedResources.ContainsKey(s))
 					{
 						if (e.Value.StartsWith(ReferenceValuePrefix))
 						{

@@ -2289,13 +2289,20 @@ namespace Freedb2
             public override void AddRange(QueryResultCollection
                 collection)
             {
-                // Every item is checked against the current contents before anything is copied in,
-                // so a failing check throws and leaves the wrapped list unchanged.
+                // Every item is checked against the current contents and the items before it
+                // before anything is copied in, so a failing check throws and leaves the wrapped
+                // list unchanged.
+                int position = 0;
                 foreach (QueryResult
                     item in
                     collection)
                 {
                     CheckUnique(item);
+                    if (collection.IndexOf(item) != position++)
+                    {
+                        throw new System.NotSupportedException(
+                            "collection cannot contain duplicates");
+                    }
                 }
                 ((QueryResultCollection)_collection).AddRange(collection);
             }
@@ -2304,12 +2311,18 @@ namespace Freedb2
             public override void AddRange(
                 QueryResult[] array)
             {
-                // Every element is checked before the bulk copy, so a throw leaves the wrapped
-                // list unchanged.
+                // Every element is checked against the current contents and the elements before
+                // it before the bulk copy, so a throw leaves the wrapped list unchanged.
+                int position = 0;
                 foreach (QueryResult
                     item in array)
                 {
                     CheckUnique(item);
+                    if (System.Array.IndexOf(array, item) != position++)
+                    {
+                        throw new System.NotSupportedException(
+                            "collection cannot contain duplicates");
+                    }
                 }
                 ((QueryResultCollection)_collection).AddRange(array);
             }

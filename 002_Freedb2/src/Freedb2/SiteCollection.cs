@@ -846,10 +846,12 @@ namespace Freedb2
 			}
 
 			public override void AddRange(SiteCollection collection) {
-				// Every value is checked before any is added, so one duplicate rejects the whole
-				// batch.
+				// Every value is checked against the contents and the values before it before any
+				// is added, so one duplicate rejects the whole batch.
+				int position = 0;
 				foreach (Site value in collection) {
 					CheckUniqueness(value);
+					if (collection.IndexOf(value) != position++) throw new NotSupportedException("This is a Unique collection and can not contain duplicates");
 				}
 				((SiteCollection)innerobject).AddRange(collection);
 			}
@@ -860,6 +862,7 @@ namespace Freedb2
 				while (index < array.Length) {
 					Site value = array[index];
 					CheckUniqueness(value);
+					if (Array.IndexOf(array, value) != index) throw new NotSupportedException("This is a Unique collection and can not contain duplicates");
 					index++;
 				}
 				((SiteCollection)innerobject).AddRange(array);

@@ -351,6 +351,8 @@ namespace FreeTunes4
         {
             wndSplash spl = new wndSplash();
             spl.Show();
+            // The splash is drawn before the wait, which holds this thread.
+            spl.Dispatcher.Invoke(System.Windows.Threading.DispatcherPriority.Render, new Action(() => { }));
             System.Threading.Thread.Sleep(2000);
             spl.Close();
         }

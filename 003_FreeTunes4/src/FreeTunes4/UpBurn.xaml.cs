@@ -1,5 +1,6 @@
 using System;
 using System.IO;
+using System.Linq;
 using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Threading;
@@ -124,8 +125,9 @@ namespace FreeTunes4
 			FileInfo fileInfo = new FileInfo(outputPath);
 			int i = 0;
 			// Adds a counter after the file name until the name is free (1, 2, ...), so two items
-			// with the same name never share an output file.
-			while (fileInfo.Exists)
+			// with the same name never share an output file. The earlier items' conversions have
+			// not run yet, so the paths they were given count as taken too.
+			while (fileInfo.Exists || this.burnList.Items.OfType<ucBurnItem>().TakeWhile(other => other != item).Any(other => other.audiosourceFormat == outputPath))
 			{
 				i++;
 				outputPath = Path.Combine(this.DFMOAEAKCAFABLPBDBHDIPIDDPACCONKJBAE, string.Concat(new object[] { item.filename, EncodedStrings.Get(704), i, EncodedStrings.Get(320), extension }));

@@ -73,7 +73,10 @@ namespace FreeTunes4
 
                         var fileIcon = new ShellIcons.FileIcon(path);
                         Bitmap bitIcoDataFile = fileIcon.Icon.ToBitmap();
-                        var BisSource = System.Windows.Interop.Imaging.CreateBitmapSourceFromHBitmap(bitIcoDataFile.GetHbitmap(), IntPtr.Zero, System.Windows.Int32Rect.Empty, BitmapSizeOptions.FromEmptyOptions());
+                        IntPtr hBitmap = bitIcoDataFile.GetHbitmap();
+                        var BisSource = System.Windows.Interop.Imaging.CreateBitmapSourceFromHBitmap(hBitmap, IntPtr.Zero, System.Windows.Int32Rect.Empty, BitmapSizeOptions.FromEmptyOptions());
+                        DeleteObject(hBitmap);
+                        bitIcoDataFile.Dispose();
                         burnItem.SetIcon(BisSource);
 
                         burnItem.dockSize.Visibility = Visibility.Visible;
@@ -116,7 +119,10 @@ namespace FreeTunes4
                         // Artwork is converted through an HBITMAP because WPF needs a BitmapSource
                         // rather than a GDI+ Bitmap.
                         Bitmap bitArtworkIcoAudioFile = fileInput.Artwork.ToBitmap();
-                        System.Windows.Media.Imaging.BitmapSource BisSource = System.Windows.Interop.Imaging.CreateBitmapSourceFromHBitmap(bitArtworkIcoAudioFile.GetHbitmap(), IntPtr.Zero, System.Windows.Int32Rect.Empty, BitmapSizeOptions.FromEmptyOptions());
+                        IntPtr hBitmap = bitArtworkIcoAudioFile.GetHbitmap();
+                        System.Windows.Media.Imaging.BitmapSource BisSource = System.Windows.Interop.Imaging.CreateBitmapSourceFromHBitmap(hBitmap, IntPtr.Zero, System.Windows.Int32Rect.Empty, BitmapSizeOptions.FromEmptyOptions());
+                        DeleteObject(hBitmap);
+                        bitArtworkIcoAudioFile.Dispose();
                         burnItem.SetIcon(BisSource);
 
                         burnItem.dockDuration.Visibility = Visibility.Visible;
@@ -249,7 +255,10 @@ namespace FreeTunes4
                 burnItem.SetLength(FilesizeString(folderIcon.Size));
 
                 Bitmap bitIcoFolder = folderIcon.Icon.ToBitmap();
-                var BisSource = System.Windows.Interop.Imaging.CreateBitmapSourceFromHBitmap(bitIcoFolder.GetHbitmap(), IntPtr.Zero, System.Windows.Int32Rect.Empty, BitmapSizeOptions.FromEmptyOptions());
+                IntPtr hBitmap = bitIcoFolder.GetHbitmap();
+                var BisSource = System.Windows.Interop.Imaging.CreateBitmapSourceFromHBitmap(hBitmap, IntPtr.Zero, System.Windows.Int32Rect.Empty, BitmapSizeOptions.FromEmptyOptions());
+                DeleteObject(hBitmap);
+                bitIcoFolder.Dispose();
                 burnItem.SetIcon(BisSource);
 
                 burnItem.icoFolder.Visibility = Visibility.Visible;

@@ -99,10 +99,9 @@ namespace FreeTunes4
             }
             else
             {
-                // The division runs before the value is stored in a double. If the fields are
-                // integers, the fraction is lost: 25,000,000 gives 2, not 2.5.
-                startTime = input.uiStartCutTime / 10000000L;
-                duration = input.uiStopCutTime / 10000000L;
+                // The ticks are divided as doubles, so 25,000,000 gives 2.5 seconds.
+                startTime = input.uiStartCutTime / 10000000.0;
+                duration = input.uiStopCutTime / 10000000.0;
             }
 
             // The chosen stream number is capped at the stream count: number 5 with count 3 gives
@@ -213,9 +212,9 @@ namespace FreeTunes4
             }
             else
             {
-                // The same integer division applies here: a start of 15,000,000 gives 1 second.
-                startTime = input.uiStartTime / 10000000L;
-                duration = (input.uiStartTime + input.uiDuration) / 10000000L;
+                // The same division applies here: a start of 15,000,000 gives 1.5 seconds.
+                startTime = input.uiStartTime / 10000000.0;
+                duration = (input.uiStartTime + input.uiDuration) / 10000000.0;
             }
 
             // The stream number is capped at the available count, as it is for titles.

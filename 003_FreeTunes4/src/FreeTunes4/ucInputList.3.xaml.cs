@@ -103,7 +103,10 @@ namespace FreeTunes4
 
             if (inputList.SelectedItem == null) return;
 
-            artist = ((ucInputItem)inputList.SelectedItem).Artist;
+            // DVD title and chapter rows carry an artist as file rows do.
+            if (inputList.SelectedItem is ucInputItem) artist = ((ucInputItem)inputList.SelectedItem).Artist;
+            if (inputList.SelectedItem is ucInputDVDTitle) artist = ((ucInputDVDTitle)inputList.SelectedItem).Artist;
+            if (inputList.SelectedItem is ucInputDVDChapter) artist = ((ucInputDVDChapter)inputList.SelectedItem).Artist;
 
             SearchArtist(artist);
         }

@@ -72,6 +72,7 @@ namespace FreeTunes4
 			dCutStartPosition = 0.0;
 			dCutStopPosition = 0.0;
 			dCutLength = 0.0;
+			cutStartString = cutStopString = cutLengthString = HMFJCKBNIJKLMEKAFCBBIPCOPAICOOAMDMBC.KFCKCHLELBKNNGDDMNEDOACOCDOCCCBJAMCP.HNHNGNCELJDBELNECCHDBGPDNLBGFJJOMABG(3386);
 			sliderPlayer.IsEnabled = true;
 			stackPlay.IsEnabled = true;
 			stackCut.IsEnabled = true;
@@ -263,8 +264,7 @@ namespace FreeTunes4
 		{
 			string format = HMFJCKBNIJKLMEKAFCBBIPCOPAICOOAMDMBC.KFCKCHLELBKNNGDDMNEDOACOCDOCCCBJAMCP.HNHNGNCELJDBELNECCHDBGPDNLBGFJJOMABG(3364);
 			string separator = HMFJCKBNIJKLMEKAFCBBIPCOPAICOOAMDMBC.KFCKCHLELBKNNGDDMNEDOACOCDOCCCBJAMCP.HNHNGNCELJDBELNECCHDBGPDNLBGFJJOMABG(3380);
-			// A point at zero keeps its previous text, so cutStartString or cutStopString may
-			// still hold the value from an earlier item.
+			// A point at zero keeps its previous text, which Open and ResetCut set to zero.
 			if (dCutStartPosition > 0.0)
 			{
 				int seconds = (int)dCutStartPosition;

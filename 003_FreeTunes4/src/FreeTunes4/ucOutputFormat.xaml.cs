@@ -317,10 +317,13 @@ namespace FreeTunes4
             valueNode = sampleType.SelectSingleNode("/FreeTunesPro4AudioProfile/BitRate/Value/text()");
             if (valueNode != null)
                 valueNode.Value = currentBitrateIdx.ToString();
-            // When mono is shown, the slider holds only the last three of six rates. Adding 3
-            // turns the slider position back into a position in the full six-item Rates list. For
-            // example, slider position 1 is written as 4.
-            if (this.comboChannelsAudio.SelectedIndex == 1 && this.comboChannelsAudio.Visibility == Visibility.Visible && valueNode != null)
+            // When mono is shown for a profile of six rates, the slider holds only the last three.
+            // Adding 3 turns the slider position back into a position in the full six-item Rates
+            // list. For example, slider position 1 is written as 4. Other profiles keep every rate
+            // on the slider, so the position is written as it is.
+            XmlNode ratesNode = sampleType.SelectSingleNode("/FreeTunesPro4AudioProfile/BitRate/Rates/text()");
+            if (this.comboChannelsAudio.SelectedIndex == 1 && this.comboChannelsAudio.Visibility == Visibility.Visible && valueNode != null
+                && ratesNode != null && Regex.Matches(ratesNode.Value, "[0-9]+").Count == 6)
                 valueNode.Value = (currentBitrateIdx + 3).ToString();
 
             // This overwrites the profile file in place.

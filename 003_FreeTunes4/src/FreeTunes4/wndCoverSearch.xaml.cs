@@ -203,6 +203,10 @@ namespace FreeTunes4
                     AppHelper.Instance.Tracer.TraceEvent(TraceEventType.Error, 0, ex.Message);
                     return;
                 }
+                finally
+                {
+                    webClient.Dispose();
+                }
             }
             SaveImage();
 

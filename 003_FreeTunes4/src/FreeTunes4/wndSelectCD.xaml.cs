@@ -66,10 +66,12 @@ namespace FreeTunes4
         }
         
         /// <summary>
-        /// A double-click on an item accepts the selection, the same as Apply.
+        /// A double-click on an item accepts the selection, the same as Apply; with nothing
+        /// selected it does nothing, as Apply is then disabled.
         /// </summary>
         private void listboxCDEntries_MouseDoubleClick(object sender, System.Windows.Input.MouseButtonEventArgs e) {
-            this.BtnApply_Click(null, null);
+            if (this.listboxCDEntries.SelectedItem != null)
+                this.BtnApply_Click(null, null);
         }
         
         private void listboxCDEntries_SelectionChanged(object sender, System.Windows.Controls.SelectionChangedEventArgs e) {

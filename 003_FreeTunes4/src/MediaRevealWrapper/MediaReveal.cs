@@ -242,6 +242,8 @@ namespace MediaRevealWrapper
             sScreenSize = null;
             iWidth = 0;
             iHeight = 0;
+            sFramerate = null;
+            dFramerate = 0;
             sDRM = "";
             sMetaArtist = null;
             sMetaTitle = null;

@@ -31,9 +31,11 @@ namespace RegistrySounds
         [MethodImpl(MethodImplOptions.NoInlining)]
         public void GetSystemSound()
         {
-            // OpenSubKey returns null when the key is missing, so this line throws and the
+            // OpenSubKey returns null when the key is missing, so reading its names throws and the
             // previously captured table stays in place.
-            String[] eventNames = Registry.CurrentUser.OpenSubKey(eventsKeyPath).GetSubKeyNames();
+            String[] eventNames;
+            using (RegistryKey eventsKey = Registry.CurrentUser.OpenSubKey(eventsKeyPath))
+                eventNames = eventsKey.GetSubKeyNames();
 
             DataTable soundTable = new DataTable("Sounds");
             soundTable.Columns.Add("Event");
@@ -44,7 +46,7 @@ namespace RegistrySounds
                 // GetValue("") reads the key's default value. An event whose key can't be opened
                 // or whose value isn't a string is skipped, so the table can hold fewer rows than
                 // there are events.
-                try { soundTable.Rows.Add(eventName, (string)(Registry.CurrentUser.OpenSubKey(GetEventKeyPath(eventName)).GetValue(""))); }
+                try { using (RegistryKey eventKey = Registry.CurrentUser.OpenSubKey(GetEventKeyPath(eventName))) soundTable.Rows.Add(eventName, (string)(eventKey.GetValue(""))); }
                 catch { }
             }
 
@@ -90,8 +92,8 @@ namespace RegistrySounds
                     string EventName = row.ItemArray[0].ToString();
                     string SettingFile = row.ItemArray[1].ToString();
 
-                    RegistryKey theKey = Registry.CurrentUser.OpenSubKey(GetEventKeyPath(EventName), true);
-                    theKey.SetValue("", SettingFile, RegistryValueKind.String);
+                    using (RegistryKey theKey = Registry.CurrentUser.OpenSubKey(GetEventKeyPath(EventName), true))
+                        theKey.SetValue("", SettingFile, RegistryValueKind.String);
                 }
                 catch { };
             }
@@ -110,10 +112,10 @@ namespace RegistrySounds
                     DataRow row = soundSet.Tables[0].Rows[j];
                     string EventName = row.ItemArray[0].ToString();
 
-                    RegistryKey theKey = Registry.CurrentUser.OpenSubKey(GetEventKeyPath(EventName), true);
                     // An empty default value silences the event but keeps the key, so
                     // SetSystemSound can write the path back later.
-                    theKey.SetValue("", "", RegistryValueKind.String);
+                    using (RegistryKey theKey = Registry.CurrentUser.OpenSubKey(GetEventKeyPath(EventName), true))
+                        theKey.SetValue("", "", RegistryValueKind.String);
                 }
                 catch { };
             }
