@@ -647,41 +647,56 @@ namespace Ralbevel.ApplicationAssembly
             string newsText = null;
             string newsLink = null;
 
-            while (reader.Read())
+            // After ReadElementContentAsString the reader already stands on the next node, which
+            // the next pass takes without reading on.
+            bool onNextNode = false;
+            try
             {
-                if (reader.NodeType == XmlNodeType.Element && reader.Name == "item")
+                while (onNextNode || reader.Read())
                 {
-                    countNews++;
-                }
+                    onNextNode = false;
+                    if (reader.NodeType == XmlNodeType.Element && reader.Name == "item")
+                    {
+                        countNews++;
+                    }
 
-                if (reader.NodeType == XmlNodeType.Element && reader.Name == "Text")
-                {
-                    newsText = reader.ReadElementContentAsString();
-                }
+                    if (reader.NodeType == XmlNodeType.Element && reader.Name == "Text")
+                    {
+                        newsText = reader.ReadElementContentAsString();
+                        onNextNode = true;
+                    }
 
-                if (reader.NodeType == XmlNodeType.Element && reader.Name == "Link")
-                {
-                    newsLink = reader.ReadElementContentAsString();
-                }
+                    if (reader.NodeType == XmlNodeType.Element && reader.Name == "Link")
+                    {
+                        newsLink = reader.ReadElementContentAsString();
+                        onNextNode = true;
+                    }
 
-                if (countNews == 1)
-                {
-                    txtNews1.Text = newsText;
-                    btnNews1.Tag = newsLink;
-                }
-                else if (countNews == 2)
-                {
-                    txtNews2.Text = newsText;
-                    btnNews2.Tag = newsLink;
-                }
-                else if (countNews == 3)
-                {
-                    txtNews3.Text = newsText;
-                    btnNews3.Tag = newsLink;
+                    if (countNews == 1)
+                    {
+                        txtNews1.Text = newsText;
+                        btnNews1.Tag = newsLink;
+                    }
+                    else if (countNews == 2)
+                    {
+                        txtNews2.Text = newsText;
+                        btnNews2.Tag = newsLink;
+                    }
+                    else if (countNews == 3)
+                    {
+                        txtNews3.Text = newsText;
+                        btnNews3.Tag = newsLink;
+                    }
                 }
             }
-
-            reader.Close();
+            catch (XmlException)
+            {
+                // A broken feed keeps the slots filled so far.
+            }
+            finally
+            {
+                reader.Close();
+            }
         }
 
         #endregion
