@@ -309,6 +309,23 @@ namespace FreeTunes4
             return System.Windows.Interop.Imaging.CreateBitmapSourceFromHBitmap(bitmap, palette, sourceRect, (BitmapSizeOptions)sizeOptions);
         }
 
+        /// <summary>
+        /// The whole bitmap as a BitmapSource; its GDI handle is deleted and the bitmap disposed.
+        /// </summary>
+        internal static BitmapSource ToBitmapSource(System.Drawing.Bitmap bitmap)
+        {
+            IntPtr hBitmap = GetHbitmap(bitmap);
+            try
+            {
+                return (BitmapSource)CreateBitmapSource(hBitmap, IntPtr.Zero, GetEmptyRect(), GetEmptySizeOptions());
+            }
+            finally
+            {
+                DeleteObject(hBitmap);
+                bitmap.Dispose();
+            }
+        }
+
         internal static void SetItemFileIcon(object item, object icon)
         {
             ((ucBurnItem)item).FileIcon = (BitmapSource)icon;

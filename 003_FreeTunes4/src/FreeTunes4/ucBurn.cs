@@ -73,10 +73,7 @@ namespace FreeTunes4
 
                         var fileIcon = new ShellIcons.FileIcon(path);
                         Bitmap bitIcoDataFile = fileIcon.Icon.ToBitmap();
-                        IntPtr hBitmap = bitIcoDataFile.GetHbitmap();
-                        var BisSource = System.Windows.Interop.Imaging.CreateBitmapSourceFromHBitmap(hBitmap, IntPtr.Zero, System.Windows.Int32Rect.Empty, BitmapSizeOptions.FromEmptyOptions());
-                        DeleteObject(hBitmap);
-                        bitIcoDataFile.Dispose();
+                        var BisSource = ToBitmapSource(bitIcoDataFile);
                         burnItem.SetIcon(BisSource);
 
                         burnItem.dockSize.Visibility = Visibility.Visible;
@@ -119,10 +116,7 @@ namespace FreeTunes4
                         // Artwork is converted through an HBITMAP because WPF needs a BitmapSource
                         // rather than a GDI+ Bitmap.
                         Bitmap bitArtworkIcoAudioFile = fileInput.Artwork.ToBitmap();
-                        IntPtr hBitmap = bitArtworkIcoAudioFile.GetHbitmap();
-                        System.Windows.Media.Imaging.BitmapSource BisSource = System.Windows.Interop.Imaging.CreateBitmapSourceFromHBitmap(hBitmap, IntPtr.Zero, System.Windows.Int32Rect.Empty, BitmapSizeOptions.FromEmptyOptions());
-                        DeleteObject(hBitmap);
-                        bitArtworkIcoAudioFile.Dispose();
+                        System.Windows.Media.Imaging.BitmapSource BisSource = ToBitmapSource(bitArtworkIcoAudioFile);
                         burnItem.SetIcon(BisSource);
 
                         burnItem.dockDuration.Visibility = Visibility.Visible;
@@ -255,10 +249,7 @@ namespace FreeTunes4
                 burnItem.SetLength(FilesizeString(folderIcon.Size));
 
                 Bitmap bitIcoFolder = folderIcon.Icon.ToBitmap();
-                IntPtr hBitmap = bitIcoFolder.GetHbitmap();
-                var BisSource = System.Windows.Interop.Imaging.CreateBitmapSourceFromHBitmap(hBitmap, IntPtr.Zero, System.Windows.Int32Rect.Empty, BitmapSizeOptions.FromEmptyOptions());
-                DeleteObject(hBitmap);
-                bitIcoFolder.Dispose();
+                var BisSource = ToBitmapSource(bitIcoFolder);
                 burnItem.SetIcon(BisSource);
 
                 burnItem.icoFolder.Visibility = Visibility.Visible;
