@@ -29,7 +29,7 @@ public class CDDrive
 	public bool Open(char drive)
 	{
 		Close();
-		if (Win32Functions.GetDriveType(drive + ":\\") != AHEBFOOENGAGFAJGHPAPDLPHOEAOJCKFGEHL.CDRom)
+		if (Win32Functions.GetDriveType(drive + ":\\") != DriveType.CDRom)
 			return false;
 		cdHandle = Win32Functions.CreateFile("\\\\.\\" + drive + ":", Win32Functions.GENERIC_READ, Win32Functions.FILE_SHARE_READ, IntPtr.Zero, Win32Functions.OPEN_EXISTING, 0, IntPtr.Zero);
 		return IsOpened;

@@ -4,7 +4,7 @@ namespace Freedb.Interop
 	/// <summary>
 	/// What GetDriveType answers for a root path such as "D:\".
 	/// </summary>
-	internal enum AHEBFOOENGAGFAJGHPAPDLPHOEAOJCKFGEHL
+	internal enum DriveType
 	{
 		Unknown = 0,
 		NoRootDir = 1,
@@ -27,7 +27,7 @@ namespace Freedb.Interop
 		/// <summary>
 		/// Sector mode of a raw read (TRACK_MODE_TYPE).
 		/// </summary>
-		public enum NJJMCGJKGODHBFEMHOCEAFPDHMLPELKMOIOK
+		public enum TrackModeType
 		{
 			YellowMode2 = 0,
 			XAMode2Form2 = 1,

@@ -6,7 +6,7 @@ namespace Freedb.Interop
 	internal partial class Win32Functions
 	{
 		[DllImport("Kernel32.dll", EntryPoint = "GetDriveType")]
-		public static extern AHEBFOOENGAGFAJGHPAPDLPHOEAOJCKFGEHL GetDriveType(string rootPathName);
+		public static extern DriveType GetDriveType(string rootPathName);
 		[DllImport("Kernel32.dll", EntryPoint = "CreateFile", SetLastError = true)]
 		public static extern IntPtr CreateFile(string fileName, uint desiredAccess, uint shareMode, IntPtr securityAttributes, uint creationDisposition, uint flagsAndAttributes, IntPtr templateFile);
 		[DllImport("Kernel32.dll", EntryPoint = "CloseHandle", SetLastError = true)]
@@ -124,11 +124,11 @@ namespace Freedb.Interop
 		{
 			public long DiskOffset;
 			public uint SectorCount;
-			public Win32Functions.NJJMCGJKGODHBFEMHOCEAFPDHMLPELKMOIOK TrackMode;
+			public Win32Functions.TrackModeType TrackMode;
 			public RawReadInfo()
 			{
 				// New read requests default to audio sector mode.
-				this.TrackMode = Win32Functions.NJJMCGJKGODHBFEMHOCEAFPDHMLPELKMOIOK.CDDA;
+				this.TrackMode = Win32Functions.TrackModeType.CDDA;
 			}
 		}
 	}
