@@ -178,10 +178,10 @@ namespace Freedb2
 			get {
 				// The cast to Site throws InvalidCastException for any other type, while null
 				// passes through.
-				return ((SiteCollection)this)[index];
+				return this[index];
 			}
 			set {
-				((SiteCollection)this)[index] = (Site)value;
+				this[index] = (Site)value;
 			}
 		}
 
@@ -601,7 +601,7 @@ namespace Freedb2
 			/// </summary>
 			protected override Site[] InnerArray {
 				get {
-					return (Site[]) ((SiteCollection)innerobject).InnerArray;
+					return ((SiteCollection)innerobject).InnerArray;
 				}
 			}
 
@@ -702,7 +702,7 @@ namespace Freedb2
 			public override ISiteEnumerator GetEnumerator() {
 				// The enumerator belongs to the wrapped list. Changes made to that list directly
 				// still invalidate it.
-				return (ISiteEnumerator)((SiteCollection)innerobject).GetEnumerator();
+				return ((SiteCollection)innerobject).GetEnumerator();
 			}
 
 			public override int IndexOf(Site value) {
@@ -746,7 +746,7 @@ namespace Freedb2
 			}
 
 			public override Site[] ToArray() {
-				return (Site[]) ((SiteCollection)innerobject).ToArray();
+				return ((SiteCollection)innerobject).ToArray();
 			}
 
 			public override void TrimToSize() {
@@ -777,7 +777,7 @@ namespace Freedb2
 
 			protected override Site[] InnerArray {
 				get {
-					return (Site[]) ((SiteCollection)innerobject).InnerArray;
+					return ((SiteCollection)innerobject).InnerArray;
 				}
 			}
 
@@ -889,7 +889,7 @@ namespace Freedb2
 			}
 
 			public override ISiteEnumerator GetEnumerator() {
-				return (ISiteEnumerator)((SiteCollection)innerobject).GetEnumerator();
+				return ((SiteCollection)innerobject).GetEnumerator();
 			}
 
 			public override int IndexOf(Site value) {
@@ -936,7 +936,7 @@ namespace Freedb2
 			}
 
 			public override Site[] ToArray() {
-				return (Site[]) ((SiteCollection)innerobject).ToArray();
+				return ((SiteCollection)innerobject).ToArray();
 			}
 
 			public override void TrimToSize() {
@@ -960,7 +960,7 @@ namespace Freedb2
 			protected override Site[] InnerArray {
 				get {
 					lock (root) {
-						return (Site[]) ((SiteCollection)innerobject).InnerArray;
+						return ((SiteCollection)innerobject).InnerArray;
 					}
 				}
 			}
@@ -1085,7 +1085,7 @@ namespace Freedb2
 				lock (root) {
 					// Only creating the enumerator is locked. Walking it afterwards is not
 					// guarded, so callers must hold SyncRoot while iterating.
-					return (ISiteEnumerator)((SiteCollection)innerobject).GetEnumerator();
+					return ((SiteCollection)innerobject).GetEnumerator();
 				}
 			}
 
@@ -1151,7 +1151,7 @@ namespace Freedb2
 
 			public override Site[] ToArray() {
 				lock (root) {
-					return (Site[]) ((SiteCollection)innerobject).ToArray();
+					return ((SiteCollection)innerobject).ToArray();
 				}
 			}
 
@@ -1191,7 +1191,7 @@ namespace Freedb2
 					((SiteCollection)innerobject).ActiveEnumeratorRestartCheck(version); // just like real IEnumerator
 					// This goes through the checked indexer, so the wrapped list's bounds rules
 					// apply again.
-					return (Site) ((SiteCollection)innerobject)[current];
+					return ((SiteCollection)innerobject)[current];
 				}
 			}
 
