@@ -77,19 +77,19 @@ namespace Freedb.Interop
 					}
 					// Pinning keeps the array from moving while PtrToStructure reads through the
 					// raw address; the handle is always freed, even when the read throws.
-					GCHandle gCHandle = GCHandle.Alloc(this.data, GCHandleType.Pinned);
+					GCHandle pinned = GCHandle.Alloc(this.data, GCHandleType.Pinned);
 					Win32Functions.TrackData result;
 					try
 					{
-						IntPtr intPtr = gCHandle.AddrOfPinnedObject();
+						IntPtr address = pinned.AddrOfPinnedObject();
 						// Each entry is 8 bytes, so entry 3 starts at byte offset 24 of the pinned
 						// array.
-						intPtr = new IntPtr(intPtr.ToInt64() + index * Marshal.SizeOf(typeof(Win32Functions.TrackData)));
-						result = (Win32Functions.TrackData)Marshal.PtrToStructure(intPtr, typeof(Win32Functions.TrackData));
+						address = new IntPtr(address.ToInt64() + index * Marshal.SizeOf(typeof(Win32Functions.TrackData)));
+						result = (Win32Functions.TrackData)Marshal.PtrToStructure(address, typeof(Win32Functions.TrackData));
 					}
 					finally
 					{
-						gCHandle.Free();
+						pinned.Free();
 					}
 					return result;
 				}
