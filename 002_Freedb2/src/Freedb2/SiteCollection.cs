@@ -1182,7 +1182,7 @@ namespace Freedb2
 
 			internal Enumerator(SiteCollection o) {
 				innerobject = o;
-				version = ((SiteCollection)innerobject).version;
+				version = o.version;
 			}
 
 			public Site Current {
