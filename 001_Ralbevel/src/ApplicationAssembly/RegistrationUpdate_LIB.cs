@@ -1,4 +1,4 @@
-// Imported by EMRegistrationDialog.7.xaml.cs; nothing of it is used.
+// Imported by EMRegistrationDialog.Facade.cs; nothing of it is used.
 namespace RegistrationUpdate_LIB
 {
 }
