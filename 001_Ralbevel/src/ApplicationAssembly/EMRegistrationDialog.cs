@@ -115,7 +115,7 @@ namespace Ralbevel.ApplicationAssembly
 
         #region Methods
         [MethodImpl(MethodImplOptions.NoInlining)]
-        void EMRegistrationDialog_Loaded(object sender, RoutedEventArgs e)
+        void Window_Loaded(object sender, RoutedEventArgs e)
         {
             btnMessage.Visibility = Visibility.Hidden;
             gridMessages.Visibility = Visibility.Hidden;
@@ -164,11 +164,11 @@ namespace Ralbevel.ApplicationAssembly
             }
         }
         [MethodImpl(MethodImplOptions.NoInlining)]
-        private void EMRegistrationDialog_Closing(object sender, System.ComponentModel.CancelEventArgs e)
+        private void Window_Closing(object sender, System.ComponentModel.CancelEventArgs e)
         {
         }
         [MethodImpl(MethodImplOptions.NoInlining)]
-        private void Rectangle_MouseLeftButtonDown( object sender, MouseButtonEventArgs e )
+        private void GridHeader_MouseLeftButtonDown( object sender, MouseButtonEventArgs e )
         {
             // DragMove throws InvalidOperationException when the left button is no longer pressed.
             // The exception is ignored here.
