@@ -154,7 +154,7 @@ namespace Ralbevel.ApplicationAssembly
 			// Only the left Ctrl key triggers the paste, so right Ctrl+V is not handled here.
 			if (Keyboard.IsKeyDown(Key.LeftCtrl) && e.Key == Key.V)
 			{
-				this.DPMFLEBDPBINGPFEAIONPFIAIEMIFBDEMEML(this, new RoutedEventArgs());
+				this.txtKey1_Drop(this, new RoutedEventArgs());
 			}
 		}
 
@@ -196,7 +196,7 @@ namespace Ralbevel.ApplicationAssembly
 			{
 				if (textBox2 == this.txtKey5 || textBox2 == this.txtEmailForExistingSerialText)
 				{
-					this.AAJKOLNMGCOHBBJIDLHIECKOOMDBHGPOMMKF(sender, e);
+					this.btnRegister_Click(sender, e);
 				}
 				return;
 			}

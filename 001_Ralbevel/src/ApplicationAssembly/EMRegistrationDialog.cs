@@ -109,7 +109,7 @@ namespace Ralbevel.ApplicationAssembly
             }
 
             addonsView.btnApply.Click += new RoutedEventHandler(btnApplyAddonsOrder_Click);
-            addonsView.btnCloseLicense.Click += new RoutedEventHandler(btnCloseAddons_Click);
+            addonsView.btnCloseLicense.Click += new RoutedEventHandler(btnMessage_Click);
         }
         #endregion Constructors
 
@@ -140,7 +140,7 @@ namespace Ralbevel.ApplicationAssembly
             {
                 if (m_showWarnings)
                 {
-                    ShowWarnings();
+                    CheckMessage();
                 }
             }
             catch (Exception ex)
