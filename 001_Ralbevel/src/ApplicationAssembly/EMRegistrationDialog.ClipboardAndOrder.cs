@@ -66,7 +66,7 @@ namespace Ralbevel.ApplicationAssembly
 
         void Successful(string key,string orderid)
         {
-            string url = _downloadURL;
+            string url = DownloadUrl;
             // The order number and key are appended to the URL unencoded, right after their
             // parameter names.
             string query = OrderIdParameter + orderid + KeyParameter + key;
@@ -94,10 +94,10 @@ namespace Ralbevel.ApplicationAssembly
             if (response == ResponseError)
             {
                 //error
-                if (_helper != null)
+                if (_windowInterop != null)
                 {
                     // The message is owned by the helper's owner window when a helper exists.
-                    EMMessageDialog err = new EMMessageDialog(_helper.Owner, Properties.Resources.strRegistrationError.ToString(), EMMessageDialogButtons.ButtonOk, EMMessageBoxImage.Error);
+                    EMMessageDialog err = new EMMessageDialog(_windowInterop.Owner, Properties.Resources.strRegistrationError.ToString(), EMMessageDialogButtons.ButtonOk, EMMessageBoxImage.Error);
                     err.ShowDialog();
                 }
                 else
@@ -111,9 +111,9 @@ namespace Ralbevel.ApplicationAssembly
 
             if (response == ResponseRejected)
             {
-                if (_helper != null)
+                if (_windowInterop != null)
                 {
-                    EMMessageDialog info = new EMMessageDialog(_helper.Owner, Properties.Resources.strRegistrationInfo.ToString(), EMMessageDialogButtons.ButtonOk, EMMessageBoxImage.Information);
+                    EMMessageDialog info = new EMMessageDialog(_windowInterop.Owner, Properties.Resources.strRegistrationInfo.ToString(), EMMessageDialogButtons.ButtonOk, EMMessageBoxImage.Information);
                     info.ShowDialog();
                 }
                 else

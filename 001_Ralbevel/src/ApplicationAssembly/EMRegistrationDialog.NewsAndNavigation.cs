@@ -41,7 +41,7 @@ namespace Ralbevel.ApplicationAssembly
 			}
 			else
 			{
-				data = (string)this.KHPFLFGKLJHGNMBAMGGEHBGCDMMJLFCEBHEH.GetNewsFeed();
+				data = (string)this.m_regSys.GetNewsFeed();
 			}
 			// A non-empty feed containing this marker hides the news area but is still parsed, so
 			// the slots may be filled behind the hidden grid.
