@@ -27,7 +27,7 @@ namespace Ralbevel.ApplicationAssembly
         private const string ResponseError = "RESPONSE_ERROR";
         private const string ResponseRejected = "RESPONSE_REJECTED";
 
-        private void txtKey1_Drop(object sender,RoutedEventArgs e)
+        private void btnCopyFromClipboard_Click(object sender,RoutedEventArgs e)
         {
            
             // The key is read from the clipboard text, not from the dropped data.

@@ -11,7 +11,7 @@ namespace Ralbevel.ApplicationAssembly
     /// </summary>
     public partial class EMRegistrationDialog : Window
     {
-        private void buttonUnregister_Click(object sender, RoutedEventArgs e)
+        private void btnCloseLicense_Click(object sender, RoutedEventArgs e)
         {
             // IsChecked is nullable; an indeterminate toggle counts as unchecked.
             Boolean isEmMessageShown = btnMessage.IsChecked??false;

@@ -154,7 +154,7 @@ namespace Ralbevel.ApplicationAssembly
 			// Only the left Ctrl key triggers the paste, so right Ctrl+V is not handled here.
 			if (Keyboard.IsKeyDown(Key.LeftCtrl) && e.Key == Key.V)
 			{
-				this.txtKey1_Drop(this, new RoutedEventArgs());
+				this.btnCopyFromClipboard_Click(this, new RoutedEventArgs());
 			}
 		}
 

@@ -374,7 +374,7 @@ namespace Ralbevel.ApplicationAssembly
             btnNews2.Click += btnNews2_Click;
             btnNews3.Click += btnNews3_Click;
             borderLicense.KeyDown += Window_KeyDown;
-            btnCopyFromClipboard.Click += txtKey1_Drop;
+            btnCopyFromClipboard.Click += btnCopyFromClipboard_Click;
             txtKey1.PreviewKeyDown += txtKeys_KeyDown;
             txtKey2.PreviewKeyDown += txtKeys_KeyDown;
             txtKey3.PreviewKeyDown += txtKeys_KeyDown;
@@ -382,7 +382,7 @@ namespace Ralbevel.ApplicationAssembly
             txtKey5.PreviewKeyDown += txtKeys_KeyDown;
             txtEmailForExistingSerialText.KeyDown += txtKeys_KeyDown;
             btnCheckKey.Click += btnRegister_Click;
-            btnCloseLicense.Click += buttonUnregister_Click;
+            btnCloseLicense.Click += btnCloseLicense_Click;
             btnKey.Click += btnKey_Click;
             btnKeyAddons.Click += btnKeyAddons_Click;
             btnMessage.Click += btnMessage_Click;
