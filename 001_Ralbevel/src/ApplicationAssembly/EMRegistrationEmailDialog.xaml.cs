@@ -31,7 +31,7 @@ namespace Ralbevel.ApplicationAssembly
 		[System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
 		public EMRegistrationEmailDialog(Window owner, EMREGSYSMODEL emRegSysModel, string message)
 		{
-			InitializeWindow(this);
+			Config.SetWindowStandards(this);
 
 			// initialize the window
 			InitializeComponent();
