@@ -68,7 +68,7 @@ namespace Ralbevel.ApplicationAssembly
             m_trialDays = trialdays;
             m_regSysModel = emRegSysModel;
 
-            txtHeaderProduct.Text = AppHelper.Instance.ProductName;
+            txtHeaderProduct.Text = AppHelper.Instance.ProductTitle;
             dockKeyInfo.Visibility = Visibility.Collapsed;
             m_showWarnings = IsRegSysComponentAvailable();
 

@@ -266,8 +266,6 @@ namespace Ralbevel.ApplicationUtils
 
         public Logger Logger { get { return new Logger(Tracer); } }
 
-        public string LogSourceName { get { return ProductTitle; } }
-
         public void WriteToLog(TraceEventType eventType, string message) { Tracer.TraceEvent(eventType, 0, message); }
         #endregion EM Tracing
         
@@ -278,8 +276,6 @@ namespace Ralbevel.ApplicationUtils
             [MethodImpl(MethodImplOptions.NoInlining)]
             get { return ProductTitleField; }
         }
-
-        public string ProductName { get { return ProductTitle; } }
 
         public string ProductCode { get { return SetupUpgradeCode; } }
 
@@ -336,10 +332,6 @@ namespace Ralbevel.ApplicationUtils
             [MethodImpl(MethodImplOptions.NoInlining)]
             get { return Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.ApplicationData), applicationdatapath); }
         }
-
-        public string AppDataPath { get { return ApplicationDataPath; } }
-
-        public string AppDataFolder { get { return ApplicationDataPath; } }
 
         public string CommonApplicationDataPath
         {

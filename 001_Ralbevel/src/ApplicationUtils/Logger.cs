@@ -27,7 +27,7 @@ namespace Ralbevel.ApplicationUtils
 
         /// <summary>
         /// source names the trace source; the program has one, AppHelper.Tracer, named by
-        /// AppHelper.LogSourceName.
+        /// AppHelper.ProductTitle.
         /// </summary>
         public static void LogEvent(string source, TraceEventType eventType, int id, string message)
         {

@@ -98,7 +98,7 @@ namespace FreeTunes4
 
             // The working folder is wiped and recreated on every Init, so nothing from an earlier
             // session is carried over.
-            m_tempFolder = Path.Combine(Ralbevel.ApplicationUtils.AppHelper.Instance.AppDataFolder, HMFJCKBNIJKLMEKAFCBBIPCOPAICOOAMDMBC.KFCKCHLELBKNNGDDMNEDOACOCDOCCCBJAMCP.HNHNGNCELJDBELNECCHDBGPDNLBGFJJOMABG(2526));
+            m_tempFolder = Path.Combine(Ralbevel.ApplicationUtils.AppHelper.Instance.ApplicationDataPath, HMFJCKBNIJKLMEKAFCBBIPCOPAICOOAMDMBC.KFCKCHLELBKNNGDDMNEDOACOCDOCCCBJAMCP.HNHNGNCELJDBELNECCHDBGPDNLBGFJJOMABG(2526));
             if (Directory.Exists(m_tempFolder))
             {
                 // Files that cannot be deleted, for example because they are locked, are left in

@@ -38,7 +38,7 @@ namespace FreeTunes4
 
             string preset = "<preset>";
             string outputFileName = input.sFileName;
-            string outputPath = Path.Combine(AppHelper.Instance.AppDataPath, "<output-folder>");
+            string outputPath = Path.Combine(AppHelper.Instance.ApplicationDataPath, "<output-folder>");
 
             // The folder is created before the cover copy and the encode, which both write into
             // it.
@@ -63,7 +63,7 @@ namespace FreeTunes4
                 catch (Exception ex)
                 {
                     // Output an error message to the event log
-                    Logger.LogEvent(AppHelper.Instance.LogSourceName, System.Diagnostics.TraceEventType.Error, 0, ex.ToString());
+                    Logger.LogEvent(AppHelper.Instance.ProductTitle, System.Diagnostics.TraceEventType.Error, 0, ex.ToString());
                 }
             }
 
@@ -175,7 +175,7 @@ namespace FreeTunes4
                 catch (Exception ex)
                 {
                     // Output an error message to the event log
-                    Logger.LogEvent(AppHelper.Instance.LogSourceName, System.Diagnostics.TraceEventType.Error, 0, ex.ToString());
+                    Logger.LogEvent(AppHelper.Instance.ProductTitle, System.Diagnostics.TraceEventType.Error, 0, ex.ToString());
                 }
             }
 
@@ -191,7 +191,7 @@ namespace FreeTunes4
             catch (Exception ex)
             {
                 // Output an error message to the event log
-                Logger.LogEvent(AppHelper.Instance.LogSourceName, System.Diagnostics.TraceEventType.Error, 0, ex.ToString());
+                Logger.LogEvent(AppHelper.Instance.ProductTitle, System.Diagnostics.TraceEventType.Error, 0, ex.ToString());
             }
         }
 
@@ -274,7 +274,7 @@ namespace FreeTunes4
                 catch (Exception ex)
                 {
                     // Output an error message to the event log
-                    Logger.LogEvent(AppHelper.Instance.LogSourceName, System.Diagnostics.TraceEventType.Error, 0, ex.ToString());
+                    Logger.LogEvent(AppHelper.Instance.ProductTitle, System.Diagnostics.TraceEventType.Error, 0, ex.ToString());
                 }
             }
 
@@ -289,7 +289,7 @@ namespace FreeTunes4
             catch (Exception ex)
             {
                 // Output an error message to the event log
-                Logger.LogEvent(AppHelper.Instance.LogSourceName, System.Diagnostics.TraceEventType.Error, 0, ex.ToString());
+                Logger.LogEvent(AppHelper.Instance.ProductTitle, System.Diagnostics.TraceEventType.Error, 0, ex.ToString());
             }
         }
 
