@@ -262,8 +262,6 @@ namespace Ralbevel.ApplicationUtils
             get { return tracer; }
         }
 
-        public TraceSource TraceSource { get { return Tracer; } }
-
         public Logger Logger { get { return new Logger(Tracer); } }
 
         public void WriteToLog(TraceEventType eventType, string message) { Tracer.TraceEvent(eventType, 0, message); }

@@ -153,7 +153,7 @@ namespace FreeTunes4
 
             filenameFormat = fMain.ctrlSettings.sRenameTags;
 
-            AppHelper.Instance.TraceSource.TraceEvent( TraceEventType.Information, 0, "ReplaceStringWithFillIns() - filenameFormat <{0}>", filenameFormat );
+            AppHelper.Instance.Tracer.TraceEvent( TraceEventType.Information, 0, "ReplaceStringWithFillIns() - filenameFormat <{0}>", filenameFormat );
 
             // With no pattern set the method returns null rather than an empty name, so callers
             // must handle null before building a path.

@@ -134,7 +134,7 @@ namespace FreeTunes4
 				OpenFolderDlg.SelectedPath = drives.FirstOrDefault().Name;
 			}
 
-			AppHelper.Instance.TraceSource.TraceEvent(TraceEventType.Information, 0, "Selected folder: {0}", OpenFolderDlg.SelectedPath);
+			AppHelper.Instance.Tracer.TraceEvent(TraceEventType.Information, 0, "Selected folder: {0}", OpenFolderDlg.SelectedPath);
 
 			if (OpenFolderDlg.ShowDialog() != System.Windows.Forms.DialogResult.OK)
 				return;

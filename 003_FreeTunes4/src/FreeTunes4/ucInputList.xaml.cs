@@ -156,7 +156,7 @@ public partial class ucInputList : UserControl {
     if (Directory.Exists(Properties.Settings.Default.LastInputFolderPath))
       folderBrowserDialog.SelectedPath = Properties.Settings.Default.LastInputFolderPath;
 
-    AppHelper.Instance.TraceSource.TraceEvent(TraceEventType.Information, 0, EncryptedStrings.Get(9670), new object[] { folderBrowserDialog.SelectedPath });
+    AppHelper.Instance.Tracer.TraceEvent(TraceEventType.Information, 0, EncryptedStrings.Get(9670), new object[] { folderBrowserDialog.SelectedPath });
 
     if (folderBrowserDialog.ShowDialog() != System.Windows.Forms.DialogResult.OK)
       return;

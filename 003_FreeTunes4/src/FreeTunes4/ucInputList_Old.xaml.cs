@@ -110,7 +110,7 @@ namespace FreeTunes4
             if (Directory.Exists(Properties.Settings.Default.LastInputFolder))
                 dlg.SelectedPath = Properties.Settings.Default.LastInputFolder;
 
-            AppHelper.Instance.TraceSource.TraceEvent(TraceEventType.Information, 0, StringTable.Get(9670), dlg.SelectedPath);
+            AppHelper.Instance.Tracer.TraceEvent(TraceEventType.Information, 0, StringTable.Get(9670), dlg.SelectedPath);
 
             if (dlg.ShowDialog() != System.Windows.Forms.DialogResult.OK)
                 return;
