@@ -221,7 +221,7 @@ public class RalbevelTests
             Assert.Contains("ERROR", regSys4.ActivateLicense(Serial34));
             Assert.Contains("ERROR", regSys4.ActivateLicense(Serial34, "user@example.com"));
             Assert.False(regSys4.EvaluateCondition("&(FEATURE_any=TRUE)"));
-            Assert.Contains("NoNews", regSys4.GetNewsFeed());
+            Assert.Contains("NoNews", regSys4.GetNewsXML());
         }
     }
 

@@ -26,13 +26,13 @@ namespace Ralbevel.ApplicationAssembly
 			this.btnMessage.Visibility = Visibility.Visible;
 			this.gridMessages.Visibility = Visibility.Visible;
 			string data = null;
-			if (this.LFFAOGGLMPFOPOKDGCLNECHFCDFDCLPNJLCD == EMREGSYSMODEL.EMRegSysModelVersion4 && this.OHPCDNKJHJFDECOOOKIGGCPIBKLKCBNMNMDP != null)
+			if (this.m_regSysModel == EMREGSYSMODEL.EMRegSysModelVersion4 && this.m_regSys4 != null)
 			{
 				try
 				{
 					// A RegSys4Exception here leaves data null, so after the error dialog closes
 					// the news area is hidden by the null check below.
-					data = (string)this.OHPCDNKJHJFDECOOOKIGGCPIBKLKCBNMNMDP.GetNewsFeed();
+					data = this.m_regSys4.GetNewsXML();
 				}
 				catch (RegSys4Exception)
 				{
@@ -41,7 +41,7 @@ namespace Ralbevel.ApplicationAssembly
 			}
 			else
 			{
-				data = (string)this.m_regSys.GetNewsFeed();
+				data = this.m_regSys.GetNewsXML();
 			}
 			// A non-empty feed containing this marker hides the news area but is still parsed, so
 			// the slots may be filled behind the hidden grid.

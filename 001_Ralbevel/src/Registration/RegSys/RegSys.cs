@@ -82,8 +82,6 @@ namespace Ralbevel.Registration.RegSys
 
 		public KeyType CheckKey(string sSerial) { return registerSerial(sSerial); }
 
-		public string GetNewsFeed() { return GetNewsXML(); }
-
 		// Dispose() calls Dispose(true)
 		[MethodImpl(MethodImplOptions.NoInlining)]
 		protected virtual void Dispose(bool disposing) { }

@@ -38,8 +38,6 @@ namespace Ralbevel.Registration.RegSys4
 
         public string ActivateLicense(string sSerial) { return RegisterSerial(sSerial); }
 
-        public string GetNewsFeed() { return GetNewsXML(); }
-
         #region Enums
         /// <summary>
         /// The numbers must match the state codes the component returns. GetApplicationState casts
