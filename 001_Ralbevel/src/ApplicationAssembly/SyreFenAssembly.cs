@@ -27,10 +27,7 @@ namespace Ralbevel.ApplicationAssembly
             ButtonCancel = 2,
             ButtonApply = 4,
             ButtonYes = 8,
-            ButtonNo = 16,
-
-            OK = ButtonOk,
-            Okay = ButtonOk
+            ButtonNo = 16
         }
 
         /// <summary>
@@ -42,9 +39,7 @@ namespace Ralbevel.ApplicationAssembly
             Information,
             Question,
             Exclamation,
-            Error,
-
-            Warning = Exclamation
+            Error
         }
 
         #endregion Enums

@@ -24,7 +24,7 @@ namespace FreeTunes4
             if (burnList.Items.Count == 0)
             {
                 String strNoItems = (String)Application.Current.FindResource("BurnListEmpty");
-                m_MainWindow.appAssembly.ShowMessageDialog(strNoItems, Ralbevel.ApplicationAssembly.SyreFenAssembly.EMMessageDialogButtons.OK, Ralbevel.ApplicationAssembly.SyreFenAssembly.EMMessageBoxImage.Exclamation);
+                m_MainWindow.appAssembly.ShowMessageDialog(strNoItems, Ralbevel.ApplicationAssembly.SyreFenAssembly.EMMessageDialogButtons.ButtonOk, Ralbevel.ApplicationAssembly.SyreFenAssembly.EMMessageBoxImage.Exclamation);
                 return;
             }
 
@@ -33,7 +33,7 @@ namespace FreeTunes4
             if (txtMediaType.Text.Length <= 1)
             {
                 String strNoMedia = (String)Application.Current.FindResource("BurnNoMedia");
-                m_MainWindow.appAssembly.ShowMessageDialog(strNoMedia, Ralbevel.ApplicationAssembly.SyreFenAssembly.EMMessageDialogButtons.OK, Ralbevel.ApplicationAssembly.SyreFenAssembly.EMMessageBoxImage.Exclamation);
+                m_MainWindow.appAssembly.ShowMessageDialog(strNoMedia, Ralbevel.ApplicationAssembly.SyreFenAssembly.EMMessageDialogButtons.ButtonOk, Ralbevel.ApplicationAssembly.SyreFenAssembly.EMMessageBoxImage.Exclamation);
                 return;
             }
 
@@ -41,7 +41,7 @@ namespace FreeTunes4
             if (m_isFormatting)
             {
                 String strDeviceBusy = (String)Application.Current.FindResource("BurnDeviceBusy");
-                m_MainWindow.appAssembly.ShowMessageDialog(strDeviceBusy, Ralbevel.ApplicationAssembly.SyreFenAssembly.EMMessageDialogButtons.OK, Ralbevel.ApplicationAssembly.SyreFenAssembly.EMMessageBoxImage.Exclamation);
+                m_MainWindow.appAssembly.ShowMessageDialog(strDeviceBusy, Ralbevel.ApplicationAssembly.SyreFenAssembly.EMMessageDialogButtons.ButtonOk, Ralbevel.ApplicationAssembly.SyreFenAssembly.EMMessageBoxImage.Exclamation);
                 return;
             }
 

@@ -149,7 +149,7 @@ namespace FreeTunes4
 			
 			if (mainWindow.ctrlInputList.inputList.Items.Count <= 0)
 			{
-				mainWindow.appAssembly.ShowMessageDialog((string)Application.Current.FindResource("msgNoInput"), EMMessageDialogButtons.OK, EMMessageBoxImage.Error);
+				mainWindow.appAssembly.ShowMessageDialog((string)Application.Current.FindResource("msgNoInput"), EMMessageDialogButtons.ButtonOk, EMMessageBoxImage.Error);
 				return;
 			}
 			
@@ -191,7 +191,7 @@ namespace FreeTunes4
 			// Items exist but none is selected, so nothing would be converted.
 			if (convertItemCount <= 0)
 			{
-				mainWindow.appAssembly.ShowMessageDialog((string)Application.Current.FindResource("msgNoSelection"), EMMessageDialogButtons.OK, EMMessageBoxImage.Error);
+				mainWindow.appAssembly.ShowMessageDialog((string)Application.Current.FindResource("msgNoSelection"), EMMessageDialogButtons.ButtonOk, EMMessageBoxImage.Error);
 				return;
 			}
 			
@@ -370,7 +370,7 @@ namespace FreeTunes4
 				
 				if (errorText != null)
 				{
-					mainWindow.appAssembly.ShowMessageDialog(errorText, EMMessageDialogButtons.OK, EMMessageBoxImage.Error);
+					mainWindow.appAssembly.ShowMessageDialog(errorText, EMMessageDialogButtons.ButtonOk, EMMessageBoxImage.Error);
 				}
 				return;
 			}

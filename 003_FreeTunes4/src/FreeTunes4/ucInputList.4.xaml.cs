@@ -156,7 +156,7 @@ namespace FreeTunes4
             else
             {
                 string message = (string)Application.Current.FindResource(HMFJCKBNIJKLMEKAFCBBIPCOPAICOOAMDMBC.KFCKCHLELBKNNGDDMNEDOACOCDOCCCBJAMCP.HNHNGNCELJDBELNECCHDBGPDNLBGFJJOMABG(10116));
-                JFAOFCGEALJMJPIBPEGMPBPKHHEGKAMHIFMC.appAssembly.ShowMessageDialog(message, Ralbevel.ApplicationAssembly.SyreFenAssembly.EMMessageDialogButtons.OK, Ralbevel.ApplicationAssembly.SyreFenAssembly.EMMessageBoxImage.Error);
+                JFAOFCGEALJMJPIBPEGMPBPKHHEGKAMHIFMC.appAssembly.ShowMessageDialog(message, Ralbevel.ApplicationAssembly.SyreFenAssembly.EMMessageDialogButtons.ButtonOk, Ralbevel.ApplicationAssembly.SyreFenAssembly.EMMessageBoxImage.Error);
             }
         }
 

@@ -107,7 +107,7 @@ public partial class ucInputList : UserControl {
     if (list.Count > 0)
     {
       var message = (string)Application.Current.FindResource(EncryptedStrings.Get(9486));
-      mainWindow.appAssembly.ShowMessageDialog(message, Ralbevel.ApplicationAssembly.SyreFenAssembly.EMMessageDialogButtons.OK, Ralbevel.ApplicationAssembly.SyreFenAssembly.EMMessageBoxImage.Warning);
+      mainWindow.appAssembly.ShowMessageDialog(message, Ralbevel.ApplicationAssembly.SyreFenAssembly.EMMessageDialogButtons.ButtonOk, Ralbevel.ApplicationAssembly.SyreFenAssembly.EMMessageBoxImage.Exclamation);
     }
   }
 
@@ -139,7 +139,7 @@ public partial class ucInputList : UserControl {
     if (list.Count > 0)
     {
       var message = (string)Application.Current.FindResource(EncryptedStrings.Get(9486));
-      mainWindow.appAssembly.ShowMessageDialog(message, Ralbevel.ApplicationAssembly.SyreFenAssembly.EMMessageDialogButtons.OK, Ralbevel.ApplicationAssembly.SyreFenAssembly.EMMessageBoxImage.Warning);
+      mainWindow.appAssembly.ShowMessageDialog(message, Ralbevel.ApplicationAssembly.SyreFenAssembly.EMMessageDialogButtons.ButtonOk, Ralbevel.ApplicationAssembly.SyreFenAssembly.EMMessageBoxImage.Exclamation);
     }
   }
 
@@ -197,7 +197,7 @@ public partial class ucInputList : UserControl {
     if (list.Count > 0)
     {
       var message = (string)Application.Current.FindResource(EncryptedStrings.Get(9486));
-      mainWindow.appAssembly.ShowMessageDialog(message, Ralbevel.ApplicationAssembly.SyreFenAssembly.EMMessageDialogButtons.OK, Ralbevel.ApplicationAssembly.SyreFenAssembly.EMMessageBoxImage.Warning);
+      mainWindow.appAssembly.ShowMessageDialog(message, Ralbevel.ApplicationAssembly.SyreFenAssembly.EMMessageDialogButtons.ButtonOk, Ralbevel.ApplicationAssembly.SyreFenAssembly.EMMessageBoxImage.Exclamation);
     }
   }
 }

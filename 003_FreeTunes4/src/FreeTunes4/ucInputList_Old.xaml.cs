@@ -144,7 +144,7 @@ namespace FreeTunes4
             else
             {
                 string sMessage = Properties.Resources.ResourceManager.GetString(StringTable.Get(10018));
-                JFAOFCGEALJMJPIBPEGMPBPKHHEGKAMHIFMC.appAssembly.ShowMessageDialog(sMessage, Ralbevel.ApplicationAssembly.SyreFenAssembly.EMMessageDialogButtons.Okay, Ralbevel.ApplicationAssembly.SyreFenAssembly.EMMessageBoxImage.Error);
+                JFAOFCGEALJMJPIBPEGMPBPKHHEGKAMHIFMC.appAssembly.ShowMessageDialog(sMessage, Ralbevel.ApplicationAssembly.SyreFenAssembly.EMMessageDialogButtons.ButtonOk, Ralbevel.ApplicationAssembly.SyreFenAssembly.EMMessageBoxImage.Error);
             }
         }
 
@@ -177,7 +177,7 @@ namespace FreeTunes4
             if (sSource == null || !File.Exists(sSource))
             {
                 string sMessage = Properties.Resources.ResourceManager.GetString(StringTable.Get(10018));
-                JFAOFCGEALJMJPIBPEGMPBPKHHEGKAMHIFMC.appAssembly.ShowMessageDialog(sMessage, Ralbevel.ApplicationAssembly.SyreFenAssembly.EMMessageDialogButtons.Okay, Ralbevel.ApplicationAssembly.SyreFenAssembly.EMMessageBoxImage.Error);
+                JFAOFCGEALJMJPIBPEGMPBPKHHEGKAMHIFMC.appAssembly.ShowMessageDialog(sMessage, Ralbevel.ApplicationAssembly.SyreFenAssembly.EMMessageDialogButtons.ButtonOk, Ralbevel.ApplicationAssembly.SyreFenAssembly.EMMessageBoxImage.Error);
                 return;
             }
 
@@ -186,7 +186,7 @@ namespace FreeTunes4
             if (cMedia.IsUnsupported(sSource))
             {
                 string sMessage = Properties.Resources.ResourceManager.GetString(StringTable.Get(10076));
-                JFAOFCGEALJMJPIBPEGMPBPKHHEGKAMHIFMC.appAssembly.ShowMessageDialog(sMessage, Ralbevel.ApplicationAssembly.SyreFenAssembly.EMMessageDialogButtons.Okay, Ralbevel.ApplicationAssembly.SyreFenAssembly.EMMessageBoxImage.Error);
+                JFAOFCGEALJMJPIBPEGMPBPKHHEGKAMHIFMC.appAssembly.ShowMessageDialog(sMessage, Ralbevel.ApplicationAssembly.SyreFenAssembly.EMMessageDialogButtons.ButtonOk, Ralbevel.ApplicationAssembly.SyreFenAssembly.EMMessageBoxImage.Error);
                 return;
             }
 
