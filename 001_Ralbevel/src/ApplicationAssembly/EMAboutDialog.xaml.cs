@@ -287,18 +287,18 @@ namespace Ralbevel.ApplicationAssembly
 
         private void ButtonPrivacyPolicy_Click(object sender, RoutedEventArgs e)
         {
-            string privacylinkk = null;
+            string privacylink = null;
 
-            privacylinkk = AppHelper.Instance.GetRegistryString("", "privacylink", null, 
+            privacylink = AppHelper.Instance.GetRegistryString("", "privacylink", null, 
                 Registry.LocalMachine, Registry.CurrentUser);
 
             // A null value means there is nothing to open, so the click does nothing.
-            if (privacylinkk == null)
+            if (privacylink == null)
             {
                 return;
             }
 
-            Process.Start(privacylinkk);
+            Process.Start(privacylink);
         }
         #endregion
     }

@@ -28,7 +28,7 @@ namespace Ralbevel.ApplicationAssembly
         private RegSys reg;
         private RegSys4 reg4;
 
-        private EMREGSYSMODEL EMREGSsmODEL;
+        private EMREGSYSMODEL regSysModel;
 
         private BackgroundWorker reloadInfoBackgroundWorker;
 
@@ -62,7 +62,7 @@ namespace Ralbevel.ApplicationAssembly
         {
             InitializeComponent();
 
-            this.EMREGSsmODEL = emRegSysModel;
+            this.regSysModel = emRegSysModel;
 
             this.Owner = owner;
 
@@ -138,7 +138,7 @@ namespace Ralbevel.ApplicationAssembly
 
             gridMessages.Visibility = System.Windows.Visibility.Hidden;
 
-            if (this.EMREGSsmODEL != EMREGSYSMODEL.EMRegSysModelVersion4)
+            if (this.regSysModel != EMREGSYSMODEL.EMRegSysModelVersion4)
             {
                 reg = new RegSys(this.demoDays, this.trialDays);
             }
@@ -160,7 +160,7 @@ namespace Ralbevel.ApplicationAssembly
 
             if (this.isOnline)
             {
-                if (this.EMREGSsmODEL == EMREGSYSMODEL.EMRegSysModelVersion4)
+                if (this.regSysModel == EMREGSYSMODEL.EMRegSysModelVersion4)
                 {
                     try
                     {
@@ -606,7 +606,7 @@ namespace Ralbevel.ApplicationAssembly
             string newsContent = null;
 
             // get news
-            if (this.EMREGSsmODEL == EMREGSYSMODEL.EMRegSysModelVersion4)
+            if (this.regSysModel == EMREGSYSMODEL.EMRegSysModelVersion4)
             {
                 try
                 {

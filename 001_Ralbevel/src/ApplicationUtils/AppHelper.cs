@@ -861,7 +861,7 @@ namespace Ralbevel.ApplicationUtils
                 companyfolder = companyFolder;
                 
                 // Create company and product folders, allow users to create sub folders & files with modify access
-                SetupCommonApplicationDataFolder1(allUsers);
+                SetupCommonApplicationDataFolder(allUsers);
             }
 
             public string ApplicationFolderPath
@@ -877,7 +877,7 @@ namespace Ralbevel.ApplicationUtils
             }
 
             [MethodImpl(MethodImplOptions.NoInlining)]
-            void SetupCommonApplicationDataFolder1(bool allUsers)
+            void SetupCommonApplicationDataFolder(bool allUsers)
             {
                 SecurityIdentifier usersSid = new SecurityIdentifier(WellKnownSidType.BuiltinUsersSid, null);
 

@@ -41,11 +41,11 @@ namespace Ralbevel.Localization
                 do
                 {
                     previous = _languageChanged;
-                    EventHandler value2 = (EventHandler)Delegate.Combine(previous, value);
+                    EventHandler next = (EventHandler)Delegate.Combine(previous, value);
                     // Lock-free subscribe: the swap only succeeds if no other thread changed the
                     // handler list since it was read, otherwise the loop retries with the new
                     // list.
-                    current = Interlocked.CompareExchange(ref _languageChanged, value2, previous);
+                    current = Interlocked.CompareExchange(ref _languageChanged, next, previous);
                 }
                 while (current != previous);
             }
@@ -57,8 +57,8 @@ namespace Ralbevel.Localization
                 {
                     previous = _languageChanged;
                     // Same retry scheme as add, so concurrent unsubscribes are not lost.
-                    EventHandler value2 = (EventHandler)Delegate.Remove(previous, value);
-                    current = Interlocked.CompareExchange(ref _languageChanged, value2, previous);
+                    EventHandler next = (EventHandler)Delegate.Remove(previous, value);
+                    current = Interlocked.CompareExchange(ref _languageChanged, next, previous);
                 }
                 while (current != previous);
             }
@@ -195,7 +195,7 @@ namespace Ralbevel.Localization
                             = _instance.TranslationProvider.Languages;
                         
                         //Check if preferred language is supported
-                        bool culureFound = false;
+                        bool cultureFound = false;
                         foreach (CultureInfo current in languages)
                         {
                             // The match ignores case, so a stored "DE-de" matches the "de-DE"
@@ -203,13 +203,13 @@ namespace Ralbevel.Localization
                             if (string.Compare(current.ToString(), savedCulture, true) == 0)
                             {
                                 _instance.CurrentLanguage = new CultureInfo(savedCulture);
-                                culureFound = true;
+                                cultureFound = true;
                                 break;
                             }
                         }
 
                         // if not use default language
-                        if (!culureFound)
+                        if (!cultureFound)
                         {
                             // Fallback order is the thread's current UI culture, then "en", then
                             // the first available language.
