@@ -254,7 +254,7 @@ namespace Ralbevel.ApplicationAssembly
 			this.borderAddons.Visibility = Visibility.Collapsed;
 			// Unlike btnMessage_Click, this also runs the extra handler after restoring the key
 			// entry view.
-			this.BGAFILANKCLMBONMCBNELBKIECHDCGPCAIHG(sender, e);
+			this.btnEnterLicenseKey_Click(sender, e);
 		}
 
 		private void btnMessage_Click(object sender, RoutedEventArgs e)
