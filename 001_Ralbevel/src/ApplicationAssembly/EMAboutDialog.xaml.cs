@@ -68,7 +68,7 @@ namespace Ralbevel.ApplicationAssembly
             {
                 XmlDocument xDoc = new XmlDocument();
                 xDoc.Load(VideoSitesXmlFilePath);
-                XmlElement xElm = (XmlElement)xDoc.DocumentElement;
+                XmlElement xElm = xDoc.DocumentElement;
                 // select version under <Video_Sites> <version1> in HDXSylelin.VideoSites.Instance.xml
                 XmlNode node = xElm.SelectSingleNode(@"//Video_Sites/version1");
                 appVersion = node.InnerText;
@@ -278,7 +278,7 @@ namespace Ralbevel.ApplicationAssembly
         private void TextAboutCompany_MouseLeftButtonDown(object sender, MouseButtonEventArgs e)
         {
             // The trademark text shown in txtAboutCompany is also used as the link target.
-            string link = (string)AppHelper.Instance.ProductTrademark;
+            string link = AppHelper.Instance.ProductTrademark;
             if (link != null && link.Length > 0)
             {
                 Process.Start(link);

@@ -70,7 +70,7 @@ namespace Ralbevel.ApplicationAssembly
             this.demoDays = demodays;
             this.trialDays = trialdays;
 
-            txtHeaderProduct.Text = (string)AppHelper.Instance.ProductTitle;
+            txtHeaderProduct.Text = AppHelper.Instance.ProductTitle;
 
             // get application version
             string version = null;
@@ -148,7 +148,7 @@ namespace Ralbevel.ApplicationAssembly
             }
 
             // download target of the setup
-            this.tempFile = Path.Combine(Path.GetTempPath(), (string)AppHelper.Instance.ProductTitle + "_Setup.exe");
+            this.tempFile = Path.Combine(Path.GetTempPath(), AppHelper.Instance.ProductTitle + "_Setup.exe");
 
             reloadInfoBackgroundWorker = new BackgroundWorker();
 
@@ -165,7 +165,7 @@ namespace Ralbevel.ApplicationAssembly
                     try
                     {
                         // Get Updateinfo.xml
-                        this.updateInfoXml = (string)reg4.GetUpdateInfoXML();
+                        this.updateInfoXml = reg4.GetUpdateInfoXML();
                     }
                     catch (Ralbevel.Registration.RegSys4.RegSys4Exception)
                     {
@@ -175,7 +175,7 @@ namespace Ralbevel.ApplicationAssembly
                 }
                 else
                 {
-                    this.updateInfoXml = (string)reg.GetUpdateInfoXML();
+                    this.updateInfoXml = reg.GetUpdateInfoXML();
                 }
             }
 
@@ -359,10 +359,10 @@ namespace Ralbevel.ApplicationAssembly
                     XElement updateElement = updateRoot.XPathSelectElement("UpdateInfo");
                     if (updateElement != null)
                     {
-                        this.availableVersion = (string)(updateElement.Element("Version") != null ? updateElement.Element("Version").Value : "");
-                        this.updateURL = (string)(updateElement.Element("ClickOnceURL") != null ? updateElement.Element("ClickOnceURL").Value : "");
-                        this.changelogURL = (string)(updateElement.Element("ChangelogURL") != null ? updateElement.Element("ChangelogURL").Value : "");
-                        this.updateinfoURL = (string)(updateElement.Element("UpdateInfoURL") != null ? updateElement.Element("UpdateInfoURL").Value : "");
+                        this.availableVersion = updateElement.Element("Version") != null ? updateElement.Element("Version").Value : "";
+                        this.updateURL = updateElement.Element("ClickOnceURL") != null ? updateElement.Element("ClickOnceURL").Value : "";
+                        this.changelogURL = updateElement.Element("ChangelogURL") != null ? updateElement.Element("ChangelogURL").Value : "";
+                        this.updateinfoURL = updateElement.Element("UpdateInfoURL") != null ? updateElement.Element("UpdateInfoURL").Value : "";
                     }
                 }
                 catch
@@ -580,11 +580,11 @@ namespace Ralbevel.ApplicationAssembly
         {
             if (this.CheckAccess())
             {
-                this.progressUpdate.Minimum = (double)0;
+                this.progressUpdate.Minimum = 0;
 
-                this.progressUpdate.Maximum = (double)e.TotalBytesToReceive;
+                this.progressUpdate.Maximum = e.TotalBytesToReceive;
 
-                this.progressUpdate.Value = (double)e.BytesReceived;
+                this.progressUpdate.Value = e.BytesReceived;
             }
             else
             {
@@ -610,7 +610,7 @@ namespace Ralbevel.ApplicationAssembly
             {
                 try
                 {
-                    newsContent = (string)reg4.GetNewsXML();
+                    newsContent = reg4.GetNewsXML();
                 }
                 catch (Ralbevel.Registration.RegSys4.RegSys4Exception)
                 {
@@ -620,7 +620,7 @@ namespace Ralbevel.ApplicationAssembly
             }
             else
             {
-                newsContent = (string)reg.GetNewsXML();
+                newsContent = reg.GetNewsXML();
             }
 
             // no news available

@@ -175,7 +175,7 @@ namespace Ralbevel.Localization
 				if (s != null)
 				{
 					StreamReader r = new StreamReader(s);
-					string inputResourceContent = (string)r.ReadToEnd();
+					string inputResourceContent = r.ReadToEnd();
 					parentResourceDocument = XDocument.Parse(inputResourceContent);
 				}
 			}
