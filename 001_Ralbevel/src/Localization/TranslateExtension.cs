@@ -16,7 +16,7 @@ namespace Ralbevel.Localization
         public TranslationData(string key)
         {
             this.m_key = key;
-            { LanguageChangedEventManager.AddListener(TranslationManager.Instance, (this)); }
+            LanguageChangedEventManager.AddListener(TranslationManager.Instance, this);
         }
 
         [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
@@ -26,7 +26,7 @@ namespace Ralbevel.Localization
             // undisposed instance relies on the weak reference being dropped.
             if (disposing)
             {
-                { LanguageChangedEventManager.RemoveListener(TranslationManager.Instance, (this)); }
+                LanguageChangedEventManager.RemoveListener(TranslationManager.Instance, this);
             }
         }
 
@@ -34,7 +34,7 @@ namespace Ralbevel.Localization
         [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
         public void Dispose()
         {
-            { Dispose(true); }
+            Dispose(true);
             GC.SuppressFinalize(this);
         }
 
@@ -192,15 +192,13 @@ namespace Ralbevel.Localization
             get
             {
                 LanguageChangedEventManager t;
+                // One manager instance is kept per manager type; the first access creates and
+                // registers it, and later accesses reuse it.
+                t = (LanguageChangedEventManager)GetCurrentManager(typeof(LanguageChangedEventManager));
+                if (t == null)
                 {
-                    // One manager instance is kept per manager type; the first access creates and
-                    // registers it, and later accesses reuse it.
-                    t = (LanguageChangedEventManager)GetCurrentManager(typeof(LanguageChangedEventManager));
-                    if (t == null)
-                    {
-                        t = new LanguageChangedEventManager();
-                        SetCurrentManager(typeof(LanguageChangedEventManager), t);
-                    }
+                    t = new LanguageChangedEventManager();
+                    SetCurrentManager(typeof(LanguageChangedEventManager), t);
                 }
                 return t;
             }
@@ -209,7 +207,6 @@ namespace Ralbevel.Localization
         [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
         public LanguageChangedEventManager()
         {
-            { }
         }
 
         #endregion
@@ -223,7 +220,6 @@ namespace Ralbevel.Localization
         [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
         public TranslateExtension(string key)
         {
-            { }
             this.m_key = key;
         }
 
@@ -256,7 +252,7 @@ namespace Ralbevel.Localization
             Binding t = null;
             // Design mode is read from the default metadata of the property rather than from a
             // target element, and the shared TranslationManager flag is overwritten on every call.
-            if (((bool)System.ComponentModel.DesignerProperties.IsInDesignModeProperty.GetMetadata(typeof(DependencyObject)).DefaultValue))
+            if ((bool)System.ComponentModel.DesignerProperties.IsInDesignModeProperty.GetMetadata(typeof(DependencyObject)).DefaultValue)
             {
                 TranslationManager.Instance.IsInDesignMode = true;
             }
