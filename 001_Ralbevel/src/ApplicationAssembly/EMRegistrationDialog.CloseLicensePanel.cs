@@ -13,8 +13,6 @@ namespace Ralbevel.ApplicationAssembly
     {
         private void btnCloseLicense_Click(object sender, RoutedEventArgs e)
         {
-            // IsChecked is nullable; an indeterminate toggle counts as unchecked.
-            Boolean isEmMessageShown = btnMessage.IsChecked??false;
             // Exact comparison: the licence panel stays visible only when Control alone is held;
             // Control combined with Shift or Alt still collapses it.
             if (System.Windows.Forms.Form.ModifierKeys != System.Windows.Forms.Keys.Control)
