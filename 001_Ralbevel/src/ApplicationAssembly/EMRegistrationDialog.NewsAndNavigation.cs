@@ -161,29 +161,29 @@ namespace Ralbevel.ApplicationAssembly
 		private void txtKeys_KeyDown(object sender, KeyEventArgs e)
 		{
 			TextBox textBox = null;
-			TextBox textBox2 = (TextBox)sender;
+			TextBox focusedBox = (TextBox)sender;
 			if (e.Key == Key.Back)
 			{
-				if (textBox2 == this.txtKey5)
+				if (focusedBox == this.txtKey5)
 				{
 					textBox = this.txtKey4;
 				}
-				else if (textBox2 == this.txtKey4)
+				else if (focusedBox == this.txtKey4)
 				{
 					textBox = this.txtKey3;
 				}
-				else if (textBox2 == this.txtKey3)
+				else if (focusedBox == this.txtKey3)
 				{
 					textBox = this.txtKey2;
 				}
-				else if (textBox2 == this.txtKey2)
+				else if (focusedBox == this.txtKey2)
 				{
 					textBox = this.txtKey1;
 				}
 				// Backspace moves to the previous field only when the caret is at the start, and
 				// then puts the caret at the end of that field. In the first field, or mid-text,
 				// the key is handled normally.
-				if (textBox != null && textBox2.CaretIndex == 0)
+				if (textBox != null && focusedBox.CaretIndex == 0)
 				{
 					textBox.Focus();
 					textBox.Select(textBox.Text.Length, 0);
@@ -194,32 +194,32 @@ namespace Ralbevel.ApplicationAssembly
 			// it is ignored.
 			if (e.Key == Key.Return)
 			{
-				if (textBox2 == this.txtKey5 || textBox2 == this.txtEmailForExistingSerialText)
+				if (focusedBox == this.txtKey5 || focusedBox == this.txtEmailForExistingSerialText)
 				{
 					this.btnRegister_Click(sender, e);
 				}
 				return;
 			}
-			if (textBox2 == this.txtKey4)
+			if (focusedBox == this.txtKey4)
 			{
 				textBox = this.txtKey5;
 			}
-			else if (textBox2 == this.txtKey3)
+			else if (focusedBox == this.txtKey3)
 			{
 				textBox = this.txtKey4;
 			}
-			else if (textBox2 == this.txtKey2)
+			else if (focusedBox == this.txtKey2)
 			{
 				textBox = this.txtKey3;
 			}
-			else if (textBox2 == this.txtKey1)
+			else if (focusedBox == this.txtKey1)
 			{
 				textBox = this.txtKey2;
 			}
 			// Moves to the next field once the caret reaches position 6, which assumes
 			// six-character segments. The check runs on KeyDown, before the pressed key is
 			// applied.
-			if (textBox != null && textBox2.CaretIndex == 6)
+			if (textBox != null && focusedBox.CaretIndex == 6)
 			{
 				textBox.Focus();
 				textBox.Select(0, 0);
