@@ -7,7 +7,6 @@ namespace Ralbevel.ApplicationAssembly
     using Ralbevel.ApplicationUtils;
     using Ralbevel.Registration.RegSys;
     using Ralbevel.Registration.RegSys4;
-    using RegistrationUpdate_LIB;
 
 
     public partial class EMRegistrationDialog : Window
