@@ -105,7 +105,7 @@ namespace Ralbevel.ApplicationAssembly
             // update dialog version
             txtProductVersion.Text = version;
 
-            this.isOnline = IsRunningOnWeb();
+            this.isOnline = IsInternetAvailable();
         }
 
         #endregion // Constructor
@@ -115,7 +115,7 @@ namespace Ralbevel.ApplicationAssembly
         /// <summary>
         /// Checks whether the internet can be reached.
         /// </summary>
-        private bool IsRunningOnWeb()
+        private bool IsInternetAvailable()
         {
             try
             {
