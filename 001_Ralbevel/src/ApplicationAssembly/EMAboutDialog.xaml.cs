@@ -255,10 +255,7 @@ namespace Ralbevel.ApplicationAssembly
 
         private void ButtonEula_Click(object sender, RoutedEventArgs e)
         {
-            string eulalink = null;
-
-            if(eulalink == null)
-                eulalink = AppHelper.Instance.GetRegistryString("", "eulalink", null, Registry.LocalMachine, Registry.CurrentUser);
+            string eulalink = AppHelper.Instance.GetRegistryString("", "eulalink", null, Registry.LocalMachine, Registry.CurrentUser);
 
             // A null value means there is nothing to open, so the click does nothing.
             if (eulalink == null)
@@ -287,10 +284,7 @@ namespace Ralbevel.ApplicationAssembly
 
         private void ButtonPrivacyPolicy_Click(object sender, RoutedEventArgs e)
         {
-            string privacylink = null;
-
-            privacylink = AppHelper.Instance.GetRegistryString("", "privacylink", null, 
-                Registry.LocalMachine, Registry.CurrentUser);
+            string privacylink = AppHelper.Instance.GetRegistryString("", "privacylink", null, Registry.LocalMachine, Registry.CurrentUser);
 
             // A null value means there is nothing to open, so the click does nothing.
             if (privacylink == null)
