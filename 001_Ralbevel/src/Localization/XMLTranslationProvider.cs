@@ -20,21 +20,21 @@ namespace Ralbevel.Localization
     public class XMLTranslationProvider : ITranslationProvider
     {
         [MethodImpl(MethodImplOptions.NoInlining)]
-public XMLTranslationProvider(string baseName, Assembly assembly)
+        public XMLTranslationProvider(string baseName, Assembly assembly)
         {
             resourceManager = new XmlResourceManager(baseName, assembly, typeof(XmlResourceSet));
             ParseLanguages();
         }
 
         [MethodImpl(MethodImplOptions.NoInlining)]
-private void ParseLanguages()
+        private void ParseLanguages()
         {
             lock (mLockRoot)
             {
                 languages.Clear();
                 // In the designer there are no shipped files to read, so a single culture named by
                 // the XMLPrefix resource stands in for the list.
-                if (true == Ralbevel.ApplicationUtils.DesignMode.IsInDesignMode(true))
+                if (Ralbevel.ApplicationUtils.DesignMode.IsInDesignMode(true))
                 {
                     languages.Add(new System.Globalization.CultureInfo(global::Ralbevel.Localization.Properties.Resources.XMLPrefix));
                     return;
@@ -93,7 +93,7 @@ private void ParseLanguages()
         }
 
         [MethodImpl(MethodImplOptions.NoInlining)]
-public object Translate(string key)
+        public object Translate(string key)
         {
             return resourceManager.GetString(key);
         }

@@ -8,7 +8,7 @@ namespace Ralbevel.Presentation.Shared.ViewModels
     public class LanguageViewModel
     {
         [MethodImpl(MethodImplOptions.NoInlining)]
-public LanguageViewModel()
+        public LanguageViewModel()
         {
             // Uses the shared default view, so every view bound to this list sees the same current
             // item.
