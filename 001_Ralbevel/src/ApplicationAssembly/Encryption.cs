@@ -15,7 +15,6 @@ namespace Ralbevel.ApplicationAssembly
             // Rijndael defaults to a 128-bit block and CBC with PKCS7 padding, so the IV must be
             // 16 bytes.
             Rijndael aes = Rijndael.Create();
-            byte[] encrypted;
 
             using (MemoryStream ms = new MemoryStream())
             {
@@ -26,14 +25,12 @@ namespace Ralbevel.ApplicationAssembly
                     // stream, so the array must be taken only after this.
                     cs.Close();
                 }
-                encrypted = ms.ToArray();
-                return encrypted;
+                return ms.ToArray();
             }
         }
         private static byte[] DecryptBytes(byte[] bytEncrypted, byte[] bytKey, byte[] bytIV)
         {
             Rijndael aes = Rijndael.Create();
-            byte[] original;
 
             using (MemoryStream ms = new MemoryStream())
             {
@@ -44,8 +41,7 @@ namespace Ralbevel.ApplicationAssembly
                     cs.Write(bytEncrypted, 0, bytEncrypted.Length);
                     cs.Close();
                 }
-                original = ms.ToArray();
-                return original;
+                return ms.ToArray();
             }
         }
     }
