@@ -15,7 +15,7 @@ using static Ralbevel.ApplicationAssembly.SyreFenAssembly;
 namespace Ralbevel.ApplicationAssembly
 {
     /// <summary>
-    /// Interaktionslogik für EMRegistrationDialog.xaml
+    /// Pasting a key from the clipboard, and the answer to an ordered key.
     /// </summary>
     public partial class EMRegistrationDialog : Window
     {

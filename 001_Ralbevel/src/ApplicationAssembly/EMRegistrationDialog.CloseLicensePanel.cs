@@ -7,7 +7,7 @@ using System.Windows.Markup;
 namespace Ralbevel.ApplicationAssembly
 {
     /// <summary>
-    /// Interaction logic for EMRegistrationDialog.xaml
+    /// Closing the key panel.
     /// </summary>
     public partial class EMRegistrationDialog : Window
     {

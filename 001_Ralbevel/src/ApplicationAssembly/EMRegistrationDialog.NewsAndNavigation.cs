@@ -12,7 +12,8 @@ using Application = System.Windows.Application;
 namespace Ralbevel.ApplicationAssembly
 {
 	/// <summary>
-	/// Interaction logic for EMRegistrationDialog.xaml
+	/// The news slots, the key boxes' keyboard handling, and the switch between the start,
+	/// key and add-ons views.
 	/// </summary>
 	public partial class EMRegistrationDialog : Window
 	{

@@ -11,7 +11,7 @@ using Ralbevel.Utilities;
 namespace Ralbevel.ApplicationAssembly
 {
 	/// <summary>
-	/// Interaktionslogik für EMRegistrationDialog.xaml
+	/// The texts and buttons that show the registration state.
 	/// </summary>
 	public partial class EMRegistrationDialog : Window
 	{

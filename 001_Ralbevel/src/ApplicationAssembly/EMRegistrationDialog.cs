@@ -17,7 +17,9 @@ namespace Ralbevel.ApplicationAssembly
     using System.Text.RegularExpressions;
 
     /// <summary>
-    /// Interaction logic for EMRegistrationDialog.xaml
+    /// Registration dialog: shows the licence state and takes a key. This piece holds the
+    /// fields, the constructor and the window's own handlers; the view is built in
+    /// EMRegistrationDialog.View.cs.
     /// </summary>
     public partial class EMRegistrationDialog : Window
     {
