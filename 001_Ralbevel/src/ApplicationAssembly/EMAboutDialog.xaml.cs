@@ -68,7 +68,7 @@ namespace Ralbevel.ApplicationAssembly
             {
                 XmlDocument xDoc = new XmlDocument();
                 xDoc.Load(VideoSitesXmlFilePath);
-                XmlElement xElm = (XmlElement)xDoc.DocumentElement;
+                XmlElement xElm = xDoc.DocumentElement;
                 // select version under <Video_Sites> <version1> in HDXSylelin.VideoSites.Instance.xml
                 XmlNode node = xElm.SelectSingleNode(@"//Video_Sites/version1");
                 appVersion = node.InnerText;
@@ -255,10 +255,7 @@ namespace Ralbevel.ApplicationAssembly
 
         private void ButtonEula_Click(object sender, RoutedEventArgs e)
         {
-            string eulalink = null;
-
-            if(eulalink == null)
-                eulalink = AppHelper.Instance.GetRegistryString("", "eulalink", null, Registry.LocalMachine, Registry.CurrentUser);
+            string eulalink = AppHelper.Instance.GetRegistryString("", "eulalink", null, Registry.LocalMachine, Registry.CurrentUser);
 
             // A null value means there is nothing to open, so the click does nothing.
             if (eulalink == null)
@@ -278,7 +275,7 @@ namespace Ralbevel.ApplicationAssembly
         private void TextAboutCompany_MouseLeftButtonDown(object sender, MouseButtonEventArgs e)
         {
             // The trademark text shown in txtAboutCompany is also used as the link target.
-            string link = (string)AppHelper.Instance.ProductTrademark;
+            string link = AppHelper.Instance.ProductTrademark;
             if (link != null && link.Length > 0)
             {
                 Process.Start(link);
@@ -287,18 +284,15 @@ namespace Ralbevel.ApplicationAssembly
 
         private void ButtonPrivacyPolicy_Click(object sender, RoutedEventArgs e)
         {
-            string privacylinkk = null;
-
-            privacylinkk = AppHelper.Instance.GetRegistryString("", "privacylink", null, 
-                Registry.LocalMachine, Registry.CurrentUser);
+            string privacylink = AppHelper.Instance.GetRegistryString("", "privacylink", null, Registry.LocalMachine, Registry.CurrentUser);
 
             // A null value means there is nothing to open, so the click does nothing.
-            if (privacylinkk == null)
+            if (privacylink == null)
             {
                 return;
             }
 
-            Process.Start(privacylinkk);
+            Process.Start(privacylink);
         }
         #endregion
     }

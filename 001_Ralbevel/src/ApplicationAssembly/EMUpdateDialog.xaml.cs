@@ -28,7 +28,7 @@ namespace Ralbevel.ApplicationAssembly
         private RegSys reg;
         private RegSys4 reg4;
 
-        private EMREGSYSMODEL EMREGSsmODEL;
+        private EMREGSYSMODEL regSysModel;
 
         private BackgroundWorker reloadInfoBackgroundWorker;
 
@@ -62,7 +62,7 @@ namespace Ralbevel.ApplicationAssembly
         {
             InitializeComponent();
 
-            this.EMREGSsmODEL = emRegSysModel;
+            this.regSysModel = emRegSysModel;
 
             this.Owner = owner;
 
@@ -70,7 +70,7 @@ namespace Ralbevel.ApplicationAssembly
             this.demoDays = demodays;
             this.trialDays = trialdays;
 
-            txtHeaderProduct.Text = (string)AppHelper.Instance.ProductTitle;
+            txtHeaderProduct.Text = AppHelper.Instance.ProductTitle;
 
             // get application version
             string version = null;
@@ -105,7 +105,7 @@ namespace Ralbevel.ApplicationAssembly
             // update dialog version
             txtProductVersion.Text = version;
 
-            this.isOnline = IsRunningOnWeb();
+            this.isOnline = IsInternetAvailable();
         }
 
         #endregion // Constructor
@@ -115,7 +115,7 @@ namespace Ralbevel.ApplicationAssembly
         /// <summary>
         /// Checks whether the internet can be reached.
         /// </summary>
-        private bool IsRunningOnWeb()
+        private bool IsInternetAvailable()
         {
             try
             {
@@ -138,7 +138,7 @@ namespace Ralbevel.ApplicationAssembly
 
             gridMessages.Visibility = System.Windows.Visibility.Hidden;
 
-            if (this.EMREGSsmODEL != EMREGSYSMODEL.EMRegSysModelVersion4)
+            if (this.regSysModel != EMREGSYSMODEL.EMRegSysModelVersion4)
             {
                 reg = new RegSys(this.demoDays, this.trialDays);
             }
@@ -148,7 +148,7 @@ namespace Ralbevel.ApplicationAssembly
             }
 
             // download target of the setup
-            this.tempFile = Path.Combine(Path.GetTempPath(), (string)AppHelper.Instance.ProductTitle + "_Setup.exe");
+            this.tempFile = Path.Combine(Path.GetTempPath(), AppHelper.Instance.ProductTitle + "_Setup.exe");
 
             reloadInfoBackgroundWorker = new BackgroundWorker();
 
@@ -160,12 +160,12 @@ namespace Ralbevel.ApplicationAssembly
 
             if (this.isOnline)
             {
-                if (this.EMREGSsmODEL == EMREGSYSMODEL.EMRegSysModelVersion4)
+                if (this.regSysModel == EMREGSYSMODEL.EMRegSysModelVersion4)
                 {
                     try
                     {
                         // Get Updateinfo.xml
-                        this.updateInfoXml = (string)reg4.GetUpdateInfoXML();
+                        this.updateInfoXml = reg4.GetUpdateInfoXML();
                     }
                     catch (Ralbevel.Registration.RegSys4.RegSys4Exception)
                     {
@@ -175,7 +175,7 @@ namespace Ralbevel.ApplicationAssembly
                 }
                 else
                 {
-                    this.updateInfoXml = (string)reg.GetUpdateInfoXML();
+                    this.updateInfoXml = reg.GetUpdateInfoXML();
                 }
             }
 
@@ -359,10 +359,10 @@ namespace Ralbevel.ApplicationAssembly
                     XElement updateElement = updateRoot.XPathSelectElement("UpdateInfo");
                     if (updateElement != null)
                     {
-                        this.availableVersion = (string)(updateElement.Element("Version") != null ? updateElement.Element("Version").Value : "");
-                        this.updateURL = (string)(updateElement.Element("ClickOnceURL") != null ? updateElement.Element("ClickOnceURL").Value : "");
-                        this.changelogURL = (string)(updateElement.Element("ChangelogURL") != null ? updateElement.Element("ChangelogURL").Value : "");
-                        this.updateinfoURL = (string)(updateElement.Element("UpdateInfoURL") != null ? updateElement.Element("UpdateInfoURL").Value : "");
+                        this.availableVersion = updateElement.Element("Version") != null ? updateElement.Element("Version").Value : "";
+                        this.updateURL = updateElement.Element("ClickOnceURL") != null ? updateElement.Element("ClickOnceURL").Value : "";
+                        this.changelogURL = updateElement.Element("ChangelogURL") != null ? updateElement.Element("ChangelogURL").Value : "";
+                        this.updateinfoURL = updateElement.Element("UpdateInfoURL") != null ? updateElement.Element("UpdateInfoURL").Value : "";
                     }
                 }
                 catch
@@ -580,11 +580,11 @@ namespace Ralbevel.ApplicationAssembly
         {
             if (this.CheckAccess())
             {
-                this.progressUpdate.Minimum = (double)0;
+                this.progressUpdate.Minimum = 0;
 
-                this.progressUpdate.Maximum = (double)e.TotalBytesToReceive;
+                this.progressUpdate.Maximum = e.TotalBytesToReceive;
 
-                this.progressUpdate.Value = (double)e.BytesReceived;
+                this.progressUpdate.Value = e.BytesReceived;
             }
             else
             {
@@ -606,11 +606,11 @@ namespace Ralbevel.ApplicationAssembly
             string newsContent = null;
 
             // get news
-            if (this.EMREGSsmODEL == EMREGSYSMODEL.EMRegSysModelVersion4)
+            if (this.regSysModel == EMREGSYSMODEL.EMRegSysModelVersion4)
             {
                 try
                 {
-                    newsContent = (string)reg4.GetNewsXML();
+                    newsContent = reg4.GetNewsXML();
                 }
                 catch (Ralbevel.Registration.RegSys4.RegSys4Exception)
                 {
@@ -620,7 +620,7 @@ namespace Ralbevel.ApplicationAssembly
             }
             else
             {
-                newsContent = (string)reg.GetNewsXML();
+                newsContent = reg.GetNewsXML();
             }
 
             // no news available

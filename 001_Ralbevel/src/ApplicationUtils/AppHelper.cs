@@ -262,11 +262,7 @@ namespace Ralbevel.ApplicationUtils
             get { return tracer; }
         }
 
-        public TraceSource TraceSource { get { return Tracer; } }
-
         public Logger Logger { get { return new Logger(Tracer); } }
-
-        public string LogSourceName { get { return ProductTitle; } }
 
         public void WriteToLog(TraceEventType eventType, string message) { Tracer.TraceEvent(eventType, 0, message); }
         #endregion EM Tracing
@@ -278,8 +274,6 @@ namespace Ralbevel.ApplicationUtils
             [MethodImpl(MethodImplOptions.NoInlining)]
             get { return ProductTitleField; }
         }
-
-        public string ProductName { get { return ProductTitle; } }
 
         public string ProductCode { get { return SetupUpgradeCode; } }
 
@@ -336,10 +330,6 @@ namespace Ralbevel.ApplicationUtils
             [MethodImpl(MethodImplOptions.NoInlining)]
             get { return Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.ApplicationData), applicationdatapath); }
         }
-
-        public string AppDataPath { get { return ApplicationDataPath; } }
-
-        public string AppDataFolder { get { return ApplicationDataPath; } }
 
         public string CommonApplicationDataPath
         {
@@ -871,7 +861,7 @@ namespace Ralbevel.ApplicationUtils
                 companyfolder = companyFolder;
                 
                 // Create company and product folders, allow users to create sub folders & files with modify access
-                SetupCommonApplicationDataFolder1(allUsers);
+                SetupCommonApplicationDataFolder(allUsers);
             }
 
             public string ApplicationFolderPath
@@ -887,7 +877,7 @@ namespace Ralbevel.ApplicationUtils
             }
 
             [MethodImpl(MethodImplOptions.NoInlining)]
-            void SetupCommonApplicationDataFolder1(bool allUsers)
+            void SetupCommonApplicationDataFolder(bool allUsers)
             {
                 SecurityIdentifier usersSid = new SecurityIdentifier(WellKnownSidType.BuiltinUsersSid, null);
 

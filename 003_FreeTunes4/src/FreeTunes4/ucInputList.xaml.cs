@@ -107,7 +107,7 @@ public partial class ucInputList : UserControl {
     if (list.Count > 0)
     {
       var message = (string)Application.Current.FindResource(EncryptedStrings.Get(9486));
-      mainWindow.appAssembly.ShowMessageDialog(message, Ralbevel.ApplicationAssembly.SyreFenAssembly.EMMessageDialogButtons.OK, Ralbevel.ApplicationAssembly.SyreFenAssembly.EMMessageBoxImage.Warning);
+      mainWindow.appAssembly.ShowMessageDialog(message, Ralbevel.ApplicationAssembly.SyreFenAssembly.EMMessageDialogButtons.ButtonOk, Ralbevel.ApplicationAssembly.SyreFenAssembly.EMMessageBoxImage.Exclamation);
     }
   }
 
@@ -139,7 +139,7 @@ public partial class ucInputList : UserControl {
     if (list.Count > 0)
     {
       var message = (string)Application.Current.FindResource(EncryptedStrings.Get(9486));
-      mainWindow.appAssembly.ShowMessageDialog(message, Ralbevel.ApplicationAssembly.SyreFenAssembly.EMMessageDialogButtons.OK, Ralbevel.ApplicationAssembly.SyreFenAssembly.EMMessageBoxImage.Warning);
+      mainWindow.appAssembly.ShowMessageDialog(message, Ralbevel.ApplicationAssembly.SyreFenAssembly.EMMessageDialogButtons.ButtonOk, Ralbevel.ApplicationAssembly.SyreFenAssembly.EMMessageBoxImage.Exclamation);
     }
   }
 
@@ -156,7 +156,7 @@ public partial class ucInputList : UserControl {
     if (Directory.Exists(Properties.Settings.Default.LastInputFolderPath))
       folderBrowserDialog.SelectedPath = Properties.Settings.Default.LastInputFolderPath;
 
-    AppHelper.Instance.TraceSource.TraceEvent(TraceEventType.Information, 0, EncryptedStrings.Get(9670), new object[] { folderBrowserDialog.SelectedPath });
+    AppHelper.Instance.Tracer.TraceEvent(TraceEventType.Information, 0, EncryptedStrings.Get(9670), new object[] { folderBrowserDialog.SelectedPath });
 
     if (folderBrowserDialog.ShowDialog() != System.Windows.Forms.DialogResult.OK)
       return;
@@ -197,7 +197,7 @@ public partial class ucInputList : UserControl {
     if (list.Count > 0)
     {
       var message = (string)Application.Current.FindResource(EncryptedStrings.Get(9486));
-      mainWindow.appAssembly.ShowMessageDialog(message, Ralbevel.ApplicationAssembly.SyreFenAssembly.EMMessageDialogButtons.OK, Ralbevel.ApplicationAssembly.SyreFenAssembly.EMMessageBoxImage.Warning);
+      mainWindow.appAssembly.ShowMessageDialog(message, Ralbevel.ApplicationAssembly.SyreFenAssembly.EMMessageDialogButtons.ButtonOk, Ralbevel.ApplicationAssembly.SyreFenAssembly.EMMessageBoxImage.Exclamation);
     }
   }
 }

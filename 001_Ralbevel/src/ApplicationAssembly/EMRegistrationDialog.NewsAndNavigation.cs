@@ -12,7 +12,8 @@ using Application = System.Windows.Application;
 namespace Ralbevel.ApplicationAssembly
 {
 	/// <summary>
-	/// Interaction logic for EMRegistrationDialog.xaml
+	/// The news slots, the key boxes' keyboard handling, and the switch between the start,
+	/// key and add-ons views.
 	/// </summary>
 	public partial class EMRegistrationDialog : Window
 	{
@@ -26,13 +27,13 @@ namespace Ralbevel.ApplicationAssembly
 			this.btnMessage.Visibility = Visibility.Visible;
 			this.gridMessages.Visibility = Visibility.Visible;
 			string data = null;
-			if (this.LFFAOGGLMPFOPOKDGCLNECHFCDFDCLPNJLCD == EMREGSYSMODEL.EMRegSysModelVersion4 && this.OHPCDNKJHJFDECOOOKIGGCPIBKLKCBNMNMDP != null)
+			if (this.m_regSysModel == EMREGSYSMODEL.EMRegSysModelVersion4 && this.m_regSys4 != null)
 			{
 				try
 				{
 					// A RegSys4Exception here leaves data null, so after the error dialog closes
 					// the news area is hidden by the null check below.
-					data = (string)this.OHPCDNKJHJFDECOOOKIGGCPIBKLKCBNMNMDP.GetNewsFeed();
+					data = this.m_regSys4.GetNewsXML();
 				}
 				catch (RegSys4Exception)
 				{
@@ -41,7 +42,7 @@ namespace Ralbevel.ApplicationAssembly
 			}
 			else
 			{
-				data = (string)this.KHPFLFGKLJHGNMBAMGGEHBGCDMMJLFCEBHEH.GetNewsFeed();
+				data = this.m_regSys.GetNewsXML();
 			}
 			// A non-empty feed containing this marker hides the news area but is still parsed, so
 			// the slots may be filled behind the hidden grid.
@@ -154,36 +155,36 @@ namespace Ralbevel.ApplicationAssembly
 			// Only the left Ctrl key triggers the paste, so right Ctrl+V is not handled here.
 			if (Keyboard.IsKeyDown(Key.LeftCtrl) && e.Key == Key.V)
 			{
-				this.DPMFLEBDPBINGPFEAIONPFIAIEMIFBDEMEML(this, new RoutedEventArgs());
+				this.btnCopyFromClipboard_Click(this, new RoutedEventArgs());
 			}
 		}
 
 		private void txtKeys_KeyDown(object sender, KeyEventArgs e)
 		{
 			TextBox textBox = null;
-			TextBox textBox2 = (TextBox)sender;
+			TextBox focusedBox = (TextBox)sender;
 			if (e.Key == Key.Back)
 			{
-				if (textBox2 == this.txtKey5)
+				if (focusedBox == this.txtKey5)
 				{
 					textBox = this.txtKey4;
 				}
-				else if (textBox2 == this.txtKey4)
+				else if (focusedBox == this.txtKey4)
 				{
 					textBox = this.txtKey3;
 				}
-				else if (textBox2 == this.txtKey3)
+				else if (focusedBox == this.txtKey3)
 				{
 					textBox = this.txtKey2;
 				}
-				else if (textBox2 == this.txtKey2)
+				else if (focusedBox == this.txtKey2)
 				{
 					textBox = this.txtKey1;
 				}
 				// Backspace moves to the previous field only when the caret is at the start, and
 				// then puts the caret at the end of that field. In the first field, or mid-text,
 				// the key is handled normally.
-				if (textBox != null && textBox2.CaretIndex == 0)
+				if (textBox != null && focusedBox.CaretIndex == 0)
 				{
 					textBox.Focus();
 					textBox.Select(textBox.Text.Length, 0);
@@ -194,32 +195,32 @@ namespace Ralbevel.ApplicationAssembly
 			// it is ignored.
 			if (e.Key == Key.Return)
 			{
-				if (textBox2 == this.txtKey5 || textBox2 == this.txtEmailForExistingSerialText)
+				if (focusedBox == this.txtKey5 || focusedBox == this.txtEmailForExistingSerialText)
 				{
-					this.AAJKOLNMGCOHBBJIDLHIECKOOMDBHGPOMMKF(sender, e);
+					this.btnRegister_Click(sender, e);
 				}
 				return;
 			}
-			if (textBox2 == this.txtKey4)
+			if (focusedBox == this.txtKey4)
 			{
 				textBox = this.txtKey5;
 			}
-			else if (textBox2 == this.txtKey3)
+			else if (focusedBox == this.txtKey3)
 			{
 				textBox = this.txtKey4;
 			}
-			else if (textBox2 == this.txtKey2)
+			else if (focusedBox == this.txtKey2)
 			{
 				textBox = this.txtKey3;
 			}
-			else if (textBox2 == this.txtKey1)
+			else if (focusedBox == this.txtKey1)
 			{
 				textBox = this.txtKey2;
 			}
 			// Moves to the next field once the caret reaches position 6, which assumes
 			// six-character segments. The check runs on KeyDown, before the pressed key is
 			// applied.
-			if (textBox != null && textBox2.CaretIndex == 6)
+			if (textBox != null && focusedBox.CaretIndex == 6)
 			{
 				textBox.Focus();
 				textBox.Select(0, 0);
@@ -254,7 +255,7 @@ namespace Ralbevel.ApplicationAssembly
 			this.borderAddons.Visibility = Visibility.Collapsed;
 			// Unlike btnMessage_Click, this also runs the extra handler after restoring the key
 			// entry view.
-			this.BGAFILANKCLMBONMCBNELBKIECHDCGPCAIHG(sender, e);
+			this.btnEnterLicenseKey_Click(sender, e);
 		}
 
 		private void btnMessage_Click(object sender, RoutedEventArgs e)
