@@ -56,18 +56,18 @@ namespace FreeTunes4
             }
 
             // Only a window that has taskbar progress shows it.
-            if (FreeTunesWindow.TaskbarItemInfo == null)
+            if (mainWindow.TaskbarItemInfo == null)
             {
                 return;
             }
 
             try
             {
-                FreeTunesWindow.TaskbarItemInfo.ProgressState = TaskbarItemProgressState.Normal;
+                mainWindow.TaskbarItemInfo.ProgressState = TaskbarItemProgressState.Normal;
                 // TaskbarItemInfo expects 0.0 to 1.0, so the percentage is divided by 100 again
                 // (240 / 4 / 100 = 0.6). A failure here is only logged so the progress update
                 // itself still completes.
-                FreeTunesWindow.TaskbarItemInfo.ProgressValue = progressAll.Value / iNumberOfFiles / 100;
+                mainWindow.TaskbarItemInfo.ProgressValue = progressAll.Value / iNumberOfFiles / 100;
             }
             catch (Exception ex)
             {
@@ -115,7 +115,7 @@ namespace FreeTunes4
             try
             {
                 // Quoted so paths containing spaces reach Explorer as one argument.
-                Process.Start("explorer.exe", "\"" + FreeTunesWindow.ctrlInputList.txtOutputPath.Text + "\"");
+                Process.Start("explorer.exe", "\"" + mainWindow.ctrlInputList.txtOutputPath.Text + "\"");
             }
             catch(Exception ex)
             {
@@ -127,25 +127,25 @@ namespace FreeTunes4
         {
             bConverting = false;
 
-            bool? bSystemSounds = FreeTunesWindow.ctrlSettings.checkSystemSounds.IsChecked;
-            if (bSystemSounds == true && File.Exists(FreeTunesWindow.g_sSoundPath))
+            bool? bSystemSounds = mainWindow.ctrlSettings.checkSystemSounds.IsChecked;
+            if (bSystemSounds == true && File.Exists(mainWindow.g_sSoundPath))
             {
-                soundRegWrapper.LoadSystemSound(FreeTunesWindow.g_sSoundPath);
+                soundRegWrapper.LoadSystemSound(mainWindow.g_sSoundPath);
                 soundRegWrapper.SetSystemSound();
             }
 
             // Enable "Done" button
-            FreeTunesWindow.btnSettings.IsEnabled = true;
-            FreeTunesWindow.btnBurn.IsEnabled = true;
+            mainWindow.btnSettings.IsEnabled = true;
+            mainWindow.btnBurn.IsEnabled = true;
 
             // Returns to the input list; the settings and burn buttons are re-enabled first.
-            FreeTunesWindow.SlideTo(FreeTunesWindow.ctrlInputList);
+            mainWindow.SlideTo(mainWindow.ctrlInputList);
         }
         
         private void BtnCancel_Click(object sender, RoutedEventArgs e)
         {
             CancelConvert();
-            FreeTunesWindow.SlideTo(FreeTunesWindow.ctrlInputList);
+            mainWindow.SlideTo(mainWindow.ctrlInputList);
         }
 
         public void InitializeComponent()

@@ -22,9 +22,9 @@ namespace FreeTunes4
 		{
 			// The event can arrive off the UI thread, so the handler re-enters itself through the
 			// dispatcher with the same arguments and leaves.
-			if (!this.JFAOFCGEALJMJPIBPEGMPBPKHHEGKAMHIFMC.ctrlBurnProgress.txtStatus.CheckAccess())
+			if (!this.m_mainWindow.ctrlBurnProgress.txtStatus.CheckAccess())
 			{
-				this.JFAOFCGEALJMJPIBPEGMPBPKHHEGKAMHIFMC.ctrlBurnProgress.txtStatus.Dispatcher.Invoke(DispatcherPriority.Normal, new DiscFormat2TrackAtOnce_EventHandler(this.backgroundAudioWorker_ProgressChanged), sender, new object[] { args });
+				this.m_mainWindow.ctrlBurnProgress.txtStatus.Dispatcher.Invoke(DispatcherPriority.Normal, new DiscFormat2TrackAtOnce_EventHandler(this.backgroundAudioWorker_ProgressChanged), sender, new object[] { args });
 				return;
 			}
 			// While a cancel is pending, no progress is shown and the current track write is asked
@@ -61,7 +61,7 @@ namespace FreeTunes4
 			{
 				case IMAPI_FORMAT2_TAO_WRITE_ACTION.IMAPI_FORMAT2_TAO_WRITE_ACTION_FINISHING:
 					{
-						this.JFAOFCGEALJMJPIBPEGMPBPKHHEGKAMHIFMC.ctrlBurnProgress.txtStatus.Text = (string)Application.Current.TryFindResource(EncodedStrings.Get(3460));
+						this.m_mainWindow.ctrlBurnProgress.txtStatus.Text = (string)Application.Current.TryFindResource(EncodedStrings.Get(3460));
 						break;
 					}
 				case IMAPI_FORMAT2_TAO_WRITE_ACTION.IMAPI_FORMAT2_TAO_WRITE_ACTION_WRITING:
@@ -79,7 +79,7 @@ namespace FreeTunes4
 								// Spreads the track percent over all tracks, e.g. track 2 of 4 at
 								// 50% gives ((2-1)*100+50)/4 = 37.
 								num = (((int)progress.currentTrackNumber - 1) * 100 + num) / progress.totalTracks;
-								this.JFAOFCGEALJMJPIBPEGMPBPKHHEGKAMHIFMC.ctrlBurnProgress.txtStatus.Text = (string)Application.Current.TryFindResource(EncodedStrings.Get(3810));
+								this.m_mainWindow.ctrlBurnProgress.txtStatus.Text = (string)Application.Current.TryFindResource(EncodedStrings.Get(3810));
 								this.CNBPOPIHECFPGPACFLNACBFPHPKBGBHAIDJK = DateTime.Now;
 								TimeSpan timeSpan = this.CNBPOPIHECFPGPACFLNACBFPHPKBGBHAIDJK - this.MHEKHCKLNLIMKFJNKOOMABGBFPAENIKFDPCE;
 								double totalSeconds = timeSpan.TotalSeconds;
@@ -89,20 +89,20 @@ namespace FreeTunes4
 									// Scales the elapsed seconds to the part still left, e.g. 60 s
 									// at 25% gives 60/25*75 = 180 s.
 									double num2 = totalSeconds / percent * (100.0 - percent);
-									this.JFAOFCGEALJMJPIBPEGMPBPKHHEGKAMHIFMC.ctrlBurnProgress.txtTimeRemaining.Text = new TimeSpan(0, 0, (int)num2).ToString();
+									this.m_mainWindow.ctrlBurnProgress.txtTimeRemaining.Text = new TimeSpan(0, 0, (int)num2).ToString();
 								}
-								this.JFAOFCGEALJMJPIBPEGMPBPKHHEGKAMHIFMC.ctrlBurnProgress.txtProgressAll.Text = EncodedStrings.Get(3874) + num;
-								this.JFAOFCGEALJMJPIBPEGMPBPKHHEGKAMHIFMC.ctrlBurnProgress.progressAll.Value = (double)num;
-								this.JFAOFCGEALJMJPIBPEGMPBPKHHEGKAMHIFMC.ctrlBurnProgress.progressAll.Maximum = 100.0;
+								this.m_mainWindow.ctrlBurnProgress.txtProgressAll.Text = EncodedStrings.Get(3874) + num;
+								this.m_mainWindow.ctrlBurnProgress.progressAll.Value = (double)num;
+								this.m_mainWindow.ctrlBurnProgress.progressAll.Maximum = 100.0;
 							}
 							else
 							{
-								this.JFAOFCGEALJMJPIBPEGMPBPKHHEGKAMHIFMC.ctrlBurnProgress.txtStatus.Text = "";
+								this.m_mainWindow.ctrlBurnProgress.txtStatus.Text = "";
 							}
 						}
 						else
 						{
-							this.JFAOFCGEALJMJPIBPEGMPBPKHHEGKAMHIFMC.ctrlBurnProgress.txtStatus.Text = "";
+							this.m_mainWindow.ctrlBurnProgress.txtStatus.Text = "";
 						}
 						break;
 					}
@@ -223,7 +223,7 @@ namespace FreeTunes4
 				ucBurnItem ucBurnItem2 = (ucBurnItem)this.burnList.Items[num2];
 				this.BGDKGBIAJLAGGCAKEHPAHABHNAKFHLLLBFLN[num2] = new AudioTrackSource(ucBurnItem2.audiosourceFormat);
 			}
-			this.JFAOFCGEALJMJPIBPEGMPBPKHHEGKAMHIFMC.ctrlBurnProgress.txtStatus.Text = (string)Application.Current.TryFindResource(EncodedStrings.Get(3764));
+			this.m_mainWindow.ctrlBurnProgress.txtStatus.Text = (string)Application.Current.TryFindResource(EncodedStrings.Get(3764));
 			this.backgroundAudioWorker.RunWorkerAsync(this.GPOMMDNNOFFEJOBGIGPOEIIBKICGJMAEPCEA);
 		}
 	}

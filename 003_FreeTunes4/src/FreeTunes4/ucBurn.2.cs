@@ -13,7 +13,7 @@ namespace FreeTunes4
     {
         private void DiscFormat2Data_Update([In, MarshalAs(UnmanagedType.IDispatch)] object d, [In, MarshalAs(UnmanagedType.IDispatch)] object e)
         {
-            var burnProgress = JFAOFCGEALJMJPIBPEGMPBPKHHEGKAMHIFMC.ctrlBurnProgress;
+            var burnProgress = m_mainWindow.ctrlBurnProgress;
             // IMAPI2 raises Update on a non-UI thread, and WPF controls may only be touched from
             // their dispatcher thread. So the same handler is re-run synchronously there with the
             // same arguments, and this call returns.
@@ -195,7 +195,7 @@ namespace FreeTunes4
         /// </summary>
         private void backgroundAudioWorker_RunWorkerCompleted(object d, RunWorkerCompletedEventArgs e)
         {
-            var burnProgress = JFAOFCGEALJMJPIBPEGMPBPKHHEGKAMHIFMC.ctrlBurnProgress;
+            var burnProgress = m_mainWindow.ctrlBurnProgress;
             if (e.Error == null && (int)e.Result == 0)
             {
                 burnProgress.txtStatus.Text = timeFormat.Format(DateTime.Now, ResourceCommon.BURN_COMPLETED);

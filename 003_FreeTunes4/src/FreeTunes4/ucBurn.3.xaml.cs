@@ -24,7 +24,7 @@ namespace FreeTunes4
             if (burnList.Items.Count == 0)
             {
                 String strNoItems = (String)Application.Current.FindResource("BurnListEmpty");
-                m_MainWindow.appAssembly.ShowMessageDialog(strNoItems, Ralbevel.ApplicationAssembly.SyreFenAssembly.EMMessageDialogButtons.OK, Ralbevel.ApplicationAssembly.SyreFenAssembly.EMMessageBoxImage.Exclamation);
+                m_mainWindow.appAssembly.ShowMessageDialog(strNoItems, Ralbevel.ApplicationAssembly.SyreFenAssembly.EMMessageDialogButtons.OK, Ralbevel.ApplicationAssembly.SyreFenAssembly.EMMessageBoxImage.Exclamation);
                 return;
             }
 
@@ -33,7 +33,7 @@ namespace FreeTunes4
             if (txtMediaType.Text.Length <= 1)
             {
                 String strNoMedia = (String)Application.Current.FindResource("BurnNoMedia");
-                m_MainWindow.appAssembly.ShowMessageDialog(strNoMedia, Ralbevel.ApplicationAssembly.SyreFenAssembly.EMMessageDialogButtons.OK, Ralbevel.ApplicationAssembly.SyreFenAssembly.EMMessageBoxImage.Exclamation);
+                m_mainWindow.appAssembly.ShowMessageDialog(strNoMedia, Ralbevel.ApplicationAssembly.SyreFenAssembly.EMMessageDialogButtons.OK, Ralbevel.ApplicationAssembly.SyreFenAssembly.EMMessageBoxImage.Exclamation);
                 return;
             }
 
@@ -41,7 +41,7 @@ namespace FreeTunes4
             if (m_isFormatting)
             {
                 String strDeviceBusy = (String)Application.Current.FindResource("BurnDeviceBusy");
-                m_MainWindow.appAssembly.ShowMessageDialog(strDeviceBusy, Ralbevel.ApplicationAssembly.SyreFenAssembly.EMMessageDialogButtons.OK, Ralbevel.ApplicationAssembly.SyreFenAssembly.EMMessageBoxImage.Exclamation);
+                m_mainWindow.appAssembly.ShowMessageDialog(strDeviceBusy, Ralbevel.ApplicationAssembly.SyreFenAssembly.EMMessageDialogButtons.OK, Ralbevel.ApplicationAssembly.SyreFenAssembly.EMMessageBoxImage.Exclamation);
                 return;
             }
 
@@ -55,16 +55,16 @@ namespace FreeTunes4
             String strMinute = String.Format("{0:00}", mStartTime.Minute);
             String strHour = String.Format("{0:00}", mStartTime.Hour);
 
-            m_MainWindow.ctrlBurnProgress.txtTimeStart.Text = String.Concat(new String[] { strHour, ":", strMinute, ":", strSecond });
-            m_MainWindow.ctrlBurnProgress.txtTimeRemaining.Text = "00:00:00";
+            m_mainWindow.ctrlBurnProgress.txtTimeStart.Text = String.Concat(new String[] { strHour, ":", strMinute, ":", strSecond });
+            m_mainWindow.ctrlBurnProgress.txtTimeRemaining.Text = "00:00:00";
 
-            FocusManager.SetFocusedElement(m_MainWindow, m_MainWindow.ctrlBurnProgress);
+            FocusManager.SetFocusedElement(m_mainWindow, m_mainWindow.ctrlBurnProgress);
             // The progress page shows Cancel while the burn runs; completion swaps in Done.
-            m_MainWindow.ctrlBurnProgress.gridBtnCancel.Visibility = System.Windows.Visibility.Visible;
-            m_MainWindow.ctrlBurnProgress.gridBtnDone.Visibility = System.Windows.Visibility.Collapsed;
-            m_MainWindow.SlideTo(m_MainWindow.ctrlBurnProgress);
-            m_MainWindow.btnSettings.IsEnabled = false;
-            m_MainWindow.btnBurn.IsEnabled = false;
+            m_mainWindow.ctrlBurnProgress.gridBtnCancel.Visibility = System.Windows.Visibility.Visible;
+            m_mainWindow.ctrlBurnProgress.gridBtnDone.Visibility = System.Windows.Visibility.Collapsed;
+            m_mainWindow.SlideTo(m_mainWindow.ctrlBurnProgress);
+            m_mainWindow.btnSettings.IsEnabled = false;
+            m_mainWindow.btnBurn.IsEnabled = false;
 
             ComboBoxItem selDeviceItem;
             IDiscRecorder2 idr = null;
@@ -125,7 +125,7 @@ namespace FreeTunes4
                 m_isBurningCanceled = true;
 
                 String strBurnCancel = (String)Application.Current.FindResource("1021");
-                m_MainWindow.ctrlBurnProgress.txtStatus.Text = strBurnCancel;
+                m_mainWindow.ctrlBurnProgress.txtStatus.Text = strBurnCancel;
 
                 // Cancel follows the same format choice as StartBurn: index 0 is the data worker,
                 // otherwise a running conversion is stopped first, else the audio worker.
@@ -213,30 +213,30 @@ namespace FreeTunes4
             if (e.Error == null && ((int)e.Result) == 0) // Success
             {
                 String strBurnSuccess = (String)Application.Current.FindResource("1019");
-                m_MainWindow.ctrlBurnProgress.txtStatus.Text = strBurnSuccess;
+                m_mainWindow.ctrlBurnProgress.txtStatus.Text = strBurnSuccess;
             }
             else if (m_isBurningCanceled)
             {
                 String strBurnCancel = (String)Application.Current.FindResource("1021");
-                m_MainWindow.ctrlBurnProgress.txtStatus.Text = strBurnCancel;
+                m_mainWindow.ctrlBurnProgress.txtStatus.Text = strBurnCancel;
             }
             else
             {
                 String strBurnError = (String)Application.Current.FindResource("1022");
-                m_MainWindow.ctrlBurnProgress.txtStatus.Text = strBurnError;    //Error...
+                m_mainWindow.ctrlBurnProgress.txtStatus.Text = strBurnError;    //Error...
             }
 
-            m_MainWindow.ctrlBurnProgress.txtProgressAll.Text = "0%";
-            m_MainWindow.ctrlBurnProgress.progressAll.Value = 0.0;
+            m_mainWindow.ctrlBurnProgress.txtProgressAll.Text = "0%";
+            m_mainWindow.ctrlBurnProgress.progressAll.Value = 0.0;
 
             // Cleared here on the UI thread, after the status is shown, so a cancel request during
             // completion still takes the burning branch.
             m_isBurning = false;
 
-            m_MainWindow.ctrlBurnProgress.txtTimeRemaining.Text = "00:00:00";
+            m_mainWindow.ctrlBurnProgress.txtTimeRemaining.Text = "00:00:00";
 
-            m_MainWindow.ctrlBurnProgress.gridBtnDone.Visibility = System.Windows.Visibility.Visible;
-            m_MainWindow.ctrlBurnProgress.gridBtnCancel.Visibility = System.Windows.Visibility.Collapsed;
+            m_mainWindow.ctrlBurnProgress.gridBtnDone.Visibility = System.Windows.Visibility.Visible;
+            m_mainWindow.ctrlBurnProgress.gridBtnCancel.Visibility = System.Windows.Visibility.Collapsed;
         }
     }
 }

@@ -13,8 +13,6 @@ namespace FreeTunes4
     /// </summary>
     public partial class ucBurn
     {
-        private MainWindow JFAOFCGEALJMJPIBPEGMPBPKHHEGKAMHIFMC { get { return m_mainWindow; } }
-        private MainWindow m_MainWindow { get { return m_mainWindow; } }
         private BurnData NFKFMDOEGKDDIKLKFHJLAPBMBBEJHFPJFKBE { get { return m_burnData; } }
         private BurnData mBurnData { get { return m_burnData; } }
         private BurnAudio GPOMMDNNOFFEJOBGIGPOEIIBKICGJMAEPCEA { get { return m_burnAudio; } }

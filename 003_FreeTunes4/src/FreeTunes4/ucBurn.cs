@@ -189,7 +189,7 @@ namespace FreeTunes4
         [MethodImpl(MethodImplOptions.NoInlining)]
         private void BurnList_LostFocus(object sender, RoutedEventArgs e)
         {
-            JFAOFCGEALJMJPIBPEGMPBPKHHEGKAMHIFMC.checkOutsideContextMenu(JFAOFCGEALJMJPIBPEGMPBPKHHEGKAMHIFMC.ctrlInputList);
+            m_mainWindow.checkOutsideContextMenu(m_mainWindow.ctrlInputList);
         }
 
         private void menuBrowse_Click(object sender, RoutedEventArgs e)

@@ -23,7 +23,7 @@ namespace FreeTunes4
             string relativePath = null;
             // When the option is off, relativePath stays null, and the output goes straight into
             // the output folder under the item's own file name.
-            if (this.JFAOFCGEALJMJPIBPEGMPBPKHHEGKAMHIFMC.ctrlSettings.checkRename.IsChecked == true)
+            if (this.mainWindow.ctrlSettings.checkRename.IsChecked == true)
             {
                 relativePath = this.DAMCJBGMFAHEHHJJOBGEKNDHBKBCJKDFIMOA(d);
                 if (relativePath != null && relativePath.StartsWith(HMFJCKBNIJKLMEKAFCBBIPCOPAICOOAMDMBC.KFCKCHLELBKNNGDDMNEDOACOCDOCCCBJAMCP.HNHNGNCELJDBELNECCHDBGPDNLBGFJJOMABG(3190)))
@@ -35,7 +35,7 @@ namespace FreeTunes4
                 }
             }
             AppHelper.Instance.Logger.Log(TraceEventType.Information, new StackTrace().GetFrame(1).GetMethod(), string.Concat(HMFJCKBNIJKLMEKAFCBBIPCOPAICOOAMDMBC.KFCKCHLELBKNNGDDMNEDOACOCDOCCCBJAMCP.HNHNGNCELJDBELNECCHDBGPDNLBGFJJOMABG(5606), relativePath, HMFJCKBNIJKLMEKAFCBBIPCOPAICOOAMDMBC.KFCKCHLELBKNNGDDMNEDOACOCDOCCCBJAMCP.HNHNGNCELJDBELNECCHDBGPDNLBGFJJOMABG(5632)));
-            string outputPath = this.JFAOFCGEALJMJPIBPEGMPBPKHHEGKAMHIFMC.ctrlInputList.txtOutputPath.Text;
+            string outputPath = this.mainWindow.ctrlInputList.txtOutputPath.Text;
             string outputFileName = item.OutputFileName;
             if (relativePath != null)
             {
@@ -114,7 +114,7 @@ namespace FreeTunes4
         {
             ucInputItem item = d;
             string relativePath = null;
-            if (this.JFAOFCGEALJMJPIBPEGMPBPKHHEGKAMHIFMC.ctrlSettings.checkRename.IsChecked == true)
+            if (this.mainWindow.ctrlSettings.checkRename.IsChecked == true)
             {
                 relativePath = this.DAMCJBGMFAHEHHJJOBGEKNDHBKBCJKDFIMOA(d);
                 if (relativePath != null && relativePath.StartsWith(HMFJCKBNIJKLMEKAFCBBIPCOPAICOOAMDMBC.KFCKCHLELBKNNGDDMNEDOACOCDOCCCBJAMCP.HNHNGNCELJDBELNECCHDBGPDNLBGFJJOMABG(3190)))
@@ -122,7 +122,7 @@ namespace FreeTunes4
                     relativePath = relativePath.Remove(0, 1);
                 }
             }
-            string outputPath = this.JFAOFCGEALJMJPIBPEGMPBPKHHEGKAMHIFMC.ctrlInputList.txtOutputPath.Text;
+            string outputPath = this.mainWindow.ctrlInputList.txtOutputPath.Text;
             string outputFileName = item.OutputFileName;
             if (relativePath != null)
             {
@@ -170,14 +170,14 @@ namespace FreeTunes4
             // Index 1 of the channel list means mono; every other selection is recorded as two
             // channels.
             int numChannel = 2;
-            if (this.JFAOFCGEALJMJPIBPEGMPBPKHHEGKAMHIFMC.ctrlOutputFormat.comboChannelsAudio.SelectedIndex == 1)
+            if (this.mainWindow.ctrlOutputFormat.comboChannelsAudio.SelectedIndex == 1)
             {
                 numChannel = 1;
             }
-            int bitrate = (int) this.JFAOFCGEALJMJPIBPEGMPBPKHHEGKAMHIFMC.ctrlOutputFormat.sliderBitrateAudio.Value;
+            int bitrate = (int) this.mainWindow.ctrlOutputFormat.sliderBitrateAudio.Value;
             // The sample-rate text is parsed as a base-10 integer, so text that is not a plain
             // number throws here before the recorder is started.
-            int samplerate = Convert.ToInt32(this.JFAOFCGEALJMJPIBPEGMPBPKHHEGKAMHIFMC.ctrlOutputFormat.comboSamplerateAudio.Text, 10);
+            int samplerate = Convert.ToInt32(this.mainWindow.ctrlOutputFormat.comboSamplerateAudio.Text, 10);
             // The format is applied after AddFile and before Start, so it is set before recording
             // begins.
             this.cRecorder.SetFormat(bitrate, numChannel, samplerate);

@@ -151,7 +151,7 @@ namespace FreeTunes4
             genre = CleanFillIn( genre, invalidChars );
             comment = CleanFillIn( comment, invalidChars );
 
-            filenameFormat = fMain.ctrlSettings.sRenameTags;
+            filenameFormat = mainWindow.ctrlSettings.sRenameTags;
 
             AppHelper.Instance.TraceSource.TraceEvent( TraceEventType.Information, 0, "ReplaceStringWithFillIns() - filenameFormat <{0}>", filenameFormat );
 
@@ -190,9 +190,9 @@ namespace FreeTunes4
             // Converter events may arrive on a worker thread; the handler re-invokes itself on the
             // control's dispatcher and returns, so OnConvertStop always runs on the UI thread.
             // Invoke blocks the caller until the UI thread has handled it.
-            if ( !fMain.ctrlConvert.CheckAccess() )
+            if ( !mainWindow.ctrlConvert.CheckAccess() )
             {
-                fMain.ctrlConvert.Dispatcher.Invoke( DispatcherPriority.Normal, new MediaConverterWrapper.MediaConverterStopEventHandler( this.ConvertStopEventHandler ), d, e );
+                mainWindow.ctrlConvert.Dispatcher.Invoke( DispatcherPriority.Normal, new MediaConverterWrapper.MediaConverterStopEventHandler( this.ConvertStopEventHandler ), d, e );
                 return;
             }
             this.OnConvertStop();
@@ -203,9 +203,9 @@ namespace FreeTunes4
             // The starting value is always overwritten before use.
             int intProgress = 1;
 
-            if ( !fMain.ctrlConvert.CheckAccess() )
+            if ( !mainWindow.ctrlConvert.CheckAccess() )
             {
-                fMain.ctrlConvert.Dispatcher.Invoke( DispatcherPriority.Normal, new MediaConverterWrapper.MediaConverterProgressEventHandler( this.ConvertProgressEventHandler ), d, e );
+                mainWindow.ctrlConvert.Dispatcher.Invoke( DispatcherPriority.Normal, new MediaConverterWrapper.MediaConverterProgressEventHandler( this.ConvertProgressEventHandler ), d, e );
                 return;
             }
             // Converter progress is divided by ten before display, e.g. 734 becomes 73; integer
@@ -217,9 +217,9 @@ namespace FreeTunes4
 
         private void AudioRecorderStopEventHandler( object d, AudioRecorderWrapper.AudioRecorderStopEventArgs e )
         {
-            if ( !fMain.ctrlConvert.CheckAccess() )
+            if ( !mainWindow.ctrlConvert.CheckAccess() )
             {
-                fMain.ctrlConvert.Dispatcher.Invoke( DispatcherPriority.Normal, new AudioRecorderWrapper.AudioRecorderStopEventHandler( this.AudioRecorderStopEventHandler ), d, e );
+                mainWindow.ctrlConvert.Dispatcher.Invoke( DispatcherPriority.Normal, new AudioRecorderWrapper.AudioRecorderStopEventHandler( this.AudioRecorderStopEventHandler ), d, e );
                 return;
             }
             this.OnConvertStop();
@@ -229,9 +229,9 @@ namespace FreeTunes4
         {
             int intProgress;
 
-            if ( !fMain.ctrlConvert.CheckAccess() )
+            if ( !mainWindow.ctrlConvert.CheckAccess() )
             {
-                fMain.ctrlConvert.Dispatcher.Invoke( DispatcherPriority.Normal, new AudioRecorderWrapper.AudioRecorderProgressEventHandler( this.AudioRecorderProgressEventHandler ), d, e );
+                mainWindow.ctrlConvert.Dispatcher.Invoke( DispatcherPriority.Normal, new AudioRecorderWrapper.AudioRecorderProgressEventHandler( this.AudioRecorderProgressEventHandler ), d, e );
                 return;
             }
             intProgress = e.Progress;
@@ -240,9 +240,9 @@ namespace FreeTunes4
 
         private void ConvertErrorEventHandler( object d, MediaConverterWrapper.MediaConverterErrorEventArgs e )
         {
-            if ( !fMain.ctrlConvert.CheckAccess() )
+            if ( !mainWindow.ctrlConvert.CheckAccess() )
             {
-                fMain.ctrlConvert.Dispatcher.Invoke( DispatcherPriority.Normal, new MediaConverterWrapper.MediaConverterErrorEventHandler( this.ConvertErrorEventHandler ), d, e );
+                mainWindow.ctrlConvert.Dispatcher.Invoke( DispatcherPriority.Normal, new MediaConverterWrapper.MediaConverterErrorEventHandler( this.ConvertErrorEventHandler ), d, e );
                 return;
             }
             this.OnConvertError( e.ErrorText );
@@ -250,9 +250,9 @@ namespace FreeTunes4
 
         private void AudioRecorderErrorEventHandler( object d, AudioRecorderWrapper.AudioRecorderErrorEventArgs e )
         {
-            if ( !fMain.ctrlConvert.CheckAccess() )
+            if ( !mainWindow.ctrlConvert.CheckAccess() )
             {
-                fMain.ctrlConvert.Dispatcher.Invoke( DispatcherPriority.Normal, new AudioRecorderWrapper.AudioRecorderErrorEventHandler( this.AudioRecorderErrorEventHandler ), d, e );
+                mainWindow.ctrlConvert.Dispatcher.Invoke( DispatcherPriority.Normal, new AudioRecorderWrapper.AudioRecorderErrorEventHandler( this.AudioRecorderErrorEventHandler ), d, e );
                 return;
             }
             this.OnConvertError( e.ErrorText );

@@ -68,9 +68,6 @@ namespace FreeTunes4
 		internal Button BtnCancel;
 		
 		//Names the other parts of the class use for the fields above
-		private MainWindow JFAOFCGEALJMJPIBPEGMPBPKHHEGKAMHIFMC { get { return mainWindow; } }
-		private MainWindow fMain { get { return mainWindow; } }
-		private MainWindow FreeTunesWindow { get { return mainWindow; } }
 		private bool bConverting { get { return isConverting; } set { isConverting = value; } }
 		private int iNumberOfFiles { get { return convertItemCount; } }
 		private int iCurrentFile { get { return currentItemIndex; } }

@@ -110,7 +110,7 @@ namespace FreeTunes4
             int titleStream = (int)Math.Min(input.uiStreamNumberSubtitle, input.uiStreamCountSubtitle);
 
             string output = null;
-            var rename = JFAOFCGEALJMJPIBPEGMPBPKHHEGKAMHIFMC.ctrlSettings.checkRename.IsChecked;
+            var rename = mainWindow.ctrlSettings.checkRename.IsChecked;
             // IsChecked is a nullable bool, so a null state counts as renaming turned off.
             if (rename != null && (bool)rename)
             {
@@ -123,7 +123,7 @@ namespace FreeTunes4
                 }
             }
 
-            string outputPath = JFAOFCGEALJMJPIBPEGMPBPKHHEGKAMHIFMC.ctrlInputList.txtOutputPath.Text;
+            string outputPath = mainWindow.ctrlInputList.txtOutputPath.Text;
             string outputFileName = input.sFileName;
 
             if (output != null)
@@ -222,7 +222,7 @@ namespace FreeTunes4
             int titleStream = (int)Math.Min(input.uiStreamNumberSubtitle, input.uiStreamCountSubtitle);
 
             string output = null;
-            var rename = JFAOFCGEALJMJPIBPEGMPBPKHHEGKAMHIFMC.ctrlSettings.checkRename.IsChecked;
+            var rename = mainWindow.ctrlSettings.checkRename.IsChecked;
             if (rename != null && (bool)rename)
             {
                 output = GetOutputFilenameConvert(d);
@@ -232,7 +232,7 @@ namespace FreeTunes4
                 }
             }
 
-            string outputPath = JFAOFCGEALJMJPIBPEGMPBPKHHEGKAMHIFMC.ctrlInputList.txtOutputPath.Text;
+            string outputPath = mainWindow.ctrlInputList.txtOutputPath.Text;
             string outputFileName = input.sFileName;
 
             if (output != null)

@@ -114,7 +114,7 @@ namespace FreeTunes4
 			IEnumerable<DriveInfo> drives = DriveInfo.GetDrives().Where(drive => drive.DriveType == DriveType.CDRom);
 			if (drives.Count() <= 0)
 			{
-				JFAOFCGEALJMJPIBPEGMPBPKHHEGKAMHIFMC.appAssembly.ShowMessageDialog(Properties.Resources.ResourceManager.GetString("NoCdDrive"), EMMessageDialogButtons.OK, EMMessageBoxImage.Error);
+				mainWindow.appAssembly.ShowMessageDialog(Properties.Resources.ResourceManager.GetString("NoCdDrive"), EMMessageDialogButtons.OK, EMMessageBoxImage.Error);
 				return;
 			}
 
@@ -145,7 +145,7 @@ namespace FreeTunes4
 			// passes.
 			if (!drives.Any(drive => OpenFolderDlg.SelectedPath.StartsWith(drive.Name)))
 			{
-				JFAOFCGEALJMJPIBPEGMPBPKHHEGKAMHIFMC.appAssembly.ShowMessageDialog(Properties.Resources.ResourceManager.GetString("FolderNotUsable"), EMMessageDialogButtons.OK, EMMessageBoxImage.Error);
+				mainWindow.appAssembly.ShowMessageDialog(Properties.Resources.ResourceManager.GetString("FolderNotUsable"), EMMessageDialogButtons.OK, EMMessageBoxImage.Error);
 				return;
 			}
 
@@ -155,7 +155,7 @@ namespace FreeTunes4
 
 			if (!folder.Exists)
 			{
-				JFAOFCGEALJMJPIBPEGMPBPKHHEGKAMHIFMC.appAssembly.ShowMessageDialog(Properties.Resources.ResourceManager.GetString("FolderNotUsable"), EMMessageDialogButtons.OK, EMMessageBoxImage.Error);
+				mainWindow.appAssembly.ShowMessageDialog(Properties.Resources.ResourceManager.GetString("FolderNotUsable"), EMMessageDialogButtons.OK, EMMessageBoxImage.Error);
 				return;
 			}
 
@@ -172,7 +172,7 @@ namespace FreeTunes4
 
 			if (!hasFiles)
 			{
-				JFAOFCGEALJMJPIBPEGMPBPKHHEGKAMHIFMC.appAssembly.ShowMessageDialog(Properties.Resources.ResourceManager.GetString("FolderNotUsable"), EMMessageDialogButtons.OK, EMMessageBoxImage.Error);
+				mainWindow.appAssembly.ShowMessageDialog(Properties.Resources.ResourceManager.GetString("FolderNotUsable"), EMMessageDialogButtons.OK, EMMessageBoxImage.Error);
 				return;
 			}
 

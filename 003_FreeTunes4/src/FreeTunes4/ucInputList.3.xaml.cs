@@ -227,7 +227,7 @@ namespace FreeTunes4
                 ((ucInputDVDChapter)o).CurrentCover = null;
             }
 
-            ((Image)JFAOFCGEALJMJPIBPEGMPBPKHHEGKAMHIFMC.ctrlInputList.ctrlMediaPlayer.borderPlayer.Child).Source = null;
+            ((Image)mainWindow.ctrlInputList.ctrlMediaPlayer.borderPlayer.Child).Source = null;
         }
 
         private void menuActivate_Click(object sender, RoutedEventArgs e)

@@ -151,12 +151,12 @@ namespace FreeTunes4
             {
                 // Conversion starts only when the folder exists and a file could actually be
                 // created in it.
-                JFAOFCGEALJMJPIBPEGMPBPKHHEGKAMHIFMC.ctrlConvert.Start();
+                mainWindow.ctrlConvert.Start();
             }
             else
             {
                 string message = (string)Application.Current.FindResource(HMFJCKBNIJKLMEKAFCBBIPCOPAICOOAMDMBC.KFCKCHLELBKNNGDDMNEDOACOCDOCCCBJAMCP.HNHNGNCELJDBELNECCHDBGPDNLBGFJJOMABG(10116));
-                JFAOFCGEALJMJPIBPEGMPBPKHHEGKAMHIFMC.appAssembly.ShowMessageDialog(message, Ralbevel.ApplicationAssembly.SyreFenAssembly.EMMessageDialogButtons.OK, Ralbevel.ApplicationAssembly.SyreFenAssembly.EMMessageBoxImage.Error);
+                mainWindow.appAssembly.ShowMessageDialog(message, Ralbevel.ApplicationAssembly.SyreFenAssembly.EMMessageDialogButtons.OK, Ralbevel.ApplicationAssembly.SyreFenAssembly.EMMessageBoxImage.Error);
             }
         }
 
@@ -246,7 +246,7 @@ namespace FreeTunes4
                     o = System.Drawing.Image.FromStream(ms);
 
                     //save cover art image to a new file in the cover folder
-                    HCGJKHBIEHOCCFJKCPJBONAKGDNFHINEAPEA = System.IO.Path.Combine(JFAOFCGEALJMJPIBPEGMPBPKHHEGKAMHIFMC.g_sCoverPath, System.IO.Path.GetRandomFileName() + HMFJCKBNIJKLMEKAFCBBIPCOPAICOOAMDMBC.KFCKCHLELBKNNGDDMNEDOACOCDOCCCBJAMCP.HNHNGNCELJDBELNECCHDBGPDNLBGFJJOMABG(5638));
+                    HCGJKHBIEHOCCFJKCPJBONAKGDNFHINEAPEA = System.IO.Path.Combine(mainWindow.g_sCoverPath, System.IO.Path.GetRandomFileName() + HMFJCKBNIJKLMEKAFCBBIPCOPAICOOAMDMBC.KFCKCHLELBKNNGDDMNEDOACOCDOCCCBJAMCP.HNHNGNCELJDBELNECCHDBGPDNLBGFJJOMABG(5638));
                     o.Save(HCGJKHBIEHOCCFJKCPJBONAKGDNFHINEAPEA);
 
                     o.Dispose();
@@ -261,7 +261,7 @@ namespace FreeTunes4
             // Clearing the selection before switching controls means no entry stays selected when
             // the output format panel is shown.
             inputList.SelectedIndex = -1;
-            JFAOFCGEALJMJPIBPEGMPBPKHHEGKAMHIFMC.ShowControl(JFAOFCGEALJMJPIBPEGMPBPKHHEGKAMHIFMC.ctrlOutputFormat);
+            mainWindow.ShowControl(mainWindow.ctrlOutputFormat);
         }
 
         private void ApplySort(string propertyName, ListSortDirection direction = ListSortDirection.Ascending)

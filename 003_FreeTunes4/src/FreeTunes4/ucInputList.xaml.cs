@@ -14,7 +14,6 @@ namespace FreeTunes4;
 
 public partial class ucInputList : UserControl {
   private MainWindow mainWindow;
-  private MainWindow JFAOFCGEALJMJPIBPEGMPBPKHHEGKAMHIFMC => mainWindow;
   public string stdFileFilter = "Windows Media Audio File (*.wma)|*.wma|Windows Media File (*.wmv)|*.wmv|Wave (WAV-Standard) (*.wav)|*.wav|MP3-Audio/Media File (*.mp3)|*.mp3|MPEG-4 Audio-/Mediafile (AAC) (*.m4a)|*.m4a|MPEG-4 Apple Lossless Audio-/Mediafile (AAC) (*.m4a)|*.m4a|Windows DVD-Video File (*.vob)|*.vob|MPEG 2 (*.mpg)|*.mpg|Windows Audio File (*.avi)|*.avi|MPEG 4 (*.mp4)|*.mp4|VCD-MPEG (*.mpg)|*.mpg|SVCD-MPEG (*.mpg)|*.mpg|MacroMedia Flash File (*.swf)|*.swf|Ogg Vorbis (*.ogg)|*.ogg";
   public MediaReveal cMedia = new MediaReveal();
   private string DIGNINDBDJFIBMANDAMGFHPDJDGPPCECCAKO;

@@ -144,7 +144,7 @@ namespace FreeTunes4
             else
             {
                 string sMessage = Properties.Resources.ResourceManager.GetString(StringTable.Get(10018));
-                JFAOFCGEALJMJPIBPEGMPBPKHHEGKAMHIFMC.appAssembly.ShowMessageDialog(sMessage, Ralbevel.ApplicationAssembly.SyreFenAssembly.EMMessageDialogButtons.Okay, Ralbevel.ApplicationAssembly.SyreFenAssembly.EMMessageBoxImage.Error);
+                mainWindow.appAssembly.ShowMessageDialog(sMessage, Ralbevel.ApplicationAssembly.SyreFenAssembly.EMMessageDialogButtons.Okay, Ralbevel.ApplicationAssembly.SyreFenAssembly.EMMessageBoxImage.Error);
             }
         }
 
@@ -177,7 +177,7 @@ namespace FreeTunes4
             if (sSource == null || !File.Exists(sSource))
             {
                 string sMessage = Properties.Resources.ResourceManager.GetString(StringTable.Get(10018));
-                JFAOFCGEALJMJPIBPEGMPBPKHHEGKAMHIFMC.appAssembly.ShowMessageDialog(sMessage, Ralbevel.ApplicationAssembly.SyreFenAssembly.EMMessageDialogButtons.Okay, Ralbevel.ApplicationAssembly.SyreFenAssembly.EMMessageBoxImage.Error);
+                mainWindow.appAssembly.ShowMessageDialog(sMessage, Ralbevel.ApplicationAssembly.SyreFenAssembly.EMMessageDialogButtons.Okay, Ralbevel.ApplicationAssembly.SyreFenAssembly.EMMessageBoxImage.Error);
                 return;
             }
 
@@ -186,7 +186,7 @@ namespace FreeTunes4
             if (cMedia.IsUnsupported(sSource))
             {
                 string sMessage = Properties.Resources.ResourceManager.GetString(StringTable.Get(10076));
-                JFAOFCGEALJMJPIBPEGMPBPKHHEGKAMHIFMC.appAssembly.ShowMessageDialog(sMessage, Ralbevel.ApplicationAssembly.SyreFenAssembly.EMMessageDialogButtons.Okay, Ralbevel.ApplicationAssembly.SyreFenAssembly.EMMessageBoxImage.Error);
+                mainWindow.appAssembly.ShowMessageDialog(sMessage, Ralbevel.ApplicationAssembly.SyreFenAssembly.EMMessageDialogButtons.Okay, Ralbevel.ApplicationAssembly.SyreFenAssembly.EMMessageBoxImage.Error);
                 return;
             }
 
@@ -213,9 +213,9 @@ namespace FreeTunes4
             // Selecting a chapter hides every other chapter in the list.
             if (inputList.SelectedItem.GetType() == typeof(ucInputDVDChapter))
             {
-                for (int i = 0; i < JFAOFCGEALJMJPIBPEGMPBPKHHEGKAMHIFMC.ctrlInputList.inputList.Items.Count; i++)
+                for (int i = 0; i < mainWindow.ctrlInputList.inputList.Items.Count; i++)
                 {
-                    if (JFAOFCGEALJMJPIBPEGMPBPKHHEGKAMHIFMC.ctrlInputList.inputList.Items.GetItemAt(i).GetType() == typeof(ucInputDVDChapter) && inputList.Items.GetItemAt(i) != inputList.SelectedItem)
+                    if (mainWindow.ctrlInputList.inputList.Items.GetItemAt(i).GetType() == typeof(ucInputDVDChapter) && inputList.Items.GetItemAt(i) != inputList.SelectedItem)
                     {
                         ((ucInputDVDChapter)inputList.Items.GetItemAt(i)).Visibility = Visibility.Collapsed;
                     }
@@ -231,9 +231,9 @@ namespace FreeTunes4
                     // Finds the selected title's position by reference equality, so the same
                     // instance is matched. If it is not found, titleIndex stays 0 and the chapters
                     // after the first item are used.
-                    for (int i = 0; i < JFAOFCGEALJMJPIBPEGMPBPKHHEGKAMHIFMC.ctrlInputList.inputList.Items.Count; i++)
+                    for (int i = 0; i < mainWindow.ctrlInputList.inputList.Items.Count; i++)
                     {
-                        if (JFAOFCGEALJMJPIBPEGMPBPKHHEGKAMHIFMC.ctrlInputList.inputList.Items.GetItemAt(i) == inputList.SelectedItem)
+                        if (mainWindow.ctrlInputList.inputList.Items.GetItemAt(i) == inputList.SelectedItem)
                         {
                             titleIndex = i;
                             break;
@@ -247,7 +247,7 @@ namespace FreeTunes4
                         // chapter for offset delta is at titleIndex + delta + 1. If the count runs
                         // past the list end or hits a non-chapter item, the catch ends the loop
                         // with only some chapters updated.
-                        ucInputDVDChapter cChapter = (ucInputDVDChapter)JFAOFCGEALJMJPIBPEGMPBPKHHEGKAMHIFMC.ctrlInputList.inputList.Items.GetItemAt(titleIndex + delta + 1);
+                        ucInputDVDChapter cChapter = (ucInputDVDChapter)mainWindow.ctrlInputList.inputList.Items.GetItemAt(titleIndex + delta + 1);
                         if (cChapter.blChecked == true)
                             cChapter.Visibility = Visibility.Visible;
                         else
