@@ -44,19 +44,19 @@ namespace FreeTunes4
 			IDiscFormat2TrackAtOnceEventArgs eventArgs = (IDiscFormat2TrackAtOnceEventArgs)args;
 			// Each event's values are copied into the shared progress object before the UI reads
 			// them.
-			this.GPOMMDNNOFFEJOBGIGPOEIIBKICGJMAEPCEA.task = BURN_MEDIA_TASK.BURN_MEDIA_TASK_WRITING;
-			this.GPOMMDNNOFFEJOBGIGPOEIIBKICGJMAEPCEA.currentTrackNumber = eventArgs.CurrentTrackNumber;
-			this.GPOMMDNNOFFEJOBGIGPOEIIBKICGJMAEPCEA.elapsedTime = eventArgs.ElapsedTime;
-			this.GPOMMDNNOFFEJOBGIGPOEIIBKICGJMAEPCEA.remainingTime = eventArgs.RemainingTime;
-			this.GPOMMDNNOFFEJOBGIGPOEIIBKICGJMAEPCEA.currentAction = eventArgs.CurrentAction;
-			this.GPOMMDNNOFFEJOBGIGPOEIIBKICGJMAEPCEA.startLba = eventArgs.StartLba;
-			this.GPOMMDNNOFFEJOBGIGPOEIIBKICGJMAEPCEA.sectorCount = eventArgs.SectorCount;
-			this.GPOMMDNNOFFEJOBGIGPOEIIBKICGJMAEPCEA.lastReadLba = eventArgs.LastReadLba;
-			this.GPOMMDNNOFFEJOBGIGPOEIIBKICGJMAEPCEA.lastWrittenLba = eventArgs.LastWrittenLba;
-			this.GPOMMDNNOFFEJOBGIGPOEIIBKICGJMAEPCEA.totalSystemBuffer = eventArgs.TotalSystemBuffer;
-			this.GPOMMDNNOFFEJOBGIGPOEIIBKICGJMAEPCEA.usedSystemBuffer = eventArgs.UsedSystemBuffer;
-			this.GPOMMDNNOFFEJOBGIGPOEIIBKICGJMAEPCEA.freeSystemBuffer = eventArgs.FreeSystemBuffer;
-			ucBurn.BurnAudio progress = this.GPOMMDNNOFFEJOBGIGPOEIIBKICGJMAEPCEA;
+			this.m_burnAudio.task = BURN_MEDIA_TASK.BURN_MEDIA_TASK_WRITING;
+			this.m_burnAudio.currentTrackNumber = eventArgs.CurrentTrackNumber;
+			this.m_burnAudio.elapsedTime = eventArgs.ElapsedTime;
+			this.m_burnAudio.remainingTime = eventArgs.RemainingTime;
+			this.m_burnAudio.currentAction = eventArgs.CurrentAction;
+			this.m_burnAudio.startLba = eventArgs.StartLba;
+			this.m_burnAudio.sectorCount = eventArgs.SectorCount;
+			this.m_burnAudio.lastReadLba = eventArgs.LastReadLba;
+			this.m_burnAudio.lastWrittenLba = eventArgs.LastWrittenLba;
+			this.m_burnAudio.totalSystemBuffer = eventArgs.TotalSystemBuffer;
+			this.m_burnAudio.usedSystemBuffer = eventArgs.UsedSystemBuffer;
+			this.m_burnAudio.freeSystemBuffer = eventArgs.FreeSystemBuffer;
+			ucBurn.BurnAudio progress = this.m_burnAudio;
 			switch (progress.currentAction)
 			{
 				case IMAPI_FORMAT2_TAO_WRITE_ACTION.IMAPI_FORMAT2_TAO_WRITE_ACTION_FINISHING:
@@ -80,8 +80,8 @@ namespace FreeTunes4
 								// 50% gives ((2-1)*100+50)/4 = 37.
 								num = (((int)progress.currentTrackNumber - 1) * 100 + num) / progress.totalTracks;
 								this.m_mainWindow.ctrlBurnProgress.txtStatus.Text = (string)Application.Current.TryFindResource(EncodedStrings.Get(3810));
-								this.CNBPOPIHECFPGPACFLNACBFPHPKBGBHAIDJK = DateTime.Now;
-								TimeSpan timeSpan = this.CNBPOPIHECFPGPACFLNACBFPHPKBGBHAIDJK - this.MHEKHCKLNLIMKFJNKOOMABGBFPAENIKFDPCE;
+								this.m_lastUpdate = DateTime.Now;
+								TimeSpan timeSpan = this.m_lastUpdate - this.m_startTime;
 								double totalSeconds = timeSpan.TotalSeconds;
 								double percent = num;
 								if (percent > 0.0)
@@ -121,7 +121,7 @@ namespace FreeTunes4
 				scriptString = streamReader.ReadToEnd();
 			}
 			string extension = EncodedStrings.Get(760);
-			string outputPath = Path.Combine(this.DFMOAEAKCAFABLPBDBHDIPIDDPACCONKJBAE, item.filename + EncodedStrings.Get(320) + extension);
+			string outputPath = Path.Combine(this.m_tempFolder, item.filename + EncodedStrings.Get(320) + extension);
 			FileInfo fileInfo = new FileInfo(outputPath);
 			int i = 0;
 			// Adds a counter after the file name until the name is free (1, 2, ...), so two items
@@ -130,7 +130,7 @@ namespace FreeTunes4
 			while (fileInfo.Exists || this.burnList.Items.OfType<ucBurnItem>().TakeWhile(other => other != item).Any(other => other.audiosourceFormat == outputPath))
 			{
 				i++;
-				outputPath = Path.Combine(this.DFMOAEAKCAFABLPBDBHDIPIDDPACCONKJBAE, string.Concat(new object[] { item.filename, EncodedStrings.Get(704), i, EncodedStrings.Get(320), extension }));
+				outputPath = Path.Combine(this.m_tempFolder, string.Concat(new object[] { item.filename, EncodedStrings.Get(704), i, EncodedStrings.Get(320), extension }));
 				fileInfo = new FileInfo(outputPath);
 			}
 			// The burn later reads each track from this path, so it must point at the converted
@@ -142,7 +142,7 @@ namespace FreeTunes4
 			cHDX4MediaConverterJobImpl.SetOption(0, 0);
 			try
 			{
-				this.HHADMKPNACOKGCKGHIPJPENIDCOIJBBMHLOJ.AddJob(cHDX4MediaConverterJobImpl);
+				this.m_mediaConverter.AddJob(cHDX4MediaConverterJobImpl);
 			}
 			catch
 			{
@@ -157,7 +157,7 @@ namespace FreeTunes4
 			this.bErrorConvert = false;
 			try
 			{
-				this.HHADMKPNACOKGCKGHIPJPENIDCOIJBBMHLOJ.Start();
+				this.m_mediaConverter.Start();
 			}
 			catch
 			{
@@ -171,7 +171,7 @@ namespace FreeTunes4
 			this.bAbortConvert = true;
 			try
 			{
-				this.HHADMKPNACOKGCKGHIPJPENIDCOIJBBMHLOJ.Cancel();
+				this.m_mediaConverter.Cancel();
 			}
 			catch
 			{
@@ -193,17 +193,17 @@ namespace FreeTunes4
 					// The temporary folder is emptied before the first converted name is chosen in it.
 					if (!flag)
 					{
-						if (Directory.Exists(this.DFMOAEAKCAFABLPBDBHDIPIDDPACCONKJBAE))
+						if (Directory.Exists(this.m_tempFolder))
 						{
 							try
 							{
-								Directory.Delete(this.DFMOAEAKCAFABLPBDBHDIPIDDPACCONKJBAE, true);
+								Directory.Delete(this.m_tempFolder, true);
 							}
 							catch
 							{
 							}
 						}
-						Directory.CreateDirectory(this.DFMOAEAKCAFABLPBDBHDIPIDDPACCONKJBAE);
+						Directory.CreateDirectory(this.m_tempFolder);
 					}
 					flag = true;
 					this.ConvertItem(ucBurnItem);
@@ -217,14 +217,14 @@ namespace FreeTunes4
 				return;
 			}
 			// One source per list item in list order, so track numbers follow the list.
-			this.BGDKGBIAJLAGGCAKEHPAHABHNAKFHLLLBFLN = new AudioTrackSource[this.burnList.Items.Count];
+			this.m_audioTracks = new AudioTrackSource[this.burnList.Items.Count];
 			for (int num2 = 0; num2 < this.burnList.Items.Count; num2++)
 			{
 				ucBurnItem ucBurnItem2 = (ucBurnItem)this.burnList.Items[num2];
-				this.BGDKGBIAJLAGGCAKEHPAHABHNAKFHLLLBFLN[num2] = new AudioTrackSource(ucBurnItem2.audiosourceFormat);
+				this.m_audioTracks[num2] = new AudioTrackSource(ucBurnItem2.audiosourceFormat);
 			}
 			this.m_mainWindow.ctrlBurnProgress.txtStatus.Text = (string)Application.Current.TryFindResource(EncodedStrings.Get(3764));
-			this.backgroundAudioWorker.RunWorkerAsync(this.GPOMMDNNOFFEJOBGIGPOEIIBKICGJMAEPCEA);
+			this.backgroundAudioWorker.RunWorkerAsync(this.m_burnAudio);
 		}
 	}
 }

@@ -39,20 +39,20 @@ namespace FreeTunes4
             }
 
             var progress = (IMAPI2.Interop.IDiscFormat2DataEventArgs)e;
-            NFKFMDOEGKDDIKLKFHJLAPBMBBEJHFPJFKBE.task = BURN_MEDIA_TASK.BURN_MEDIA_TASK_WRITING;
-            NFKFMDOEGKDDIKLKFHJLAPBMBBEJHFPJFKBE.elapsedTime = progress.ElapsedTime;
-            NFKFMDOEGKDDIKLKFHJLAPBMBBEJHFPJFKBE.remainingTime = progress.RemainingTime;
-            NFKFMDOEGKDDIKLKFHJLAPBMBBEJHFPJFKBE.totalTime = progress.TotalTime;
-            NFKFMDOEGKDDIKLKFHJLAPBMBBEJHFPJFKBE.currentAction = progress.CurrentAction;
-            NFKFMDOEGKDDIKLKFHJLAPBMBBEJHFPJFKBE.startLba = progress.StartLba;
-            NFKFMDOEGKDDIKLKFHJLAPBMBBEJHFPJFKBE.sectorCount = progress.SectorCount;
-            NFKFMDOEGKDDIKLKFHJLAPBMBBEJHFPJFKBE.lastReadLba = progress.LastReadLba;
-            NFKFMDOEGKDDIKLKFHJLAPBMBBEJHFPJFKBE.lastWrittenLba = progress.LastWrittenLba;
-            NFKFMDOEGKDDIKLKFHJLAPBMBBEJHFPJFKBE.totalSystemBuffer = progress.TotalSystemBuffer;
-            NFKFMDOEGKDDIKLKFHJLAPBMBBEJHFPJFKBE.usedSystemBuffer = progress.UsedSystemBuffer;
-            NFKFMDOEGKDDIKLKFHJLAPBMBBEJHFPJFKBE.freeSystemBuffer = progress.FreeSystemBuffer;
+            m_burnData.task = BURN_MEDIA_TASK.BURN_MEDIA_TASK_WRITING;
+            m_burnData.elapsedTime = progress.ElapsedTime;
+            m_burnData.remainingTime = progress.RemainingTime;
+            m_burnData.totalTime = progress.TotalTime;
+            m_burnData.currentAction = progress.CurrentAction;
+            m_burnData.startLba = progress.StartLba;
+            m_burnData.sectorCount = progress.SectorCount;
+            m_burnData.lastReadLba = progress.LastReadLba;
+            m_burnData.lastWrittenLba = progress.LastWrittenLba;
+            m_burnData.totalSystemBuffer = progress.TotalSystemBuffer;
+            m_burnData.usedSystemBuffer = progress.UsedSystemBuffer;
+            m_burnData.freeSystemBuffer = progress.FreeSystemBuffer;
 
-            var burnData = NFKFMDOEGKDDIKLKFHJLAPBMBBEJHFPJFKBE;
+            var burnData = m_burnData;
             if (burnData.task == BURN_MEDIA_TASK.BURN_MEDIA_TASK_PREPARING)
             {
                 burnProgress.txtStatus.Text = burnData.statusMessage;
@@ -101,8 +101,8 @@ namespace FreeTunes4
                     // 100*150/600 = 25.
                     int percent = (int)(100 * lastWrittenSector / burnData.sectorCount);
                     burnProgress.txtStatus.Text = timeFormat.Format(DateTime.Now, ResourceCommon.BURN_ERASE_COMPLETED);
-                    CNBPOPIHECFPGPACFLNACBFPHPKBGBHAIDJK = DateTime.Now;
-                    var timeSpan = CNBPOPIHECFPGPACFLNACBFPHPKBGBHAIDJK - MHEKHCKLNLIMKFJNKOOMABGBFPAENIKFDPCE;
+                    m_lastUpdate = DateTime.Now;
+                    var timeSpan = m_lastUpdate - m_startTime;
                     var timeSpendSecond = timeSpan.TotalSeconds;
                     double percentDone = percent;
                     // This guard keeps the estimate from dividing by zero. For example, 30 s spent
@@ -135,21 +135,21 @@ namespace FreeTunes4
             // format object.
             discRecorder2.InitializeDiscRecorder(burnAudio.uniqueRecorderId);
             IMAPI2.Interop.MsftDiscFormat2TrackAtOnce discFormat2TrackAtOnce = (IMAPI2.Interop.MsftDiscFormat2TrackAtOnce)new IMAPI2.Interop.MsftDiscFormat2TrackAtOnceClass();
-            discFormat2TrackAtOnce.ClientName = GJGOHJDAFLKNBFGIELDNHANBAMBBCKFOGOFE;
+            discFormat2TrackAtOnce.ClientName = mstrClientName;
             discFormat2TrackAtOnce.Recorder = discRecorder2;
 
-            GPOMMDNNOFFEJOBGIGPOEIIBKICGJMAEPCEA.totalTracks = BGDKGBIAJLAGGCAKEHPAHABHNAKFHLLLBFLN.Length;
-            GPOMMDNNOFFEJOBGIGPOEIIBKICGJMAEPCEA.currentTrackNumber = 0;
+            m_burnAudio.totalTracks = m_audioTracks.Length;
+            m_burnAudio.currentTrackNumber = 0;
             // The first pass only prepares each track's stream, before the media is prepared.
-            foreach (var track in BGDKGBIAJLAGGCAKEHPAHABHNAKFHLLLBFLN)
+            foreach (var track in m_audioTracks)
             {
                 if (backgroundAudioWorker.CancellationPending)
                 {
                     break;
                 }
-                GPOMMDNNOFFEJOBGIGPOEIIBKICGJMAEPCEA.task = BURN_MEDIA_TASK.BURN_MEDIA_TASK_PREPARING;
-                GPOMMDNNOFFEJOBGIGPOEIIBKICGJMAEPCEA.filename = track.ToString();
-                GPOMMDNNOFFEJOBGIGPOEIIBKICGJMAEPCEA.currentTrackNumber++;
+                m_burnAudio.task = BURN_MEDIA_TASK.BURN_MEDIA_TASK_PREPARING;
+                m_burnAudio.filename = track.ToString();
+                m_burnAudio.currentTrackNumber++;
                 track.PrepareStream();
             }
 
@@ -162,14 +162,14 @@ namespace FreeTunes4
             // The media is released and the disc ejected also when a track fails or is cancelled.
             try
             {
-                foreach (var track in BGDKGBIAJLAGGCAKEHPAHABHNAKFHLLLBFLN)
+                foreach (var track in m_audioTracks)
                 {
                     if (backgroundAudioWorker.CancellationPending)
                     {
                         e.Result = -1;
                         break;
                     }
-                    GPOMMDNNOFFEJOBGIGPOEIIBKICGJMAEPCEA.filename = track.ToString();
+                    m_burnAudio.filename = track.ToString();
                     // AddAudioTrack takes a COM IStream, so the track stream is cast to it.
                     IStream musicStream = (IStream)track.GetTrackStream();
                     discFormat2TrackAtOnce.AddAudioTrack(musicStream);
@@ -216,11 +216,11 @@ namespace FreeTunes4
 
             // The temporary folder is deleted recursively. A failed delete is ignored so the
             // completion UI is still updated.
-            if (Directory.Exists(DFMOAEAKCAFABLPBDBHDIPIDDPACCONKJBAE))
+            if (Directory.Exists(m_tempFolder))
             {
                 try
                 {
-                    Directory.Delete(DFMOAEAKCAFABLPBDBHDIPIDDPACCONKJBAE, true);
+                    Directory.Delete(m_tempFolder, true);
                 }
                 catch (Exception)
                 {

@@ -40,7 +40,7 @@ namespace FreeTunes4
             if (!dmd2.IsCurrentMediaSupported(dr))
             {
                 txtMediaType.Text = "Gerät in Benutzung";
-                PCKIJCAECLAFFIAJIOMLMLMKCBPPONDDEJFG = 0;
+                m_burnSize = 0;
                 return;
             }
 
@@ -88,7 +88,7 @@ namespace FreeTunes4
 
             // Each free block counts as 2048 bytes. For example, 100,000 free blocks give
             // 204,800,000 bytes, which UpdateCapacity shows as "204 MB".
-            PCKIJCAECLAFFIAJIOMLMLMKCBPPONDDEJFG = 2048 * totalFreeSectors;
+            m_burnSize = 2048 * totalFreeSectors;
 
             try
             {
@@ -104,13 +104,13 @@ namespace FreeTunes4
             // Burning is on only for a non-empty list that fits on a writable disc (set at the end).
             BtnBurn.IsEnabled = false;
 
-            if (PCKIJCAECLAFFIAJIOMLMLMKCBPPONDDEJFG == 0)
+            if (m_burnSize == 0)
             {
                 txtTotalSize.Text = "0 MB";
                 return;
             }
 
-            txtTotalSize.Text = FilesizeString(PCKIJCAECLAFFIAJIOMLMLMKCBPPONDDEJFG);
+            txtTotalSize.Text = FilesizeString(m_burnSize);
 
             long iCurrentSize = 0;
 
@@ -157,7 +157,7 @@ namespace FreeTunes4
 
             // The early return on zero capacity keeps this divisor nonzero. The division is
             // integer, so 350,000,000 of 700,000,000 bytes gives 50.
-            int proz = (int) (iCurrentSize * 100 / PCKIJCAECLAFFIAJIOMLMLMKCBPPONDDEJFG);
+            int proz = (int) (iCurrentSize * 100 / m_burnSize);
 
             // Above 100 percent the bar is capped at 100 and turns red. The flag is set here and
             // cleared in the else branch.
@@ -165,15 +165,15 @@ namespace FreeTunes4
             {
                 this.progressBarCapacity.Value = 100;
                 this.progressBarCapacity.Foreground = Brushes.Red;
-                OIKOHCJAAMNKIIHBLAJIAOAIBPBNNOPAFKFD = true;
+                m_isOverCapacity = true;
             }
             else
             {
                 this.progressBarCapacity.Value = proz;
-                OIKOHCJAAMNKIIHBLAJIAOAIBPBNNOPAFKFD = false;
+                m_isOverCapacity = false;
             }
 
-            BtnBurn.IsEnabled = m_mediaWritable && !OIKOHCJAAMNKIIHBLAJIAOAIBPBNNOPAFKFD;
+            BtnBurn.IsEnabled = m_mediaWritable && !m_isOverCapacity;
         }
 
         private string MediaTypeReader(IMAPI2.Interop.IMAPI_MEDIA_PHYSICAL_TYPE mediaType)
@@ -239,7 +239,7 @@ namespace FreeTunes4
 
             iso.FileSystemsToCreate = IMAPI2.Interop.FsiFileSystems.FsiFileSystemISO9660 | IMAPI2.Interop.FsiFileSystems.FsiFileSystemJoliet;
 
-            iso.VolumeName = MJLIODDFHCCBAGNJNAMHGKNBADFANIIMOKHM;
+            iso.VolumeName = m_burnName;
 
             // The handler is attached only while items are added. An equal delegate detaches it
             // again.

@@ -47,13 +47,13 @@ namespace FreeTunes4
 
             m_isBurning = true;
             m_isBurningCanceled = false;
-            mstrVolumeName = txtDiscName.Text;
+            m_burnName = txtDiscName.Text;
 
             // Start Timer
-            mStartTime = DateTime.Now;
-            String strSecond = String.Format("{0:00}", mStartTime.Second);
-            String strMinute = String.Format("{0:00}", mStartTime.Minute);
-            String strHour = String.Format("{0:00}", mStartTime.Hour);
+            m_startTime = DateTime.Now;
+            String strSecond = String.Format("{0:00}", m_startTime.Second);
+            String strMinute = String.Format("{0:00}", m_startTime.Minute);
+            String strHour = String.Format("{0:00}", m_startTime.Hour);
 
             m_mainWindow.ctrlBurnProgress.txtTimeStart.Text = String.Concat(new String[] { strHour, ":", strMinute, ":", strSecond });
             m_mainWindow.ctrlBurnProgress.txtTimeRemaining.Text = "00:00:00";
@@ -84,14 +84,14 @@ namespace FreeTunes4
 
             if (formatComboBox.SelectedIndex != 0)
             {
-                mAudioData.uniqueRecorderId = idr.ActiveDiscRecorder;
-                // Any format other than index 0 takes the audio path; mAudioData gets the recorder
+                m_burnAudio.uniqueRecorderId = idr.ActiveDiscRecorder;
+                // Any format other than index 0 takes the audio path; m_burnAudio gets the recorder
                 // id and StartAudioBurn runs it, so the data-disc preparation below is skipped.
                 StartAudioBurn();
                 return;
             }
 
-            mBurnData.uniqueRecorderId = idr.ActiveDiscRecorder;
+            m_burnData.uniqueRecorderId = idr.ActiveDiscRecorder;
 
             // mObjects is rebuilt on every data burn in burnList order, one entry per list item, a
             // directory or a single file.
@@ -110,7 +110,7 @@ namespace FreeTunes4
             }
 
             // Start Burn
-            backgroundBurnWorker.RunWorkerAsync(mBurnData);
+            backgroundBurnWorker.RunWorkerAsync(m_burnData);
         }
         
         [MethodImpl(MethodImplOptions.NoInlining)]

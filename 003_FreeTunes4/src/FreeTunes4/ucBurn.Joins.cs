@@ -13,36 +13,21 @@ namespace FreeTunes4
     /// </summary>
     public partial class ucBurn
     {
-        private BurnData NFKFMDOEGKDDIKLKFHJLAPBMBBEJHFPJFKBE { get { return m_burnData; } }
-        private BurnData mBurnData { get { return m_burnData; } }
-        private BurnAudio GPOMMDNNOFFEJOBGIGPOEIIBKICGJMAEPCEA { get { return m_burnAudio; } }
-        private BurnAudio mAudioData { get { return m_burnAudio; } }
-        private DateTime MHEKHCKLNLIMKFJNKOOMABGBFPAENIKFDPCE { get { return m_startTime; } set { m_startTime = value; } }
-        private DateTime mStartTime { get { return m_startTime; } set { m_startTime = value; } }
-        private DateTime CNBPOPIHECFPGPACFLNACBFPHPKBGBHAIDJK { get { return m_lastUpdate; } set { m_lastUpdate = value; } }
-        private string MJLIODDFHCCBAGNJNAMHGKNBADFANIIMOKHM { get { return m_burnName; } set { m_burnName = value; } }
-        private string mstrVolumeName { get { return m_burnName; } set { m_burnName = value; } }
-        private string DFMOAEAKCAFABLPBDBHDIPIDDPACCONKJBAE { get { return m_tempFolder; } }
-        private long PCKIJCAECLAFFIAJIOMLMLMKCBPPONDDEJFG { get { return m_burnSize; } set { m_burnSize = value; } }
-        private MediaRevealWrapper.MediaReveal JLHKPFFNLPIDEJGNHEFCGHFMGKPKDMKAKGMG { get { return m_mediaReveal; } }
-        private HDX4MediaConverter2.CHDX4MediaConverterImpl HHADMKPNACOKGCKGHIPJPENIDCOIJBBMHLOJ { get { return m_mediaConverter; } }
-
         /// <summary>The client name the recorder is held and written under.</summary>
         private string mstrClientName = "freeTunes";
-        private string GJGOHJDAFLKNBFGIELDNHANBAMBBCKFOGOFE { get { return mstrClientName; } }
 
         /// <summary>
         /// The audio types an audio CD takes: the open-file filter, and the list a dropped file's
         /// extension is looked up in.
         /// </summary>
-        private string ACJGJIPGGJJHDFGKDOEDGHELCEMHELHEGIID = "Audio (*.mp3;*.wav;*.wma;*.m4a;*.ogg)|*.mp3;*.wav;*.wma;*.m4a;*.ogg";
+        private string m_audioFilter = "Audio (*.mp3;*.wav;*.wma;*.m4a;*.ogg)|*.mp3;*.wav;*.wma;*.m4a;*.ogg";
 
         /// <summary>True while the list is larger than the free space of the disc.</summary>
-        private bool OIKOHCJAAMNKIIHBLAJIAOAIBPBNNOPAFKFD;
+        private bool m_isOverCapacity;
         /// <summary>True when the recorder holds a disc that can be written.</summary>
         private bool m_mediaWritable;
         /// <summary>The tracks of the running audio-CD burn, in list order.</summary>
-        private AudioTrackSource[] BGDKGBIAJLAGGCAKEHPAHABHNAKFHLLLBFLN;
+        private AudioTrackSource[] m_audioTracks;
         /// <summary>The entries of the running data-disc burn, in list order.</summary>
         private FreeMediaObject.MediaItem[] mObjects;
 

@@ -36,8 +36,8 @@ namespace FreeTunes4
             {
                 var oTrackFileInfo = new FileInfo(pszString);
                 // The index and count parameters are not used, so the bracket always shows "[/]".
-                NFKFMDOEGKDDIKLKFHJLAPBMBBEJHFPJFKBE.statusMessage = "Processing: " + oTrackFileInfo.Name + " [" + "/" + "]";
-                NFKFMDOEGKDDIKLKFHJLAPBMBBEJHFPJFKBE.task = BURN_MEDIA_TASK.BURN_MEDIA_TASK_FILE_SYSTEM;
+                m_burnData.statusMessage = "Processing: " + oTrackFileInfo.Name + " [" + "/" + "]";
+                m_burnData.task = BURN_MEDIA_TASK.BURN_MEDIA_TASK_FILE_SYSTEM;
             }
         }
 
@@ -100,16 +100,16 @@ namespace FreeTunes4
                         //data audio file duration
                         try
                         {
-                            JLHKPFFNLPIDEJGNHEFCGHFMGKPKDMKAKGMG.enumAudioTrackInfo(filename);
-                            burnItem.SetDurationString(JLHKPFFNLPIDEJGNHEFCGHFMGKPKDMKAKGMG.sFileDuration);
+                            m_mediaReveal.enumAudioTrackInfo(filename);
+                            burnItem.SetDurationString(m_mediaReveal.sFileDuration);
                             // The numeric duration (seconds) is kept beside the text for the
                             // capacity sum.
-                            burnItem.SetDurationString(JLHKPFFNLPIDEJGNHEFCGHFMGKPKDMKAKGMG.lFileDuration);
+                            burnItem.SetDurationString(m_mediaReveal.lFileDuration);
                         }
                         catch
                         {
                         }
-                        burnItem.SetMp3Title(JLHKPFFNLPIDEJGNHEFCGHFMGKPKDMKAKGMG.getTag(filename));
+                        burnItem.SetMp3Title(m_mediaReveal.getTag(filename));
 
                         //convert Artwork to bitmap
                         var fileInput = new MediaInput.FileInput(filename);
@@ -164,7 +164,7 @@ namespace FreeTunes4
                         default:
                             {
                                 //individual file
-                                if (ACJGJIPGGJJHDFGKDOEDGHELCEMHELHEGIID.Contains(extension.ToLower()))
+                                if (m_audioFilter.Contains(extension.ToLower()))
                                 {
                                     AddSingleFile(filename);
                                 }
@@ -200,7 +200,7 @@ namespace FreeTunes4
             // Data discs accept any file, so the filter is applied only for audio discs.
             if (formatComboBox.SelectedIndex != 0)
             {
-                openFileDialog.Filter = ACJGJIPGGJJHDFGKDOEDGHELCEMHELHEGIID;
+                openFileDialog.Filter = m_audioFilter;
             }
 
             if (openFileDialog.ShowDialog() == System.Windows.Forms.DialogResult.OK)
