@@ -11,7 +11,7 @@ namespace FreeTunes4
 {
     public partial class ucBurn : UserControl
     {
-        private void DiscFormat2Data_Update([In, MarshalAs(UnmanagedType.IDispatch)] object d, [In, MarshalAs(UnmanagedType.IDispatch)] object e)
+        private void discFormatData_Update([In, MarshalAs(UnmanagedType.IDispatch)] object d, [In, MarshalAs(UnmanagedType.IDispatch)] object e)
         {
             var burnProgress = m_mainWindow.ctrlBurnProgress;
             // IMAPI2 raises Update on a non-UI thread, and WPF controls may only be touched from
@@ -19,7 +19,7 @@ namespace FreeTunes4
             // same arguments, and this call returns.
             if (!burnProgress.txtStatus.CheckAccess())
             {
-                burnProgress.txtStatus.Dispatcher.Invoke(DispatcherPriority.Normal, new IMAPI2.Interop.DiscFormat2Data_EventHandler(DiscFormat2Data_Update), d, e);
+                burnProgress.txtStatus.Dispatcher.Invoke(DispatcherPriority.Normal, new IMAPI2.Interop.DiscFormat2Data_EventHandler(discFormatData_Update), d, e);
                 return;
             }
 
@@ -155,7 +155,7 @@ namespace FreeTunes4
 
             // The Update handler is attached only around the writing phase and detached
             // afterwards.
-            discFormat2TrackAtOnce.Update += new IMAPI2.Interop.DiscFormat2TrackAtOnce_EventHandler(POLDFAHLKODIDPKABMGFHEHDEHOEBKKDEOJC);
+            discFormat2TrackAtOnce.Update += new IMAPI2.Interop.DiscFormat2TrackAtOnce_EventHandler(backgroundAudioWorker_ProgressChanged);
             // PrepareMedia must come before AddAudioTrack, and ReleaseMedia after the last track.
             discFormat2TrackAtOnce.PrepareMedia();
 
@@ -177,7 +177,7 @@ namespace FreeTunes4
             }
             finally
             {
-                discFormat2TrackAtOnce.Update -= new IMAPI2.Interop.DiscFormat2TrackAtOnce_EventHandler(POLDFAHLKODIDPKABMGFHEHDEHOEBKKDEOJC);
+                discFormat2TrackAtOnce.Update -= new IMAPI2.Interop.DiscFormat2TrackAtOnce_EventHandler(backgroundAudioWorker_ProgressChanged);
                 discFormat2TrackAtOnce.ReleaseMedia();
                 discRecorder2.EjectMedia();
             }

@@ -17,7 +17,7 @@ namespace FreeTunes4
     /// </summary>
     public partial class ucBurn : UserControl
     {
-        private void GetDevices()
+        private void UpdateMediaInfo()
         {
             // Burning stays off until a writable disc is found below and UpdateCapacity finds the
             // list fitting on it.
@@ -49,7 +49,7 @@ namespace FreeTunes4
 
             IMAPI2.Interop.IMAPI_MEDIA_PHYSICAL_TYPE mt = dmd2.CurrentPhysicalMediaType;
 
-            txtMediaType.Text = MediaTypeReader(mt);
+            txtMediaType.Text = GetMediaTypeString(mt);
             m_mediaWritable = IsWritableMedia(mt);
             txtDiscName.IsEnabled = m_mediaWritable;
 
@@ -110,7 +110,7 @@ namespace FreeTunes4
                 return;
             }
 
-            txtTotalSize.Text = FilesizeString(m_burnSize);
+            txtTotalSize.Text = ResourceCommon.FilesizeString(m_burnSize);
 
             long iCurrentSize = 0;
 
@@ -176,7 +176,7 @@ namespace FreeTunes4
             BtnBurn.IsEnabled = m_mediaWritable && !m_isOverCapacity;
         }
 
-        private string MediaTypeReader(IMAPI2.Interop.IMAPI_MEDIA_PHYSICAL_TYPE mediaType)
+        private string GetMediaTypeString(IMAPI2.Interop.IMAPI_MEDIA_PHYSICAL_TYPE mediaType)
         {
             switch (mediaType)
             {
@@ -226,7 +226,7 @@ namespace FreeTunes4
             }
         }
 
-        private bool WriteToIStream(
+        private bool CreateMediaFileSystem(
             IMAPI2.Interop.IDiscRecorder2 recorder,
             object[] multisessionInterfaces,
             out System.Runtime.InteropServices.ComTypes.IStream outStream)

@@ -31,14 +31,6 @@ namespace FreeTunes4
         /// <summary>The entries of the running data-disc burn, in list order.</summary>
         private FreeMediaObject.MediaItem[] mObjects;
 
-        private void POLDFAHLKODIDPKABMGFHEHDEHOEBKKDEOJC(object sender, object args) { backgroundAudioWorker_ProgressChanged(sender, args); }
-        private void UpdateMediaInfo() { GetDevices(); }
-        private string GetMediaTypeString(IMAPI_MEDIA_PHYSICAL_TYPE mediaType) { return MediaTypeReader(mediaType); }
-        private bool CreateMediaFileSystem(IDiscRecorder2 recorder, object[] multisessionInterfaces, out IStream outStream) { return WriteToIStream(recorder, multisessionInterfaces, out outStream); }
-        private void discFormatData_Update(object sender, object args) { DiscFormat2Data_Update(sender, args); }
-        private void burnData_Update(object sender, string currentFile, int copiedSectors, int totalSectors) { MEDIA_REVEAL_UPDATE(sender, currentFile, copiedSectors, totalSectors); }
-        private static string FilesizeString(long size) { return ResourceCommon.FilesizeString(size); }
-
         /// <summary>Recordable and rewritable discs; pressed (ROM) discs cannot be burned.</summary>
         private static bool IsWritableMedia(IMAPI_MEDIA_PHYSICAL_TYPE type)
         {

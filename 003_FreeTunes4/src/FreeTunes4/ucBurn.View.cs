@@ -49,7 +49,7 @@ namespace FreeTunes4
             txtDiscName = new TextBox();
             txtDiscName.Width = 180;
             txtDiscName.MaxLength = 32;
-            // Off until a writable disc is found (GetDevices).
+            // Off until a writable disc is found (UpdateMediaInfo).
             txtDiscName.IsEnabled = false;
 
             panelTop.Children.Add(formatComboBox);

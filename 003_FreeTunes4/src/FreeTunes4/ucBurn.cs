@@ -21,11 +21,11 @@ namespace FreeTunes4
     public partial class ucBurn : UserControl
     {
         /// <summary>
-        /// Progress callback from MediaReveal; only the file name of pszString is shown, and a null
+        /// Update of the file system image; only the file name of pszString is shown, and a null
         /// string leaves the status and task unchanged.
         /// </summary>
         [MethodImpl(MethodImplOptions.NoInlining)]
-        private void MEDIA_REVEAL_UPDATE(
+        private void burnData_Update(
         [In, MarshalAs(UnmanagedType.IDispatch)] Object pObject,
         [In, MarshalAs(UnmanagedType.BStr)] String pszString,
         [In]Int32 nCurrentIndex,
@@ -69,7 +69,7 @@ namespace FreeTunes4
                         //set size
                         long size = OneFile.Exists ? OneFile.Length : DirSize(new DirectoryInfo(path));
                         burnItem.SetSize(size);
-                        burnItem.SetLength(FilesizeString(size));
+                        burnItem.SetLength(ResourceCommon.FilesizeString(size));
 
                         var fileIcon = new ShellIcons.FileIcon(path);
                         Bitmap bitIcoDataFile = fileIcon.Icon.ToBitmap();
@@ -246,7 +246,7 @@ namespace FreeTunes4
                 // The size comes from FolderIcon, not FileInfo, because FileInfo has no length for
                 // a directory.
                 burnItem.SetSize(folderIcon.Size);
-                burnItem.SetLength(FilesizeString(folderIcon.Size));
+                burnItem.SetLength(ResourceCommon.FilesizeString(folderIcon.Size));
 
                 Bitmap bitIcoFolder = folderIcon.Icon.ToBitmap();
                 var BisSource = ToBitmapSource(bitIcoFolder);
