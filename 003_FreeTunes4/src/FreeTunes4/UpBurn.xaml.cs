@@ -121,24 +121,24 @@ namespace FreeTunes4
 				scriptString = streamReader.ReadToEnd();
 			}
 			string extension = EncodedStrings.Get(760);
-			string outputPath = Path.Combine(this.m_tempFolder, item.filename + EncodedStrings.Get(320) + extension);
+			string outputPath = Path.Combine(this.m_tempFolder, item.FileName + EncodedStrings.Get(320) + extension);
 			FileInfo fileInfo = new FileInfo(outputPath);
 			int i = 0;
 			// Adds a counter after the file name until the name is free (1, 2, ...), so two items
 			// with the same name never share an output file. The earlier items' conversions have
 			// not run yet, so the paths they were given count as taken too.
-			while (fileInfo.Exists || this.burnList.Items.OfType<ucBurnItem>().TakeWhile(other => other != item).Any(other => other.audiosourceFormat == outputPath))
+			while (fileInfo.Exists || this.burnList.Items.OfType<ucBurnItem>().TakeWhile(other => other != item).Any(other => other.TempPath == outputPath))
 			{
 				i++;
-				outputPath = Path.Combine(this.m_tempFolder, string.Concat(new object[] { item.filename, EncodedStrings.Get(704), i, EncodedStrings.Get(320), extension }));
+				outputPath = Path.Combine(this.m_tempFolder, string.Concat(new object[] { item.FileName, EncodedStrings.Get(704), i, EncodedStrings.Get(320), extension }));
 				fileInfo = new FileInfo(outputPath);
 			}
 			// The burn later reads each track from this path, so it must point at the converted
 			// file.
-			item.audiosourceFormat = outputPath;
+			item.TempPath = outputPath;
 			CHDX4MediaConverterJobImpl cHDX4MediaConverterJobImpl = new CHDX4MediaConverterJobImplClass();
 			cHDX4MediaConverterJobImpl.ScriptString = scriptString;
-			cHDX4MediaConverterJobImpl.Init(item.audiosourceFormat, item.songPath, 0.0, -1.0);
+			cHDX4MediaConverterJobImpl.Init(item.TempPath, item.songPath, 0.0, -1.0);
 			cHDX4MediaConverterJobImpl.SetOption(0, 0);
 			try
 			{
@@ -186,7 +186,7 @@ namespace FreeTunes4
 				ucBurnItem ucBurnItem = (ucBurnItem)this.burnList.Items[num];
 				if (ucBurnItem.canBurnDirectly)
 				{
-					ucBurnItem.audiosourceFormat = ucBurnItem.songPath;
+					ucBurnItem.TempPath = ucBurnItem.songPath;
 				}
 				else
 				{
@@ -221,7 +221,7 @@ namespace FreeTunes4
 			for (int num2 = 0; num2 < this.burnList.Items.Count; num2++)
 			{
 				ucBurnItem ucBurnItem2 = (ucBurnItem)this.burnList.Items[num2];
-				this.m_audioTracks[num2] = new AudioTrackSource(ucBurnItem2.audiosourceFormat);
+				this.m_audioTracks[num2] = new AudioTrackSource(ucBurnItem2.TempPath);
 			}
 			this.m_mainWindow.ctrlBurnProgress.txtStatus.Text = (string)Application.Current.TryFindResource(EncodedStrings.Get(3764));
 			this.backgroundAudioWorker.RunWorkerAsync(this.m_burnAudio);

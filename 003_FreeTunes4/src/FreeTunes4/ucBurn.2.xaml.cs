@@ -122,7 +122,7 @@ namespace FreeTunes4
                     for (int n = 0; n < burnList.Items.Count; n++)
                     {
                         ucBurnItem i = (ucBurnItem)burnList.Items[n];
-                        iCurrentSize += i.size;
+                        iCurrentSize += i.lSize;
                     }
                 }
                 else
@@ -131,8 +131,8 @@ namespace FreeTunes4
                     for (int n = 0; n < burnList.Items.Count; n++)
                     {
                         ucBurnItem i = (ucBurnItem)burnList.Items[n];
-                        new cReaper(i.fileName);
-                        seconds += i.duration;
+                        new cReaper(i.FilePath);
+                        seconds += i.lDuration;
                         // Audio discs are sized by playing time at 75 sectors per second of 2352
                         // bytes each, which is 176,400 bytes per second. For example, 60 seconds
                         // gives 10,584,000 bytes, shown as "10 MB". The total is reassigned on

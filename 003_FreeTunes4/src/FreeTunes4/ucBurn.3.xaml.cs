@@ -101,7 +101,7 @@ namespace FreeTunes4
                 ucBurnItem item = (ucBurnItem)burnList.Items[nItem];
                 FMO mediaObject = null;
 
-                if (item.IsDirectory)
+                if (item.IsFolder)
                     mediaObject = new FreeMediaObject.DirectoryItem(item.FilePath);
                 else
                     mediaObject = new FreeMediaObject.FileItem(item.FilePath);

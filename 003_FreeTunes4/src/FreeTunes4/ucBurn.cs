@@ -55,26 +55,26 @@ namespace FreeTunes4
                 case 0:
                     {
                         string path = filename;
-                        burnItem.SetPath(path);
+                        burnItem.FilePath = path;
                         var OneFile = new FileInfo(path);
                         string fname = OneFile.Name;
                         // A dropped folder path is not an existing file, so FileInfo.Exists is
                         // false and the item is flagged as a folder.
-                        burnItem.SetIsFolder(!OneFile.Exists);
-                        burnItem.SetTitle(fname);
+                        burnItem.IsFolder = !OneFile.Exists;
+                        burnItem.FileName = fname;
                         string extension = OneFile.Extension.ToLower();
-                        burnItem.SetFormat(extension.Replace(".", ""));
+                        burnItem.FileFormat = extension.Replace(".", "");
                         burnItem.SetDate(OneFile.LastWriteTime);
 
                         //set size
                         long size = OneFile.Exists ? OneFile.Length : DirSize(new DirectoryInfo(path));
-                        burnItem.SetSize(size);
-                        burnItem.SetLength(ResourceCommon.FilesizeString(size));
+                        burnItem.lSize = size;
+                        burnItem.FileSize = ResourceCommon.FilesizeString(size);
 
                         var fileIcon = new ShellIcons.FileIcon(path);
                         Bitmap bitIcoDataFile = fileIcon.Icon.ToBitmap();
                         var BisSource = ToBitmapSource(bitIcoDataFile);
-                        burnItem.SetIcon(BisSource);
+                        burnItem.FileIcon = BisSource;
 
                         burnItem.dockSize.Visibility = Visibility.Visible;
                         burnItem.icoDataFile.Visibility = Visibility.Visible;
@@ -84,15 +84,15 @@ namespace FreeTunes4
                 default:
                     {
                         string path = filename;
-                        burnItem.SetPath(path);
+                        burnItem.FilePath = path;
                         string fname = path.Substring(path.LastIndexOf("\\") + 1);
                         // Strips the extension, e.g. "C:\Music\song.mp3" gives "song"; a name with
                         // no dot makes LastIndexOf return -1 and Remove throws.
                         fname = fname.Remove(fname.LastIndexOf("."));
                         var fileInfo = new FileInfo(path);
-                        burnItem.SetTitle(fname);
+                        burnItem.FileName = fname;
                         string extension = fileInfo.Extension.ToLower();
-                        burnItem.SetFormat(extension.Replace(".", ""));
+                        burnItem.FileFormat = extension.Replace(".", "");
                         burnItem.SetDate(fileInfo.LastWriteTime);
                         // A CD-format WAV is burned as it is; any other file is converted first.
                         burnItem.IsWave = IsWaveFile(path);
@@ -101,10 +101,10 @@ namespace FreeTunes4
                         try
                         {
                             m_mediaReveal.enumAudioTrackInfo(filename);
-                            burnItem.SetDurationString(m_mediaReveal.sFileDuration);
+                            burnItem.FileDuration = m_mediaReveal.sFileDuration;
                             // The numeric duration (seconds) is kept beside the text for the
                             // capacity sum.
-                            burnItem.SetDurationString(m_mediaReveal.lFileDuration);
+                            burnItem.lDuration = m_mediaReveal.lFileDuration;
                         }
                         catch
                         {
@@ -117,7 +117,7 @@ namespace FreeTunes4
                         // rather than a GDI+ Bitmap.
                         Bitmap bitArtworkIcoAudioFile = fileInput.Artwork.ToBitmap();
                         System.Windows.Media.Imaging.BitmapSource BisSource = ToBitmapSource(bitArtworkIcoAudioFile);
-                        burnItem.SetIcon(BisSource);
+                        burnItem.FileIcon = BisSource;
 
                         burnItem.dockDuration.Visibility = Visibility.Visible;
                         burnItem.icoAudioFile.Visibility = Visibility.Visible;
@@ -225,13 +225,13 @@ namespace FreeTunes4
 
                 //add folders to Burn
                 var burnItem = new ucBurnItem();
-                burnItem.SetPath(folder);
+                burnItem.FilePath = folder;
 
                 var selectedFolder = new FileInfo(folder);
                 // A folder is never an existing file, so this always marks the item as a folder.
-                burnItem.SetIsFolder(!selectedFolder.Exists);
-                burnItem.SetTitle(selectedFolder.Name);
-                burnItem.SetFormat("");
+                burnItem.IsFolder = !selectedFolder.Exists;
+                burnItem.FileName = selectedFolder.Name;
+                burnItem.FileFormat = "";
                 burnItem.SetDate(selectedFolder.LastWriteTime);
 
                 ShellIcons.FolderIcon folderIcon = null;
@@ -245,12 +245,12 @@ namespace FreeTunes4
                 }
                 // The size comes from FolderIcon, not FileInfo, because FileInfo has no length for
                 // a directory.
-                burnItem.SetSize(folderIcon.Size);
-                burnItem.SetLength(ResourceCommon.FilesizeString(folderIcon.Size));
+                burnItem.lSize = folderIcon.Size;
+                burnItem.FileSize = ResourceCommon.FilesizeString(folderIcon.Size);
 
                 Bitmap bitIcoFolder = folderIcon.Icon.ToBitmap();
                 var BisSource = ToBitmapSource(bitIcoFolder);
-                burnItem.SetIcon(BisSource);
+                burnItem.FileIcon = BisSource;
 
                 burnItem.icoFolder.Visibility = Visibility.Visible;
                 burnItem.dockSize.Visibility = Visibility.Visible;
