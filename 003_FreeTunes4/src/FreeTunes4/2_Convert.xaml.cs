@@ -25,27 +25,27 @@ namespace FreeTunes4
             string sTempFile = Path.GetFileName(outputfile);
             AppHelper.Instance.WriteToLog(TraceEventType.Information, string.Format("File name: {0}", sTempFile));
 
-            // iCurrentFile is already 1-based, so it is shown as the count of the file in
+            // currentItemIndex is already 1-based, so it is shown as the count of the file in
             // progress.
-            int iDone = iCurrentFile;
+            int iDone = currentItemIndex;
 
-            txtConvertFile.Text = iDone + "/" + iNumberOfFiles + " | " + sTempFile;
+            txtConvertFile.Text = iDone + "/" + convertItemCount + " | " + sTempFile;
 
             progressCurrent.Value = iProgressValue;
             progressAll.Minimum = 0;
-            progressAll.Maximum = iNumberOfFiles * 100;
-            // Overall bar counts 100 units per file, and iCurrentFile is 1-based. With 4 files,
+            progressAll.Maximum = convertItemCount * 100;
+            // Overall bar counts 100 units per file, and currentItemIndex is 1-based. With 4 files,
             // file 3 at 40% gives 2 * 100 + 40 = 240 of 400.
-            progressAll.Value = (iCurrentFile - 1) * 100 + iProgressValue;
+            progressAll.Value = (currentItemIndex - 1) * 100 + iProgressValue;
 
             // Dividing by the file count turns the 0..N*100 scale back into a 0..100 percentage;
             // with 240 of 400 this shows 60%.
-            txtProgressAll.Text = ((int)(progressAll.Value / iNumberOfFiles)) + "%";
+            txtProgressAll.Text = ((int)(progressAll.Value / convertItemCount)) + "%";
 
             currentTime = DateTime.Now;
-            TimeSpan elapsed = currentTime.Subtract(startConvert);
+            TimeSpan elapsed = currentTime.Subtract(startTime);
             double dElapsedSeconds = elapsed.TotalSeconds;
-            double dPercent = progressAll.Value / iNumberOfFiles;
+            double dPercent = progressAll.Value / convertItemCount;
 
             if (dPercent > 0)
             {
@@ -67,7 +67,7 @@ namespace FreeTunes4
                 // TaskbarItemInfo expects 0.0 to 1.0, so the percentage is divided by 100 again
                 // (240 / 4 / 100 = 0.6). A failure here is only logged so the progress update
                 // itself still completes.
-                mainWindow.TaskbarItemInfo.ProgressValue = progressAll.Value / iNumberOfFiles / 100;
+                mainWindow.TaskbarItemInfo.ProgressValue = progressAll.Value / convertItemCount / 100;
             }
             catch (Exception ex)
             {
@@ -82,7 +82,7 @@ namespace FreeTunes4
         {
             progressCurrent.Value = 0;
 
-            iFilesConverted++;
+            convertedItemCount++;
 
             if (!bSkipTagging)
             {
@@ -91,23 +91,23 @@ namespace FreeTunes4
 
             // Tag fields are cleared after each file so values from one track never carry into the
             // next.
-            AlbumArtist = null;
-            album = null;
+            tagAlbumArtist = null;
+            tagAlbum = null;
             Artists = null;
             Title = null;
-            TrackNum = null;
-            YearString = null;
+            tagTrack = null;
+            tagYear = null;
             raw_Image = null;
 
             // Tagging must finish before the next conversion starts, because it reads
             // sCurrentOutputFile and the tag fields that the next file will overwrite.
-            ConvertNextFile();
+            ConvertNextItem();
         }
 
         // Description: Writes tag information and album art into the file
         private void EncapsulateAlbumArt(string iFile)
         {
-            ConvertOutput.EncapsulateAlbumArt(iFile, AlbumArtist, album, Artists, TrackNum, YearString, Title, raw_Image);
+            ConvertOutput.EncapsulateAlbumArt(iFile, tagAlbumArtist, tagAlbum, Artists, tagTrack, tagYear, Title, raw_Image);
         }
 
         private void BtnOutput_OpenFolder_Click(object sender, RoutedEventArgs e)
@@ -125,7 +125,7 @@ namespace FreeTunes4
 
         private void BtnDone_Click(object sender, RoutedEventArgs e)
         {
-            bConverting = false;
+            isConverting = false;
 
             bool? bSystemSounds = mainWindow.ctrlSettings.checkSystemSounds.IsChecked;
             if (bSystemSounds == true && File.Exists(mainWindow.g_sSoundPath))

@@ -25,7 +25,7 @@ namespace FreeTunes4
             // the output folder under the item's own file name.
             if (this.mainWindow.ctrlSettings.checkRename.IsChecked == true)
             {
-                relativePath = this.DAMCJBGMFAHEHHJJOBGEKNDHBKBCJKDFIMOA(d);
+                relativePath = this.ReplaceStringWithFillIns(d);
                 if (relativePath != null && relativePath.StartsWith(HMFJCKBNIJKLMEKAFCBBIPCOPAICOOAMDMBC.KFCKCHLELBKNNGDDMNEDOACOCDOCCCBJAMCP.HNHNGNCELJDBELNECCHDBGPDNLBGFJJOMABG(3190)))
                 {
                     // The leading character is removed so the relative path cannot make
@@ -92,7 +92,7 @@ namespace FreeTunes4
                 }
             }
             // The item is queued before Start, so Start always has at least this file to process.
-            this.cEncoder.AddFile(item.FilePath, outputFileName, outputPath, this.BJABBAMFGHFFMOKPAKCMEFEDBLLJPNKLDDAJ, this.HIKECMMLNAICCNGFDMCICAEGNJIANHECMJJG, item.Artist, item.Title, item.Album, item.Genre, item.Year, item.TrackNumber);
+            this.cEncoder.AddFile(item.FilePath, outputFileName, outputPath, this.outputExtension, this.profileXml, item.Artist, item.Title, item.Album, item.Genre, item.Year, item.TrackNumber);
             try
             {
                 this.cEncoder.Start();
@@ -116,7 +116,7 @@ namespace FreeTunes4
             string relativePath = null;
             if (this.mainWindow.ctrlSettings.checkRename.IsChecked == true)
             {
-                relativePath = this.DAMCJBGMFAHEHHJJOBGEKNDHBKBCJKDFIMOA(d);
+                relativePath = this.ReplaceStringWithFillIns(d);
                 if (relativePath != null && relativePath.StartsWith(HMFJCKBNIJKLMEKAFCBBIPCOPAICOOAMDMBC.KFCKCHLELBKNNGDDMNEDOACOCDOCCCBJAMCP.HNHNGNCELJDBELNECCHDBGPDNLBGFJJOMABG(3190)))
                 {
                     relativePath = relativePath.Remove(0, 1);
@@ -166,7 +166,7 @@ namespace FreeTunes4
                     AppHelper.Instance.Logger.Log(TraceEventType.Error, 0, ex.Message);
                 }
             }
-            this.cRecorder.AddFile(item.FilePath, outputFileName, outputPath, this.BJABBAMFGHFFMOKPAKCMEFEDBLLJPNKLDDAJ, this.HIKECMMLNAICCNGFDMCICAEGNJIANHECMJJG, item.Artist, item.Title, item.Album, item.Genre);
+            this.cRecorder.AddFile(item.FilePath, outputFileName, outputPath, this.outputExtension, this.profileXml, item.Artist, item.Title, item.Album, item.Genre);
             // Index 1 of the channel list means mono; every other selection is recorded as two
             // channels.
             int numChannel = 2;

@@ -67,20 +67,6 @@ namespace FreeTunes4
 		internal Grid gridBtnCancel;
 		internal Button BtnCancel;
 		
-		//Names the other parts of the class use for the fields above
-		private bool bConverting { get { return isConverting; } set { isConverting = value; } }
-		private int iNumberOfFiles { get { return convertItemCount; } }
-		private int iCurrentFile { get { return currentItemIndex; } }
-		private int iFilesConverted { get { return convertedItemCount; } set { convertedItemCount = value; } }
-		private DateTime startConvert { get { return startTime; } }
-		private string AlbumArtist { get { return tagAlbumArtist; } set { tagAlbumArtist = value; } }
-		private string album { get { return tagAlbum; } set { tagAlbum = value; } }
-		private string TrackNum { get { return tagTrack; } set { tagTrack = value; } }
-		private string YearString { get { return tagYear; } set { tagYear = value; } }
-		private string HIKECMMLNAICCNGFDMCICAEGNJIANHECMJJG { get { return profileXml; } }
-		private string DAMCJBGMFAHEHHJJOBGEKNDHBKBCJKDFIMOA(object d) { return ReplaceStringWithFillIns(d); }
-		private string GetOutputFilenameConvert(object d) { return ReplaceStringWithFillIns(d); }
-		
 		//Tag fields of the item being converted, written into its output file when it stops
 		private string[] Artists;
 		private string Title;
@@ -90,7 +76,7 @@ namespace FreeTunes4
 		private DateTime currentTime;
 		
 		//Extension of the output files (with the dot), read with the profile
-		private string BJABBAMFGHFFMOKPAKCMEFEDBLLJPNKLDDAJ;
+		private string outputExtension;
 		
 		public ucConvert()
 		{
@@ -98,13 +84,13 @@ namespace FreeTunes4
 			
 			//Connect event handlers to the converter object
 			cEncoder = new MediaConverterWrapper.MediaConverter();
-			cEncoder.UcConvertProgress += new global::MediaConverterWrapper.MediaConverterProgressEventHandler(ProcessEncoderProgress);
-			cEncoder.UcConvertStop += new global::MediaConverterWrapper.MediaConverterStopEventHandler(ProcessEncoderStop);
+			cEncoder.UcConvertProgress += new global::MediaConverterWrapper.MediaConverterProgressEventHandler(ConvertProgressEventHandler);
+			cEncoder.UcConvertStop += new global::MediaConverterWrapper.MediaConverterStopEventHandler(ConvertStopEventHandler);
 			
 			//Connect event handlers to the audio recorder object
 			cRecorder = new AudioRecorderWrapper.AudioRecorder();
-			cRecorder.UcConvertProgress += new global::AudioRecorderWrapper.AudioRecorderProgressEventHandler(ProcessRecorderProgress);
-			cRecorder.UcConvertStop += new global::AudioRecorderWrapper.AudioRecorderStopEventHandler(ProcessRecorderStop);
+			cRecorder.UcConvertProgress += new global::AudioRecorderWrapper.AudioRecorderProgressEventHandler(AudioRecorderProgressEventHandler);
+			cRecorder.UcConvertStop += new global::AudioRecorderWrapper.AudioRecorderStopEventHandler(AudioRecorderStopEventHandler);
 			
 			//Errors of both are collected and shown when the conversion is done
 			cEncoder.OnMediaConverterError += new global::MediaConverterWrapper.MediaConverterErrorEventHandler(ConvertErrorEventHandler);
@@ -118,18 +104,6 @@ namespace FreeTunes4
 			// cancel.
 			soundRegWrapper.Initialize();
 			soundRegWrapper.GetSounds(mainWindow.g_sSoundPath);
-		}
-		
-		//Names the constructor subscribes the engine handlers under
-		private void ProcessEncoderProgress(object d, global::MediaConverterWrapper.MediaConverterProgressEventArgs e) { ConvertProgressEventHandler(d, e); }
-		private void ProcessEncoderStop(object d, global::MediaConverterWrapper.MediaConverterStopEventArgs e) { ConvertStopEventHandler(d, e); }
-		private void ProcessRecorderProgress(object d, global::AudioRecorderWrapper.AudioRecorderProgressEventArgs e) { AudioRecorderProgressEventHandler(d, e); }
-		private void ProcessRecorderStop(object d, global::AudioRecorderWrapper.AudioRecorderStopEventArgs e) { AudioRecorderStopEventHandler(d, e); }
-		
-		//Called as Start by the input list
-		public void Start()
-		{
-			StartConvert();
 		}
 			
 		public void StartConvert()
@@ -299,17 +273,11 @@ namespace FreeTunes4
 			name = nodeName.InnerText;
 			
 			//Extension of the output files, e.g. ".mp3"
-			BJABBAMFGHFFMOKPAKCMEFEDBLLJPNKLDDAJ = root.SelectSingleNode("Extension").InnerText.Trim();
+			outputExtension = root.SelectSingleNode("Extension").InnerText.Trim();
 			
 			profileXml = doc.OuterXml;
 			
 			profileName = name;
-		}
-		
-		//Called when the converter or the recorder stops: the next item follows
-		private void ConvertNextFile()
-		{
-			ConvertNextItem();
 		}
 		
 		//Starts the next selected item of the input list; when none is left, the conversion is done
@@ -420,10 +388,10 @@ namespace FreeTunes4
 			tagArtist = artist;
 			Artists = artist != null ? new string[] { artist } : null;
 			Title = title;
-			AlbumArtist = artist;
-			album = albumName;
-			YearString = year;
-			TrackNum = track;
+			tagAlbumArtist = artist;
+			tagAlbum = albumName;
+			tagYear = year;
+			tagTrack = track;
 			raw_Image = null;
 			if (!string.IsNullOrEmpty(coverLink) && File.Exists(coverLink))
 			{

@@ -114,7 +114,7 @@ namespace FreeTunes4
             // IsChecked is a nullable bool, so a null state counts as renaming turned off.
             if (rename != null && (bool)rename)
             {
-                output = GetOutputFilenameConvert(d);
+                output = ReplaceStringWithFillIns(d);
                 // A leading backslash is removed so Path.Combine does not treat the part as rooted
                 // and drop the base output path.
                 if (output != null && output.StartsWith("\\"))
@@ -180,7 +180,7 @@ namespace FreeTunes4
             }
 
             cEncoder.encodeDVD(input.sFilePath, input.uiTitle, outputPath, startTime, duration, audioStream, titleStream,
-                            outputFileName, BJABBAMFGHFFMOKPAKCMEFEDBLLJPNKLDDAJ, HIKECMMLNAICCNGFDMCICAEGNJIANHECMJJG,
+                            outputFileName, outputExtension, profileXml,
                             input.sPropertiesAudio, input.sPropertiesVideo);
 
             // A failure to start is logged instead of being passed on to the caller.
@@ -225,7 +225,7 @@ namespace FreeTunes4
             var rename = mainWindow.ctrlSettings.checkRename.IsChecked;
             if (rename != null && (bool)rename)
             {
-                output = GetOutputFilenameConvert(d);
+                output = ReplaceStringWithFillIns(d);
                 if (output != null && output.StartsWith("\\"))
                 {
                     output = output.Remove(0, 1);
@@ -279,7 +279,7 @@ namespace FreeTunes4
             }
 
             cEncoder.encodeDVD(input.sFilePath, input.uiTitle, outputPath, startTime, duration, audioStream, titleStream,
-                            outputFileName, BJABBAMFGHFFMOKPAKCMEFEDBLLJPNKLDDAJ, HIKECMMLNAICCNGFDMCICAEGNJIANHECMJJG,
+                            outputFileName, outputExtension, profileXml,
                             input.sPropertiesAudio, input.sPropertiesVideo);
 
             try

@@ -151,7 +151,7 @@ namespace FreeTunes4
             {
                 // Conversion starts only when the folder exists and a file could actually be
                 // created in it.
-                mainWindow.ctrlConvert.Start();
+                mainWindow.ctrlConvert.StartConvert();
             }
             else
             {
