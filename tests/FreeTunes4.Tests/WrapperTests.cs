@@ -51,7 +51,7 @@ namespace FreeTunes4.Tests
             ConverterEvents events = new ConverterEvents(converter);
 
             converter.AddVideoFile(input, "out", dir, ".wav", Profile, 0.5, 2.5, false, 0, false, 0, 0, 0, null, false, 0, false, 0, 0, 0, false);
-            converter.Start();
+            converter.Run();
             events.Wait();
 
             string output = Path.Combine(dir, "out.wav");
@@ -131,7 +131,7 @@ namespace FreeTunes4.Tests
 
             converter.AddVideoFile(input, "out", dir, ".wav", "", 0, -1, false, 0, false, 0, 0, 0, null, false, 0, false, 0, 0, 0, false);
             converter.AddVideoFile(input, "other", dir, ".wav", "", 0, 0.5, false, 0, false, 0, 0, 0, null, false, 0, false, 0, 0, 0, false);
-            converter.Start();
+            converter.Run();
             events.Wait();
 
             int channels, rate;
@@ -150,8 +150,8 @@ namespace FreeTunes4.Tests
             ConverterEvents events = new ConverterEvents(converter);
 
             converter.AddVideoFile(input, "out", dir, ".mp3", Profile, 0, -1, false, 0, false, 0, 0, 0, null, false, 0, false, 0, 0, 0, false);
-            converter.Start();
-            converter.Cancel();
+            converter.Run();
+            converter.Abort();
             events.Wait();
 
             Assert.True(converter.bAbortConvert);
@@ -172,7 +172,7 @@ namespace FreeTunes4.Tests
 
             // ucConvert's call for a DVD title or chapter: the second title (index 1), first audio stream.
             converter.encodeDVD(dvd, 1, dir, start, stop, 0, -1, "title", ".wav", "", null, null);
-            converter.Start();
+            converter.Run();
             events.Wait();
 
             int channels, rate;
@@ -290,9 +290,9 @@ namespace FreeTunes4.Tests
             AudioRecorderProgressEventArgs progress = null;
             AudioRecorderErrorEventArgs error = null;
             bool stopped = false;
-            recorder.UcConvertProgress += (s, e) => progress = e;
+            recorder.OnAudioRecorderProgress += (s, e) => progress = e;
             recorder.OnAudioRecorderError += (s, e) => error = e;
-            recorder.UcConvertStop += (s, e) => stopped = true;
+            recorder.OnAudioRecorderStop += (s, e) => stopped = true;
 
             recorder.AddFile(Wav("in.wav", 1.0), "take", dir, ".wav", Profile, "Artist", "Title", "Album", "Genre");
             recorder.OnRecordProgress(null, EventArgs.Empty);
@@ -409,9 +409,9 @@ namespace FreeTunes4.Tests
             public ConverterEvents(MediaConverter converter)
             {
                 converter.OnMediaConverterStart += (s, e) => Add("start");
-                converter.UcConvertProgress += (s, e) => { LastProgress = e; Add("progress"); };
+                converter.OnMediaConverterProgress += (s, e) => { LastProgress = e; Add("progress"); };
                 converter.OnMediaConverterError += (s, e) => { Error = e; Add("error"); };
-                converter.UcConvertStop += (s, e) => { StopCode = e.ResultCode; Add("stop"); stopped.Set(); };
+                converter.OnMediaConverterStop += (s, e) => { StopCode = e.ResultCode; Add("stop"); stopped.Set(); };
             }
 
             /// <summary>The events in order, a run of progress events as one.</summary>

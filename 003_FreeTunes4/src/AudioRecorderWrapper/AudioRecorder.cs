@@ -133,23 +133,6 @@ namespace AudioRecorderWrapper
         //
         // The names ucConvert calls
         //
-        public event AudioRecorderProgressEventHandler UcConvertProgress
-        {
-            add { OnAudioRecorderProgress += value; }
-            remove { OnAudioRecorderProgress -= value; }
-        }
-
-        public event AudioRecorderStopEventHandler UcConvertStop
-        {
-            add { OnAudioRecorderStop += value; }
-            remove { OnAudioRecorderStop -= value; }
-        }
-
-        public void EncodeStop()
-        {
-            Abort();
-        }
-
         /// <summary>
         /// ucConvert's order: artist before title, genre in the comment's place.
         /// </summary>

@@ -95,7 +95,7 @@ namespace FreeTunes4
             this.cEncoder.AddFile(item.FilePath, outputFileName, outputPath, this.outputExtension, this.profileXml, item.Artist, item.Title, item.Album, item.Genre, item.Year, item.TrackNumber);
             try
             {
-                this.cEncoder.Start();
+                this.cEncoder.Run();
             }
             catch (Exception ex)
             {

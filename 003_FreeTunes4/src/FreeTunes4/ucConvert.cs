@@ -84,13 +84,13 @@ namespace FreeTunes4
 			
 			//Connect event handlers to the converter object
 			cEncoder = new MediaConverterWrapper.MediaConverter();
-			cEncoder.UcConvertProgress += new global::MediaConverterWrapper.MediaConverterProgressEventHandler(ConvertProgressEventHandler);
-			cEncoder.UcConvertStop += new global::MediaConverterWrapper.MediaConverterStopEventHandler(ConvertStopEventHandler);
+			cEncoder.OnMediaConverterProgress += new global::MediaConverterWrapper.MediaConverterProgressEventHandler(ConvertProgressEventHandler);
+			cEncoder.OnMediaConverterStop += new global::MediaConverterWrapper.MediaConverterStopEventHandler(ConvertStopEventHandler);
 			
 			//Connect event handlers to the audio recorder object
 			cRecorder = new AudioRecorderWrapper.AudioRecorder();
-			cRecorder.UcConvertProgress += new global::AudioRecorderWrapper.AudioRecorderProgressEventHandler(AudioRecorderProgressEventHandler);
-			cRecorder.UcConvertStop += new global::AudioRecorderWrapper.AudioRecorderStopEventHandler(AudioRecorderStopEventHandler);
+			cRecorder.OnAudioRecorderProgress += new global::AudioRecorderWrapper.AudioRecorderProgressEventHandler(AudioRecorderProgressEventHandler);
+			cRecorder.OnAudioRecorderStop += new global::AudioRecorderWrapper.AudioRecorderStopEventHandler(AudioRecorderStopEventHandler);
 			
 			//Errors of both are collected and shown when the conversion is done
 			cEncoder.OnMediaConverterError += new global::MediaConverterWrapper.MediaConverterErrorEventHandler(ConvertErrorEventHandler);
@@ -227,10 +227,10 @@ namespace FreeTunes4
 			isConverting = false;
 			isCancelled = true;
 			
-			cEncoder.Cancel();
+			cEncoder.Abort();
 			
 			//cancel recording process from disk
-			cRecorder.EncodeStop();
+			cRecorder.Abort();
 			
 			systemSounds = mainWindow.ctrlSettings.checkSystemSounds.IsChecked;
 			// Restoring reloads the sounds saved to the sound path in the constructor; if that

@@ -67,13 +67,13 @@ namespace FreeTunes4
                 }
             }
 
-            // The encoder is configured first, and start() then runs the job with these settings.
+            // The encoder is configured first, and Run() then runs the job with these settings.
             cEncoder.encode(input.sFilePath, outputFileName, outputPath, preset, script, input.uStartCutTime, input.uStopCutTime,
                             input.uStreamNumberAudio, input.uStreamNumberSubtitle, input.sPropertiesAudio, input.sPropertiesVideo);
 
             try
             {
-                cEncoder.start();
+                cEncoder.Run();
             }
             catch
             {
@@ -186,7 +186,7 @@ namespace FreeTunes4
             // A failure to start is logged instead of being passed on to the caller.
             try
             {
-                cEncoder.start();
+                cEncoder.Run();
             }
             catch (Exception ex)
             {
@@ -284,7 +284,7 @@ namespace FreeTunes4
 
             try
             {
-                cEncoder.start();
+                cEncoder.Run();
             }
             catch (Exception ex)
             {

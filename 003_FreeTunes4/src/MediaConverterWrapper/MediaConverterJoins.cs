@@ -12,24 +12,6 @@ namespace MediaConverterWrapper
     /// </summary>
     public partial class MediaConverter
     {
-        public event MediaConverterProgressEventHandler UcConvertProgress
-        {
-            add { OnMediaConverterProgress += value; }
-            remove { OnMediaConverterProgress -= value; }
-        }
-
-        public event MediaConverterStopEventHandler UcConvertStop
-        {
-            add { OnMediaConverterStop += value; }
-            remove { OnMediaConverterStop -= value; }
-        }
-
-        public void Start() { Run(); }
-
-        public void start() { Run(); }
-
-        public void Cancel() { Abort(); }
-
         /// <summary>
         /// ucConvert's order: artist before title, then genre, year and track where AddAudioFile
         /// takes the comment and the cut. Year and track are written later as tags; the whole file
