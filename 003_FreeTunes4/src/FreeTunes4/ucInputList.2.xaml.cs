@@ -20,10 +20,6 @@ namespace FreeTunes4
 	/// </summary>
 	public partial class ucInputList : UserControl
 	{
-		private void prepareInput(string filename) => ReadTags(filename);
-
-		private void addFolder(string d) => CreateInputItem(d);
-
 		/// <summary>
 		/// Returns 0 when the item was added; 1 means an empty name, 2 a missing file, 3 a file
 		/// below MinFileSize and 4 a duplicate. Nothing is added for any non-zero code.
@@ -56,7 +52,7 @@ namespace FreeTunes4
 					return 4;
 			}
 
-			prepareInput(filename);
+			ReadTags(filename);
 
 			x = new ucInputItem();
 			x.FileLink = filename;
@@ -89,13 +85,13 @@ namespace FreeTunes4
 				x.DRM = "DRM-SCHÜTZ";
 			}
 
-			x.MetaArtist = DIGNINDBDJFIBMANDAMGFHPDJDGPPCECCAKO;
-			x.MetaAlbum = JKCEFPAKLENFDNDPOFDHGFKLMIOHDBGMPCDI;
-			x.MetaTitle = OMKJNMPIKHNPANBEKFNGCPMINNCKIFBLLGNA;
-			x.MetaYear = MGIPAPKNPKKJGJGAHIMHKGIHOLKGJBHDINHN;
-			x.MetaTrack = GLDJEACDPGFMBJCPLMOOEKKMKLDNOGDKFJHN;
-			x.CoverLink = HCGJKHBIEHOCCFJKCPJBONAKGDNFHINEAPEA;
-			x.Genre = FGMHBGIGFBLLGPADHABCGGNIMCOLHHAHIJFA;
+			x.MetaArtist = tagArtist;
+			x.MetaAlbum = tagAlbum;
+			x.MetaTitle = tagTitle;
+			x.MetaYear = tagYear;
+			x.MetaTrack = tagTrack;
+			x.CoverLink = tagCoverLink;
+			x.Genre = tagGenre;
 
 			inputList.Items.Add(x);
 			return 0;

@@ -108,7 +108,7 @@ namespace FreeTunes4
             if (inputList.SelectedItem is ucInputDVDTitle) artist = ((ucInputDVDTitle)inputList.SelectedItem).Artist;
             if (inputList.SelectedItem is ucInputDVDChapter) artist = ((ucInputDVDChapter)inputList.SelectedItem).Artist;
 
-            SearchArtist(artist);
+            ApplyFilter(artist);
         }
 
         private void menuInformation_Click(object sender, RoutedEventArgs e)

@@ -67,10 +67,6 @@ namespace FreeTunes4
 
         }
 
-        private void menuDelete_Click(object sender, RoutedEventArgs e) => RemoveSelected(sender, e);
-
-        private void SearchArtist(string artist) => ApplyFilter(artist);
-
         private void RemoveSelected(object sender, RoutedEventArgs e)
         {
             IList items;
@@ -193,13 +189,13 @@ namespace FreeTunes4
             TagLib.File decodeFile = null;
             // These fields are reset before reading so that values from a previously read file
             // never carry over to this one.
-            DIGNINDBDJFIBMANDAMGFHPDJDGPPCECCAKO = null;
-            JKCEFPAKLENFDNDPOFDHGFKLMIOHDBGMPCDI = null;
-            OMKJNMPIKHNPANBEKFNGCPMINNCKIFBLLGNA = null;
-            MGIPAPKNPKKJGJGAHIMHKGIHOLKGJBHDINHN = null;
-            GLDJEACDPGFMBJCPLMOOEKKMKLDNOGDKFJHN = null;
-            HCGJKHBIEHOCCFJKCPJBONAKGDNFHINEAPEA = null;
-            FGMHBGIGFBLLGPADHABCGGNIMCOLHHAHIJFA = null;
+            tagArtist = null;
+            tagAlbum = null;
+            tagTitle = null;
+            tagYear = null;
+            tagTrack = null;
+            tagCoverLink = null;
+            tagGenre = null;
 
             try
             {
@@ -218,15 +214,15 @@ namespace FreeTunes4
                 // A failure partway through this block leaves the fields read before it set and
                 // the ones after it null.
                 string[] performers = decodeFile.Tag.Performers;
-                DIGNINDBDJFIBMANDAMGFHPDJDGPPCECCAKO = string.Join(HMFJCKBNIJKLMEKAFCBBIPCOPAICOOAMDMBC.KFCKCHLELBKNNGDDMNEDOACOCDOCCCBJAMCP.HNHNGNCELJDBELNECCHDBGPDNLBGFJJOMABG(980), performers);
-                JKCEFPAKLENFDNDPOFDHGFKLMIOHDBGMPCDI = decodeFile.Tag.Album;
-                OMKJNMPIKHNPANBEKFNGCPMINNCKIFBLLGNA = decodeFile.Tag.Title;
+                tagArtist = string.Join(HMFJCKBNIJKLMEKAFCBBIPCOPAICOOAMDMBC.KFCKCHLELBKNNGDDMNEDOACOCDOCCCBJAMCP.HNHNGNCELJDBELNECCHDBGPDNLBGFJJOMABG(980), performers);
+                tagAlbum = decodeFile.Tag.Album;
+                tagTitle = decodeFile.Tag.Title;
                 year = decodeFile.Tag.Year;
                 // TagLib reports a missing year or track as 0, so such files produce the text "0".
-                MGIPAPKNPKKJGJGAHIMHKGIHOLKGJBHDINHN = year.ToString();
+                tagYear = year.ToString();
                 track = decodeFile.Tag.Track;
-                GLDJEACDPGFMBJCPLMOOEKKMKLDNOGDKFJHN = track.ToString();
-                FGMHBGIGFBLLGPADHABCGGNIMCOLHHAHIJFA = decodeFile.Tag.FirstGenre;
+                tagTrack = track.ToString();
+                tagGenre = decodeFile.Tag.FirstGenre;
             }
             catch { }
 
@@ -246,8 +242,8 @@ namespace FreeTunes4
                     o = System.Drawing.Image.FromStream(ms);
 
                     //save cover art image to a new file in the cover folder
-                    HCGJKHBIEHOCCFJKCPJBONAKGDNFHINEAPEA = System.IO.Path.Combine(mainWindow.g_sCoverPath, System.IO.Path.GetRandomFileName() + HMFJCKBNIJKLMEKAFCBBIPCOPAICOOAMDMBC.KFCKCHLELBKNNGDDMNEDOACOCDOCCCBJAMCP.HNHNGNCELJDBELNECCHDBGPDNLBGFJJOMABG(5638));
-                    o.Save(HCGJKHBIEHOCCFJKCPJBONAKGDNFHINEAPEA);
+                    tagCoverLink = System.IO.Path.Combine(mainWindow.g_sCoverPath, System.IO.Path.GetRandomFileName() + HMFJCKBNIJKLMEKAFCBBIPCOPAICOOAMDMBC.KFCKCHLELBKNNGDDMNEDOACOCDOCCCBJAMCP.HNHNGNCELJDBELNECCHDBGPDNLBGFJJOMABG(5638));
+                    o.Save(tagCoverLink);
 
                     o.Dispose();
                     o = null;

@@ -45,7 +45,7 @@ namespace FreeTunes4
             this.menuDeactivate.Click += new RoutedEventHandler(menuDeactivate_Click);
             this.menuActivateAll.Click += new RoutedEventHandler(menuActivateAll_Click);
             this.menuDeactivateAll.Click += new RoutedEventHandler(menuDeactivateAll_Click);
-            this.menuDelete.Click += new RoutedEventHandler(menuDelete_Click);
+            this.menuDelete.Click += new RoutedEventHandler(RemoveSelected);
             this.menuDeleteAll.Click += new RoutedEventHandler(menuDeleteAll_Click);
 
             LoadOutputPath();

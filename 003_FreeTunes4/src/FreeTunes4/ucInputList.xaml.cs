@@ -16,13 +16,13 @@ public partial class ucInputList : UserControl {
   private MainWindow mainWindow;
   public string stdFileFilter = "Windows Media Audio File (*.wma)|*.wma|Windows Media File (*.wmv)|*.wmv|Wave (WAV-Standard) (*.wav)|*.wav|MP3-Audio/Media File (*.mp3)|*.mp3|MPEG-4 Audio-/Mediafile (AAC) (*.m4a)|*.m4a|MPEG-4 Apple Lossless Audio-/Mediafile (AAC) (*.m4a)|*.m4a|Windows DVD-Video File (*.vob)|*.vob|MPEG 2 (*.mpg)|*.mpg|Windows Audio File (*.avi)|*.avi|MPEG 4 (*.mp4)|*.mp4|VCD-MPEG (*.mpg)|*.mpg|SVCD-MPEG (*.mpg)|*.mpg|MacroMedia Flash File (*.swf)|*.swf|Ogg Vorbis (*.ogg)|*.ogg";
   public MediaReveal cMedia = new MediaReveal();
-  private string DIGNINDBDJFIBMANDAMGFHPDJDGPPCECCAKO;
-  private string JKCEFPAKLENFDNDPOFDHGFKLMIOHDBGMPCDI;
-  private string OMKJNMPIKHNPANBEKFNGCPMINNCKIFBLLGNA;
-  private string MGIPAPKNPKKJGJGAHIMHKGIHOLKGJBHDINHN;
-  private string GLDJEACDPGFMBJCPLMOOEKKMKLDNOGDKFJHN;
-  private string HCGJKHBIEHOCCFJKCPJBONAKGDNFHINEAPEA;
-  private string FGMHBGIGFBLLGPADHABCGGNIMCOLHHAHIJFA;
+  private string tagArtist;
+  private string tagAlbum;
+  private string tagTitle;
+  private string tagYear;
+  private string tagTrack;
+  private string tagCoverLink;
+  private string tagGenre;
 
   private void LoadOutputPath() {
     this.mainWindow = Application.Current.MainWindow as MainWindow;
@@ -61,11 +61,9 @@ public partial class ucInputList : UserControl {
   /// A fresh empty Image replaces whatever the player border was showing after it stops.
   /// </summary>
   private void ResetMediaPlayer(object sender, EventArgs e) {
-    this.ctrlMediaPlayer.Stop();
+    this.ctrlMediaPlayer.ClosePlayer();
     this.ctrlMediaPlayer.borderPlayer.Child = new Image();
   }
-
-  private int GetMediaKind(string filename) => addInput(filename);
 
   private void inputList_Drop(object sender, DragEventArgs e) {
     if (!e.Data.GetDataPresent(DataFormats.FileDrop))
@@ -89,19 +87,19 @@ public partial class ucInputList : UserControl {
           var extension = file.Remove(0, file.LastIndexOf(EncryptedStrings.Get(320)) + 1);
           // This is a plain substring test against the whole filter text, so any fragment that
           // appears in it, including parts of the description text, passes this check.
-          if (stdFileFilter.Contains(extension.ToLower()) && GetMediaKind(file) == 4)
+          if (stdFileFilter.Contains(extension.ToLower()) && addInput(file) == 4)
             list.Add(file);
         }
       }
       else
       {
         var extension = path.Remove(0, path.LastIndexOf(EncryptedStrings.Get(320)) + 1);
-        if (stdFileFilter.Contains(extension.ToLower()) && GetMediaKind(path) == 4)
+        if (stdFileFilter.Contains(extension.ToLower()) && addInput(path) == 4)
           list.Add(path);
       }
     }
 
-    // Accepted files are added by GetMediaKind; the list holds the refused duplicates, and a
+    // Accepted files are added by addInput; the list holds the refused duplicates, and a
     // nonempty result raises the warning notice.
     if (list.Count > 0)
     {
@@ -131,7 +129,7 @@ public partial class ucInputList : UserControl {
     for (int index = 0; index < openFileDialog.FileNames.Length; index++)
     {
       var fileName = openFileDialog.FileNames[index];
-      if (GetMediaKind(fileName) == 4)
+      if (addInput(fileName) == 4)
         list.Add(fileName);
     }
 
@@ -189,7 +187,7 @@ public partial class ucInputList : UserControl {
         continue;
 
       var fullName = fileInfo.FullName;
-      if (GetMediaKind(fullName) == 4)
+      if (addInput(fullName) == 4)
         list.Add(fullName);
     }
 

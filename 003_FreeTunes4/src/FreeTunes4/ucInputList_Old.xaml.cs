@@ -13,7 +13,7 @@ namespace FreeTunes4
     /// </summary>
     public partial class ucInputList : UserControl
     {
-        private void CreateInputItem(string d)
+        private void addFolder(string d)
         {
             DirectoryInfo directory = new DirectoryInfo(d);
             FileInfo[] files = null;
@@ -206,7 +206,7 @@ namespace FreeTunes4
             // of previewing.
             if (inputList.SelectedItem == null)
             {
-                ctrlMediaPlayer.Stop();
+                ctrlMediaPlayer.ClosePlayer();
                 return;
             }
 
@@ -259,7 +259,7 @@ namespace FreeTunes4
                 }
             }
 
-            ctrlMediaPlayer.Preview(inputList.SelectedItem);
+            ctrlMediaPlayer.Open(inputList.SelectedItem);
         }
 
         #endregion

@@ -138,10 +138,6 @@ namespace FreeTunes4
 			}
 		}
 
-		public void Preview(object inputItem) => Open(inputItem);
-
-		public void Stop() => ClosePlayer();
-
 		public void OpenFile(string filename)
 		{
 			sliderPlayer.Value = 0.0;
