@@ -7,7 +7,7 @@
 // OnStart, OnProgress (overall progress in per mille first, destination 8th, source 9th), then
 // OnError(code, text) for a job that fails, and OnStop(disposition): 0 done, 1 stopped by EncStop,
 // 2 failed. The video filter and processor objects only keep their settings. The older names
-// that UpBurn calls (AddJob, Start, Cancel; the job's Init, ScriptString, SetOption) drive the
+// that ucBurn calls (AddJob, Start, Cancel; the job's Init, ScriptString, SetOption) drive the
 // same work. Only the members the code calls, with the signatures it calls them with.
 using System;
 using System.Collections.Generic;
@@ -307,7 +307,7 @@ namespace HDX4MediaConverter2
     {
         internal readonly ConversionJob Job = new ConversionJob();
 
-        /// <summary>UpBurn's conversion script: taken as the job's profile.</summary>
+        /// <summary>ucBurn's conversion script: taken as the job's profile.</summary>
         public string ScriptString
         {
             set { Job.SetProfile(value); }
@@ -348,7 +348,7 @@ namespace HDX4MediaConverter2
             Job.SubpictureStreams.Add(index);
         }
 
-        /// <summary>UpBurn's name for a file job.</summary>
+        /// <summary>ucBurn's name for a file job.</summary>
         public void Init(string destination, string source, double start, double stop)
         {
             CreateFileJob(destination, source, start, stop);
@@ -582,13 +582,13 @@ namespace HDX4MediaConverter2
             }
         }
 
-        /// <summary>UpBurn's name for EncRun.</summary>
+        /// <summary>ucBurn's name for EncRun.</summary>
         public void Start()
         {
             EncRun();
         }
 
-        /// <summary>UpBurn's name for EncStop.</summary>
+        /// <summary>ucBurn's name for EncStop.</summary>
         public void Cancel()
         {
             EncStop();

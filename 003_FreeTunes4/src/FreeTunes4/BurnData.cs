@@ -3,8 +3,8 @@ using System;
 namespace FreeTunes4
 {
     /// <summary>
-    /// What the data-disc burn is doing, copied from each IMAPI2 Update event (ucBurn.2.cs) and
-    /// read back by the progress page.
+    /// What the data-disc burn is doing, copied from each IMAPI2 Update event
+    /// (ucBurn.BurnWorkers.cs) and read back by the progress page.
     /// </summary>
     public enum BURN_MEDIA_TASK
     {

@@ -31,7 +31,7 @@ namespace BurnMedia
 
 namespace FreeTunes4.FreeMediaObject
 {
-    /// <summary>A file or a folder of the data-disc list (ucBurn.3 StartBurn).</summary>
+    /// <summary>A file or a folder of the data-disc list (ucBurn.Burn.cs, StartBurn).</summary>
     public abstract class MediaItem : BurnMedia.IMediaItem
     {
         private readonly string path;

@@ -143,7 +143,7 @@ namespace FreeTunes4
         }
     }
 
-    /// <summary>Made for each row when the audio-CD capacity is summed (ucBurn.2.xaml.cs); holds the path only.</summary>
+    /// <summary>Made for each row when the audio-CD capacity is summed (ucBurn.Media.cs); holds the path only.</summary>
     public class cReaper
     {
         private readonly string path;

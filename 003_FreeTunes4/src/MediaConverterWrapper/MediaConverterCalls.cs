@@ -8,7 +8,7 @@ namespace MediaConverterWrapper
     public delegate void MediaConverterErrorEventHandler(object sender, MediaConverterErrorEventArgs e);
 
     /// <summary>
-    /// The names under which ucConvert calls the wrapper.
+    /// The calls ucConvert makes, in its argument order, handed on to AddAudioFile and AddAudioDVD.
     /// </summary>
     public partial class MediaConverter
     {

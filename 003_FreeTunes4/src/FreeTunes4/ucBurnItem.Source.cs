@@ -3,7 +3,7 @@ using System;
 namespace FreeTunes4
 {
     /// <summary>
-    /// The names the burn panel (ucBurn, UpBurn) uses for the properties of a row.
+    /// The linked file's date, a row's tag title, and the file an audio-CD track is burned from.
     /// </summary>
     public partial class ucBurnItem
     {

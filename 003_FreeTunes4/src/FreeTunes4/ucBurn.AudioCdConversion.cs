@@ -8,8 +8,8 @@ using IMAPI2.Interop;
 namespace FreeTunes4
 {
     /// <summary>
-    /// The names the pieces of ucBurn use for its fields and methods, the burn's own settings,
-    /// and the hand-on from the converter to the audio-CD burn.
+    /// The burn's own settings and state, the back button, and the hand-on from the converter to
+    /// the audio-CD burn.
     /// </summary>
     public partial class ucBurn
     {
@@ -59,7 +59,7 @@ namespace FreeTunes4
         }
 
         /// <summary>
-        /// The converter has finished the tracks of an audio CD (UpBurn StartAudioBurn): unless it
+        /// The converter has finished the tracks of an audio CD (StartAudioBurn): unless it
         /// was cancelled or failed, the converted rows now burn from their copies in the temporary
         /// folder and the burn starts; otherwise the burn ends as the audio worker's end does.
         /// </summary>
