@@ -165,11 +165,7 @@ namespace FreeTunes4
     }
 }
 
-// Named by a using of ucBurn.2.xaml.cs; nothing of them is used.
-namespace CLCFAKDBJGNDDNDOFOEKHBJPEKEFCFEKGBKH
-{
-}
-
+// Named by a using of ucBurn.Media.cs; nothing of it is used.
 namespace EMAImageSelector.ImageList
 {
 }
