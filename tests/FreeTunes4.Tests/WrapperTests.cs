@@ -188,7 +188,7 @@ namespace FreeTunes4.Tests
             string input = Wav("in.wav", 3.0);
             MediaReveal reveal = Analyser();
 
-            reveal.sFileName = input;
+            reveal.AnalyzeFile(input);
 
             Assert.Equal("00:00:03", reveal.sFileDuration);
             Assert.Equal(3, reveal.lFileDuration);
@@ -208,7 +208,7 @@ namespace FreeTunes4.Tests
             MediaReveal reveal = Analyser();
 
             // As ucBurn lists an audio file: analysed, then its title asked for.
-            reveal.enumAudioTrackInfo(file);
+            reveal.AnalyzeFile(file);
 
             Assert.Equal("Probe Song", reveal.getTag(file));
         }
@@ -236,7 +236,7 @@ namespace FreeTunes4.Tests
             Ffmpeg("-i", Wav("in.wav", 3.0), "-i", Path.Combine(dir, "chapters.txt"), "-map_metadata", "1", "-c", "copy", disc);
             MediaReveal reveal = Analyser();
 
-            reveal.OpenCDTrack(disc, 1);
+            reveal.AnalyzeCD(disc, 1);
 
             Assert.Equal(2, reveal.lFileDuration);
             Assert.Equal("2.0", reveal.sChannels);
@@ -249,7 +249,7 @@ namespace FreeTunes4.Tests
             string dvd = Dvd(new[] { 1.0 });
             MediaReveal reveal = Analyser();
 
-            Assert.False(reveal.IsUnsupported(dvd));
+            Assert.False(reveal.IsCSS(dvd));
             Assert.False(reveal.IsCSS(Path.Combine(dvd, "VIDEO_TS", "VTS_01_1.VOB")));
             // A folder that cannot be opened counts as protected.
             Assert.True(reveal.IsCSS(Path.Combine(dir, "none")));

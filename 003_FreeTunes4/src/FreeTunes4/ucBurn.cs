@@ -100,7 +100,7 @@ namespace FreeTunes4
                         //data audio file duration
                         try
                         {
-                            m_mediaReveal.enumAudioTrackInfo(filename);
+                            m_mediaReveal.AnalyzeFile(filename);
                             burnItem.FileDuration = m_mediaReveal.sFileDuration;
                             // The numeric duration (seconds) is kept beside the text for the
                             // capacity sum.

@@ -68,9 +68,9 @@ namespace FreeTunes4
 			x.Album = System.IO.Path.GetDirectoryName(sAlbum);
 
 			x.IsItemSelected = true;
-			// Setting sFileName must come before the reads below, because they take the file's
+			// Analysing the file must come before the reads below, because they take the file's
 			// values from cMedia.
-			cMedia.sFileName = filename;
+			cMedia.AnalyzeFile(filename);
 			x.Duration = cMedia.sFileDuration;
 			x.DRM = cMedia.sDRM;
 			// A protected file is recorded while it plays instead of converted (ucConvert).

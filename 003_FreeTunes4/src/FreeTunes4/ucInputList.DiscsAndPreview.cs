@@ -60,12 +60,12 @@ namespace FreeTunes4
                 // Track numbers follow the order GetFiles returns, counted from 0, and are not
                 // read from the file name. They line up with the disc only if that order matches
                 // the track order.
-                cMedia.OpenCDTrack(d, nTrack);
+                cMedia.AnalyzeCD(d, nTrack);
 
                 item.Drive = d;
                 item.Format = StringTable.Get(9982);
                 // Channels, bitrate, sample rate and duration are read from the shared cMedia
-                // fields that OpenCDTrack filled for this track, so they must be read before the
+                // fields that AnalyzeCD filled for this track, so they must be read before the
                 // next track is opened.
                 item.Channels = cMedia.sChannels;
                 item.Bitrate = cMedia.sFileBitrate;
@@ -183,14 +183,14 @@ namespace FreeTunes4
 
             // Unsupported sources are rejected before any titles are added, so the list is left as
             // it was.
-            if (cMedia.IsUnsupported(sSource))
+            if (cMedia.IsCSS(sSource))
             {
                 string sMessage = Properties.Resources.ResourceManager.GetString(StringTable.Get(10076));
                 mainWindow.appAssembly.ShowMessageDialog(sMessage, Ralbevel.ApplicationAssembly.SyreFenAssembly.EMMessageDialogButtons.Okay, Ralbevel.ApplicationAssembly.SyreFenAssembly.EMMessageBoxImage.Error);
                 return;
             }
 
-            cMedia.AddTitles(inputList, sSource);
+            cMedia.AnalyzeAudioDVD(inputList, sSource);
         }
 
         private void menuDeleteAll_Click(object sender, RoutedEventArgs e)

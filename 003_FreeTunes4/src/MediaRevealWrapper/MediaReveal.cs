@@ -1074,23 +1074,7 @@ namespace MediaRevealWrapper
         }
         #endregion AnalyzeAudioDVD
 
-        #region callers' names
-
-        /// <summary>
-        /// ucInputList's way to analyse a file: setting the name fills the fields as AnalyzeFile.
-        /// </summary>
-        public string sFileName
-        {
-            set { AnalyzeFile(value); }
-        }
-
-        public void OpenCDTrack(string inputpath, int track) { AnalyzeCD(inputpath, track); }
-
-        public bool IsUnsupported(string folder) { return IsCSS(folder); }
-
-        public void AddTitles(ListBox listBox, string folder) { AnalyzeAudioDVD(listBox, folder); }
-
-        public void enumAudioTrackInfo(string inputfile) { AnalyzeFile(inputfile); }
+        #region getTag
 
         /// <summary>
         /// The file's own title tag, read as ucInputList reads tags; null when it has none or cannot be read.
@@ -1108,7 +1092,7 @@ namespace MediaRevealWrapper
             }
         }
 
-        #endregion callers' names
+        #endregion getTag
         #endregion public methods
     }
 }

@@ -72,16 +72,11 @@ namespace FreeTunes4.AudioCD
             get { return null; }
         }
 
-        // The names ucInputList calls (as CDTextReader).
-        public void Open(string drive) { ReadCD(drive); }
-
-        public bool ReadTrack(int trackIndex) { return LoadTrack(trackIndex); }
-
         /// <summary>
-        /// Every failure is swallowed here. Afterwards cdEntry is null, and LoadTrack returns false
+        /// Every failure is swallowed here. Afterwards cdEntry is null, and ReadTrack returns false
         /// until a later read succeeds.
         /// </summary>
-        public void ReadCD(string drive)
+        public void Open(string drive)
         {
             // Cleared first so that a failed or cancelled read does not leave the previous disc's
             // entry loaded.
@@ -99,7 +94,7 @@ namespace FreeTunes4.AudioCD
         /// trackIndex is zero-based and must be below the number of tracks; an out-of-range index
         /// throws rather than returning false.
         /// </summary>
-        public bool LoadTrack(int trackIndex)
+        public bool ReadTrack(int trackIndex)
         {
             if (cdEntry == null)
                 return false;
@@ -195,7 +190,7 @@ namespace FreeTunes4.AudioCD
             if (result == "" || result == "")
             {
                 // With several matches, the user picks one. Cancelling returns null, which leaves
-                // ReadCD with no entry.
+                // Open with no entry.
                 wndSelectCD dialog = new wndSelectCD(queryResults);
                 bool? selected = dialog.ShowDialog();
                 if (!selected.Value)
