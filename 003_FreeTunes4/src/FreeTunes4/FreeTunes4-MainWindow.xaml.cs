@@ -357,7 +357,6 @@ namespace FreeTunes4
             spl.Close();
         }
 
-        public void ShowControl(UserControl uc) { SlideTo(uc); }
 
         /// <summary>
         /// Closes the open context menu of the given panel, e.g. when the burn list loses the focus.

@@ -72,9 +72,9 @@ namespace FreeTunes4
             {
                 Directory.CreateDirectory(outputPath);
             }
-            if (Properties.Settings.Default.CopyCoverImage)
+            if (Properties.Settings.Default.SaveCover)
             {
-                string coverTarget = Path.Combine(outputPath, Properties.Settings.Default.CoverImageName + HMFJCKBNIJKLMEKAFCBBIPCOPAICOOAMDMBC.KFCKCHLELBKNNGDDMNEDOACOCDOCCCBJAMCP.HNHNGNCELJDBELNECCHDBGPDNLBGFJJOMABG(5638));
+                string coverTarget = Path.Combine(outputPath, Properties.Settings.Default.CoverFileName + HMFJCKBNIJKLMEKAFCBBIPCOPAICOOAMDMBC.KFCKCHLELBKNNGDDMNEDOACOCDOCCCBJAMCP.HNHNGNCELJDBELNECCHDBGPDNLBGFJJOMABG(5638));
                 try
                 {
                     if (!string.IsNullOrEmpty(item.CoverImagePath) && File.Exists(item.CoverImagePath))
@@ -151,9 +151,9 @@ namespace FreeTunes4
             {
                 Directory.CreateDirectory(outputPath);
             }
-            if (Properties.Settings.Default.CopyCoverImage)
+            if (Properties.Settings.Default.SaveCover)
             {
-                string coverTarget = Path.Combine(outputPath, Properties.Settings.Default.CoverImageName + HMFJCKBNIJKLMEKAFCBBIPCOPAICOOAMDMBC.KFCKCHLELBKNNGDDMNEDOACOCDOCCCBJAMCP.HNHNGNCELJDBELNECCHDBGPDNLBGFJJOMABG(5638));
+                string coverTarget = Path.Combine(outputPath, Properties.Settings.Default.CoverFileName + HMFJCKBNIJKLMEKAFCBBIPCOPAICOOAMDMBC.KFCKCHLELBKNNGDDMNEDOACOCDOCCCBJAMCP.HNHNGNCELJDBELNECCHDBGPDNLBGFJJOMABG(5638));
                 try
                 {
                     if (!string.IsNullOrEmpty(item.CoverImagePath) && File.Exists(item.CoverImagePath))

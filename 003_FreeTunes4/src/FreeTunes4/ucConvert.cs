@@ -211,7 +211,7 @@ namespace FreeTunes4
 			mainWindow.ctrlInputList.inputList.SelectedIndex = -1;
 			
 			//Convert Start
-			mainWindow.ShowControl(mainWindow.ctrlConvert);
+			mainWindow.SlideTo(mainWindow.ctrlConvert);
 			
 			// Starts the first item; later items are expected to follow from the encoder and
 			// recorder stop events.

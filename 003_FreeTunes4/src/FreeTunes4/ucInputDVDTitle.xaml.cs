@@ -529,7 +529,6 @@ namespace FreeTunes4
             { }
         }
 
-        public void btnRemove_Click(object sender, RoutedEventArgs e) => BtnDelete_Click(sender, e);
 
         /// <summary>
         /// This Method opens a window to search for coverart

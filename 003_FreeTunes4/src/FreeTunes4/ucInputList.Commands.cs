@@ -90,7 +90,7 @@ namespace FreeTunes4
                 }
                 else if (n.GetType() == typeof(ucInputDVDTitle))
                 {
-                    ((ucInputDVDTitle)n).btnRemove_Click(null, null);
+                    ((ucInputDVDTitle)n).BtnDelete_Click(null, null);
                 }
             }
         }
@@ -257,7 +257,7 @@ namespace FreeTunes4
             // Clearing the selection before switching controls means no entry stays selected when
             // the output format panel is shown.
             inputList.SelectedIndex = -1;
-            mainWindow.ShowControl(mainWindow.ctrlOutputFormat);
+            mainWindow.SlideTo(mainWindow.ctrlOutputFormat);
         }
 
         private void ApplySort(string propertyName, ListSortDirection direction = ListSortDirection.Ascending)

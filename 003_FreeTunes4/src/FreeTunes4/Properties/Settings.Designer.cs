@@ -414,7 +414,7 @@ namespace FreeTunes4.Properties
             }
         }
 
-        // copy the cover beside the converted files (also read as CopyCoverImage)
+        // copy the cover beside the converted files
         [global::System.Configuration.UserScopedSettingAttribute()]
         [global::System.Diagnostics.DebuggerNonUserCodeAttribute()]
         [global::System.Configuration.DefaultSettingValueAttribute("False")]
@@ -430,7 +430,7 @@ namespace FreeTunes4.Properties
             }
         }
 
-        // name of that cover copy (also read as CoverImageName)
+        // name of that cover copy
         [global::System.Configuration.UserScopedSettingAttribute()]
         [global::System.Diagnostics.DebuggerNonUserCodeAttribute()]
         [global::System.Configuration.DefaultSettingValueAttribute("cover")]
@@ -461,9 +461,5 @@ namespace FreeTunes4.Properties
                 this["CddbServer"] = value;
             }
         }
-
-        // Second names under which some files read and write the settings above.
-        public bool CopyCoverImage { get { return SaveCover; } set { SaveCover = value; } }
-        public string CoverImageName { get { return CoverFileName; } set { CoverFileName = value; } }
     }
 }
