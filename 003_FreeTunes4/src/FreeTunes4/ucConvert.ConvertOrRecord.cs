@@ -77,11 +77,11 @@ namespace FreeTunes4
                 string coverTarget = Path.Combine(outputPath, Properties.Settings.Default.CoverFileName + HMFJCKBNIJKLMEKAFCBBIPCOPAICOOAMDMBC.KFCKCHLELBKNNGDDMNEDOACOCDOCCCBJAMCP.HNHNGNCELJDBELNECCHDBGPDNLBGFJJOMABG(5638));
                 try
                 {
-                    if (!string.IsNullOrEmpty(item.CoverImagePath) && File.Exists(item.CoverImagePath))
+                    if (!string.IsNullOrEmpty(item.CoverLink) && File.Exists(item.CoverLink))
                     {
                         // An existing cover file at the target is overwritten, so tracks that
                         // share a folder leave the cover from the last one copied.
-                        File.Copy(item.CoverImagePath, coverTarget, true);
+                        File.Copy(item.CoverLink, coverTarget, true);
                     }
                 }
                 catch (Exception ex)
@@ -92,7 +92,7 @@ namespace FreeTunes4
                 }
             }
             // The item is queued before Start, so Start always has at least this file to process.
-            this.cEncoder.AddFile(item.FilePath, outputFileName, outputPath, this.outputExtension, this.profileXml, item.Artist, item.Title, item.Album, item.Genre, item.Year, item.TrackNumber);
+            this.cEncoder.AddFile(item.FileLink, outputFileName, outputPath, this.outputExtension, this.profileXml, item.MetaArtist, item.MetaTitle, item.MetaAlbum, item.Genre, item.MetaYear, item.MetaTrack);
             try
             {
                 this.cEncoder.Run();
@@ -156,9 +156,9 @@ namespace FreeTunes4
                 string coverTarget = Path.Combine(outputPath, Properties.Settings.Default.CoverFileName + HMFJCKBNIJKLMEKAFCBBIPCOPAICOOAMDMBC.KFCKCHLELBKNNGDDMNEDOACOCDOCCCBJAMCP.HNHNGNCELJDBELNECCHDBGPDNLBGFJJOMABG(5638));
                 try
                 {
-                    if (!string.IsNullOrEmpty(item.CoverImagePath) && File.Exists(item.CoverImagePath))
+                    if (!string.IsNullOrEmpty(item.CoverLink) && File.Exists(item.CoverLink))
                     {
-                        File.Copy(item.CoverImagePath, coverTarget, true);
+                        File.Copy(item.CoverLink, coverTarget, true);
                     }
                 }
                 catch (Exception ex)
@@ -166,7 +166,7 @@ namespace FreeTunes4
                     AppHelper.Instance.Logger.Log(TraceEventType.Error, 0, ex.Message);
                 }
             }
-            this.cRecorder.AddFile(item.FilePath, outputFileName, outputPath, this.outputExtension, this.profileXml, item.Artist, item.Title, item.Album, item.Genre);
+            this.cRecorder.AddFile(item.FileLink, outputFileName, outputPath, this.outputExtension, this.profileXml, item.MetaArtist, item.MetaTitle, item.MetaAlbum, item.Genre);
             // Index 1 of the channel list means mono; every other selection is recorded as two
             // channels.
             int numChannel = 2;

@@ -36,10 +36,10 @@ namespace FreeTunes4
             // "unknown" text below.
             if ( d.GetType().Equals( typeof( ucInputItem ) ) )
             {
-                artist = ( (ucInputItem)d ).Artist;
-                title = ( (ucInputItem)d ).Title;
+                artist = ( (ucInputItem)d ).MetaArtist;
+                title = ( (ucInputItem)d ).MetaTitle;
                 composer = ( (ucInputItem)d ).Composer;
-                year = ( (ucInputItem)d ).Year;
+                year = ( (ucInputItem)d ).MetaYear;
                 albumArtist = ( (ucInputItem)d ).AlbumArtist;
                 albumName = ( (ucInputItem)d ).MetaAlbum;
                 track = ( (ucInputItem)d ).MetaTrack;
@@ -48,10 +48,10 @@ namespace FreeTunes4
             }
             if ( d.GetType().Equals( typeof( ucInputDVDTitle ) ) )
             {
-                artist = ( (ucInputDVDTitle)d ).Artist;
-                title = ( (ucInputDVDTitle)d ).Title;
+                artist = ( (ucInputDVDTitle)d ).MetaArtist;
+                title = ( (ucInputDVDTitle)d ).MetaTitle;
                 composer = ( (ucInputDVDTitle)d ).Composer;
-                year = ( (ucInputDVDTitle)d ).Year;
+                year = ( (ucInputDVDTitle)d ).MetaYear;
                 albumArtist = ( (ucInputDVDTitle)d ).AlbumArtist;
                 albumName = ( (ucInputDVDTitle)d ).MetaAlbum;
                 track = ( (ucInputDVDTitle)d ).MetaTrack;
@@ -60,10 +60,10 @@ namespace FreeTunes4
             }
             if ( d.GetType().Equals( typeof( ucInputDVDChapter ) ) )
             {
-                artist = ( (ucInputDVDChapter)d ).Artist;
-                title = ( (ucInputDVDChapter)d ).Title;
+                artist = ( (ucInputDVDChapter)d ).MetaArtist;
+                title = ( (ucInputDVDChapter)d ).MetaTitle;
                 composer = ( (ucInputDVDChapter)d ).Composer;
-                year = ( (ucInputDVDChapter)d ).Year;
+                year = ( (ucInputDVDChapter)d ).MetaYear;
                 albumArtist = ( (ucInputDVDChapter)d ).AlbumArtist;
                 albumName = ( (ucInputDVDChapter)d ).MetaAlbum;
                 track = ( (ucInputDVDChapter)d ).MetaTrack;

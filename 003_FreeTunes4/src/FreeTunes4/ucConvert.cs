@@ -143,17 +143,17 @@ namespace FreeTunes4
 			{
 				// Only selected input items, DVD titles and DVD chapters count; other row types in
 				// the list are skipped.
-				if (mainWindow.ctrlInputList.inputList.Items[z].GetType() == typeof(ucInputItem) && ((ucInputItem)mainWindow.ctrlInputList.inputList.Items[z]).isSelected)
+				if (mainWindow.ctrlInputList.inputList.Items[z].GetType() == typeof(ucInputItem) && ((ucInputItem)mainWindow.ctrlInputList.inputList.Items[z]).IsItemSelected)
 				{
 					convertItemCount++;
 				}
 				
-				if (mainWindow.ctrlInputList.inputList.Items[z].GetType() == typeof(ucInputDVDTitle) && ((ucInputDVDTitle)mainWindow.ctrlInputList.inputList.Items[z]).isSelected)
+				if (mainWindow.ctrlInputList.inputList.Items[z].GetType() == typeof(ucInputDVDTitle) && ((ucInputDVDTitle)mainWindow.ctrlInputList.inputList.Items[z]).IsItemSelected)
 				{
 					convertItemCount++;
 				}
 				
-				if (mainWindow.ctrlInputList.inputList.Items[z].GetType() == typeof(ucInputDVDChapter) && ((ucInputDVDChapter)mainWindow.ctrlInputList.inputList.Items[z]).isSelected)
+				if (mainWindow.ctrlInputList.inputList.Items[z].GetType() == typeof(ucInputDVDChapter) && ((ucInputDVDChapter)mainWindow.ctrlInputList.inputList.Items[z]).IsItemSelected)
 				{
 					convertItemCount++;
 				}
@@ -299,9 +299,9 @@ namespace FreeTunes4
 			for (z = 0; z < mainWindow.ctrlInputList.inputList.Items.Count && item == null; z++)
 			{
 				row = mainWindow.ctrlInputList.inputList.Items[z];
-				if ((row.GetType() == typeof(ucInputItem) && ((ucInputItem)row).isSelected)
-					|| (row.GetType() == typeof(ucInputDVDTitle) && ((ucInputDVDTitle)row).isSelected)
-					|| (row.GetType() == typeof(ucInputDVDChapter) && ((ucInputDVDChapter)row).isSelected))
+				if ((row.GetType() == typeof(ucInputItem) && ((ucInputItem)row).IsItemSelected)
+					|| (row.GetType() == typeof(ucInputDVDTitle) && ((ucInputDVDTitle)row).IsItemSelected)
+					|| (row.GetType() == typeof(ucInputDVDChapter) && ((ucInputDVDChapter)row).IsItemSelected))
 				{
 					if (selectedCount == currentItemIndex)
 					{

@@ -37,7 +37,7 @@ namespace FreeTunes4
             }
 
             string preset = "<preset>";
-            string outputFileName = input.sFileName;
+            string outputFileName = input.OutputFileName;
             string outputPath = Path.Combine(AppHelper.Instance.AppDataPath, "<output-folder>");
 
             // The folder is created before the cover copy and the encode, which both write into
@@ -52,12 +52,12 @@ namespace FreeTunes4
                 string coverPath = Path.Combine(outputPath, Properties.Settings.Default.CoverFileName + "<cover-suffix>");
                 try
                 {
-                    if (!String.IsNullOrEmpty(input.sCoverFile) && File.Exists(input.sCoverFile))
+                    if (!String.IsNullOrEmpty(input.CoverLink) && File.Exists(input.CoverLink))
                     {
                         // Copying with overwrite set to true means a cover left by an earlier item
                         // is replaced. A copy that fails is only logged, and the conversion still
                         // goes ahead.
-                        File.Copy(input.sCoverFile, coverPath, true);
+                        File.Copy(input.CoverLink, coverPath, true);
                     }
                 }
                 catch (Exception ex)
@@ -68,7 +68,7 @@ namespace FreeTunes4
             }
 
             // The encoder is configured first, and Run() then runs the job with these settings.
-            cEncoder.encode(input.sFilePath, outputFileName, outputPath, preset, script, input.uStartCutTime, input.uStopCutTime,
+            cEncoder.encode(input.FileLink, outputFileName, outputPath, preset, script, input.uStartCutTime, input.uStopCutTime,
                             input.uStreamNumberAudio, input.uStreamNumberSubtitle, input.sPropertiesAudio, input.sPropertiesVideo);
 
             try
@@ -107,7 +107,7 @@ namespace FreeTunes4
             // The chosen stream number is capped at the stream count: number 5 with count 3 gives
             // 3.
             int audioStream = (int)Math.Min(input.uiStreamNumberAudio, input.uiStreamCountAudio);
-            int titleStream = (int)Math.Min(input.uiStreamNumberSubtitle, input.uiStreamCountSubtitle);
+            int titleStream = (int)Math.Min(input.iSelectedSubpicture, input.uiStreamCountSubtitle);
 
             string output = null;
             var rename = mainWindow.ctrlSettings.checkRename.IsChecked;
@@ -124,7 +124,7 @@ namespace FreeTunes4
             }
 
             string outputPath = mainWindow.ctrlInputList.txtOutputPath.Text;
-            string outputFileName = input.sFileName;
+            string outputFileName = input.FileName;
 
             if (output != null)
             {
@@ -168,9 +168,9 @@ namespace FreeTunes4
                 try
                 {
                     // Without the overwrite flag, Copy throws if the cover already exists. It also
-                    // throws if sCoverFile is null or missing. Both cases are only logged, and the
+                    // throws if CoverLink is null or missing. Both cases are only logged, and the
                     // conversion continues.
-                    File.Copy(input.sCoverFile, coverPath);
+                    File.Copy(input.CoverLink, coverPath);
                 }
                 catch (Exception ex)
                 {
@@ -179,7 +179,7 @@ namespace FreeTunes4
                 }
             }
 
-            cEncoder.encodeDVD(input.sFilePath, input.uiTitle, outputPath, startTime, duration, audioStream, titleStream,
+            cEncoder.encodeDVD(input.FileLink, input.iTitle, outputPath, startTime, duration, audioStream, titleStream,
                             outputFileName, outputExtension, profileXml,
                             input.sPropertiesAudio, input.sPropertiesVideo);
 
@@ -213,13 +213,13 @@ namespace FreeTunes4
             else
             {
                 // The same division applies here: a start of 15,000,000 gives 1.5 seconds.
-                startTime = input.uiStartTime / 10000000.0;
-                duration = (input.uiStartTime + input.uiDuration) / 10000000.0;
+                startTime = input.lStartTime / 10000000.0;
+                duration = (input.lStartTime + input.lDuration) / 10000000.0;
             }
 
             // The stream number is capped at the available count, as it is for titles.
             int audioStream = (int)Math.Min(input.uiStreamNumberAudio, input.uiStreamCountAudio);
-            int titleStream = (int)Math.Min(input.uiStreamNumberSubtitle, input.uiStreamCountSubtitle);
+            int titleStream = (int)Math.Min(input.iSelectedSubpicture, input.uiStreamCountSubtitle);
 
             string output = null;
             var rename = mainWindow.ctrlSettings.checkRename.IsChecked;
@@ -269,7 +269,7 @@ namespace FreeTunes4
                 string coverPath = Path.Combine(outputPath, Properties.Settings.Default.CoverFileName + "<cover-suffix>");
                 try
                 {
-                    File.Copy(input.sCoverFile, coverPath);
+                    File.Copy(input.CoverLink, coverPath);
                 }
                 catch (Exception ex)
                 {
@@ -278,7 +278,7 @@ namespace FreeTunes4
                 }
             }
 
-            cEncoder.encodeDVD(input.sFilePath, input.uiTitle, outputPath, startTime, duration, audioStream, titleStream,
+            cEncoder.encodeDVD(input.FileLink, input.iTitle, outputPath, startTime, duration, audioStream, titleStream,
                             outputFileName, outputExtension, profileXml,
                             input.sPropertiesAudio, input.sPropertiesVideo);
 

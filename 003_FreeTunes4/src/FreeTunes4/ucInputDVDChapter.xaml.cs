@@ -404,22 +404,11 @@ namespace FreeTunes4 {
         public string Genre { get; set; }
         public string Composer { get; set; }
 
-        // Names other parts of the program use for the properties above.
-        public string Title { get { return MetaTitle; } set { MetaTitle = value; } }
-        public string Artist { get { return MetaArtist; } set { MetaArtist = value; } }
-        public string Album { get { return MetaAlbum; } set { MetaAlbum = value; } }
-        public string Year { get { return MetaYear; } set { MetaYear = value; } }
+        // The rows keep no album artist of their own: the artist stands in.
         public string AlbumArtist { get { return MetaArtist; } }
-        public string Path { get { return CoverLink; } }
-        public string CurrentCover { get { return CoverLink; } set { CoverLink = value; } }
-        public string PathName { get { return FileLink; } }
-        public bool isSelected { get { return IsItemSelected; } }
-        public string sFilePath { get { return FileLink; } }
-        public string sCoverFile { get { return CoverLink; } }
-        public int uiTitle { get { return iTitle; } }
+
         public int uiStreamNumberAudio { get { return iSelectedLanguage >= 0 && iSelectedLanguage < ColLanguageIDs.Count ? (int)ColLanguageIDs[iSelectedLanguage] : 0; } }
         public int uiStreamCountAudio { get { return ColLanguageIDs.Count; } }
-        public int uiStreamNumberSubtitle { get { return iSelectedSubpicture; } }
         public int uiStreamCountSubtitle { get { return ColSubpictureIDs.Count; } }
         public double dPlayTime { get; set; }
         public string sPropertiesAudio { get; set; }
@@ -430,13 +419,6 @@ namespace FreeTunes4 {
             IsItemSelected = state;
         }
 
-        public void UpdateState(bool state)
-        {
-            IsItemSelected = state;
-        }
-        public bool blChecked { get { return IsItemSelected; } }
-        public long uiStartTime { get { return lStartTime; } }
-        public long uiDuration { get { return lDuration; } }
         #endregion
 
         /// <summary>

@@ -433,22 +433,11 @@ namespace FreeTunes4
         public string Genre { get; set; }
         public string Composer { get; set; }
 
-        // Names other parts of the program use for the properties above.
-        public string Title { get { return MetaTitle; } set { MetaTitle = value; } }
-        public string Artist { get { return MetaArtist; } set { MetaArtist = value; } }
-        public string Album { get { return MetaAlbum; } set { MetaAlbum = value; } }
-        public string Year { get { return MetaYear; } set { MetaYear = value; } }
+        // The rows keep no album artist of their own: the artist stands in.
         public string AlbumArtist { get { return MetaArtist; } }
-        public string Path { get { return CoverLink; } }
-        public string CurrentCover { get { return CoverLink; } set { CoverLink = value; } }
-        public string PathName { get { return FileLink; } }
-        public bool isSelected { get { return IsItemSelected; } }
-        public string sFilePath { get { return FileLink; } }
-        public string sCoverFile { get { return CoverLink; } }
-        public int uiTitle { get { return iTitle; } }
+
         public int uiStreamNumberAudio { get { return iSelectedLanguage >= 0 && iSelectedLanguage < ColLanguageIDs.Count ? (int)ColLanguageIDs[iSelectedLanguage] : 0; } }
         public int uiStreamCountAudio { get { return ColLanguageIDs.Count; } }
-        public int uiStreamNumberSubtitle { get { return iSelectedSubpicture; } }
         public int uiStreamCountSubtitle { get { return ColSubpictureIDs.Count; } }
         public double dPlayTime { get; set; }
         public string sPropertiesAudio { get; set; }
@@ -459,12 +448,6 @@ namespace FreeTunes4
             IsItemSelected = state;
         }
 
-        public void UpdateState(bool state)
-        {
-            IsItemSelected = state;
-        }
-        public string sFileName { get { return FileName; } }
-        public int iChapterCount { get { return iNumberOfChapters; } }
         public long uiStartCutTime { get { return (long)(dCutStartPosition * 10000000); } }
         public long uiStopCutTime { get { return (long)(dCutStopPosition * 10000000); } }
         #endregion

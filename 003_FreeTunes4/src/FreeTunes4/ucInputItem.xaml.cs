@@ -298,32 +298,9 @@ namespace FreeTunes4
         public string Codec { get; set; }
         public bool IsCDTrack { get; set; }
 
-        // Names other parts of the program use for the properties above.
-        public string Title { get => MetaTitle; set => MetaTitle = value; }
-        public string Artist { get => MetaArtist; set => MetaArtist = value; }
-        public string Album { get => MetaAlbum; set => MetaAlbum = value; }
-        public string Year { get => MetaYear; set => MetaYear = value; }
-        public string TrackNumber => MetaTrack;
+        // The rows keep no album artist of their own: the artist stands in.
         public string AlbumArtist => MetaArtist;
-        public string Duration { get => FileDuration; set => FileDuration = value; }
-        public string DRM { get => FileDRM; set => FileDRM = value; }
-        public string Channels { get => FileChannels; set => FileChannels = value; }
-        public string BitRate { get => FileBitrate; set => FileBitrate = value; }
-        public string Bitrate { get => FileBitrate; set => FileBitrate = value; }
-        public string SampleRate { get => FileSamplerate; set => FileSamplerate = value; }
-        public string Format { get => FileFormat; set => FileFormat = value; }
-        public string DisplayName { get => FileName; set => FileName = value; }
-        public string Filename { get => FileLink; set => FileLink = value; }
-        public string FilePath => FileLink;
-        public string FullPath => FileLink;
-        public string Drive { get => CDDrive; set => CDDrive = value; }
-        public string CoverPath => CoverLink;
-        public string CoverImagePath => CoverLink;
-        public string AlbumCoverData { get => CoverLink; set => CoverLink = value; }
-        public bool isSelected => IsItemSelected;
-        public string sFileName => OutputFileName;
-        public string sFilePath => FileLink;
-        public string sCoverFile => CoverLink;
+
         public long uStartCutTime => (long)(dCutStartPosition * 10000000);
         public long uStopCutTime => (long)(dCutStopPosition * 10000000);
         public int uStreamNumberAudio { get; set; }
@@ -337,11 +314,6 @@ namespace FreeTunes4
         public string OutputFileName => System.IO.Path.GetFileNameWithoutExtension(FileLink);
 
         public void SetState(bool state)
-        {
-            IsItemSelected = state;
-        }
-
-        public void UpdateState(bool state)
         {
             IsItemSelected = state;
         }

@@ -65,24 +65,24 @@ namespace FreeTunes4
 			// The trailing backslash is kept so that GetDirectoryName returns the containing
 			// folder itself. For C:\Music\a.mp3 the album becomes C:\Music.
 			sAlbum = (string)filename.Substring(0, filename.LastIndexOf(@"\") + 1);
-			x.Album = System.IO.Path.GetDirectoryName(sAlbum);
+			x.MetaAlbum = System.IO.Path.GetDirectoryName(sAlbum);
 
 			x.IsItemSelected = true;
 			// Analysing the file must come before the reads below, because they take the file's
 			// values from cMedia.
 			cMedia.AnalyzeFile(filename);
-			x.Duration = cMedia.sFileDuration;
-			x.DRM = cMedia.sDRM;
+			x.FileDuration = cMedia.sFileDuration;
+			x.FileDRM = cMedia.sDRM;
 			// A protected file is recorded while it plays instead of converted (ucConvert).
 			x.IsDRM = cMedia.IsDRM(filename);
-			x.Channels = cMedia.sChannels;
-			x.BitRate = cMedia.sFileBitrate;
-			x.SampleRate = cMedia.sSampleRate;
+			x.FileChannels = cMedia.sChannels;
+			x.FileBitrate = cMedia.sFileBitrate;
+			x.FileSamplerate = cMedia.sSampleRate;
 
 			// Wenn DRM, dann das ausgeben
-			if (x.DRM == "DRM" || x.DRM == "DRM protected")
+			if (x.FileDRM == "DRM" || x.FileDRM == "DRM protected")
 			{
-				x.DRM = "DRM-SCHÜTZ";
+				x.FileDRM = "DRM-SCHÜTZ";
 			}
 
 			x.MetaArtist = tagArtist;

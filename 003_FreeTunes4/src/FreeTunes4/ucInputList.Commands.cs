@@ -29,15 +29,15 @@ namespace FreeTunes4
             {
                 if (n.GetType() == typeof(ucInputDVDTitle))
                 {
-                    ((ucInputDVDTitle)n).UpdateState(true);
+                    ((ucInputDVDTitle)n).SetState(true);
                 }
                 else if (n.GetType() == typeof(ucInputItem))
                 {
-                    ((ucInputItem)n).UpdateState(true);
+                    ((ucInputItem)n).SetState(true);
                 }
                 else if (n.GetType() == typeof(ucInputDVDChapter))
                 {
-                    ((ucInputDVDChapter)n).UpdateState(true);
+                    ((ucInputDVDChapter)n).SetState(true);
                 }
             }
 
@@ -53,15 +53,15 @@ namespace FreeTunes4
             {
                 if (n.GetType() == typeof(ucInputDVDTitle))
                 {
-                    ((ucInputDVDTitle)n).UpdateState(false);
+                    ((ucInputDVDTitle)n).SetState(false);
                 }
                 else if (n.GetType() == typeof(ucInputItem))
                 {
-                    ((ucInputItem)n).UpdateState(false);
+                    ((ucInputItem)n).SetState(false);
                 }
                 else if (n.GetType() == typeof(ucInputDVDChapter))
                 {
-                    ((ucInputDVDChapter)n).UpdateState(false);
+                    ((ucInputDVDChapter)n).SetState(false);
                 }
             }
 

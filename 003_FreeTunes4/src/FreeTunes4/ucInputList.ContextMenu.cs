@@ -28,25 +28,24 @@ namespace FreeTunes4
             path = null;
 
             // Remove Cover depends on whether a cover path exists, not only on the selection.
-            // ucInputItem reports it through CoverPath, while both DVD types report it through
-            // Path. This overrides the value set above.
+            // Each type reports it through CoverLink. This overrides the value set above.
             if (inputList.SelectedItem != null)
             {
                 // Exact type comparison: a subclass of these controls would match none of the
                 // branches and leave path null.
                 if (o.GetType() == typeof(ucInputItem))
                 {
-                    path = ((ucInputItem)o).CoverPath;
+                    path = ((ucInputItem)o).CoverLink;
                 }
 
                 if (o.GetType() == typeof(ucInputDVDTitle))
                 {
-                    path = ((ucInputDVDTitle)o).Path;
+                    path = ((ucInputDVDTitle)o).CoverLink;
                 }
 
                 if (o.GetType() == typeof(ucInputDVDChapter))
                 {
-                    path = ((ucInputDVDChapter)o).Path;
+                    path = ((ucInputDVDChapter)o).CoverLink;
                 }
             }
 
@@ -104,9 +103,9 @@ namespace FreeTunes4
             if (inputList.SelectedItem == null) return;
 
             // DVD title and chapter rows carry an artist as file rows do.
-            if (inputList.SelectedItem is ucInputItem) artist = ((ucInputItem)inputList.SelectedItem).Artist;
-            if (inputList.SelectedItem is ucInputDVDTitle) artist = ((ucInputDVDTitle)inputList.SelectedItem).Artist;
-            if (inputList.SelectedItem is ucInputDVDChapter) artist = ((ucInputDVDChapter)inputList.SelectedItem).Artist;
+            if (inputList.SelectedItem is ucInputItem) artist = ((ucInputItem)inputList.SelectedItem).MetaArtist;
+            if (inputList.SelectedItem is ucInputDVDTitle) artist = ((ucInputDVDTitle)inputList.SelectedItem).MetaArtist;
+            if (inputList.SelectedItem is ucInputDVDChapter) artist = ((ucInputDVDChapter)inputList.SelectedItem).MetaArtist;
 
             ApplyFilter(artist);
         }
@@ -137,7 +136,7 @@ namespace FreeTunes4
             {
                 case "FreeTunes4.ucInputItem":
                     {
-                        path = ((ucInputItem)o).FullPath;
+                        path = ((ucInputItem)o).FileLink;
                         // FileInfo only parses the path here. DirectoryName gives the containing
                         // folder, for example a file in C:\Music\a.mp3 gives C:\Music.
                         FileInfo file = new FileInfo(path);
@@ -146,14 +145,14 @@ namespace FreeTunes4
                     break;
                 case "FreeTunes4.ucInputDVDTitle":
                     {
-                        path = ((ucInputDVDTitle)o).PathName;
+                        path = ((ucInputDVDTitle)o).FileLink;
                         FileInfo file = new FileInfo(path);
                         path = file.DirectoryName;
                     }
                     break;
                 case "FreeTunes4.ucInputDVDChapter":
                     {
-                        path = ((ucInputDVDChapter)o).PathName;
+                        path = ((ucInputDVDChapter)o).FileLink;
                         FileInfo file = new FileInfo(path);
                         path = file.DirectoryName;
                     }
@@ -182,19 +181,19 @@ namespace FreeTunes4
                 // The query is "Artist-Album", for example "Queen-Innuendo". If either part is
                 // null, the file name is used instead. Empty strings are not null, so an empty
                 // part still produces a query such as "Queen-".
-                if (((ucInputItem)o).Artist != null && ((ucInputItem)o).Album != null) s = ((ucInputItem)o).Artist + "-" + ((ucInputItem)o).Album;
+                if (((ucInputItem)o).MetaArtist != null && ((ucInputItem)o).MetaAlbum != null) s = ((ucInputItem)o).MetaArtist + "-" + ((ucInputItem)o).MetaAlbum;
                 else s = ((ucInputItem)o).FileName;
             }
 
             if (o.GetType() == typeof(ucInputDVDTitle))
             {
-                if (((ucInputDVDTitle)o).MetaArtist != null && ((ucInputDVDTitle)o).Album != null) s = ((ucInputDVDTitle)o).MetaArtist + "-" + ((ucInputDVDTitle)o).Album;
+                if (((ucInputDVDTitle)o).MetaArtist != null && ((ucInputDVDTitle)o).MetaAlbum != null) s = ((ucInputDVDTitle)o).MetaArtist + "-" + ((ucInputDVDTitle)o).MetaAlbum;
                 else s = ((ucInputDVDTitle)o).FileName;
             }
 
             if (o.GetType() == typeof(ucInputDVDChapter))
             {
-                if (((ucInputDVDChapter)o).MetaArtist != null && ((ucInputDVDChapter)o).Album != null) s = ((ucInputDVDChapter)o).MetaArtist + "-" + ((ucInputDVDChapter)o).Album;
+                if (((ucInputDVDChapter)o).MetaArtist != null && ((ucInputDVDChapter)o).MetaAlbum != null) s = ((ucInputDVDChapter)o).MetaArtist + "-" + ((ucInputDVDChapter)o).MetaAlbum;
                 else s = ((ucInputDVDChapter)o).FileName;
             }
 
@@ -209,22 +208,21 @@ namespace FreeTunes4
 
             object o = inputList.SelectedItem;
 
-            // Each type stores its cover differently: raw data for ucInputItem, CurrentCover for
-            // the DVD types. Only the stored cover is cleared here. The preview image in the
-            // player is cleared separately below.
+            // Each type keeps its cover in CoverLink. Only the stored cover is cleared here. The
+            // preview image in the player is cleared separately below.
             if (o.GetType() == typeof(ucInputItem))
             {
-                ((ucInputItem)o).AlbumCoverData = null;
+                ((ucInputItem)o).CoverLink = null;
             }
 
             if (o.GetType() == typeof(ucInputDVDTitle))
             {
-                ((ucInputDVDTitle)o).CurrentCover = null;
+                ((ucInputDVDTitle)o).CoverLink = null;
             }
 
             if (o.GetType() == typeof(ucInputDVDChapter))
             {
-                ((ucInputDVDChapter)o).CurrentCover = null;
+                ((ucInputDVDChapter)o).CoverLink = null;
             }
 
             ((Image)mainWindow.ctrlInputList.ctrlMediaPlayer.borderPlayer.Child).Source = null;

@@ -53,8 +53,8 @@ namespace FreeTunes4
                 ucInputItem item = new ucInputItem();
                 item.icoFile.Visibility = Visibility.Collapsed;
                 item.icoCD.Visibility = Visibility.Visible;
-                item.DisplayName = sName;
-                item.Filename = sFileName;
+                item.FileName = sName;
+                item.FileLink = sFileName;
                 item.IsCDTrack = true;
 
                 // Track numbers follow the order GetFiles returns, counted from 0, and are not
@@ -62,14 +62,14 @@ namespace FreeTunes4
                 // the track order.
                 cMedia.AnalyzeCD(d, nTrack);
 
-                item.Drive = d;
-                item.Format = StringTable.Get(9982);
+                item.CDDrive = d;
+                item.FileFormat = StringTable.Get(9982);
                 // Channels, bitrate, sample rate and duration are read from the shared cMedia
                 // fields that AnalyzeCD filled for this track, so they must be read before the
                 // next track is opened.
-                item.Channels = cMedia.sChannels;
-                item.Bitrate = cMedia.sFileBitrate;
-                item.SampleRate = cMedia.sSampleRate;
+                item.FileChannels = cMedia.sChannels;
+                item.FileBitrate = cMedia.sFileBitrate;
+                item.FileSamplerate = cMedia.sSampleRate;
                 item.Codec = StringTable.Get(2574);
 
                 try
@@ -78,22 +78,22 @@ namespace FreeTunes4
                     // item keeps the file-derived DisplayName and has no tag fields.
                     if (cdText.ReadTrack(nTrack))
                     {
-                        item.Artist = cdText.Artist;
-                        item.Album = cdText.Album;
-                        item.Title = cdText.Title;
+                        item.MetaArtist = cdText.Artist;
+                        item.MetaAlbum = cdText.Album;
+                        item.MetaTitle = cdText.Title;
                         item.Genre = cdText.Genre;
-                        item.Year = cdText.Year;
+                        item.MetaYear = cdText.Year;
                         item.Composer = cdText.Composer;
                         item.MetaComment = cdText.Comment;
                         item.MetaTrack = cdText.TrackNo;
-                        item.DisplayName = item.Artist + StringTable.Get(7182) + item.Title;
+                        item.FileName = item.MetaArtist + StringTable.Get(7182) + item.MetaTitle;
                     }
                 }
                 catch
                 {
                 }
 
-                item.Duration = cMedia.sFileDuration;
+                item.FileDuration = cMedia.sFileDuration;
 
                 inputList.Items.Add(item);
                 item.IsItemSelected = true;
@@ -241,14 +241,14 @@ namespace FreeTunes4
                     }
 
                     // show the checked chapters of the selected title, hide the others
-                    for (int delta = 0; delta < ((ucInputDVDTitle)inputList.SelectedItem).iChapterCount; delta++)
+                    for (int delta = 0; delta < ((ucInputDVDTitle)inputList.SelectedItem).iNumberOfChapters; delta++)
                     {
                         // Assumes a title's chapters sit directly after it in the list, so the
                         // chapter for offset delta is at titleIndex + delta + 1. If the count runs
                         // past the list end or hits a non-chapter item, the catch ends the loop
                         // with only some chapters updated.
                         ucInputDVDChapter cChapter = (ucInputDVDChapter)mainWindow.ctrlInputList.inputList.Items.GetItemAt(titleIndex + delta + 1);
-                        if (cChapter.blChecked == true)
+                        if (cChapter.IsItemSelected == true)
                             cChapter.Visibility = Visibility.Visible;
                         else
                             cChapter.Visibility = Visibility.Collapsed;
