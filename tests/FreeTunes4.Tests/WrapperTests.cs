@@ -337,18 +337,18 @@ namespace FreeTunes4.Tests
             try
             {
                 RegistryWrapper sounds = new RegistryWrapper();
-                sounds.Initialize();
-                sounds.GetSounds(saved);
-                sounds.DisableSound();
+                sounds.GetSystemSound();
+                sounds.SaveSystemSound(saved);
+                sounds.MuteSystemSound();
                 Assert.Equal("", Sound(key));
 
                 // As a later start finds the saved file: a new wrapper restores from it.
                 RegistryWrapper later = new RegistryWrapper();
-                later.LoadSounds(saved);
-                later.RestoreSound();
+                later.LoadSystemSound(saved);
+                later.SetSystemSound();
                 Assert.Equal("ding.wav", Sound(key));
 
-                sounds.DisableSound();
+                sounds.MuteSystemSound();
                 new RegistryWrapper().RestoreSystemSound(saved);
                 Assert.Equal("ding.wav", Sound(key));
             }

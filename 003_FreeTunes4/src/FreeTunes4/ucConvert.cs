@@ -102,8 +102,8 @@ namespace FreeTunes4
 			soundRegWrapper = new RegistrySounds.RegistryWrapper();
 			// The current sound settings are read once here, so muting later can be undone on
 			// cancel.
-			soundRegWrapper.Initialize();
-			soundRegWrapper.GetSounds(mainWindow.g_sSoundPath);
+			soundRegWrapper.GetSystemSound();
+			soundRegWrapper.SaveSystemSound(mainWindow.g_sSoundPath);
 		}
 			
 		public void StartConvert()
@@ -189,7 +189,7 @@ namespace FreeTunes4
 			// sounds stay on.
 			if (systemSounds == true)
 			{
-				soundRegWrapper.DisableSound();
+				soundRegWrapper.MuteSystemSound();
 			}
 			
 			startTime = DateTime.Now;
@@ -238,8 +238,8 @@ namespace FreeTunes4
 			if (systemSounds == true && System.IO.File.Exists(mainWindow.g_sSoundPath))
 			{
 				//do the system sounds
-				soundRegWrapper.LoadSounds(mainWindow.g_sSoundPath);
-				soundRegWrapper.RestoreSound();
+				soundRegWrapper.LoadSystemSound(mainWindow.g_sSoundPath);
+				soundRegWrapper.SetSystemSound();
 			}
 			
 			//Enable settings

@@ -127,37 +127,5 @@ namespace RegistrySounds
             LoadSystemSound(savePath);
             SetSystemSound();
         }
-
-        // The names ucConvert calls.
-
-        [MethodImpl(MethodImplOptions.NoInlining)]
-        public void Initialize()
-        {
-            GetSystemSound();
-        }
-
-        [MethodImpl(MethodImplOptions.NoInlining)]
-        public void GetSounds(string savePath)
-        {
-            SaveSystemSound(savePath);
-        }
-
-        [MethodImpl(MethodImplOptions.NoInlining)]
-        public void DisableSound()
-        {
-            MuteSystemSound();
-        }
-
-        [MethodImpl(MethodImplOptions.NoInlining)]
-        public void LoadSounds(string savePath)
-        {
-            LoadSystemSound(savePath);
-        }
-
-        [MethodImpl(MethodImplOptions.NoInlining)]
-        public void RestoreSound()
-        {
-            SetSystemSound();
-        }
     }
 }
