@@ -62,7 +62,7 @@ namespace FreeTunes4.Tests
             Assert.Equal("start progress stop", events.Order);
             Assert.Equal(0, events.StopCode);
             Assert.Equal(1000, events.LastProgress.Progress);
-            Assert.Equal(output, events.LastProgress.Message);
+            Assert.Equal(output, events.LastProgress.OutputFile);
             Assert.Equal(input, converter.sCurrentInputFile);
         }
 

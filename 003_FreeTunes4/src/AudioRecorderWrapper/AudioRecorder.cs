@@ -131,7 +131,7 @@ namespace AudioRecorderWrapper
         }
 
         //
-        // The names ucConvert calls
+        // The call ucConvert makes
         //
         /// <summary>
         /// ucConvert's order: artist before title, genre in the comment's place.

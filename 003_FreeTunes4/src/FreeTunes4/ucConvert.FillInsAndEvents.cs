@@ -212,7 +212,7 @@ namespace FreeTunes4
             // division drops the remainder. Recorder progress below is passed through unscaled, so
             // the two sources report on different ranges.
             intProgress = e.Progress / 10;
-            this.OnConvertProgress( intProgress, e.Message );
+            this.OnConvertProgress( intProgress, e.OutputFile );
         }
 
         private void AudioRecorderStopEventHandler( object d, AudioRecorderWrapper.AudioRecorderStopEventArgs e )

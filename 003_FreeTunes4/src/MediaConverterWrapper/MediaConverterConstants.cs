@@ -79,17 +79,6 @@ namespace MediaConverterWrapper
             }
         }
 
-        /// <summary>
-        /// The name ucConvert reads: the output file, which it tags when the conversion stops.
-        /// </summary>
-        public string Message
-        {
-            get
-            {
-                return this.m_OutputFile;
-            }
-        }
-
         private int		m_Progress;
         private int		m_JobProgress;
         private int		m_SegmentProgress;
