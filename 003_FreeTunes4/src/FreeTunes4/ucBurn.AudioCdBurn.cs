@@ -18,13 +18,13 @@ namespace FreeTunes4
 		/// Runs for each progress event of the track-at-once write and turns it into overall
 		/// progress, status text and an estimate of the time left.
 		/// </summary>
-		private void backgroundAudioWorker_ProgressChanged(object sender, object args)
+		private void discFormat2TrackAtOnce_Update(object sender, object args)
 		{
 			// The event can arrive off the UI thread, so the handler re-enters itself through the
 			// dispatcher with the same arguments and leaves.
 			if (!this.m_mainWindow.ctrlBurnProgress.txtStatus.CheckAccess())
 			{
-				this.m_mainWindow.ctrlBurnProgress.txtStatus.Dispatcher.Invoke(DispatcherPriority.Normal, new DiscFormat2TrackAtOnce_EventHandler(this.backgroundAudioWorker_ProgressChanged), sender, new object[] { args });
+				this.m_mainWindow.ctrlBurnProgress.txtStatus.Dispatcher.Invoke(DispatcherPriority.Normal, new DiscFormat2TrackAtOnce_EventHandler(this.discFormat2TrackAtOnce_Update), sender, new object[] { args });
 				return;
 			}
 			// While a cancel is pending, no progress is shown and the current track write is asked

@@ -155,7 +155,7 @@ namespace FreeTunes4
 
             // The Update handler is attached only around the writing phase and detached
             // afterwards.
-            discFormat2TrackAtOnce.Update += new IMAPI2.Interop.DiscFormat2TrackAtOnce_EventHandler(backgroundAudioWorker_ProgressChanged);
+            discFormat2TrackAtOnce.Update += new IMAPI2.Interop.DiscFormat2TrackAtOnce_EventHandler(discFormat2TrackAtOnce_Update);
             // PrepareMedia must come before AddAudioTrack, and ReleaseMedia after the last track.
             discFormat2TrackAtOnce.PrepareMedia();
 
@@ -177,7 +177,7 @@ namespace FreeTunes4
             }
             finally
             {
-                discFormat2TrackAtOnce.Update -= new IMAPI2.Interop.DiscFormat2TrackAtOnce_EventHandler(backgroundAudioWorker_ProgressChanged);
+                discFormat2TrackAtOnce.Update -= new IMAPI2.Interop.DiscFormat2TrackAtOnce_EventHandler(discFormat2TrackAtOnce_Update);
                 discFormat2TrackAtOnce.ReleaseMedia();
                 discRecorder2.EjectMedia();
             }

@@ -19,7 +19,7 @@ namespace FreeTunes4
     /// </summary>
     public partial class ucInputList : UserControl
     {
-        private void btnRemoveSelected_Click(object sender, RoutedEventArgs e)
+        private void btnSelectAll_Click(object sender, RoutedEventArgs e)
         {
             IList items = (IList)inputList.Items;
 
@@ -43,7 +43,7 @@ namespace FreeTunes4
 
         }
 
-        private void btnSelectAll_Click(object sender, RoutedEventArgs e)
+        private void btnDeselectAll_Click(object sender, RoutedEventArgs e)
         {
             IList items = (IList)inputList.Items;
 
