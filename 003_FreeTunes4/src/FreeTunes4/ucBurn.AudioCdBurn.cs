@@ -92,7 +92,7 @@ namespace FreeTunes4
 									this.m_mainWindow.ctrlBurnProgress.txtTimeRemaining.Text = new TimeSpan(0, 0, (int)num2).ToString();
 								}
 								this.m_mainWindow.ctrlBurnProgress.txtProgressAll.Text = EncodedStrings.Get(3874) + num;
-								this.m_mainWindow.ctrlBurnProgress.progressAll.Value = (double)num;
+								this.m_mainWindow.ctrlBurnProgress.progressAll.Value = num;
 								this.m_mainWindow.ctrlBurnProgress.progressAll.Maximum = 100.0;
 							}
 							else

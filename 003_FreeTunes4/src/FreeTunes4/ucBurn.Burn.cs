@@ -168,7 +168,7 @@ namespace FreeTunes4
                 // Only a disc that already holds data has earlier sessions to import; a blank disc
                 // passes null.
                 if (!discFormatData.MediaHeuristicallyBlank)
-                    multisessionInterfaces = (object[])discFormatData.MultisessionInterfaces;
+                    multisessionInterfaces = discFormatData.MultisessionInterfaces;
 
                 IStream fileSystem = null;
                 if (!CreateMediaFileSystem(discRecorder, multisessionInterfaces, out fileSystem))

@@ -134,7 +134,7 @@ namespace FreeTunes4
             // The recorder must be initialized with the drive id before it is assigned to the
             // format object.
             discRecorder2.InitializeDiscRecorder(burnAudio.uniqueRecorderId);
-            IMAPI2.Interop.MsftDiscFormat2TrackAtOnce discFormat2TrackAtOnce = (IMAPI2.Interop.MsftDiscFormat2TrackAtOnce)new IMAPI2.Interop.MsftDiscFormat2TrackAtOnceClass();
+            IMAPI2.Interop.MsftDiscFormat2TrackAtOnce discFormat2TrackAtOnce = new IMAPI2.Interop.MsftDiscFormat2TrackAtOnceClass();
             discFormat2TrackAtOnce.ClientName = mstrClientName;
             discFormat2TrackAtOnce.Recorder = discRecorder2;
 

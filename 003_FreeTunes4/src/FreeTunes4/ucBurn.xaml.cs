@@ -258,7 +258,7 @@ namespace FreeTunes4
                 return;
 
             System.Text.StringBuilder szMedia = new System.Text.StringBuilder();
-            object[] mediaTypes = (object[])data.SupportedMediaTypes;
+            object[] mediaTypes = data.SupportedMediaTypes;
             for (int i = 0; i < mediaTypes.Length; i++)
             {
                 IMAPI2.Interop.IMAPI_MEDIA_PHYSICAL_TYPE mediaType = (IMAPI2.Interop.IMAPI_MEDIA_PHYSICAL_TYPE)mediaTypes[i];

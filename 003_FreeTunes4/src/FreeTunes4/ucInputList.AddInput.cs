@@ -58,13 +58,13 @@ namespace FreeTunes4
 			x.FileLink = filename;
 
 			// The name between the last backslash and the last dot: C:\Music\a.mp3 gives "a".
-			sTitle = (string)filename.Substring(0, filename.LastIndexOf("."));
-			sTitle = (string)sTitle.Substring(sTitle.LastIndexOf(@"\") + 1);
+			sTitle = filename.Substring(0, filename.LastIndexOf("."));
+			sTitle = sTitle.Substring(sTitle.LastIndexOf(@"\") + 1);
 			x.FileName = sTitle;
 
 			// The trailing backslash is kept so that GetDirectoryName returns the containing
 			// folder itself. For C:\Music\a.mp3 the album becomes C:\Music.
-			sAlbum = (string)filename.Substring(0, filename.LastIndexOf(@"\") + 1);
+			sAlbum = filename.Substring(0, filename.LastIndexOf(@"\") + 1);
 			x.MetaAlbum = System.IO.Path.GetDirectoryName(sAlbum);
 
 			x.IsItemSelected = true;

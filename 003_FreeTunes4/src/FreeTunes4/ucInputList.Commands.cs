@@ -21,7 +21,7 @@ namespace FreeTunes4
     {
         private void btnSelectAll_Click(object sender, RoutedEventArgs e)
         {
-            IList items = (IList)inputList.Items;
+            IList items = inputList.Items;
 
             // Matching is by exact type, so subclasses of these controls and any other entries are
             // skipped.
@@ -45,7 +45,7 @@ namespace FreeTunes4
 
         private void btnDeselectAll_Click(object sender, RoutedEventArgs e)
         {
-            IList items = (IList)inputList.Items;
+            IList items = inputList.Items;
 
             // Each entry is updated through the same exact-type checks as the handler above, but
             // with false.
@@ -72,7 +72,7 @@ namespace FreeTunes4
             IList items;
             object[] selectedItems;
 
-            items = (IList)inputList.SelectedItems;
+            items = inputList.SelectedItems;
             // The selection is copied into an array first because removing an entry from Items
             // also changes SelectedItems, and enumerating SelectedItems directly while removing
             // would fail.
@@ -238,7 +238,7 @@ namespace FreeTunes4
                 {
                     pic = pics[i];
 
-                    ms = new System.IO.MemoryStream((byte[])pic.Data.Data);
+                    ms = new System.IO.MemoryStream(pic.Data.Data);
                     o = System.Drawing.Image.FromStream(ms);
 
                     //save cover art image to a new file in the cover folder

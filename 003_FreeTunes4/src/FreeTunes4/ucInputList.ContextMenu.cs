@@ -250,7 +250,7 @@ namespace FreeTunes4
 
         private void menuActivateAll_Click(object sender, RoutedEventArgs e)
         {
-            System.Collections.IList items = (System.Collections.IList)inputList.Items;
+            System.Collections.IList items = inputList.Items;
 
             // Entries of an unrecognised type are skipped. SetState is called on each entry
             // without adding or removing any, so the enumeration stays valid.
@@ -274,7 +274,7 @@ namespace FreeTunes4
 
         private void menuDeactivateAll_Click(object sender, RoutedEventArgs e)
         {
-            System.Collections.IList items = (System.Collections.IList)inputList.Items;
+            System.Collections.IList items = inputList.Items;
 
             foreach (object o in items)
             {
