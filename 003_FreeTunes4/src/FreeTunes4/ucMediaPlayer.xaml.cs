@@ -145,9 +145,9 @@ namespace FreeTunes4
 			txtCurPosition.Text = HMFJCKBNIJKLMEKAFCBBIPCOPAICOOAMDMBC.KFCKCHLELBKNNGDDMNEDOACOCDOCCCBJAMCP.HNHNGNCELJDBELNECCHDBGPDNLBGFJJOMABG(3386);
 			try
 			{
-				((IHDX4MediaPlayer2)mediaPlayer).Open(filename);
+				mediaPlayer.Open(filename);
 				double duration = 0.0;
-				((IHDX4MediaPlayer2)mediaPlayer).GetPlayDuration(out duration);
+				mediaPlayer.GetPlayDuration(out duration);
 				sliderPlayer.Maximum = duration;
 				// Splits whole seconds into hours, minutes and seconds; 3725.6 seconds gives 1, 2
 				// and 5, with the fraction dropped.
@@ -179,9 +179,9 @@ namespace FreeTunes4
 			txtCurPosition.Text = HMFJCKBNIJKLMEKAFCBBIPCOPAICOOAMDMBC.KFCKCHLELBKNNGDDMNEDOACOCDOCCCBJAMCP.HNHNGNCELJDBELNECCHDBGPDNLBGFJJOMABG(3386);
 			try
 			{
-				((IHDX4MediaPlayer2)mediaPlayer).OpenDVD(dvdpath, titel);
+				mediaPlayer.OpenDVD(dvdpath, titel);
 				double duration = 0.0;
-				((IHDX4MediaPlayer2)mediaPlayer).GetPlayDuration(out duration);
+				mediaPlayer.GetPlayDuration(out duration);
 				sliderPlayer.Maximum = duration;
 				int seconds = (int)duration;
 				int minutes = seconds / 60;
@@ -202,17 +202,17 @@ namespace FreeTunes4
 				// Open for the subpicture stream.
 				if (langIndex >= 0)
 				{
-					((IHDX4MediaPlayer2)mediaPlayer).SelectAudioStream(langIndex);
+					mediaPlayer.SelectAudioStream(langIndex);
 				}
 				if (subpicIndex >= 0)
 				{
-					((IHDX4MediaPlayer2)mediaPlayer).SelectSubpictureStream(subpicIndex);
+					mediaPlayer.SelectSubpictureStream(subpicIndex);
 				}
 				// Seeking happens only after the title is opened and streams are chosen, and only
 				// for a positive start.
 				if (start > 0.0)
 				{
-					((IHDX4MediaPlayer2)mediaPlayer).SetPlayPosition(start);
+					mediaPlayer.SetPlayPosition(start);
 				}
 			}
 			catch (Exception)
@@ -222,17 +222,17 @@ namespace FreeTunes4
 
 		public void btnPlay_Click(object sender, RoutedEventArgs e)
 		{
-			((IHDX4MediaPlayer2)mediaPlayer).Play();
+			mediaPlayer.Play();
 		}
 
 		public void btnPause_Click(object sender, RoutedEventArgs e)
 		{
-			((IHDX4MediaPlayer2)mediaPlayer).Pause();
+			mediaPlayer.Pause();
 		}
 
 		public void btnStop_Click(object sender, RoutedEventArgs e)
 		{
-			((IHDX4MediaPlayer2)mediaPlayer).Stop();
+			mediaPlayer.Stop();
 		}
 
 		private void btnCutStart_Click(object sender, RoutedEventArgs e)
@@ -465,7 +465,7 @@ namespace FreeTunes4
 		{
 			try
 			{
-				((IHDX4MediaPlayer2)mediaPlayer).SetPlayPosition(sliderPlayer.Value);
+				mediaPlayer.SetPlayPosition(sliderPlayer.Value);
 			}
 			catch (Exception)
 			{
@@ -482,7 +482,7 @@ namespace FreeTunes4
 		{
 			try
 			{
-				((IHDX4MediaPlayer2)mediaPlayer).SelectAudioStream(audioindex);
+				mediaPlayer.SelectAudioStream(audioindex);
 			}
 			catch
 			{
@@ -493,7 +493,7 @@ namespace FreeTunes4
 		{
 			try
 			{
-				((IHDX4MediaPlayer2)mediaPlayer).SelectSubpictureStream(subindex);
+				mediaPlayer.SelectSubpictureStream(subindex);
 			}
 			catch
 			{
@@ -517,8 +517,8 @@ namespace FreeTunes4
 			// Stop and Close share one try, so a failing Stop also skips Close.
 			try
 			{
-				((IHDX4MediaPlayer2)mediaPlayer).Stop();
-				((IHDX4MediaPlayer2)mediaPlayer).Close();
+				mediaPlayer.Stop();
+				mediaPlayer.Close();
 			}
 			catch
 			{
