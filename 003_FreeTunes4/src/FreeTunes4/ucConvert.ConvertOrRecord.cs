@@ -16,16 +16,15 @@ namespace FreeTunes4
         /// then queues the item and starts the encoder.
         /// </summary>
         [MethodImpl(MethodImplOptions.NoInlining)]
-        private void beginConvertingProcess(ucInputItem d)
+        private void beginConvertingProcess(ucInputItem item)
         {
-            ucInputItem item = d;
             AppHelper.Instance.Logger.Log(TraceEventType.Information, new StackTrace().GetFrame(1).GetMethod(), item);
             string relativePath = null;
             // When the option is off, relativePath stays null, and the output goes straight into
             // the output folder under the item's own file name.
             if (this.mainWindow.ctrlSettings.checkRename.IsChecked == true)
             {
-                relativePath = this.ReplaceStringWithFillIns(d);
+                relativePath = this.ReplaceStringWithFillIns(item);
                 if (relativePath != null && relativePath.StartsWith(HMFJCKBNIJKLMEKAFCBBIPCOPAICOOAMDMBC.KFCKCHLELBKNNGDDMNEDOACOCDOCCCBJAMCP.HNHNGNCELJDBELNECCHDBGPDNLBGFJJOMABG(3190)))
                 {
                     // The leading character is removed so the relative path cannot make
@@ -110,13 +109,12 @@ namespace FreeTunes4
         /// recorder with the chosen audio format and starting it.
         /// </summary>
         [MethodImpl(MethodImplOptions.NoInlining)]
-        private void beginRecordingProcess(ucInputItem d)
+        private void beginRecordingProcess(ucInputItem item)
         {
-            ucInputItem item = d;
             string relativePath = null;
             if (this.mainWindow.ctrlSettings.checkRename.IsChecked == true)
             {
-                relativePath = this.ReplaceStringWithFillIns(d);
+                relativePath = this.ReplaceStringWithFillIns(item);
                 if (relativePath != null && relativePath.StartsWith(HMFJCKBNIJKLMEKAFCBBIPCOPAICOOAMDMBC.KFCKCHLELBKNNGDDMNEDOACOCDOCCCBJAMCP.HNHNGNCELJDBELNECCHDBGPDNLBGFJJOMABG(3190)))
                 {
                     relativePath = relativePath.Remove(0, 1);

@@ -21,10 +21,8 @@ namespace FreeTunes4
         /// Converts a single queued media item into the fixed output folder under the application
         /// data path, keeping its file name.
         /// </summary>
-        private void ConvertItem(ucInputItem d)
+        private void ConvertItem(ucInputItem input)
         {
-            var input = d;
-
             string script = String.Empty;
             // GetManifestResourceStream returns null when the resource name is not found, and
             // StreamReader then throws, so the resource name must match the embedded file exactly.
@@ -84,10 +82,8 @@ namespace FreeTunes4
         /// Converts a DVD title. It applies cut times, clamps the stream choices and can place the
         /// output under the rename scheme.
         /// </summary>
-        private void ConvertItem(ucInputDVDTitle d)
+        private void ConvertItem(ucInputDVDTitle input)
         {
-            var input = d;
-
             double startTime = 0;
             double duration = 0;
             // A nonzero play time makes the encoder get start 0 and duration -1, so the cut times
@@ -114,7 +110,7 @@ namespace FreeTunes4
             // IsChecked is a nullable bool, so a null state counts as renaming turned off.
             if (rename != null && (bool)rename)
             {
-                output = ReplaceStringWithFillIns(d);
+                output = ReplaceStringWithFillIns(input);
                 // A leading backslash is removed so Path.Combine does not treat the part as rooted
                 // and drop the base output path.
                 if (output != null && output.StartsWith("\\"))
@@ -199,10 +195,8 @@ namespace FreeTunes4
         /// Converts a DVD chapter the same way as a title, but the range comes from the chapter's
         /// start time and duration.
         /// </summary>
-        private void ConvertItem(ucInputDVDChapter d)
+        private void ConvertItem(ucInputDVDChapter input)
         {
-            var input = d;
-
             double startTime = 0;
             double duration = 0;
             if (input.dPlayTime != 0)
@@ -225,7 +219,7 @@ namespace FreeTunes4
             var rename = mainWindow.ctrlSettings.checkRename.IsChecked;
             if (rename != null && (bool)rename)
             {
-                output = ReplaceStringWithFillIns(d);
+                output = ReplaceStringWithFillIns(input);
                 if (output != null && output.StartsWith("\\"))
                 {
                     output = output.Remove(0, 1);
