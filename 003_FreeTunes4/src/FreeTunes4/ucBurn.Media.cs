@@ -6,6 +6,7 @@ using System.Windows.Controls;
 using System.Windows.Media;
 using System.Windows.Interop;
 using EMAImageSelector.ImageList;
+using BurnAudio;
 
 
 
@@ -136,7 +137,7 @@ namespace FreeTunes4
                         // bytes each, which is 176,400 bytes per second. For example, 60 seconds
                         // gives 10,584,000 bytes, shown as "10 MB". The total is reassigned on
                         // every pass, so after the loop it covers all items.
-                        iCurrentSize = seconds * 75 * 2352;
+                        iCurrentSize = seconds * 75 * WaveTrack.SectorSize;
                     }
                 }
             }

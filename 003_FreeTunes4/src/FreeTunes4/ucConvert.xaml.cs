@@ -96,8 +96,8 @@ namespace FreeTunes4
             else
             {
                 // The ticks are divided as doubles, so 25,000,000 gives 2.5 seconds.
-                startTime = input.uiStartCutTime / 10000000.0;
-                duration = input.uiStopCutTime / 10000000.0;
+                startTime = input.uiStartCutTime / (double)TimeSpan.TicksPerSecond;
+                duration = input.uiStopCutTime / (double)TimeSpan.TicksPerSecond;
             }
 
             // The chosen stream number is capped at the stream count: number 5 with count 3 gives
@@ -207,8 +207,8 @@ namespace FreeTunes4
             else
             {
                 // The same division applies here: a start of 15,000,000 gives 1.5 seconds.
-                startTime = input.lStartTime / 10000000.0;
-                duration = (input.lStartTime + input.lDuration) / 10000000.0;
+                startTime = input.lStartTime / (double)TimeSpan.TicksPerSecond;
+                duration = (input.lStartTime + input.lDuration) / (double)TimeSpan.TicksPerSecond;
             }
 
             // The stream number is capped at the available count, as it is for titles.

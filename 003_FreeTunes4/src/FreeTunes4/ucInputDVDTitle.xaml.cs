@@ -448,8 +448,8 @@ namespace FreeTunes4
             IsItemSelected = state;
         }
 
-        public long uiStartCutTime { get { return (long)(dCutStartPosition * 10000000); } }
-        public long uiStopCutTime { get { return (long)(dCutStopPosition * 10000000); } }
+        public long uiStartCutTime { get { return (long)(dCutStartPosition * TimeSpan.TicksPerSecond); } }
+        public long uiStopCutTime { get { return (long)(dCutStopPosition * TimeSpan.TicksPerSecond); } }
         #endregion
         #region Methode
 

@@ -301,8 +301,8 @@ namespace FreeTunes4
         // The rows keep no album artist of their own: the artist stands in.
         public string AlbumArtist => MetaArtist;
 
-        public long uStartCutTime => (long)(dCutStartPosition * 10000000);
-        public long uStopCutTime => (long)(dCutStopPosition * 10000000);
+        public long uStartCutTime => (long)(dCutStartPosition * System.TimeSpan.TicksPerSecond);
+        public long uStopCutTime => (long)(dCutStopPosition * System.TimeSpan.TicksPerSecond);
         public int uStreamNumberAudio { get; set; }
         public int uStreamNumberSubtitle { get; set; }
         public string sPropertiesAudio { get; set; }

@@ -103,7 +103,7 @@ namespace FreeTunes4
 				ucInputDVDTitle title = (ucInputDVDTitle)currentItem;
 				// The item's start time is divided by 10,000,000, so a start of 600,000,000
 				// becomes 60 seconds; -1 leaves the subpicture stream unselected.
-				OpenDVD(title.FileLink, title.iTitle, title.iSelectedLanguage >= 0 && title.iSelectedLanguage < title.ColLanguageIDs.Count ? (int)title.ColLanguageIDs[title.iSelectedLanguage] : -1, -1, title.lStartTime / 10000000L);
+				OpenDVD(title.FileLink, title.iTitle, title.iSelectedLanguage >= 0 && title.iSelectedLanguage < title.ColLanguageIDs.Count ? (int)title.ColLanguageIDs[title.iSelectedLanguage] : -1, -1, title.lStartTime / TimeSpan.TicksPerSecond);
 				txtTitle.Text = title.FileName;
 				((Image)borderPlayer.Child).Source = null;
 				if (title.CoverLink != null)
@@ -121,7 +121,7 @@ namespace FreeTunes4
 			if (currentItem.GetType() == typeof(ucInputDVDChapter))
 			{
 				ucInputDVDChapter chapter = (ucInputDVDChapter)currentItem;
-				OpenDVD(chapter.FileLink, chapter.iTitle, chapter.iSelectedLanguage >= 0 && chapter.iSelectedLanguage < chapter.ColLanguageIDs.Count ? (int)chapter.ColLanguageIDs[chapter.iSelectedLanguage] : -1, -1, chapter.lStartTime / 10000000L);
+				OpenDVD(chapter.FileLink, chapter.iTitle, chapter.iSelectedLanguage >= 0 && chapter.iSelectedLanguage < chapter.ColLanguageIDs.Count ? (int)chapter.ColLanguageIDs[chapter.iSelectedLanguage] : -1, -1, chapter.lStartTime / TimeSpan.TicksPerSecond);
 				txtTitle.Text = chapter.FileName;
 				((Image)borderPlayer.Child).Source = null;
 				if (chapter.CoverLink != null)

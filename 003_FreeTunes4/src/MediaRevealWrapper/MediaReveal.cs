@@ -357,7 +357,7 @@ namespace MediaRevealWrapper
                 // The duration is divided by 10,000,000 to get whole seconds, then split into
                 // h:m:s. For example, 37,250,000,000 becomes 3725 s, shown as "01:02:05". Hours
                 // are not capped, so 100 h or more shows three digits.
-                llDuration /= 10000000;
+                llDuration /= TimeSpan.TicksPerSecond;
                 iDuration = (int)llDuration;
                 iMins = iDuration / 60;
                 iDuration %= 60;
@@ -608,7 +608,7 @@ namespace MediaRevealWrapper
                 if (llDuration > 0)
                 {
                     // The same seconds conversion and h:m:s format as in AnalyzeFile.
-                    llDuration /= 10000000;
+                    llDuration /= TimeSpan.TicksPerSecond;
                     int iDuration = (int)llDuration;
                     int iMins = iDuration / 60;
                     iDuration %= 60;
@@ -956,7 +956,7 @@ namespace MediaRevealWrapper
                     {
                         // The same seconds conversion and h:m:s format. A zero length leaves the
                         // time text empty, but lDuration keeps the raw value.
-                        int total_seconds = (int)(llDuration / 10000000);
+                        int total_seconds = (int)(llDuration / TimeSpan.TicksPerSecond);
                         int iMins = total_seconds / 60;
                         total_seconds %= 60;
                         int iHours = iMins / 60;
@@ -1015,7 +1015,7 @@ namespace MediaRevealWrapper
                         {
                             // The chapter duration is converted to seconds for display only.
                             // lDuration below keeps the raw value, as does lStartTime.
-                            long llchapteDiration = (long)chapterdescription.llDuration / 10000000;
+                            long llchapteDiration = (long)chapterdescription.llDuration / TimeSpan.TicksPerSecond;
 
                             int total_seconds = (int)llchapteDiration;
                             int iMins = total_seconds / 60;
