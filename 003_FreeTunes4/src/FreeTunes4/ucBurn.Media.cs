@@ -254,9 +254,7 @@ namespace FreeTunes4
 
             IMAPI2.Interop.IFsiDirectoryItem rootItem = iso.Root;
 
-            FreeMediaObject.MediaItem[] array = mObjects;
-
-            foreach (FreeMediaObject.MediaItem a in array)
+            foreach (FreeMediaObject.MediaItem a in mObjects)
             {
                 // Cancellation is checked before each item. A partly filled tree is discarded
                 // below, and the method returns false with a null stream.

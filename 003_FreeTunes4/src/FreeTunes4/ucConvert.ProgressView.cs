@@ -27,9 +27,7 @@ namespace FreeTunes4
 
             // currentItemIndex is already 1-based, so it is shown as the count of the file in
             // progress.
-            int iDone = currentItemIndex;
-
-            txtConvertFile.Text = iDone + "/" + convertItemCount + " | " + sTempFile;
+            txtConvertFile.Text = currentItemIndex + "/" + convertItemCount + " | " + sTempFile;
 
             progressCurrent.Value = iProgressValue;
             progressAll.Minimum = 0;
