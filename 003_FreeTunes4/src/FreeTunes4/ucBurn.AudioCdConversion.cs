@@ -2,7 +2,6 @@ using System;
 using System.ComponentModel;
 using System.Windows;
 using System.Windows.Controls;
-using System.Runtime.InteropServices.ComTypes;
 using IMAPI2.Interop;
 
 namespace FreeTunes4
