@@ -51,7 +51,7 @@ namespace FreeTunes4.Tests
             ConverterEvents events = new ConverterEvents(converter);
 
             converter.AddVideoFile(input, "out", dir, ".wav", Profile, 0.5, 2.5, false, 0, false, 0, 0, 0, null, false, 0, false, 0, 0, 0, false);
-            converter.Start();
+            converter.Run();
             events.Wait();
 
             string output = Path.Combine(dir, "out.wav");
@@ -62,7 +62,7 @@ namespace FreeTunes4.Tests
             Assert.Equal("start progress stop", events.Order);
             Assert.Equal(0, events.StopCode);
             Assert.Equal(1000, events.LastProgress.Progress);
-            Assert.Equal(output, events.LastProgress.Message);
+            Assert.Equal(output, events.LastProgress.OutputFile);
             Assert.Equal(input, converter.sCurrentInputFile);
         }
 
@@ -131,7 +131,7 @@ namespace FreeTunes4.Tests
 
             converter.AddVideoFile(input, "out", dir, ".wav", "", 0, -1, false, 0, false, 0, 0, 0, null, false, 0, false, 0, 0, 0, false);
             converter.AddVideoFile(input, "other", dir, ".wav", "", 0, 0.5, false, 0, false, 0, 0, 0, null, false, 0, false, 0, 0, 0, false);
-            converter.Start();
+            converter.Run();
             events.Wait();
 
             int channels, rate;
@@ -150,8 +150,8 @@ namespace FreeTunes4.Tests
             ConverterEvents events = new ConverterEvents(converter);
 
             converter.AddVideoFile(input, "out", dir, ".mp3", Profile, 0, -1, false, 0, false, 0, 0, 0, null, false, 0, false, 0, 0, 0, false);
-            converter.Start();
-            converter.Cancel();
+            converter.Run();
+            converter.Abort();
             events.Wait();
 
             Assert.True(converter.bAbortConvert);
@@ -172,7 +172,7 @@ namespace FreeTunes4.Tests
 
             // ucConvert's call for a DVD title or chapter: the second title (index 1), first audio stream.
             converter.encodeDVD(dvd, 1, dir, start, stop, 0, -1, "title", ".wav", "", null, null);
-            converter.Start();
+            converter.Run();
             events.Wait();
 
             int channels, rate;
@@ -188,7 +188,7 @@ namespace FreeTunes4.Tests
             string input = Wav("in.wav", 3.0);
             MediaReveal reveal = Analyser();
 
-            reveal.sFileName = input;
+            reveal.AnalyzeFile(input);
 
             Assert.Equal("00:00:03", reveal.sFileDuration);
             Assert.Equal(3, reveal.lFileDuration);
@@ -208,7 +208,7 @@ namespace FreeTunes4.Tests
             MediaReveal reveal = Analyser();
 
             // As ucBurn lists an audio file: analysed, then its title asked for.
-            reveal.enumAudioTrackInfo(file);
+            reveal.AnalyzeFile(file);
 
             Assert.Equal("Probe Song", reveal.getTag(file));
         }
@@ -236,7 +236,7 @@ namespace FreeTunes4.Tests
             Ffmpeg("-i", Wav("in.wav", 3.0), "-i", Path.Combine(dir, "chapters.txt"), "-map_metadata", "1", "-c", "copy", disc);
             MediaReveal reveal = Analyser();
 
-            reveal.OpenCDTrack(disc, 1);
+            reveal.AnalyzeCD(disc, 1);
 
             Assert.Equal(2, reveal.lFileDuration);
             Assert.Equal("2.0", reveal.sChannels);
@@ -249,7 +249,7 @@ namespace FreeTunes4.Tests
             string dvd = Dvd(new[] { 1.0 });
             MediaReveal reveal = Analyser();
 
-            Assert.False(reveal.IsUnsupported(dvd));
+            Assert.False(reveal.IsCSS(dvd));
             Assert.False(reveal.IsCSS(Path.Combine(dvd, "VIDEO_TS", "VTS_01_1.VOB")));
             // A folder that cannot be opened counts as protected.
             Assert.True(reveal.IsCSS(Path.Combine(dir, "none")));
@@ -290,9 +290,9 @@ namespace FreeTunes4.Tests
             AudioRecorderProgressEventArgs progress = null;
             AudioRecorderErrorEventArgs error = null;
             bool stopped = false;
-            recorder.UcConvertProgress += (s, e) => progress = e;
+            recorder.OnAudioRecorderProgress += (s, e) => progress = e;
             recorder.OnAudioRecorderError += (s, e) => error = e;
-            recorder.UcConvertStop += (s, e) => stopped = true;
+            recorder.OnAudioRecorderStop += (s, e) => stopped = true;
 
             recorder.AddFile(Wav("in.wav", 1.0), "take", dir, ".wav", Profile, "Artist", "Title", "Album", "Genre");
             recorder.OnRecordProgress(null, EventArgs.Empty);
@@ -337,18 +337,18 @@ namespace FreeTunes4.Tests
             try
             {
                 RegistryWrapper sounds = new RegistryWrapper();
-                sounds.Initialize();
-                sounds.GetSounds(saved);
-                sounds.DisableSound();
+                sounds.GetSystemSound();
+                sounds.SaveSystemSound(saved);
+                sounds.MuteSystemSound();
                 Assert.Equal("", Sound(key));
 
                 // As a later start finds the saved file: a new wrapper restores from it.
                 RegistryWrapper later = new RegistryWrapper();
-                later.LoadSounds(saved);
-                later.RestoreSound();
+                later.LoadSystemSound(saved);
+                later.SetSystemSound();
                 Assert.Equal("ding.wav", Sound(key));
 
-                sounds.DisableSound();
+                sounds.MuteSystemSound();
                 new RegistryWrapper().RestoreSystemSound(saved);
                 Assert.Equal("ding.wav", Sound(key));
             }
@@ -409,9 +409,9 @@ namespace FreeTunes4.Tests
             public ConverterEvents(MediaConverter converter)
             {
                 converter.OnMediaConverterStart += (s, e) => Add("start");
-                converter.UcConvertProgress += (s, e) => { LastProgress = e; Add("progress"); };
+                converter.OnMediaConverterProgress += (s, e) => { LastProgress = e; Add("progress"); };
                 converter.OnMediaConverterError += (s, e) => { Error = e; Add("error"); };
-                converter.UcConvertStop += (s, e) => { StopCode = e.ResultCode; Add("stop"); stopped.Set(); };
+                converter.OnMediaConverterStop += (s, e) => { StopCode = e.ResultCode; Add("stop"); stopped.Set(); };
             }
 
             /// <summary>The events in order, a run of progress events as one.</summary>

@@ -131,25 +131,8 @@ namespace AudioRecorderWrapper
         }
 
         //
-        // The names ucConvert calls
+        // The call ucConvert makes
         //
-        public event AudioRecorderProgressEventHandler UcConvertProgress
-        {
-            add { OnAudioRecorderProgress += value; }
-            remove { OnAudioRecorderProgress -= value; }
-        }
-
-        public event AudioRecorderStopEventHandler UcConvertStop
-        {
-            add { OnAudioRecorderStop += value; }
-            remove { OnAudioRecorderStop -= value; }
-        }
-
-        public void EncodeStop()
-        {
-            Abort();
-        }
-
         /// <summary>
         /// ucConvert's order: artist before title, genre in the comment's place.
         /// </summary>

@@ -143,7 +143,7 @@ namespace FreeTunes4
         }
     }
 
-    /// <summary>Made for each row when the audio-CD capacity is summed (ucBurn.2.xaml.cs); holds the path only.</summary>
+    /// <summary>Made for each row when the audio-CD capacity is summed (ucBurn.Media.cs); holds the path only.</summary>
     public class cReaper
     {
         private readonly string path;
@@ -165,11 +165,7 @@ namespace FreeTunes4
     }
 }
 
-// Named by a using of ucBurn.2.xaml.cs; nothing of them is used.
-namespace CLCFAKDBJGNDDNDOFOEKHBJPEKEFCFEKGBKH
-{
-}
-
+// Named by a using of ucBurn.Media.cs; nothing of it is used.
 namespace EMAImageSelector.ImageList
 {
 }

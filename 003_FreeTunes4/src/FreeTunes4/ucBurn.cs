@@ -21,11 +21,11 @@ namespace FreeTunes4
     public partial class ucBurn : UserControl
     {
         /// <summary>
-        /// Progress callback from MediaReveal; only the file name of pszString is shown, and a null
+        /// Update of the file system image; only the file name of pszString is shown, and a null
         /// string leaves the status and task unchanged.
         /// </summary>
         [MethodImpl(MethodImplOptions.NoInlining)]
-        private void MEDIA_REVEAL_UPDATE(
+        private void burnData_Update(
         [In, MarshalAs(UnmanagedType.IDispatch)] Object pObject,
         [In, MarshalAs(UnmanagedType.BStr)] String pszString,
         [In]Int32 nCurrentIndex,
@@ -36,8 +36,8 @@ namespace FreeTunes4
             {
                 var oTrackFileInfo = new FileInfo(pszString);
                 // The index and count parameters are not used, so the bracket always shows "[/]".
-                NFKFMDOEGKDDIKLKFHJLAPBMBBEJHFPJFKBE.statusMessage = "Processing: " + oTrackFileInfo.Name + " [" + "/" + "]";
-                NFKFMDOEGKDDIKLKFHJLAPBMBBEJHFPJFKBE.task = BURN_MEDIA_TASK.BURN_MEDIA_TASK_FILE_SYSTEM;
+                m_burnData.statusMessage = "Processing: " + oTrackFileInfo.Name + " [" + "/" + "]";
+                m_burnData.task = BURN_MEDIA_TASK.BURN_MEDIA_TASK_FILE_SYSTEM;
             }
         }
 
@@ -55,26 +55,26 @@ namespace FreeTunes4
                 case 0:
                     {
                         string path = filename;
-                        burnItem.SetPath(path);
+                        burnItem.FilePath = path;
                         var OneFile = new FileInfo(path);
                         string fname = OneFile.Name;
                         // A dropped folder path is not an existing file, so FileInfo.Exists is
                         // false and the item is flagged as a folder.
-                        burnItem.SetIsFolder(!OneFile.Exists);
-                        burnItem.SetTitle(fname);
+                        burnItem.IsFolder = !OneFile.Exists;
+                        burnItem.FileName = fname;
                         string extension = OneFile.Extension.ToLower();
-                        burnItem.SetFormat(extension.Replace(".", ""));
+                        burnItem.FileFormat = extension.Replace(".", "");
                         burnItem.SetDate(OneFile.LastWriteTime);
 
                         //set size
                         long size = OneFile.Exists ? OneFile.Length : DirSize(new DirectoryInfo(path));
-                        burnItem.SetSize(size);
-                        burnItem.SetLength(FilesizeString(size));
+                        burnItem.lSize = size;
+                        burnItem.FileSize = ResourceCommon.FilesizeString(size);
 
                         var fileIcon = new ShellIcons.FileIcon(path);
                         Bitmap bitIcoDataFile = fileIcon.Icon.ToBitmap();
                         var BisSource = ToBitmapSource(bitIcoDataFile);
-                        burnItem.SetIcon(BisSource);
+                        burnItem.FileIcon = BisSource;
 
                         burnItem.dockSize.Visibility = Visibility.Visible;
                         burnItem.icoDataFile.Visibility = Visibility.Visible;
@@ -84,15 +84,15 @@ namespace FreeTunes4
                 default:
                     {
                         string path = filename;
-                        burnItem.SetPath(path);
+                        burnItem.FilePath = path;
                         string fname = path.Substring(path.LastIndexOf("\\") + 1);
                         // Strips the extension, e.g. "C:\Music\song.mp3" gives "song"; a name with
                         // no dot makes LastIndexOf return -1 and Remove throws.
                         fname = fname.Remove(fname.LastIndexOf("."));
                         var fileInfo = new FileInfo(path);
-                        burnItem.SetTitle(fname);
+                        burnItem.FileName = fname;
                         string extension = fileInfo.Extension.ToLower();
-                        burnItem.SetFormat(extension.Replace(".", ""));
+                        burnItem.FileFormat = extension.Replace(".", "");
                         burnItem.SetDate(fileInfo.LastWriteTime);
                         // A CD-format WAV is burned as it is; any other file is converted first.
                         burnItem.IsWave = IsWaveFile(path);
@@ -100,16 +100,16 @@ namespace FreeTunes4
                         //data audio file duration
                         try
                         {
-                            JLHKPFFNLPIDEJGNHEFCGHFMGKPKDMKAKGMG.enumAudioTrackInfo(filename);
-                            burnItem.SetDurationString(JLHKPFFNLPIDEJGNHEFCGHFMGKPKDMKAKGMG.sFileDuration);
+                            m_mediaReveal.AnalyzeFile(filename);
+                            burnItem.FileDuration = m_mediaReveal.sFileDuration;
                             // The numeric duration (seconds) is kept beside the text for the
                             // capacity sum.
-                            burnItem.SetDurationString(JLHKPFFNLPIDEJGNHEFCGHFMGKPKDMKAKGMG.lFileDuration);
+                            burnItem.lDuration = m_mediaReveal.lFileDuration;
                         }
                         catch
                         {
                         }
-                        burnItem.SetMp3Title(JLHKPFFNLPIDEJGNHEFCGHFMGKPKDMKAKGMG.getTag(filename));
+                        burnItem.SetMp3Title(m_mediaReveal.getTag(filename));
 
                         //convert Artwork to bitmap
                         var fileInput = new MediaInput.FileInput(filename);
@@ -117,7 +117,7 @@ namespace FreeTunes4
                         // rather than a GDI+ Bitmap.
                         Bitmap bitArtworkIcoAudioFile = fileInput.Artwork.ToBitmap();
                         System.Windows.Media.Imaging.BitmapSource BisSource = ToBitmapSource(bitArtworkIcoAudioFile);
-                        burnItem.SetIcon(BisSource);
+                        burnItem.FileIcon = BisSource;
 
                         burnItem.dockDuration.Visibility = Visibility.Visible;
                         burnItem.icoAudioFile.Visibility = Visibility.Visible;
@@ -164,7 +164,7 @@ namespace FreeTunes4
                         default:
                             {
                                 //individual file
-                                if (ACJGJIPGGJJHDFGKDOEDGHELCEMHELHEGIID.Contains(extension.ToLower()))
+                                if (m_audioFilter.Contains(extension.ToLower()))
                                 {
                                     AddSingleFile(filename);
                                 }
@@ -189,7 +189,7 @@ namespace FreeTunes4
         [MethodImpl(MethodImplOptions.NoInlining)]
         private void BurnList_LostFocus(object sender, RoutedEventArgs e)
         {
-            JFAOFCGEALJMJPIBPEGMPBPKHHEGKAMHIFMC.checkOutsideContextMenu(JFAOFCGEALJMJPIBPEGMPBPKHHEGKAMHIFMC.ctrlInputList);
+            m_mainWindow.checkOutsideContextMenu(m_mainWindow.ctrlInputList);
         }
 
         private void menuBrowse_Click(object sender, RoutedEventArgs e)
@@ -200,7 +200,7 @@ namespace FreeTunes4
             // Data discs accept any file, so the filter is applied only for audio discs.
             if (formatComboBox.SelectedIndex != 0)
             {
-                openFileDialog.Filter = ACJGJIPGGJJHDFGKDOEDGHELCEMHELHEGIID;
+                openFileDialog.Filter = m_audioFilter;
             }
 
             if (openFileDialog.ShowDialog() == System.Windows.Forms.DialogResult.OK)
@@ -225,13 +225,13 @@ namespace FreeTunes4
 
                 //add folders to Burn
                 var burnItem = new ucBurnItem();
-                burnItem.SetPath(folder);
+                burnItem.FilePath = folder;
 
                 var selectedFolder = new FileInfo(folder);
                 // A folder is never an existing file, so this always marks the item as a folder.
-                burnItem.SetIsFolder(!selectedFolder.Exists);
-                burnItem.SetTitle(selectedFolder.Name);
-                burnItem.SetFormat("");
+                burnItem.IsFolder = !selectedFolder.Exists;
+                burnItem.FileName = selectedFolder.Name;
+                burnItem.FileFormat = "";
                 burnItem.SetDate(selectedFolder.LastWriteTime);
 
                 ShellIcons.FolderIcon folderIcon = null;
@@ -245,12 +245,12 @@ namespace FreeTunes4
                 }
                 // The size comes from FolderIcon, not FileInfo, because FileInfo has no length for
                 // a directory.
-                burnItem.SetSize(folderIcon.Size);
-                burnItem.SetLength(FilesizeString(folderIcon.Size));
+                burnItem.lSize = folderIcon.Size;
+                burnItem.FileSize = ResourceCommon.FilesizeString(folderIcon.Size);
 
                 Bitmap bitIcoFolder = folderIcon.Icon.ToBitmap();
                 var BisSource = ToBitmapSource(bitIcoFolder);
-                burnItem.SetIcon(BisSource);
+                burnItem.FileIcon = BisSource;
 
                 burnItem.icoFolder.Visibility = Visibility.Visible;
                 burnItem.dockSize.Visibility = Visibility.Visible;

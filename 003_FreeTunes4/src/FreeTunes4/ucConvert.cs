@@ -67,23 +67,6 @@ namespace FreeTunes4
 		internal Grid gridBtnCancel;
 		internal Button BtnCancel;
 		
-		//Names the other parts of the class use for the fields above
-		private MainWindow JFAOFCGEALJMJPIBPEGMPBPKHHEGKAMHIFMC { get { return mainWindow; } }
-		private MainWindow fMain { get { return mainWindow; } }
-		private MainWindow FreeTunesWindow { get { return mainWindow; } }
-		private bool bConverting { get { return isConverting; } set { isConverting = value; } }
-		private int iNumberOfFiles { get { return convertItemCount; } }
-		private int iCurrentFile { get { return currentItemIndex; } }
-		private int iFilesConverted { get { return convertedItemCount; } set { convertedItemCount = value; } }
-		private DateTime startConvert { get { return startTime; } }
-		private string AlbumArtist { get { return tagAlbumArtist; } set { tagAlbumArtist = value; } }
-		private string album { get { return tagAlbum; } set { tagAlbum = value; } }
-		private string TrackNum { get { return tagTrack; } set { tagTrack = value; } }
-		private string YearString { get { return tagYear; } set { tagYear = value; } }
-		private string HIKECMMLNAICCNGFDMCICAEGNJIANHECMJJG { get { return profileXml; } }
-		private string DAMCJBGMFAHEHHJJOBGEKNDHBKBCJKDFIMOA(object d) { return ReplaceStringWithFillIns(d); }
-		private string GetOutputFilenameConvert(object d) { return ReplaceStringWithFillIns(d); }
-		
 		//Tag fields of the item being converted, written into its output file when it stops
 		private string[] Artists;
 		private string Title;
@@ -93,7 +76,7 @@ namespace FreeTunes4
 		private DateTime currentTime;
 		
 		//Extension of the output files (with the dot), read with the profile
-		private string BJABBAMFGHFFMOKPAKCMEFEDBLLJPNKLDDAJ;
+		private string outputExtension;
 		
 		public ucConvert()
 		{
@@ -101,13 +84,13 @@ namespace FreeTunes4
 			
 			//Connect event handlers to the converter object
 			cEncoder = new MediaConverterWrapper.MediaConverter();
-			cEncoder.UcConvertProgress += new global::MediaConverterWrapper.MediaConverterProgressEventHandler(ProcessEncoderProgress);
-			cEncoder.UcConvertStop += new global::MediaConverterWrapper.MediaConverterStopEventHandler(ProcessEncoderStop);
+			cEncoder.OnMediaConverterProgress += new global::MediaConverterWrapper.MediaConverterProgressEventHandler(ConvertProgressEventHandler);
+			cEncoder.OnMediaConverterStop += new global::MediaConverterWrapper.MediaConverterStopEventHandler(ConvertStopEventHandler);
 			
 			//Connect event handlers to the audio recorder object
 			cRecorder = new AudioRecorderWrapper.AudioRecorder();
-			cRecorder.UcConvertProgress += new global::AudioRecorderWrapper.AudioRecorderProgressEventHandler(ProcessRecorderProgress);
-			cRecorder.UcConvertStop += new global::AudioRecorderWrapper.AudioRecorderStopEventHandler(ProcessRecorderStop);
+			cRecorder.OnAudioRecorderProgress += new global::AudioRecorderWrapper.AudioRecorderProgressEventHandler(AudioRecorderProgressEventHandler);
+			cRecorder.OnAudioRecorderStop += new global::AudioRecorderWrapper.AudioRecorderStopEventHandler(AudioRecorderStopEventHandler);
 			
 			//Errors of both are collected and shown when the conversion is done
 			cEncoder.OnMediaConverterError += new global::MediaConverterWrapper.MediaConverterErrorEventHandler(ConvertErrorEventHandler);
@@ -119,20 +102,8 @@ namespace FreeTunes4
 			soundRegWrapper = new RegistrySounds.RegistryWrapper();
 			// The current sound settings are read once here, so muting later can be undone on
 			// cancel.
-			soundRegWrapper.Initialize();
-			soundRegWrapper.GetSounds(mainWindow.g_sSoundPath);
-		}
-		
-		//Names the constructor subscribes the engine handlers under
-		private void ProcessEncoderProgress(object d, global::MediaConverterWrapper.MediaConverterProgressEventArgs e) { ConvertProgressEventHandler(d, e); }
-		private void ProcessEncoderStop(object d, global::MediaConverterWrapper.MediaConverterStopEventArgs e) { ConvertStopEventHandler(d, e); }
-		private void ProcessRecorderProgress(object d, global::AudioRecorderWrapper.AudioRecorderProgressEventArgs e) { AudioRecorderProgressEventHandler(d, e); }
-		private void ProcessRecorderStop(object d, global::AudioRecorderWrapper.AudioRecorderStopEventArgs e) { AudioRecorderStopEventHandler(d, e); }
-		
-		//Called as Start by the input list
-		public void Start()
-		{
-			StartConvert();
+			soundRegWrapper.GetSystemSound();
+			soundRegWrapper.SaveSystemSound(mainWindow.g_sSoundPath);
 		}
 			
 		public void StartConvert()
@@ -172,17 +143,17 @@ namespace FreeTunes4
 			{
 				// Only selected input items, DVD titles and DVD chapters count; other row types in
 				// the list are skipped.
-				if (mainWindow.ctrlInputList.inputList.Items[z].GetType() == typeof(ucInputItem) && ((ucInputItem)mainWindow.ctrlInputList.inputList.Items[z]).isSelected)
+				if (mainWindow.ctrlInputList.inputList.Items[z].GetType() == typeof(ucInputItem) && ((ucInputItem)mainWindow.ctrlInputList.inputList.Items[z]).IsItemSelected)
 				{
 					convertItemCount++;
 				}
 				
-				if (mainWindow.ctrlInputList.inputList.Items[z].GetType() == typeof(ucInputDVDTitle) && ((ucInputDVDTitle)mainWindow.ctrlInputList.inputList.Items[z]).isSelected)
+				if (mainWindow.ctrlInputList.inputList.Items[z].GetType() == typeof(ucInputDVDTitle) && ((ucInputDVDTitle)mainWindow.ctrlInputList.inputList.Items[z]).IsItemSelected)
 				{
 					convertItemCount++;
 				}
 				
-				if (mainWindow.ctrlInputList.inputList.Items[z].GetType() == typeof(ucInputDVDChapter) && ((ucInputDVDChapter)mainWindow.ctrlInputList.inputList.Items[z]).isSelected)
+				if (mainWindow.ctrlInputList.inputList.Items[z].GetType() == typeof(ucInputDVDChapter) && ((ucInputDVDChapter)mainWindow.ctrlInputList.inputList.Items[z]).IsItemSelected)
 				{
 					convertItemCount++;
 				}
@@ -218,7 +189,7 @@ namespace FreeTunes4
 			// sounds stay on.
 			if (systemSounds == true)
 			{
-				soundRegWrapper.DisableSound();
+				soundRegWrapper.MuteSystemSound();
 			}
 			
 			startTime = DateTime.Now;
@@ -240,7 +211,7 @@ namespace FreeTunes4
 			mainWindow.ctrlInputList.inputList.SelectedIndex = -1;
 			
 			//Convert Start
-			mainWindow.ShowControl(mainWindow.ctrlConvert);
+			mainWindow.SlideTo(mainWindow.ctrlConvert);
 			
 			// Starts the first item; later items are expected to follow from the encoder and
 			// recorder stop events.
@@ -256,10 +227,10 @@ namespace FreeTunes4
 			isConverting = false;
 			isCancelled = true;
 			
-			cEncoder.Cancel();
+			cEncoder.Abort();
 			
 			//cancel recording process from disk
-			cRecorder.EncodeStop();
+			cRecorder.Abort();
 			
 			systemSounds = mainWindow.ctrlSettings.checkSystemSounds.IsChecked;
 			// Restoring reloads the sounds saved to the sound path in the constructor; if that
@@ -267,8 +238,8 @@ namespace FreeTunes4
 			if (systemSounds == true && System.IO.File.Exists(mainWindow.g_sSoundPath))
 			{
 				//do the system sounds
-				soundRegWrapper.LoadSounds(mainWindow.g_sSoundPath);
-				soundRegWrapper.RestoreSound();
+				soundRegWrapper.LoadSystemSound(mainWindow.g_sSoundPath);
+				soundRegWrapper.SetSystemSound();
 			}
 			
 			//Enable settings
@@ -302,17 +273,11 @@ namespace FreeTunes4
 			name = nodeName.InnerText;
 			
 			//Extension of the output files, e.g. ".mp3"
-			BJABBAMFGHFFMOKPAKCMEFEDBLLJPNKLDDAJ = root.SelectSingleNode("Extension").InnerText.Trim();
+			outputExtension = root.SelectSingleNode("Extension").InnerText.Trim();
 			
 			profileXml = doc.OuterXml;
 			
 			profileName = name;
-		}
-		
-		//Called when the converter or the recorder stops: the next item follows
-		private void ConvertNextFile()
-		{
-			ConvertNextItem();
 		}
 		
 		//Starts the next selected item of the input list; when none is left, the conversion is done
@@ -334,9 +299,9 @@ namespace FreeTunes4
 			for (z = 0; z < mainWindow.ctrlInputList.inputList.Items.Count && item == null; z++)
 			{
 				row = mainWindow.ctrlInputList.inputList.Items[z];
-				if ((row.GetType() == typeof(ucInputItem) && ((ucInputItem)row).isSelected)
-					|| (row.GetType() == typeof(ucInputDVDTitle) && ((ucInputDVDTitle)row).isSelected)
-					|| (row.GetType() == typeof(ucInputDVDChapter) && ((ucInputDVDChapter)row).isSelected))
+				if ((row.GetType() == typeof(ucInputItem) && ((ucInputItem)row).IsItemSelected)
+					|| (row.GetType() == typeof(ucInputDVDTitle) && ((ucInputDVDTitle)row).IsItemSelected)
+					|| (row.GetType() == typeof(ucInputDVDChapter) && ((ucInputDVDChapter)row).IsItemSelected))
 				{
 					if (selectedCount == currentItemIndex)
 					{
@@ -423,10 +388,10 @@ namespace FreeTunes4
 			tagArtist = artist;
 			Artists = artist != null ? new string[] { artist } : null;
 			Title = title;
-			AlbumArtist = artist;
-			album = albumName;
-			YearString = year;
-			TrackNum = track;
+			tagAlbumArtist = artist;
+			tagAlbum = albumName;
+			tagYear = year;
+			tagTrack = track;
 			raw_Image = null;
 			if (!string.IsNullOrEmpty(coverLink) && File.Exists(coverLink))
 			{

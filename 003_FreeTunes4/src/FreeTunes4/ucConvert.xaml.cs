@@ -21,10 +21,8 @@ namespace FreeTunes4
         /// Converts a single queued media item into the fixed output folder under the application
         /// data path, keeping its file name.
         /// </summary>
-        private void ConvertItem(ucInputItem d)
+        private void ConvertItem(ucInputItem input)
         {
-            var input = d;
-
             string script = String.Empty;
             // GetManifestResourceStream returns null when the resource name is not found, and
             // StreamReader then throws, so the resource name must match the embedded file exactly.
@@ -37,7 +35,7 @@ namespace FreeTunes4
             }
 
             string preset = "<preset>";
-            string outputFileName = input.sFileName;
+            string outputFileName = input.OutputFileName;
             string outputPath = Path.Combine(AppHelper.Instance.ApplicationDataPath, "<output-folder>");
 
             // The folder is created before the cover copy and the encode, which both write into
@@ -52,12 +50,12 @@ namespace FreeTunes4
                 string coverPath = Path.Combine(outputPath, Properties.Settings.Default.CoverFileName + "<cover-suffix>");
                 try
                 {
-                    if (!String.IsNullOrEmpty(input.sCoverFile) && File.Exists(input.sCoverFile))
+                    if (!String.IsNullOrEmpty(input.CoverLink) && File.Exists(input.CoverLink))
                     {
                         // Copying with overwrite set to true means a cover left by an earlier item
                         // is replaced. A copy that fails is only logged, and the conversion still
                         // goes ahead.
-                        File.Copy(input.sCoverFile, coverPath, true);
+                        File.Copy(input.CoverLink, coverPath, true);
                     }
                 }
                 catch (Exception ex)
@@ -67,13 +65,13 @@ namespace FreeTunes4
                 }
             }
 
-            // The encoder is configured first, and start() then runs the job with these settings.
-            cEncoder.encode(input.sFilePath, outputFileName, outputPath, preset, script, input.uStartCutTime, input.uStopCutTime,
+            // The encoder is configured first, and Run() then runs the job with these settings.
+            cEncoder.encode(input.FileLink, outputFileName, outputPath, preset, script, input.uStartCutTime, input.uStopCutTime,
                             input.uStreamNumberAudio, input.uStreamNumberSubtitle, input.sPropertiesAudio, input.sPropertiesVideo);
 
             try
             {
-                cEncoder.start();
+                cEncoder.Run();
             }
             catch
             {
@@ -84,10 +82,8 @@ namespace FreeTunes4
         /// Converts a DVD title. It applies cut times, clamps the stream choices and can place the
         /// output under the rename scheme.
         /// </summary>
-        private void ConvertItem(ucInputDVDTitle d)
+        private void ConvertItem(ucInputDVDTitle input)
         {
-            var input = d;
-
             double startTime = 0;
             double duration = 0;
             // A nonzero play time makes the encoder get start 0 and duration -1, so the cut times
@@ -100,21 +96,21 @@ namespace FreeTunes4
             else
             {
                 // The ticks are divided as doubles, so 25,000,000 gives 2.5 seconds.
-                startTime = input.uiStartCutTime / 10000000.0;
-                duration = input.uiStopCutTime / 10000000.0;
+                startTime = input.uiStartCutTime / (double)TimeSpan.TicksPerSecond;
+                duration = input.uiStopCutTime / (double)TimeSpan.TicksPerSecond;
             }
 
             // The chosen stream number is capped at the stream count: number 5 with count 3 gives
             // 3.
             int audioStream = (int)Math.Min(input.uiStreamNumberAudio, input.uiStreamCountAudio);
-            int titleStream = (int)Math.Min(input.uiStreamNumberSubtitle, input.uiStreamCountSubtitle);
+            int titleStream = (int)Math.Min(input.iSelectedSubpicture, input.uiStreamCountSubtitle);
 
             string output = null;
-            var rename = JFAOFCGEALJMJPIBPEGMPBPKHHEGKAMHIFMC.ctrlSettings.checkRename.IsChecked;
+            var rename = mainWindow.ctrlSettings.checkRename.IsChecked;
             // IsChecked is a nullable bool, so a null state counts as renaming turned off.
             if (rename != null && (bool)rename)
             {
-                output = GetOutputFilenameConvert(d);
+                output = ReplaceStringWithFillIns(input);
                 // A leading backslash is removed so Path.Combine does not treat the part as rooted
                 // and drop the base output path.
                 if (output != null && output.StartsWith("\\"))
@@ -123,8 +119,8 @@ namespace FreeTunes4
                 }
             }
 
-            string outputPath = JFAOFCGEALJMJPIBPEGMPBPKHHEGKAMHIFMC.ctrlInputList.txtOutputPath.Text;
-            string outputFileName = input.sFileName;
+            string outputPath = mainWindow.ctrlInputList.txtOutputPath.Text;
+            string outputFileName = input.FileName;
 
             if (output != null)
             {
@@ -168,9 +164,9 @@ namespace FreeTunes4
                 try
                 {
                     // Without the overwrite flag, Copy throws if the cover already exists. It also
-                    // throws if sCoverFile is null or missing. Both cases are only logged, and the
+                    // throws if CoverLink is null or missing. Both cases are only logged, and the
                     // conversion continues.
-                    File.Copy(input.sCoverFile, coverPath);
+                    File.Copy(input.CoverLink, coverPath);
                 }
                 catch (Exception ex)
                 {
@@ -179,14 +175,14 @@ namespace FreeTunes4
                 }
             }
 
-            cEncoder.encodeDVD(input.sFilePath, input.uiTitle, outputPath, startTime, duration, audioStream, titleStream,
-                            outputFileName, BJABBAMFGHFFMOKPAKCMEFEDBLLJPNKLDDAJ, HIKECMMLNAICCNGFDMCICAEGNJIANHECMJJG,
+            cEncoder.encodeDVD(input.FileLink, input.iTitle, outputPath, startTime, duration, audioStream, titleStream,
+                            outputFileName, outputExtension, profileXml,
                             input.sPropertiesAudio, input.sPropertiesVideo);
 
             // A failure to start is logged instead of being passed on to the caller.
             try
             {
-                cEncoder.start();
+                cEncoder.Run();
             }
             catch (Exception ex)
             {
@@ -199,10 +195,8 @@ namespace FreeTunes4
         /// Converts a DVD chapter the same way as a title, but the range comes from the chapter's
         /// start time and duration.
         /// </summary>
-        private void ConvertItem(ucInputDVDChapter d)
+        private void ConvertItem(ucInputDVDChapter input)
         {
-            var input = d;
-
             double startTime = 0;
             double duration = 0;
             if (input.dPlayTime != 0)
@@ -213,26 +207,26 @@ namespace FreeTunes4
             else
             {
                 // The same division applies here: a start of 15,000,000 gives 1.5 seconds.
-                startTime = input.uiStartTime / 10000000.0;
-                duration = (input.uiStartTime + input.uiDuration) / 10000000.0;
+                startTime = input.lStartTime / (double)TimeSpan.TicksPerSecond;
+                duration = (input.lStartTime + input.lDuration) / (double)TimeSpan.TicksPerSecond;
             }
 
             // The stream number is capped at the available count, as it is for titles.
             int audioStream = (int)Math.Min(input.uiStreamNumberAudio, input.uiStreamCountAudio);
-            int titleStream = (int)Math.Min(input.uiStreamNumberSubtitle, input.uiStreamCountSubtitle);
+            int titleStream = (int)Math.Min(input.iSelectedSubpicture, input.uiStreamCountSubtitle);
 
             string output = null;
-            var rename = JFAOFCGEALJMJPIBPEGMPBPKHHEGKAMHIFMC.ctrlSettings.checkRename.IsChecked;
+            var rename = mainWindow.ctrlSettings.checkRename.IsChecked;
             if (rename != null && (bool)rename)
             {
-                output = GetOutputFilenameConvert(d);
+                output = ReplaceStringWithFillIns(input);
                 if (output != null && output.StartsWith("\\"))
                 {
                     output = output.Remove(0, 1);
                 }
             }
 
-            string outputPath = JFAOFCGEALJMJPIBPEGMPBPKHHEGKAMHIFMC.ctrlInputList.txtOutputPath.Text;
+            string outputPath = mainWindow.ctrlInputList.txtOutputPath.Text;
             string outputFileName = input.sFileName;
 
             if (output != null)
@@ -269,7 +263,7 @@ namespace FreeTunes4
                 string coverPath = Path.Combine(outputPath, Properties.Settings.Default.CoverFileName + "<cover-suffix>");
                 try
                 {
-                    File.Copy(input.sCoverFile, coverPath);
+                    File.Copy(input.CoverLink, coverPath);
                 }
                 catch (Exception ex)
                 {
@@ -278,13 +272,13 @@ namespace FreeTunes4
                 }
             }
 
-            cEncoder.encodeDVD(input.sFilePath, input.uiTitle, outputPath, startTime, duration, audioStream, titleStream,
-                            outputFileName, BJABBAMFGHFFMOKPAKCMEFEDBLLJPNKLDDAJ, HIKECMMLNAICCNGFDMCICAEGNJIANHECMJJG,
+            cEncoder.encodeDVD(input.FileLink, input.iTitle, outputPath, startTime, duration, audioStream, titleStream,
+                            outputFileName, outputExtension, profileXml,
                             input.sPropertiesAudio, input.sPropertiesVideo);
 
             try
             {
-                cEncoder.start();
+                cEncoder.Run();
             }
             catch (Exception ex)
             {

@@ -5,8 +5,8 @@ using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Media;
 using System.Windows.Interop;
-using CLCFAKDBJGNDDNDOFOEKHBJPEKEFCFEKGBKH;
 using EMAImageSelector.ImageList;
+using BurnAudio;
 
 
 
@@ -17,7 +17,7 @@ namespace FreeTunes4
     /// </summary>
     public partial class ucBurn : UserControl
     {
-        private void GetDevices()
+        private void UpdateMediaInfo()
         {
             // Burning stays off until a writable disc is found below and UpdateCapacity finds the
             // list fitting on it.
@@ -40,7 +40,7 @@ namespace FreeTunes4
             if (!dmd2.IsCurrentMediaSupported(dr))
             {
                 txtMediaType.Text = "Gerät in Benutzung";
-                PCKIJCAECLAFFIAJIOMLMLMKCBPPONDDEJFG = 0;
+                m_burnSize = 0;
                 return;
             }
 
@@ -49,7 +49,7 @@ namespace FreeTunes4
 
             IMAPI2.Interop.IMAPI_MEDIA_PHYSICAL_TYPE mt = dmd2.CurrentPhysicalMediaType;
 
-            txtMediaType.Text = MediaTypeReader(mt);
+            txtMediaType.Text = GetMediaTypeString(mt);
             m_mediaWritable = IsWritableMedia(mt);
             txtDiscName.IsEnabled = m_mediaWritable;
 
@@ -88,7 +88,7 @@ namespace FreeTunes4
 
             // Each free block counts as 2048 bytes. For example, 100,000 free blocks give
             // 204,800,000 bytes, which UpdateCapacity shows as "204 MB".
-            PCKIJCAECLAFFIAJIOMLMLMKCBPPONDDEJFG = 2048 * totalFreeSectors;
+            m_burnSize = 2048 * totalFreeSectors;
 
             try
             {
@@ -104,13 +104,13 @@ namespace FreeTunes4
             // Burning is on only for a non-empty list that fits on a writable disc (set at the end).
             BtnBurn.IsEnabled = false;
 
-            if (PCKIJCAECLAFFIAJIOMLMLMKCBPPONDDEJFG == 0)
+            if (m_burnSize == 0)
             {
                 txtTotalSize.Text = "0 MB";
                 return;
             }
 
-            txtTotalSize.Text = FilesizeString(PCKIJCAECLAFFIAJIOMLMLMKCBPPONDDEJFG);
+            txtTotalSize.Text = ResourceCommon.FilesizeString(m_burnSize);
 
             long iCurrentSize = 0;
 
@@ -122,7 +122,7 @@ namespace FreeTunes4
                     for (int n = 0; n < burnList.Items.Count; n++)
                     {
                         ucBurnItem i = (ucBurnItem)burnList.Items[n];
-                        iCurrentSize += i.size;
+                        iCurrentSize += i.lSize;
                     }
                 }
                 else
@@ -131,13 +131,13 @@ namespace FreeTunes4
                     for (int n = 0; n < burnList.Items.Count; n++)
                     {
                         ucBurnItem i = (ucBurnItem)burnList.Items[n];
-                        new cReaper(i.fileName);
-                        seconds += i.duration;
+                        new cReaper(i.FilePath);
+                        seconds += i.lDuration;
                         // Audio discs are sized by playing time at 75 sectors per second of 2352
                         // bytes each, which is 176,400 bytes per second. For example, 60 seconds
                         // gives 10,584,000 bytes, shown as "10 MB". The total is reassigned on
                         // every pass, so after the loop it covers all items.
-                        iCurrentSize = seconds * 75 * 2352;
+                        iCurrentSize = seconds * 75 * WaveTrack.SectorSize;
                     }
                 }
             }
@@ -157,7 +157,7 @@ namespace FreeTunes4
 
             // The early return on zero capacity keeps this divisor nonzero. The division is
             // integer, so 350,000,000 of 700,000,000 bytes gives 50.
-            int proz = (int) (iCurrentSize * 100 / PCKIJCAECLAFFIAJIOMLMLMKCBPPONDDEJFG);
+            int proz = (int) (iCurrentSize * 100 / m_burnSize);
 
             // Above 100 percent the bar is capped at 100 and turns red. The flag is set here and
             // cleared in the else branch.
@@ -165,18 +165,18 @@ namespace FreeTunes4
             {
                 this.progressBarCapacity.Value = 100;
                 this.progressBarCapacity.Foreground = Brushes.Red;
-                OIKOHCJAAMNKIIHBLAJIAOAIBPBNNOPAFKFD = true;
+                m_isOverCapacity = true;
             }
             else
             {
                 this.progressBarCapacity.Value = proz;
-                OIKOHCJAAMNKIIHBLAJIAOAIBPBNNOPAFKFD = false;
+                m_isOverCapacity = false;
             }
 
-            BtnBurn.IsEnabled = m_mediaWritable && !OIKOHCJAAMNKIIHBLAJIAOAIBPBNNOPAFKFD;
+            BtnBurn.IsEnabled = m_mediaWritable && !m_isOverCapacity;
         }
 
-        private string MediaTypeReader(IMAPI2.Interop.IMAPI_MEDIA_PHYSICAL_TYPE mediaType)
+        private string GetMediaTypeString(IMAPI2.Interop.IMAPI_MEDIA_PHYSICAL_TYPE mediaType)
         {
             switch (mediaType)
             {
@@ -226,7 +226,7 @@ namespace FreeTunes4
             }
         }
 
-        private bool WriteToIStream(
+        private bool CreateMediaFileSystem(
             IMAPI2.Interop.IDiscRecorder2 recorder,
             object[] multisessionInterfaces,
             out System.Runtime.InteropServices.ComTypes.IStream outStream)
@@ -239,7 +239,7 @@ namespace FreeTunes4
 
             iso.FileSystemsToCreate = IMAPI2.Interop.FsiFileSystems.FsiFileSystemISO9660 | IMAPI2.Interop.FsiFileSystems.FsiFileSystemJoliet;
 
-            iso.VolumeName = MJLIODDFHCCBAGNJNAMHGKNBADFANIIMOKHM;
+            iso.VolumeName = m_burnName;
 
             // The handler is attached only while items are added. An equal delegate detaches it
             // again.
@@ -254,9 +254,7 @@ namespace FreeTunes4
 
             IMAPI2.Interop.IFsiDirectoryItem rootItem = iso.Root;
 
-            FreeMediaObject.MediaItem[] array = mObjects;
-
-            foreach (FreeMediaObject.MediaItem a in array)
+            foreach (FreeMediaObject.MediaItem a in mObjects)
             {
                 // Cancellation is checked before each item. A partly filled tree is discarded
                 // below, and the method returns false with a null stream.

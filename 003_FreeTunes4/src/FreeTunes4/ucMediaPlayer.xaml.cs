@@ -103,7 +103,7 @@ namespace FreeTunes4
 				ucInputDVDTitle title = (ucInputDVDTitle)currentItem;
 				// The item's start time is divided by 10,000,000, so a start of 600,000,000
 				// becomes 60 seconds; -1 leaves the subpicture stream unselected.
-				OpenDVD(title.FileLink, title.iTitle, title.iSelectedLanguage >= 0 && title.iSelectedLanguage < title.ColLanguageIDs.Count ? (int)title.ColLanguageIDs[title.iSelectedLanguage] : -1, -1, title.lStartTime / 10000000L);
+				OpenDVD(title.FileLink, title.iTitle, title.iSelectedLanguage >= 0 && title.iSelectedLanguage < title.ColLanguageIDs.Count ? (int)title.ColLanguageIDs[title.iSelectedLanguage] : -1, -1, title.lStartTime / TimeSpan.TicksPerSecond);
 				txtTitle.Text = title.FileName;
 				((Image)borderPlayer.Child).Source = null;
 				if (title.CoverLink != null)
@@ -121,7 +121,7 @@ namespace FreeTunes4
 			if (currentItem.GetType() == typeof(ucInputDVDChapter))
 			{
 				ucInputDVDChapter chapter = (ucInputDVDChapter)currentItem;
-				OpenDVD(chapter.FileLink, chapter.iTitle, chapter.iSelectedLanguage >= 0 && chapter.iSelectedLanguage < chapter.ColLanguageIDs.Count ? (int)chapter.ColLanguageIDs[chapter.iSelectedLanguage] : -1, -1, chapter.lStartTime / 10000000L);
+				OpenDVD(chapter.FileLink, chapter.iTitle, chapter.iSelectedLanguage >= 0 && chapter.iSelectedLanguage < chapter.ColLanguageIDs.Count ? (int)chapter.ColLanguageIDs[chapter.iSelectedLanguage] : -1, -1, chapter.lStartTime / TimeSpan.TicksPerSecond);
 				txtTitle.Text = chapter.FileName;
 				((Image)borderPlayer.Child).Source = null;
 				if (chapter.CoverLink != null)
@@ -138,10 +138,6 @@ namespace FreeTunes4
 			}
 		}
 
-		public void Preview(object inputItem) => Open(inputItem);
-
-		public void Stop() => ClosePlayer();
-
 		public void OpenFile(string filename)
 		{
 			sliderPlayer.Value = 0.0;
@@ -149,9 +145,9 @@ namespace FreeTunes4
 			txtCurPosition.Text = HMFJCKBNIJKLMEKAFCBBIPCOPAICOOAMDMBC.KFCKCHLELBKNNGDDMNEDOACOCDOCCCBJAMCP.HNHNGNCELJDBELNECCHDBGPDNLBGFJJOMABG(3386);
 			try
 			{
-				((IHDX4MediaPlayer2)mediaPlayer).Open(filename);
+				mediaPlayer.Open(filename);
 				double duration = 0.0;
-				((IHDX4MediaPlayer2)mediaPlayer).GetPlayDuration(out duration);
+				mediaPlayer.GetPlayDuration(out duration);
 				sliderPlayer.Maximum = duration;
 				// Splits whole seconds into hours, minutes and seconds; 3725.6 seconds gives 1, 2
 				// and 5, with the fraction dropped.
@@ -183,9 +179,9 @@ namespace FreeTunes4
 			txtCurPosition.Text = HMFJCKBNIJKLMEKAFCBBIPCOPAICOOAMDMBC.KFCKCHLELBKNNGDDMNEDOACOCDOCCCBJAMCP.HNHNGNCELJDBELNECCHDBGPDNLBGFJJOMABG(3386);
 			try
 			{
-				((IHDX4MediaPlayer2)mediaPlayer).OpenDVD(dvdpath, titel);
+				mediaPlayer.OpenDVD(dvdpath, titel);
 				double duration = 0.0;
-				((IHDX4MediaPlayer2)mediaPlayer).GetPlayDuration(out duration);
+				mediaPlayer.GetPlayDuration(out duration);
 				sliderPlayer.Maximum = duration;
 				int seconds = (int)duration;
 				int minutes = seconds / 60;
@@ -206,17 +202,17 @@ namespace FreeTunes4
 				// Open for the subpicture stream.
 				if (langIndex >= 0)
 				{
-					((IHDX4MediaPlayer2)mediaPlayer).SelectAudioStream(langIndex);
+					mediaPlayer.SelectAudioStream(langIndex);
 				}
 				if (subpicIndex >= 0)
 				{
-					((IHDX4MediaPlayer2)mediaPlayer).SelectSubpictureStream(subpicIndex);
+					mediaPlayer.SelectSubpictureStream(subpicIndex);
 				}
 				// Seeking happens only after the title is opened and streams are chosen, and only
 				// for a positive start.
 				if (start > 0.0)
 				{
-					((IHDX4MediaPlayer2)mediaPlayer).SetPlayPosition(start);
+					mediaPlayer.SetPlayPosition(start);
 				}
 			}
 			catch (Exception)
@@ -226,17 +222,17 @@ namespace FreeTunes4
 
 		public void btnPlay_Click(object sender, RoutedEventArgs e)
 		{
-			((IHDX4MediaPlayer2)mediaPlayer).Play();
+			mediaPlayer.Play();
 		}
 
 		public void btnPause_Click(object sender, RoutedEventArgs e)
 		{
-			((IHDX4MediaPlayer2)mediaPlayer).Pause();
+			mediaPlayer.Pause();
 		}
 
 		public void btnStop_Click(object sender, RoutedEventArgs e)
 		{
-			((IHDX4MediaPlayer2)mediaPlayer).Stop();
+			mediaPlayer.Stop();
 		}
 
 		private void btnCutStart_Click(object sender, RoutedEventArgs e)
@@ -469,7 +465,7 @@ namespace FreeTunes4
 		{
 			try
 			{
-				((IHDX4MediaPlayer2)mediaPlayer).SetPlayPosition(sliderPlayer.Value);
+				mediaPlayer.SetPlayPosition(sliderPlayer.Value);
 			}
 			catch (Exception)
 			{
@@ -486,7 +482,7 @@ namespace FreeTunes4
 		{
 			try
 			{
-				((IHDX4MediaPlayer2)mediaPlayer).SelectAudioStream(audioindex);
+				mediaPlayer.SelectAudioStream(audioindex);
 			}
 			catch
 			{
@@ -497,7 +493,7 @@ namespace FreeTunes4
 		{
 			try
 			{
-				((IHDX4MediaPlayer2)mediaPlayer).SelectSubpictureStream(subindex);
+				mediaPlayer.SelectSubpictureStream(subindex);
 			}
 			catch
 			{
@@ -521,8 +517,8 @@ namespace FreeTunes4
 			// Stop and Close share one try, so a failing Stop also skips Close.
 			try
 			{
-				((IHDX4MediaPlayer2)mediaPlayer).Stop();
-				((IHDX4MediaPlayer2)mediaPlayer).Close();
+				mediaPlayer.Stop();
+				mediaPlayer.Close();
 			}
 			catch
 			{

@@ -20,10 +20,6 @@ namespace FreeTunes4
 	/// </summary>
 	public partial class ucInputList : UserControl
 	{
-		private void prepareInput(string filename) => ReadTags(filename);
-
-		private void addFolder(string d) => CreateInputItem(d);
-
 		/// <summary>
 		/// Returns 0 when the item was added; 1 means an empty name, 2 a missing file, 3 a file
 		/// below MinFileSize and 4 a duplicate. Nothing is added for any non-zero code.
@@ -56,46 +52,46 @@ namespace FreeTunes4
 					return 4;
 			}
 
-			prepareInput(filename);
+			ReadTags(filename);
 
 			x = new ucInputItem();
 			x.FileLink = filename;
 
 			// The name between the last backslash and the last dot: C:\Music\a.mp3 gives "a".
-			sTitle = (string)filename.Substring(0, filename.LastIndexOf("."));
-			sTitle = (string)sTitle.Substring(sTitle.LastIndexOf(@"\") + 1);
+			sTitle = filename.Substring(0, filename.LastIndexOf("."));
+			sTitle = sTitle.Substring(sTitle.LastIndexOf(@"\") + 1);
 			x.FileName = sTitle;
 
 			// The trailing backslash is kept so that GetDirectoryName returns the containing
 			// folder itself. For C:\Music\a.mp3 the album becomes C:\Music.
-			sAlbum = (string)filename.Substring(0, filename.LastIndexOf(@"\") + 1);
-			x.Album = System.IO.Path.GetDirectoryName(sAlbum);
+			sAlbum = filename.Substring(0, filename.LastIndexOf(@"\") + 1);
+			x.MetaAlbum = System.IO.Path.GetDirectoryName(sAlbum);
 
 			x.IsItemSelected = true;
-			// Setting sFileName must come before the reads below, because they take the file's
+			// Analysing the file must come before the reads below, because they take the file's
 			// values from cMedia.
-			cMedia.sFileName = filename;
-			x.Duration = cMedia.sFileDuration;
-			x.DRM = cMedia.sDRM;
+			cMedia.AnalyzeFile(filename);
+			x.FileDuration = cMedia.sFileDuration;
+			x.FileDRM = cMedia.sDRM;
 			// A protected file is recorded while it plays instead of converted (ucConvert).
 			x.IsDRM = cMedia.IsDRM(filename);
-			x.Channels = cMedia.sChannels;
-			x.BitRate = cMedia.sFileBitrate;
-			x.SampleRate = cMedia.sSampleRate;
+			x.FileChannels = cMedia.sChannels;
+			x.FileBitrate = cMedia.sFileBitrate;
+			x.FileSamplerate = cMedia.sSampleRate;
 
 			// Wenn DRM, dann das ausgeben
-			if (x.DRM == "DRM" || x.DRM == "DRM protected")
+			if (x.FileDRM == "DRM" || x.FileDRM == "DRM protected")
 			{
-				x.DRM = "DRM-SCHÜTZ";
+				x.FileDRM = "DRM-SCHÜTZ";
 			}
 
-			x.MetaArtist = DIGNINDBDJFIBMANDAMGFHPDJDGPPCECCAKO;
-			x.MetaAlbum = JKCEFPAKLENFDNDPOFDHGFKLMIOHDBGMPCDI;
-			x.MetaTitle = OMKJNMPIKHNPANBEKFNGCPMINNCKIFBLLGNA;
-			x.MetaYear = MGIPAPKNPKKJGJGAHIMHKGIHOLKGJBHDINHN;
-			x.MetaTrack = GLDJEACDPGFMBJCPLMOOEKKMKLDNOGDKFJHN;
-			x.CoverLink = HCGJKHBIEHOCCFJKCPJBONAKGDNFHINEAPEA;
-			x.Genre = FGMHBGIGFBLLGPADHABCGGNIMCOLHHAHIJFA;
+			x.MetaArtist = tagArtist;
+			x.MetaAlbum = tagAlbum;
+			x.MetaTitle = tagTitle;
+			x.MetaYear = tagYear;
+			x.MetaTrack = tagTrack;
+			x.CoverLink = tagCoverLink;
+			x.Genre = tagGenre;
 
 			inputList.Items.Add(x);
 			return 0;
@@ -114,7 +110,7 @@ namespace FreeTunes4
 			IEnumerable<DriveInfo> drives = DriveInfo.GetDrives().Where(drive => drive.DriveType == DriveType.CDRom);
 			if (drives.Count() <= 0)
 			{
-				JFAOFCGEALJMJPIBPEGMPBPKHHEGKAMHIFMC.appAssembly.ShowMessageDialog(Properties.Resources.ResourceManager.GetString("NoCdDrive"), EMMessageDialogButtons.ButtonOk, EMMessageBoxImage.Error);
+				mainWindow.appAssembly.ShowMessageDialog(Properties.Resources.ResourceManager.GetString("NoCdDrive"), EMMessageDialogButtons.ButtonOk, EMMessageBoxImage.Error);
 				return;
 			}
 
@@ -145,7 +141,7 @@ namespace FreeTunes4
 			// passes.
 			if (!drives.Any(drive => OpenFolderDlg.SelectedPath.StartsWith(drive.Name)))
 			{
-				JFAOFCGEALJMJPIBPEGMPBPKHHEGKAMHIFMC.appAssembly.ShowMessageDialog(Properties.Resources.ResourceManager.GetString("FolderNotUsable"), EMMessageDialogButtons.ButtonOk, EMMessageBoxImage.Error);
+				mainWindow.appAssembly.ShowMessageDialog(Properties.Resources.ResourceManager.GetString("FolderNotUsable"), EMMessageDialogButtons.ButtonOk, EMMessageBoxImage.Error);
 				return;
 			}
 
@@ -155,7 +151,7 @@ namespace FreeTunes4
 
 			if (!folder.Exists)
 			{
-				JFAOFCGEALJMJPIBPEGMPBPKHHEGKAMHIFMC.appAssembly.ShowMessageDialog(Properties.Resources.ResourceManager.GetString("FolderNotUsable"), EMMessageDialogButtons.ButtonOk, EMMessageBoxImage.Error);
+				mainWindow.appAssembly.ShowMessageDialog(Properties.Resources.ResourceManager.GetString("FolderNotUsable"), EMMessageDialogButtons.ButtonOk, EMMessageBoxImage.Error);
 				return;
 			}
 
@@ -172,7 +168,7 @@ namespace FreeTunes4
 
 			if (!hasFiles)
 			{
-				JFAOFCGEALJMJPIBPEGMPBPKHHEGKAMHIFMC.appAssembly.ShowMessageDialog(Properties.Resources.ResourceManager.GetString("FolderNotUsable"), EMMessageDialogButtons.ButtonOk, EMMessageBoxImage.Error);
+				mainWindow.appAssembly.ShowMessageDialog(Properties.Resources.ResourceManager.GetString("FolderNotUsable"), EMMessageDialogButtons.ButtonOk, EMMessageBoxImage.Error);
 				return;
 			}
 

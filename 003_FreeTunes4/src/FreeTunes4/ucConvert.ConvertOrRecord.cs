@@ -16,16 +16,15 @@ namespace FreeTunes4
         /// then queues the item and starts the encoder.
         /// </summary>
         [MethodImpl(MethodImplOptions.NoInlining)]
-        private void beginConvertingProcess(ucInputItem d)
+        private void beginConvertingProcess(ucInputItem item)
         {
-            ucInputItem item = d;
             AppHelper.Instance.Logger.Log(TraceEventType.Information, new StackTrace().GetFrame(1).GetMethod(), item);
             string relativePath = null;
             // When the option is off, relativePath stays null, and the output goes straight into
             // the output folder under the item's own file name.
-            if (this.JFAOFCGEALJMJPIBPEGMPBPKHHEGKAMHIFMC.ctrlSettings.checkRename.IsChecked == true)
+            if (this.mainWindow.ctrlSettings.checkRename.IsChecked == true)
             {
-                relativePath = this.DAMCJBGMFAHEHHJJOBGEKNDHBKBCJKDFIMOA(d);
+                relativePath = this.ReplaceStringWithFillIns(item);
                 if (relativePath != null && relativePath.StartsWith(HMFJCKBNIJKLMEKAFCBBIPCOPAICOOAMDMBC.KFCKCHLELBKNNGDDMNEDOACOCDOCCCBJAMCP.HNHNGNCELJDBELNECCHDBGPDNLBGFJJOMABG(3190)))
                 {
                     // The leading character is removed so the relative path cannot make
@@ -35,7 +34,7 @@ namespace FreeTunes4
                 }
             }
             AppHelper.Instance.Logger.Log(TraceEventType.Information, new StackTrace().GetFrame(1).GetMethod(), string.Concat(HMFJCKBNIJKLMEKAFCBBIPCOPAICOOAMDMBC.KFCKCHLELBKNNGDDMNEDOACOCDOCCCBJAMCP.HNHNGNCELJDBELNECCHDBGPDNLBGFJJOMABG(5606), relativePath, HMFJCKBNIJKLMEKAFCBBIPCOPAICOOAMDMBC.KFCKCHLELBKNNGDDMNEDOACOCDOCCCBJAMCP.HNHNGNCELJDBELNECCHDBGPDNLBGFJJOMABG(5632)));
-            string outputPath = this.JFAOFCGEALJMJPIBPEGMPBPKHHEGKAMHIFMC.ctrlInputList.txtOutputPath.Text;
+            string outputPath = this.mainWindow.ctrlInputList.txtOutputPath.Text;
             string outputFileName = item.OutputFileName;
             if (relativePath != null)
             {
@@ -72,16 +71,16 @@ namespace FreeTunes4
             {
                 Directory.CreateDirectory(outputPath);
             }
-            if (Properties.Settings.Default.CopyCoverImage)
+            if (Properties.Settings.Default.SaveCover)
             {
-                string coverTarget = Path.Combine(outputPath, Properties.Settings.Default.CoverImageName + HMFJCKBNIJKLMEKAFCBBIPCOPAICOOAMDMBC.KFCKCHLELBKNNGDDMNEDOACOCDOCCCBJAMCP.HNHNGNCELJDBELNECCHDBGPDNLBGFJJOMABG(5638));
+                string coverTarget = Path.Combine(outputPath, Properties.Settings.Default.CoverFileName + HMFJCKBNIJKLMEKAFCBBIPCOPAICOOAMDMBC.KFCKCHLELBKNNGDDMNEDOACOCDOCCCBJAMCP.HNHNGNCELJDBELNECCHDBGPDNLBGFJJOMABG(5638));
                 try
                 {
-                    if (!string.IsNullOrEmpty(item.CoverImagePath) && File.Exists(item.CoverImagePath))
+                    if (!string.IsNullOrEmpty(item.CoverLink) && File.Exists(item.CoverLink))
                     {
                         // An existing cover file at the target is overwritten, so tracks that
                         // share a folder leave the cover from the last one copied.
-                        File.Copy(item.CoverImagePath, coverTarget, true);
+                        File.Copy(item.CoverLink, coverTarget, true);
                     }
                 }
                 catch (Exception ex)
@@ -92,10 +91,10 @@ namespace FreeTunes4
                 }
             }
             // The item is queued before Start, so Start always has at least this file to process.
-            this.cEncoder.AddFile(item.FilePath, outputFileName, outputPath, this.BJABBAMFGHFFMOKPAKCMEFEDBLLJPNKLDDAJ, this.HIKECMMLNAICCNGFDMCICAEGNJIANHECMJJG, item.Artist, item.Title, item.Album, item.Genre, item.Year, item.TrackNumber);
+            this.cEncoder.AddFile(item.FileLink, outputFileName, outputPath, this.outputExtension, this.profileXml, item.MetaArtist, item.MetaTitle, item.MetaAlbum, item.Genre, item.MetaYear, item.MetaTrack);
             try
             {
-                this.cEncoder.Start();
+                this.cEncoder.Run();
             }
             catch (Exception ex)
             {
@@ -110,19 +109,18 @@ namespace FreeTunes4
         /// recorder with the chosen audio format and starting it.
         /// </summary>
         [MethodImpl(MethodImplOptions.NoInlining)]
-        private void beginRecordingProcess(ucInputItem d)
+        private void beginRecordingProcess(ucInputItem item)
         {
-            ucInputItem item = d;
             string relativePath = null;
-            if (this.JFAOFCGEALJMJPIBPEGMPBPKHHEGKAMHIFMC.ctrlSettings.checkRename.IsChecked == true)
+            if (this.mainWindow.ctrlSettings.checkRename.IsChecked == true)
             {
-                relativePath = this.DAMCJBGMFAHEHHJJOBGEKNDHBKBCJKDFIMOA(d);
+                relativePath = this.ReplaceStringWithFillIns(item);
                 if (relativePath != null && relativePath.StartsWith(HMFJCKBNIJKLMEKAFCBBIPCOPAICOOAMDMBC.KFCKCHLELBKNNGDDMNEDOACOCDOCCCBJAMCP.HNHNGNCELJDBELNECCHDBGPDNLBGFJJOMABG(3190)))
                 {
                     relativePath = relativePath.Remove(0, 1);
                 }
             }
-            string outputPath = this.JFAOFCGEALJMJPIBPEGMPBPKHHEGKAMHIFMC.ctrlInputList.txtOutputPath.Text;
+            string outputPath = this.mainWindow.ctrlInputList.txtOutputPath.Text;
             string outputFileName = item.OutputFileName;
             if (relativePath != null)
             {
@@ -151,14 +149,14 @@ namespace FreeTunes4
             {
                 Directory.CreateDirectory(outputPath);
             }
-            if (Properties.Settings.Default.CopyCoverImage)
+            if (Properties.Settings.Default.SaveCover)
             {
-                string coverTarget = Path.Combine(outputPath, Properties.Settings.Default.CoverImageName + HMFJCKBNIJKLMEKAFCBBIPCOPAICOOAMDMBC.KFCKCHLELBKNNGDDMNEDOACOCDOCCCBJAMCP.HNHNGNCELJDBELNECCHDBGPDNLBGFJJOMABG(5638));
+                string coverTarget = Path.Combine(outputPath, Properties.Settings.Default.CoverFileName + HMFJCKBNIJKLMEKAFCBBIPCOPAICOOAMDMBC.KFCKCHLELBKNNGDDMNEDOACOCDOCCCBJAMCP.HNHNGNCELJDBELNECCHDBGPDNLBGFJJOMABG(5638));
                 try
                 {
-                    if (!string.IsNullOrEmpty(item.CoverImagePath) && File.Exists(item.CoverImagePath))
+                    if (!string.IsNullOrEmpty(item.CoverLink) && File.Exists(item.CoverLink))
                     {
-                        File.Copy(item.CoverImagePath, coverTarget, true);
+                        File.Copy(item.CoverLink, coverTarget, true);
                     }
                 }
                 catch (Exception ex)
@@ -166,18 +164,18 @@ namespace FreeTunes4
                     AppHelper.Instance.Logger.Log(TraceEventType.Error, 0, ex.Message);
                 }
             }
-            this.cRecorder.AddFile(item.FilePath, outputFileName, outputPath, this.BJABBAMFGHFFMOKPAKCMEFEDBLLJPNKLDDAJ, this.HIKECMMLNAICCNGFDMCICAEGNJIANHECMJJG, item.Artist, item.Title, item.Album, item.Genre);
+            this.cRecorder.AddFile(item.FileLink, outputFileName, outputPath, this.outputExtension, this.profileXml, item.MetaArtist, item.MetaTitle, item.MetaAlbum, item.Genre);
             // Index 1 of the channel list means mono; every other selection is recorded as two
             // channels.
             int numChannel = 2;
-            if (this.JFAOFCGEALJMJPIBPEGMPBPKHHEGKAMHIFMC.ctrlOutputFormat.comboChannelsAudio.SelectedIndex == 1)
+            if (this.mainWindow.ctrlOutputFormat.comboChannelsAudio.SelectedIndex == 1)
             {
                 numChannel = 1;
             }
-            int bitrate = (int) this.JFAOFCGEALJMJPIBPEGMPBPKHHEGKAMHIFMC.ctrlOutputFormat.sliderBitrateAudio.Value;
+            int bitrate = (int) this.mainWindow.ctrlOutputFormat.sliderBitrateAudio.Value;
             // The sample-rate text is parsed as a base-10 integer, so text that is not a plain
             // number throws here before the recorder is started.
-            int samplerate = Convert.ToInt32(this.JFAOFCGEALJMJPIBPEGMPBPKHHEGKAMHIFMC.ctrlOutputFormat.comboSamplerateAudio.Text, 10);
+            int samplerate = Convert.ToInt32(this.mainWindow.ctrlOutputFormat.comboSamplerateAudio.Text, 10);
             // The format is applied after AddFile and before Start, so it is set before recording
             // begins.
             this.cRecorder.SetFormat(bitrate, numChannel, samplerate);

@@ -19,9 +19,9 @@ namespace FreeTunes4
     /// </summary>
     public partial class ucInputList : UserControl
     {
-        private void btnRemoveSelected_Click(object sender, RoutedEventArgs e)
+        private void btnSelectAll_Click(object sender, RoutedEventArgs e)
         {
-            IList items = (IList)inputList.Items;
+            IList items = inputList.Items;
 
             // Matching is by exact type, so subclasses of these controls and any other entries are
             // skipped.
@@ -29,23 +29,23 @@ namespace FreeTunes4
             {
                 if (n.GetType() == typeof(ucInputDVDTitle))
                 {
-                    ((ucInputDVDTitle)n).UpdateState(true);
+                    ((ucInputDVDTitle)n).SetState(true);
                 }
                 else if (n.GetType() == typeof(ucInputItem))
                 {
-                    ((ucInputItem)n).UpdateState(true);
+                    ((ucInputItem)n).SetState(true);
                 }
                 else if (n.GetType() == typeof(ucInputDVDChapter))
                 {
-                    ((ucInputDVDChapter)n).UpdateState(true);
+                    ((ucInputDVDChapter)n).SetState(true);
                 }
             }
 
         }
 
-        private void btnSelectAll_Click(object sender, RoutedEventArgs e)
+        private void btnDeselectAll_Click(object sender, RoutedEventArgs e)
         {
-            IList items = (IList)inputList.Items;
+            IList items = inputList.Items;
 
             // Each entry is updated through the same exact-type checks as the handler above, but
             // with false.
@@ -53,30 +53,26 @@ namespace FreeTunes4
             {
                 if (n.GetType() == typeof(ucInputDVDTitle))
                 {
-                    ((ucInputDVDTitle)n).UpdateState(false);
+                    ((ucInputDVDTitle)n).SetState(false);
                 }
                 else if (n.GetType() == typeof(ucInputItem))
                 {
-                    ((ucInputItem)n).UpdateState(false);
+                    ((ucInputItem)n).SetState(false);
                 }
                 else if (n.GetType() == typeof(ucInputDVDChapter))
                 {
-                    ((ucInputDVDChapter)n).UpdateState(false);
+                    ((ucInputDVDChapter)n).SetState(false);
                 }
             }
 
         }
-
-        private void menuDelete_Click(object sender, RoutedEventArgs e) => RemoveSelected(sender, e);
-
-        private void SearchArtist(string artist) => ApplyFilter(artist);
 
         private void RemoveSelected(object sender, RoutedEventArgs e)
         {
             IList items;
             object[] selectedItems;
 
-            items = (IList)inputList.SelectedItems;
+            items = inputList.SelectedItems;
             // The selection is copied into an array first because removing an entry from Items
             // also changes SelectedItems, and enumerating SelectedItems directly while removing
             // would fail.
@@ -94,7 +90,7 @@ namespace FreeTunes4
                 }
                 else if (n.GetType() == typeof(ucInputDVDTitle))
                 {
-                    ((ucInputDVDTitle)n).btnRemove_Click(null, null);
+                    ((ucInputDVDTitle)n).BtnDelete_Click(null, null);
                 }
             }
         }
@@ -151,12 +147,12 @@ namespace FreeTunes4
             {
                 // Conversion starts only when the folder exists and a file could actually be
                 // created in it.
-                JFAOFCGEALJMJPIBPEGMPBPKHHEGKAMHIFMC.ctrlConvert.Start();
+                mainWindow.ctrlConvert.StartConvert();
             }
             else
             {
                 string message = (string)Application.Current.FindResource(HMFJCKBNIJKLMEKAFCBBIPCOPAICOOAMDMBC.KFCKCHLELBKNNGDDMNEDOACOCDOCCCBJAMCP.HNHNGNCELJDBELNECCHDBGPDNLBGFJJOMABG(10116));
-                JFAOFCGEALJMJPIBPEGMPBPKHHEGKAMHIFMC.appAssembly.ShowMessageDialog(message, Ralbevel.ApplicationAssembly.SyreFenAssembly.EMMessageDialogButtons.ButtonOk, Ralbevel.ApplicationAssembly.SyreFenAssembly.EMMessageBoxImage.Error);
+                mainWindow.appAssembly.ShowMessageDialog(message, Ralbevel.ApplicationAssembly.SyreFenAssembly.EMMessageDialogButtons.ButtonOk, Ralbevel.ApplicationAssembly.SyreFenAssembly.EMMessageBoxImage.Error);
             }
         }
 
@@ -193,13 +189,13 @@ namespace FreeTunes4
             TagLib.File decodeFile = null;
             // These fields are reset before reading so that values from a previously read file
             // never carry over to this one.
-            DIGNINDBDJFIBMANDAMGFHPDJDGPPCECCAKO = null;
-            JKCEFPAKLENFDNDPOFDHGFKLMIOHDBGMPCDI = null;
-            OMKJNMPIKHNPANBEKFNGCPMINNCKIFBLLGNA = null;
-            MGIPAPKNPKKJGJGAHIMHKGIHOLKGJBHDINHN = null;
-            GLDJEACDPGFMBJCPLMOOEKKMKLDNOGDKFJHN = null;
-            HCGJKHBIEHOCCFJKCPJBONAKGDNFHINEAPEA = null;
-            FGMHBGIGFBLLGPADHABCGGNIMCOLHHAHIJFA = null;
+            tagArtist = null;
+            tagAlbum = null;
+            tagTitle = null;
+            tagYear = null;
+            tagTrack = null;
+            tagCoverLink = null;
+            tagGenre = null;
 
             try
             {
@@ -218,15 +214,15 @@ namespace FreeTunes4
                 // A failure partway through this block leaves the fields read before it set and
                 // the ones after it null.
                 string[] performers = decodeFile.Tag.Performers;
-                DIGNINDBDJFIBMANDAMGFHPDJDGPPCECCAKO = string.Join(HMFJCKBNIJKLMEKAFCBBIPCOPAICOOAMDMBC.KFCKCHLELBKNNGDDMNEDOACOCDOCCCBJAMCP.HNHNGNCELJDBELNECCHDBGPDNLBGFJJOMABG(980), performers);
-                JKCEFPAKLENFDNDPOFDHGFKLMIOHDBGMPCDI = decodeFile.Tag.Album;
-                OMKJNMPIKHNPANBEKFNGCPMINNCKIFBLLGNA = decodeFile.Tag.Title;
+                tagArtist = string.Join(HMFJCKBNIJKLMEKAFCBBIPCOPAICOOAMDMBC.KFCKCHLELBKNNGDDMNEDOACOCDOCCCBJAMCP.HNHNGNCELJDBELNECCHDBGPDNLBGFJJOMABG(980), performers);
+                tagAlbum = decodeFile.Tag.Album;
+                tagTitle = decodeFile.Tag.Title;
                 year = decodeFile.Tag.Year;
                 // TagLib reports a missing year or track as 0, so such files produce the text "0".
-                MGIPAPKNPKKJGJGAHIMHKGIHOLKGJBHDINHN = year.ToString();
+                tagYear = year.ToString();
                 track = decodeFile.Tag.Track;
-                GLDJEACDPGFMBJCPLMOOEKKMKLDNOGDKFJHN = track.ToString();
-                FGMHBGIGFBLLGPADHABCGGNIMCOLHHAHIJFA = decodeFile.Tag.FirstGenre;
+                tagTrack = track.ToString();
+                tagGenre = decodeFile.Tag.FirstGenre;
             }
             catch { }
 
@@ -242,12 +238,12 @@ namespace FreeTunes4
                 {
                     pic = pics[i];
 
-                    ms = new System.IO.MemoryStream((byte[])pic.Data.Data);
+                    ms = new System.IO.MemoryStream(pic.Data.Data);
                     o = System.Drawing.Image.FromStream(ms);
 
                     //save cover art image to a new file in the cover folder
-                    HCGJKHBIEHOCCFJKCPJBONAKGDNFHINEAPEA = System.IO.Path.Combine(JFAOFCGEALJMJPIBPEGMPBPKHHEGKAMHIFMC.g_sCoverPath, System.IO.Path.GetRandomFileName() + HMFJCKBNIJKLMEKAFCBBIPCOPAICOOAMDMBC.KFCKCHLELBKNNGDDMNEDOACOCDOCCCBJAMCP.HNHNGNCELJDBELNECCHDBGPDNLBGFJJOMABG(5638));
-                    o.Save(HCGJKHBIEHOCCFJKCPJBONAKGDNFHINEAPEA);
+                    tagCoverLink = System.IO.Path.Combine(mainWindow.g_sCoverPath, System.IO.Path.GetRandomFileName() + HMFJCKBNIJKLMEKAFCBBIPCOPAICOOAMDMBC.KFCKCHLELBKNNGDDMNEDOACOCDOCCCBJAMCP.HNHNGNCELJDBELNECCHDBGPDNLBGFJJOMABG(5638));
+                    o.Save(tagCoverLink);
 
                     o.Dispose();
                     o = null;
@@ -261,7 +257,7 @@ namespace FreeTunes4
             // Clearing the selection before switching controls means no entry stays selected when
             // the output format panel is shown.
             inputList.SelectedIndex = -1;
-            JFAOFCGEALJMJPIBPEGMPBPKHHEGKAMHIFMC.ShowControl(JFAOFCGEALJMJPIBPEGMPBPKHHEGKAMHIFMC.ctrlOutputFormat);
+            mainWindow.SlideTo(mainWindow.ctrlOutputFormat);
         }
 
         private void ApplySort(string propertyName, ListSortDirection direction = ListSortDirection.Ascending)

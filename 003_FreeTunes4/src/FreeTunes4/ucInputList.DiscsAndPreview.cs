@@ -13,7 +13,7 @@ namespace FreeTunes4
     /// </summary>
     public partial class ucInputList : UserControl
     {
-        private void CreateInputItem(string d)
+        private void addFolder(string d)
         {
             DirectoryInfo directory = new DirectoryInfo(d);
             FileInfo[] files = null;
@@ -53,23 +53,23 @@ namespace FreeTunes4
                 ucInputItem item = new ucInputItem();
                 item.icoFile.Visibility = Visibility.Collapsed;
                 item.icoCD.Visibility = Visibility.Visible;
-                item.DisplayName = sName;
-                item.Filename = sFileName;
+                item.FileName = sName;
+                item.FileLink = sFileName;
                 item.IsCDTrack = true;
 
                 // Track numbers follow the order GetFiles returns, counted from 0, and are not
                 // read from the file name. They line up with the disc only if that order matches
                 // the track order.
-                cMedia.OpenCDTrack(d, nTrack);
+                cMedia.AnalyzeCD(d, nTrack);
 
-                item.Drive = d;
-                item.Format = StringTable.Get(9982);
+                item.CDDrive = d;
+                item.FileFormat = StringTable.Get(9982);
                 // Channels, bitrate, sample rate and duration are read from the shared cMedia
-                // fields that OpenCDTrack filled for this track, so they must be read before the
+                // fields that AnalyzeCD filled for this track, so they must be read before the
                 // next track is opened.
-                item.Channels = cMedia.sChannels;
-                item.Bitrate = cMedia.sFileBitrate;
-                item.SampleRate = cMedia.sSampleRate;
+                item.FileChannels = cMedia.sChannels;
+                item.FileBitrate = cMedia.sFileBitrate;
+                item.FileSamplerate = cMedia.sSampleRate;
                 item.Codec = StringTable.Get(2574);
 
                 try
@@ -78,22 +78,22 @@ namespace FreeTunes4
                     // item keeps the file-derived DisplayName and has no tag fields.
                     if (cdText.ReadTrack(nTrack))
                     {
-                        item.Artist = cdText.Artist;
-                        item.Album = cdText.Album;
-                        item.Title = cdText.Title;
+                        item.MetaArtist = cdText.Artist;
+                        item.MetaAlbum = cdText.Album;
+                        item.MetaTitle = cdText.Title;
                         item.Genre = cdText.Genre;
-                        item.Year = cdText.Year;
+                        item.MetaYear = cdText.Year;
                         item.Composer = cdText.Composer;
                         item.MetaComment = cdText.Comment;
                         item.MetaTrack = cdText.TrackNo;
-                        item.DisplayName = item.Artist + StringTable.Get(7182) + item.Title;
+                        item.FileName = item.MetaArtist + StringTable.Get(7182) + item.MetaTitle;
                     }
                 }
                 catch
                 {
                 }
 
-                item.Duration = cMedia.sFileDuration;
+                item.FileDuration = cMedia.sFileDuration;
 
                 inputList.Items.Add(item);
                 item.IsItemSelected = true;
@@ -144,7 +144,7 @@ namespace FreeTunes4
             else
             {
                 string sMessage = Properties.Resources.ResourceManager.GetString(StringTable.Get(10018));
-                JFAOFCGEALJMJPIBPEGMPBPKHHEGKAMHIFMC.appAssembly.ShowMessageDialog(sMessage, Ralbevel.ApplicationAssembly.SyreFenAssembly.EMMessageDialogButtons.ButtonOk, Ralbevel.ApplicationAssembly.SyreFenAssembly.EMMessageBoxImage.Error);
+                mainWindow.appAssembly.ShowMessageDialog(sMessage, Ralbevel.ApplicationAssembly.SyreFenAssembly.EMMessageDialogButtons.ButtonOk, Ralbevel.ApplicationAssembly.SyreFenAssembly.EMMessageBoxImage.Error);
             }
         }
 
@@ -177,20 +177,20 @@ namespace FreeTunes4
             if (sSource == null || !File.Exists(sSource))
             {
                 string sMessage = Properties.Resources.ResourceManager.GetString(StringTable.Get(10018));
-                JFAOFCGEALJMJPIBPEGMPBPKHHEGKAMHIFMC.appAssembly.ShowMessageDialog(sMessage, Ralbevel.ApplicationAssembly.SyreFenAssembly.EMMessageDialogButtons.ButtonOk, Ralbevel.ApplicationAssembly.SyreFenAssembly.EMMessageBoxImage.Error);
+                mainWindow.appAssembly.ShowMessageDialog(sMessage, Ralbevel.ApplicationAssembly.SyreFenAssembly.EMMessageDialogButtons.ButtonOk, Ralbevel.ApplicationAssembly.SyreFenAssembly.EMMessageBoxImage.Error);
                 return;
             }
 
             // Unsupported sources are rejected before any titles are added, so the list is left as
             // it was.
-            if (cMedia.IsUnsupported(sSource))
+            if (cMedia.IsCSS(sSource))
             {
                 string sMessage = Properties.Resources.ResourceManager.GetString(StringTable.Get(10076));
-                JFAOFCGEALJMJPIBPEGMPBPKHHEGKAMHIFMC.appAssembly.ShowMessageDialog(sMessage, Ralbevel.ApplicationAssembly.SyreFenAssembly.EMMessageDialogButtons.ButtonOk, Ralbevel.ApplicationAssembly.SyreFenAssembly.EMMessageBoxImage.Error);
+                mainWindow.appAssembly.ShowMessageDialog(sMessage, Ralbevel.ApplicationAssembly.SyreFenAssembly.EMMessageDialogButtons.ButtonOk, Ralbevel.ApplicationAssembly.SyreFenAssembly.EMMessageBoxImage.Error);
                 return;
             }
 
-            cMedia.AddTitles(inputList, sSource);
+            cMedia.AnalyzeAudioDVD(inputList, sSource);
         }
 
         private void menuDeleteAll_Click(object sender, RoutedEventArgs e)
@@ -206,16 +206,16 @@ namespace FreeTunes4
             // of previewing.
             if (inputList.SelectedItem == null)
             {
-                ctrlMediaPlayer.Stop();
+                ctrlMediaPlayer.ClosePlayer();
                 return;
             }
 
             // Selecting a chapter hides every other chapter in the list.
             if (inputList.SelectedItem.GetType() == typeof(ucInputDVDChapter))
             {
-                for (int i = 0; i < JFAOFCGEALJMJPIBPEGMPBPKHHEGKAMHIFMC.ctrlInputList.inputList.Items.Count; i++)
+                for (int i = 0; i < mainWindow.ctrlInputList.inputList.Items.Count; i++)
                 {
-                    if (JFAOFCGEALJMJPIBPEGMPBPKHHEGKAMHIFMC.ctrlInputList.inputList.Items.GetItemAt(i).GetType() == typeof(ucInputDVDChapter) && inputList.Items.GetItemAt(i) != inputList.SelectedItem)
+                    if (mainWindow.ctrlInputList.inputList.Items.GetItemAt(i).GetType() == typeof(ucInputDVDChapter) && inputList.Items.GetItemAt(i) != inputList.SelectedItem)
                     {
                         ((ucInputDVDChapter)inputList.Items.GetItemAt(i)).Visibility = Visibility.Collapsed;
                     }
@@ -231,9 +231,9 @@ namespace FreeTunes4
                     // Finds the selected title's position by reference equality, so the same
                     // instance is matched. If it is not found, titleIndex stays 0 and the chapters
                     // after the first item are used.
-                    for (int i = 0; i < JFAOFCGEALJMJPIBPEGMPBPKHHEGKAMHIFMC.ctrlInputList.inputList.Items.Count; i++)
+                    for (int i = 0; i < mainWindow.ctrlInputList.inputList.Items.Count; i++)
                     {
-                        if (JFAOFCGEALJMJPIBPEGMPBPKHHEGKAMHIFMC.ctrlInputList.inputList.Items.GetItemAt(i) == inputList.SelectedItem)
+                        if (mainWindow.ctrlInputList.inputList.Items.GetItemAt(i) == inputList.SelectedItem)
                         {
                             titleIndex = i;
                             break;
@@ -241,14 +241,14 @@ namespace FreeTunes4
                     }
 
                     // show the checked chapters of the selected title, hide the others
-                    for (int delta = 0; delta < ((ucInputDVDTitle)inputList.SelectedItem).iChapterCount; delta++)
+                    for (int delta = 0; delta < ((ucInputDVDTitle)inputList.SelectedItem).iNumberOfChapters; delta++)
                     {
                         // Assumes a title's chapters sit directly after it in the list, so the
                         // chapter for offset delta is at titleIndex + delta + 1. If the count runs
                         // past the list end or hits a non-chapter item, the catch ends the loop
                         // with only some chapters updated.
-                        ucInputDVDChapter cChapter = (ucInputDVDChapter)JFAOFCGEALJMJPIBPEGMPBPKHHEGKAMHIFMC.ctrlInputList.inputList.Items.GetItemAt(titleIndex + delta + 1);
-                        if (cChapter.blChecked == true)
+                        ucInputDVDChapter cChapter = (ucInputDVDChapter)mainWindow.ctrlInputList.inputList.Items.GetItemAt(titleIndex + delta + 1);
+                        if (cChapter.IsItemSelected == true)
                             cChapter.Visibility = Visibility.Visible;
                         else
                             cChapter.Visibility = Visibility.Collapsed;
@@ -259,7 +259,7 @@ namespace FreeTunes4
                 }
             }
 
-            ctrlMediaPlayer.Preview(inputList.SelectedItem);
+            ctrlMediaPlayer.Open(inputList.SelectedItem);
         }
 
         #endregion

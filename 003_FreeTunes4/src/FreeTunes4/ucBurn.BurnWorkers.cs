@@ -11,15 +11,15 @@ namespace FreeTunes4
 {
     public partial class ucBurn : UserControl
     {
-        private void DiscFormat2Data_Update([In, MarshalAs(UnmanagedType.IDispatch)] object d, [In, MarshalAs(UnmanagedType.IDispatch)] object e)
+        private void discFormatData_Update([In, MarshalAs(UnmanagedType.IDispatch)] object d, [In, MarshalAs(UnmanagedType.IDispatch)] object e)
         {
-            var burnProgress = JFAOFCGEALJMJPIBPEGMPBPKHHEGKAMHIFMC.ctrlBurnProgress;
+            var burnProgress = m_mainWindow.ctrlBurnProgress;
             // IMAPI2 raises Update on a non-UI thread, and WPF controls may only be touched from
             // their dispatcher thread. So the same handler is re-run synchronously there with the
             // same arguments, and this call returns.
             if (!burnProgress.txtStatus.CheckAccess())
             {
-                burnProgress.txtStatus.Dispatcher.Invoke(DispatcherPriority.Normal, new IMAPI2.Interop.DiscFormat2Data_EventHandler(DiscFormat2Data_Update), d, e);
+                burnProgress.txtStatus.Dispatcher.Invoke(DispatcherPriority.Normal, new IMAPI2.Interop.DiscFormat2Data_EventHandler(discFormatData_Update), d, e);
                 return;
             }
 
@@ -39,20 +39,20 @@ namespace FreeTunes4
             }
 
             var progress = (IMAPI2.Interop.IDiscFormat2DataEventArgs)e;
-            NFKFMDOEGKDDIKLKFHJLAPBMBBEJHFPJFKBE.task = BURN_MEDIA_TASK.BURN_MEDIA_TASK_WRITING;
-            NFKFMDOEGKDDIKLKFHJLAPBMBBEJHFPJFKBE.elapsedTime = progress.ElapsedTime;
-            NFKFMDOEGKDDIKLKFHJLAPBMBBEJHFPJFKBE.remainingTime = progress.RemainingTime;
-            NFKFMDOEGKDDIKLKFHJLAPBMBBEJHFPJFKBE.totalTime = progress.TotalTime;
-            NFKFMDOEGKDDIKLKFHJLAPBMBBEJHFPJFKBE.currentAction = progress.CurrentAction;
-            NFKFMDOEGKDDIKLKFHJLAPBMBBEJHFPJFKBE.startLba = progress.StartLba;
-            NFKFMDOEGKDDIKLKFHJLAPBMBBEJHFPJFKBE.sectorCount = progress.SectorCount;
-            NFKFMDOEGKDDIKLKFHJLAPBMBBEJHFPJFKBE.lastReadLba = progress.LastReadLba;
-            NFKFMDOEGKDDIKLKFHJLAPBMBBEJHFPJFKBE.lastWrittenLba = progress.LastWrittenLba;
-            NFKFMDOEGKDDIKLKFHJLAPBMBBEJHFPJFKBE.totalSystemBuffer = progress.TotalSystemBuffer;
-            NFKFMDOEGKDDIKLKFHJLAPBMBBEJHFPJFKBE.usedSystemBuffer = progress.UsedSystemBuffer;
-            NFKFMDOEGKDDIKLKFHJLAPBMBBEJHFPJFKBE.freeSystemBuffer = progress.FreeSystemBuffer;
+            m_burnData.task = BURN_MEDIA_TASK.BURN_MEDIA_TASK_WRITING;
+            m_burnData.elapsedTime = progress.ElapsedTime;
+            m_burnData.remainingTime = progress.RemainingTime;
+            m_burnData.totalTime = progress.TotalTime;
+            m_burnData.currentAction = progress.CurrentAction;
+            m_burnData.startLba = progress.StartLba;
+            m_burnData.sectorCount = progress.SectorCount;
+            m_burnData.lastReadLba = progress.LastReadLba;
+            m_burnData.lastWrittenLba = progress.LastWrittenLba;
+            m_burnData.totalSystemBuffer = progress.TotalSystemBuffer;
+            m_burnData.usedSystemBuffer = progress.UsedSystemBuffer;
+            m_burnData.freeSystemBuffer = progress.FreeSystemBuffer;
 
-            var burnData = NFKFMDOEGKDDIKLKFHJLAPBMBBEJHFPJFKBE;
+            var burnData = m_burnData;
             if (burnData.task == BURN_MEDIA_TASK.BURN_MEDIA_TASK_PREPARING)
             {
                 burnProgress.txtStatus.Text = burnData.statusMessage;
@@ -101,8 +101,8 @@ namespace FreeTunes4
                     // 100*150/600 = 25.
                     int percent = (int)(100 * lastWrittenSector / burnData.sectorCount);
                     burnProgress.txtStatus.Text = timeFormat.Format(DateTime.Now, ResourceCommon.BURN_ERASE_COMPLETED);
-                    CNBPOPIHECFPGPACFLNACBFPHPKBGBHAIDJK = DateTime.Now;
-                    var timeSpan = CNBPOPIHECFPGPACFLNACBFPHPKBGBHAIDJK - MHEKHCKLNLIMKFJNKOOMABGBFPAENIKFDPCE;
+                    m_lastUpdate = DateTime.Now;
+                    var timeSpan = m_lastUpdate - m_startTime;
                     var timeSpendSecond = timeSpan.TotalSeconds;
                     double percentDone = percent;
                     // This guard keeps the estimate from dividing by zero. For example, 30 s spent
@@ -134,42 +134,42 @@ namespace FreeTunes4
             // The recorder must be initialized with the drive id before it is assigned to the
             // format object.
             discRecorder2.InitializeDiscRecorder(burnAudio.uniqueRecorderId);
-            IMAPI2.Interop.MsftDiscFormat2TrackAtOnce discFormat2TrackAtOnce = (IMAPI2.Interop.MsftDiscFormat2TrackAtOnce)new IMAPI2.Interop.MsftDiscFormat2TrackAtOnceClass();
-            discFormat2TrackAtOnce.ClientName = GJGOHJDAFLKNBFGIELDNHANBAMBBCKFOGOFE;
+            IMAPI2.Interop.MsftDiscFormat2TrackAtOnce discFormat2TrackAtOnce = new IMAPI2.Interop.MsftDiscFormat2TrackAtOnceClass();
+            discFormat2TrackAtOnce.ClientName = mstrClientName;
             discFormat2TrackAtOnce.Recorder = discRecorder2;
 
-            GPOMMDNNOFFEJOBGIGPOEIIBKICGJMAEPCEA.totalTracks = BGDKGBIAJLAGGCAKEHPAHABHNAKFHLLLBFLN.Length;
-            GPOMMDNNOFFEJOBGIGPOEIIBKICGJMAEPCEA.currentTrackNumber = 0;
+            m_burnAudio.totalTracks = m_audioTracks.Length;
+            m_burnAudio.currentTrackNumber = 0;
             // The first pass only prepares each track's stream, before the media is prepared.
-            foreach (var track in BGDKGBIAJLAGGCAKEHPAHABHNAKFHLLLBFLN)
+            foreach (var track in m_audioTracks)
             {
                 if (backgroundAudioWorker.CancellationPending)
                 {
                     break;
                 }
-                GPOMMDNNOFFEJOBGIGPOEIIBKICGJMAEPCEA.task = BURN_MEDIA_TASK.BURN_MEDIA_TASK_PREPARING;
-                GPOMMDNNOFFEJOBGIGPOEIIBKICGJMAEPCEA.filename = track.ToString();
-                GPOMMDNNOFFEJOBGIGPOEIIBKICGJMAEPCEA.currentTrackNumber++;
+                m_burnAudio.task = BURN_MEDIA_TASK.BURN_MEDIA_TASK_PREPARING;
+                m_burnAudio.filename = track.ToString();
+                m_burnAudio.currentTrackNumber++;
                 track.PrepareStream();
             }
 
             // The Update handler is attached only around the writing phase and detached
             // afterwards.
-            discFormat2TrackAtOnce.Update += new IMAPI2.Interop.DiscFormat2TrackAtOnce_EventHandler(POLDFAHLKODIDPKABMGFHEHDEHOEBKKDEOJC);
+            discFormat2TrackAtOnce.Update += new IMAPI2.Interop.DiscFormat2TrackAtOnce_EventHandler(discFormat2TrackAtOnce_Update);
             // PrepareMedia must come before AddAudioTrack, and ReleaseMedia after the last track.
             discFormat2TrackAtOnce.PrepareMedia();
 
             // The media is released and the disc ejected also when a track fails or is cancelled.
             try
             {
-                foreach (var track in BGDKGBIAJLAGGCAKEHPAHABHNAKFHLLLBFLN)
+                foreach (var track in m_audioTracks)
                 {
                     if (backgroundAudioWorker.CancellationPending)
                     {
                         e.Result = -1;
                         break;
                     }
-                    GPOMMDNNOFFEJOBGIGPOEIIBKICGJMAEPCEA.filename = track.ToString();
+                    m_burnAudio.filename = track.ToString();
                     // AddAudioTrack takes a COM IStream, so the track stream is cast to it.
                     IStream musicStream = (IStream)track.GetTrackStream();
                     discFormat2TrackAtOnce.AddAudioTrack(musicStream);
@@ -177,7 +177,7 @@ namespace FreeTunes4
             }
             finally
             {
-                discFormat2TrackAtOnce.Update -= new IMAPI2.Interop.DiscFormat2TrackAtOnce_EventHandler(POLDFAHLKODIDPKABMGFHEHDEHOEBKKDEOJC);
+                discFormat2TrackAtOnce.Update -= new IMAPI2.Interop.DiscFormat2TrackAtOnce_EventHandler(discFormat2TrackAtOnce_Update);
                 discFormat2TrackAtOnce.ReleaseMedia();
                 discRecorder2.EjectMedia();
             }
@@ -195,7 +195,7 @@ namespace FreeTunes4
         /// </summary>
         private void backgroundAudioWorker_RunWorkerCompleted(object d, RunWorkerCompletedEventArgs e)
         {
-            var burnProgress = JFAOFCGEALJMJPIBPEGMPBPKHHEGKAMHIFMC.ctrlBurnProgress;
+            var burnProgress = m_mainWindow.ctrlBurnProgress;
             if (e.Error == null && (int)e.Result == 0)
             {
                 burnProgress.txtStatus.Text = timeFormat.Format(DateTime.Now, ResourceCommon.BURN_COMPLETED);
@@ -216,11 +216,11 @@ namespace FreeTunes4
 
             // The temporary folder is deleted recursively. A failed delete is ignored so the
             // completion UI is still updated.
-            if (Directory.Exists(DFMOAEAKCAFABLPBDBHDIPIDDPACCONKJBAE))
+            if (Directory.Exists(m_tempFolder))
             {
                 try
                 {
-                    Directory.Delete(DFMOAEAKCAFABLPBDBHDIPIDDPACCONKJBAE, true);
+                    Directory.Delete(m_tempFolder, true);
                 }
                 catch (Exception)
                 {

@@ -18,13 +18,13 @@ namespace FreeTunes4
 		/// Runs for each progress event of the track-at-once write and turns it into overall
 		/// progress, status text and an estimate of the time left.
 		/// </summary>
-		private void backgroundAudioWorker_ProgressChanged(object sender, object args)
+		private void discFormat2TrackAtOnce_Update(object sender, object args)
 		{
 			// The event can arrive off the UI thread, so the handler re-enters itself through the
 			// dispatcher with the same arguments and leaves.
-			if (!this.JFAOFCGEALJMJPIBPEGMPBPKHHEGKAMHIFMC.ctrlBurnProgress.txtStatus.CheckAccess())
+			if (!this.m_mainWindow.ctrlBurnProgress.txtStatus.CheckAccess())
 			{
-				this.JFAOFCGEALJMJPIBPEGMPBPKHHEGKAMHIFMC.ctrlBurnProgress.txtStatus.Dispatcher.Invoke(DispatcherPriority.Normal, new DiscFormat2TrackAtOnce_EventHandler(this.backgroundAudioWorker_ProgressChanged), sender, new object[] { args });
+				this.m_mainWindow.ctrlBurnProgress.txtStatus.Dispatcher.Invoke(DispatcherPriority.Normal, new DiscFormat2TrackAtOnce_EventHandler(this.discFormat2TrackAtOnce_Update), sender, new object[] { args });
 				return;
 			}
 			// While a cancel is pending, no progress is shown and the current track write is asked
@@ -44,24 +44,24 @@ namespace FreeTunes4
 			IDiscFormat2TrackAtOnceEventArgs eventArgs = (IDiscFormat2TrackAtOnceEventArgs)args;
 			// Each event's values are copied into the shared progress object before the UI reads
 			// them.
-			this.GPOMMDNNOFFEJOBGIGPOEIIBKICGJMAEPCEA.task = BURN_MEDIA_TASK.BURN_MEDIA_TASK_WRITING;
-			this.GPOMMDNNOFFEJOBGIGPOEIIBKICGJMAEPCEA.currentTrackNumber = eventArgs.CurrentTrackNumber;
-			this.GPOMMDNNOFFEJOBGIGPOEIIBKICGJMAEPCEA.elapsedTime = eventArgs.ElapsedTime;
-			this.GPOMMDNNOFFEJOBGIGPOEIIBKICGJMAEPCEA.remainingTime = eventArgs.RemainingTime;
-			this.GPOMMDNNOFFEJOBGIGPOEIIBKICGJMAEPCEA.currentAction = eventArgs.CurrentAction;
-			this.GPOMMDNNOFFEJOBGIGPOEIIBKICGJMAEPCEA.startLba = eventArgs.StartLba;
-			this.GPOMMDNNOFFEJOBGIGPOEIIBKICGJMAEPCEA.sectorCount = eventArgs.SectorCount;
-			this.GPOMMDNNOFFEJOBGIGPOEIIBKICGJMAEPCEA.lastReadLba = eventArgs.LastReadLba;
-			this.GPOMMDNNOFFEJOBGIGPOEIIBKICGJMAEPCEA.lastWrittenLba = eventArgs.LastWrittenLba;
-			this.GPOMMDNNOFFEJOBGIGPOEIIBKICGJMAEPCEA.totalSystemBuffer = eventArgs.TotalSystemBuffer;
-			this.GPOMMDNNOFFEJOBGIGPOEIIBKICGJMAEPCEA.usedSystemBuffer = eventArgs.UsedSystemBuffer;
-			this.GPOMMDNNOFFEJOBGIGPOEIIBKICGJMAEPCEA.freeSystemBuffer = eventArgs.FreeSystemBuffer;
-			ucBurn.BurnAudio progress = this.GPOMMDNNOFFEJOBGIGPOEIIBKICGJMAEPCEA;
+			this.m_burnAudio.task = BURN_MEDIA_TASK.BURN_MEDIA_TASK_WRITING;
+			this.m_burnAudio.currentTrackNumber = eventArgs.CurrentTrackNumber;
+			this.m_burnAudio.elapsedTime = eventArgs.ElapsedTime;
+			this.m_burnAudio.remainingTime = eventArgs.RemainingTime;
+			this.m_burnAudio.currentAction = eventArgs.CurrentAction;
+			this.m_burnAudio.startLba = eventArgs.StartLba;
+			this.m_burnAudio.sectorCount = eventArgs.SectorCount;
+			this.m_burnAudio.lastReadLba = eventArgs.LastReadLba;
+			this.m_burnAudio.lastWrittenLba = eventArgs.LastWrittenLba;
+			this.m_burnAudio.totalSystemBuffer = eventArgs.TotalSystemBuffer;
+			this.m_burnAudio.usedSystemBuffer = eventArgs.UsedSystemBuffer;
+			this.m_burnAudio.freeSystemBuffer = eventArgs.FreeSystemBuffer;
+			ucBurn.BurnAudio progress = this.m_burnAudio;
 			switch (progress.currentAction)
 			{
 				case IMAPI_FORMAT2_TAO_WRITE_ACTION.IMAPI_FORMAT2_TAO_WRITE_ACTION_FINISHING:
 					{
-						this.JFAOFCGEALJMJPIBPEGMPBPKHHEGKAMHIFMC.ctrlBurnProgress.txtStatus.Text = (string)Application.Current.TryFindResource(EncodedStrings.Get(3460));
+						this.m_mainWindow.ctrlBurnProgress.txtStatus.Text = (string)Application.Current.TryFindResource(EncodedStrings.Get(3460));
 						break;
 					}
 				case IMAPI_FORMAT2_TAO_WRITE_ACTION.IMAPI_FORMAT2_TAO_WRITE_ACTION_WRITING:
@@ -79,9 +79,9 @@ namespace FreeTunes4
 								// Spreads the track percent over all tracks, e.g. track 2 of 4 at
 								// 50% gives ((2-1)*100+50)/4 = 37.
 								num = (((int)progress.currentTrackNumber - 1) * 100 + num) / progress.totalTracks;
-								this.JFAOFCGEALJMJPIBPEGMPBPKHHEGKAMHIFMC.ctrlBurnProgress.txtStatus.Text = (string)Application.Current.TryFindResource(EncodedStrings.Get(3810));
-								this.CNBPOPIHECFPGPACFLNACBFPHPKBGBHAIDJK = DateTime.Now;
-								TimeSpan timeSpan = this.CNBPOPIHECFPGPACFLNACBFPHPKBGBHAIDJK - this.MHEKHCKLNLIMKFJNKOOMABGBFPAENIKFDPCE;
+								this.m_mainWindow.ctrlBurnProgress.txtStatus.Text = (string)Application.Current.TryFindResource(EncodedStrings.Get(3810));
+								this.m_lastUpdate = DateTime.Now;
+								TimeSpan timeSpan = this.m_lastUpdate - this.m_startTime;
 								double totalSeconds = timeSpan.TotalSeconds;
 								double percent = num;
 								if (percent > 0.0)
@@ -89,20 +89,20 @@ namespace FreeTunes4
 									// Scales the elapsed seconds to the part still left, e.g. 60 s
 									// at 25% gives 60/25*75 = 180 s.
 									double num2 = totalSeconds / percent * (100.0 - percent);
-									this.JFAOFCGEALJMJPIBPEGMPBPKHHEGKAMHIFMC.ctrlBurnProgress.txtTimeRemaining.Text = new TimeSpan(0, 0, (int)num2).ToString();
+									this.m_mainWindow.ctrlBurnProgress.txtTimeRemaining.Text = new TimeSpan(0, 0, (int)num2).ToString();
 								}
-								this.JFAOFCGEALJMJPIBPEGMPBPKHHEGKAMHIFMC.ctrlBurnProgress.txtProgressAll.Text = EncodedStrings.Get(3874) + num;
-								this.JFAOFCGEALJMJPIBPEGMPBPKHHEGKAMHIFMC.ctrlBurnProgress.progressAll.Value = (double)num;
-								this.JFAOFCGEALJMJPIBPEGMPBPKHHEGKAMHIFMC.ctrlBurnProgress.progressAll.Maximum = 100.0;
+								this.m_mainWindow.ctrlBurnProgress.txtProgressAll.Text = EncodedStrings.Get(3874) + num;
+								this.m_mainWindow.ctrlBurnProgress.progressAll.Value = num;
+								this.m_mainWindow.ctrlBurnProgress.progressAll.Maximum = 100.0;
 							}
 							else
 							{
-								this.JFAOFCGEALJMJPIBPEGMPBPKHHEGKAMHIFMC.ctrlBurnProgress.txtStatus.Text = "";
+								this.m_mainWindow.ctrlBurnProgress.txtStatus.Text = "";
 							}
 						}
 						else
 						{
-							this.JFAOFCGEALJMJPIBPEGMPBPKHHEGKAMHIFMC.ctrlBurnProgress.txtStatus.Text = "";
+							this.m_mainWindow.ctrlBurnProgress.txtStatus.Text = "";
 						}
 						break;
 					}
@@ -121,28 +121,28 @@ namespace FreeTunes4
 				scriptString = streamReader.ReadToEnd();
 			}
 			string extension = EncodedStrings.Get(760);
-			string outputPath = Path.Combine(this.DFMOAEAKCAFABLPBDBHDIPIDDPACCONKJBAE, item.filename + EncodedStrings.Get(320) + extension);
+			string outputPath = Path.Combine(this.m_tempFolder, item.FileName + EncodedStrings.Get(320) + extension);
 			FileInfo fileInfo = new FileInfo(outputPath);
 			int i = 0;
 			// Adds a counter after the file name until the name is free (1, 2, ...), so two items
 			// with the same name never share an output file. The earlier items' conversions have
 			// not run yet, so the paths they were given count as taken too.
-			while (fileInfo.Exists || this.burnList.Items.OfType<ucBurnItem>().TakeWhile(other => other != item).Any(other => other.audiosourceFormat == outputPath))
+			while (fileInfo.Exists || this.burnList.Items.OfType<ucBurnItem>().TakeWhile(other => other != item).Any(other => other.TempPath == outputPath))
 			{
 				i++;
-				outputPath = Path.Combine(this.DFMOAEAKCAFABLPBDBHDIPIDDPACCONKJBAE, string.Concat(new object[] { item.filename, EncodedStrings.Get(704), i, EncodedStrings.Get(320), extension }));
+				outputPath = Path.Combine(this.m_tempFolder, string.Concat(new object[] { item.FileName, EncodedStrings.Get(704), i, EncodedStrings.Get(320), extension }));
 				fileInfo = new FileInfo(outputPath);
 			}
 			// The burn later reads each track from this path, so it must point at the converted
 			// file.
-			item.audiosourceFormat = outputPath;
+			item.TempPath = outputPath;
 			CHDX4MediaConverterJobImpl cHDX4MediaConverterJobImpl = new CHDX4MediaConverterJobImplClass();
 			cHDX4MediaConverterJobImpl.ScriptString = scriptString;
-			cHDX4MediaConverterJobImpl.Init(item.audiosourceFormat, item.songPath, 0.0, -1.0);
+			cHDX4MediaConverterJobImpl.Init(item.TempPath, item.songPath, 0.0, -1.0);
 			cHDX4MediaConverterJobImpl.SetOption(0, 0);
 			try
 			{
-				this.HHADMKPNACOKGCKGHIPJPENIDCOIJBBMHLOJ.AddJob(cHDX4MediaConverterJobImpl);
+				this.m_mediaConverter.AddJob(cHDX4MediaConverterJobImpl);
 			}
 			catch
 			{
@@ -157,7 +157,7 @@ namespace FreeTunes4
 			this.bErrorConvert = false;
 			try
 			{
-				this.HHADMKPNACOKGCKGHIPJPENIDCOIJBBMHLOJ.Start();
+				this.m_mediaConverter.Start();
 			}
 			catch
 			{
@@ -171,7 +171,7 @@ namespace FreeTunes4
 			this.bAbortConvert = true;
 			try
 			{
-				this.HHADMKPNACOKGCKGHIPJPENIDCOIJBBMHLOJ.Cancel();
+				this.m_mediaConverter.Cancel();
 			}
 			catch
 			{
@@ -186,24 +186,24 @@ namespace FreeTunes4
 				ucBurnItem ucBurnItem = (ucBurnItem)this.burnList.Items[num];
 				if (ucBurnItem.canBurnDirectly)
 				{
-					ucBurnItem.audiosourceFormat = ucBurnItem.songPath;
+					ucBurnItem.TempPath = ucBurnItem.songPath;
 				}
 				else
 				{
 					// The temporary folder is emptied before the first converted name is chosen in it.
 					if (!flag)
 					{
-						if (Directory.Exists(this.DFMOAEAKCAFABLPBDBHDIPIDDPACCONKJBAE))
+						if (Directory.Exists(this.m_tempFolder))
 						{
 							try
 							{
-								Directory.Delete(this.DFMOAEAKCAFABLPBDBHDIPIDDPACCONKJBAE, true);
+								Directory.Delete(this.m_tempFolder, true);
 							}
 							catch
 							{
 							}
 						}
-						Directory.CreateDirectory(this.DFMOAEAKCAFABLPBDBHDIPIDDPACCONKJBAE);
+						Directory.CreateDirectory(this.m_tempFolder);
 					}
 					flag = true;
 					this.ConvertItem(ucBurnItem);
@@ -217,14 +217,14 @@ namespace FreeTunes4
 				return;
 			}
 			// One source per list item in list order, so track numbers follow the list.
-			this.BGDKGBIAJLAGGCAKEHPAHABHNAKFHLLLBFLN = new AudioTrackSource[this.burnList.Items.Count];
+			this.m_audioTracks = new AudioTrackSource[this.burnList.Items.Count];
 			for (int num2 = 0; num2 < this.burnList.Items.Count; num2++)
 			{
 				ucBurnItem ucBurnItem2 = (ucBurnItem)this.burnList.Items[num2];
-				this.BGDKGBIAJLAGGCAKEHPAHABHNAKFHLLLBFLN[num2] = new AudioTrackSource(ucBurnItem2.audiosourceFormat);
+				this.m_audioTracks[num2] = new AudioTrackSource(ucBurnItem2.TempPath);
 			}
-			this.JFAOFCGEALJMJPIBPEGMPBPKHHEGKAMHIFMC.ctrlBurnProgress.txtStatus.Text = (string)Application.Current.TryFindResource(EncodedStrings.Get(3764));
-			this.backgroundAudioWorker.RunWorkerAsync(this.GPOMMDNNOFFEJOBGIGPOEIIBKICGJMAEPCEA);
+			this.m_mainWindow.ctrlBurnProgress.txtStatus.Text = (string)Application.Current.TryFindResource(EncodedStrings.Get(3764));
+			this.backgroundAudioWorker.RunWorkerAsync(this.m_burnAudio);
 		}
 	}
 }
