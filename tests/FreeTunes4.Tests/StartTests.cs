@@ -31,7 +31,7 @@ public class StartTests
 
         // MainWindow looks the colour up as a resource key before the window is built.
         var app = new XmlDocument();
-        app.Load(SourceFile("003_FreeTunes4/src/FreeTunes4/App.xaml"));
+        app.Load(SourceFile("FreeTunes4/src/FreeTunes4/App.xaml"));
         var brushes = app.GetElementsByTagName("SolidColorBrush").Cast<XmlElement>()
             .Select(b => b.GetAttribute("Key", "http://schemas.microsoft.com/winfx/2006/xaml")).ToList();
         Assert.Contains(settings.GuiMainColor, brushes);
