@@ -67,9 +67,9 @@ namespace FreeTunes4.Tests
         {
             byte[] pcm = Pcm(length);
             var track = new AudioTrackSource(Wave("track.wav", 2, 44100, 16, pcm));
-            track.PrepareStream();
+            track.Open();
 
-            byte[] stream = ReadAll(track.GetTrackStream());
+            byte[] stream = ReadAll(track.GetStream());
 
             Assert.Equal((length + 2351) / 2352 * 2352, stream.Length);
             Assert.Equal(pcm, stream.Take(length).ToArray());
@@ -88,7 +88,7 @@ namespace FreeTunes4.Tests
 
             Assert.Equal(cdFormat, BurnAudio.WaveTrack.IsWaveFile(path));
             if (!cdFormat)
-                Assert.Throws<InvalidDataException>(() => new AudioTrackSource(path).PrepareStream());
+                Assert.Throws<InvalidDataException>(() => new AudioTrackSource(path).Open());
         }
 
         [Fact]
@@ -144,7 +144,7 @@ namespace FreeTunes4.Tests
                 int freeBefore = image.FreeMediaBlocks;
                 FreeMediaObject.MediaItem[] items = { new FreeMediaObject.FileItem(file), new FreeMediaObject.DirectoryItem(folder) };
                 foreach (FreeMediaObject.MediaItem item in items)
-                    Assert.True(item.AddTo(image.Root));
+                    Assert.True(item.AddToFileSystem(image.Root));
                 Assert.True(image.FreeMediaBlocks < freeBefore);
 
                 var format = new MsftDiscFormat2DataClass();
@@ -184,10 +184,10 @@ namespace FreeTunes4.Tests
                 var format = new MsftDiscFormat2TrackAtOnceClass();
                 format.Recorder = recorder;
                 foreach (AudioTrackSource track in tracks)
-                    track.PrepareStream();
+                    track.Open();
                 format.PrepareMedia();
                 foreach (AudioTrackSource track in tracks)
-                    format.AddAudioTrack(track.GetTrackStream());
+                    format.AddAudioTrack(track.GetStream());
                 format.ReleaseMedia();
             }
             finally

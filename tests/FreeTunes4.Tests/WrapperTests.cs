@@ -301,7 +301,7 @@ namespace FreeTunes4.Tests
             recorder.cm_OnStop();
 
             Assert.Equal(1, progress.Progress);
-            Assert.Equal(Path.Combine(dir, "take-1.wav"), progress.Message);
+            Assert.Equal(Path.Combine(dir, "take-1.wav"), progress.OutputFile);
             Assert.NotEqual(0, error.ErrorCode);
             Assert.True(stopped);
         }

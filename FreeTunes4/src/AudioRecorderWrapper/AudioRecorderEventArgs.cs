@@ -43,7 +43,7 @@ namespace AudioRecorderWrapper
         /// <summary>
         /// The output file, which ucConvert tags when the recording stops.
         /// </summary>
-        public string Message
+        public string OutputFile
         {
             get
             {

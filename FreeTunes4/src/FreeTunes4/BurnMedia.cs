@@ -53,11 +53,6 @@ namespace FreeTunes4.FreeMediaObject
         /// <summary>Adds the item under the root of the image.</summary>
         public abstract bool AddToFileSystem(IFsiDirectoryItem rootItem);
 
-        public bool AddTo(IFsiDirectoryItem rootItem)
-        {
-            return AddToFileSystem(rootItem);
-        }
-
         public override string ToString()
         {
             return Path.GetFileName(path);

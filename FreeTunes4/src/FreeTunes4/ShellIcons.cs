@@ -164,8 +164,3 @@ namespace FreeTunes4
         CLSCTX_REMOTE_SERVER = 0x10
     }
 }
-
-// Named by a using of ucBurn.Media.cs; nothing of it is used.
-namespace EMAImageSelector.ImageList
-{
-}

@@ -150,7 +150,7 @@ namespace FreeTunes4
                 m_burnAudio.task = BURN_MEDIA_TASK.BURN_MEDIA_TASK_PREPARING;
                 m_burnAudio.filename = track.ToString();
                 m_burnAudio.currentTrackNumber++;
-                track.PrepareStream();
+                track.Open();
             }
 
             // The Update handler is attached only around the writing phase and detached
@@ -170,8 +170,7 @@ namespace FreeTunes4
                         break;
                     }
                     m_burnAudio.filename = track.ToString();
-                    // AddAudioTrack takes a COM IStream, so the track stream is cast to it.
-                    IStream musicStream = (IStream)track.GetTrackStream();
+                    IStream musicStream = track.GetStream();
                     discFormat2TrackAtOnce.AddAudioTrack(musicStream);
                 }
             }

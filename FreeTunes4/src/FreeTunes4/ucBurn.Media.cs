@@ -5,7 +5,6 @@ using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Media;
 using System.Windows.Interop;
-using EMAImageSelector.ImageList;
 using BurnAudio;
 
 
@@ -40,7 +39,7 @@ namespace FreeTunes4
             if (!dmd2.IsCurrentMediaSupported(dr))
             {
                 txtMediaType.Text = "Gerät in Benutzung";
-                m_burnSize = 0;
+                m_discFreeBytes = 0;
                 return;
             }
 
@@ -88,7 +87,7 @@ namespace FreeTunes4
 
             // Each free block counts as 2048 bytes. For example, 100,000 free blocks give
             // 204,800,000 bytes, which UpdateCapacity shows as "204 MB".
-            m_burnSize = 2048 * totalFreeSectors;
+            m_discFreeBytes = 2048 * totalFreeSectors;
 
             try
             {
@@ -104,13 +103,13 @@ namespace FreeTunes4
             // Burning is on only for a non-empty list that fits on a writable disc (set at the end).
             BtnBurn.IsEnabled = false;
 
-            if (m_burnSize == 0)
+            if (m_discFreeBytes == 0)
             {
                 txtTotalSize.Text = "0 MB";
                 return;
             }
 
-            txtTotalSize.Text = ResourceCommon.FilesizeString(m_burnSize);
+            txtTotalSize.Text = ResourceCommon.FilesizeString(m_discFreeBytes);
 
             long iCurrentSize = 0;
 
@@ -157,7 +156,7 @@ namespace FreeTunes4
 
             // The early return on zero capacity keeps this divisor nonzero. The division is
             // integer, so 350,000,000 of 700,000,000 bytes gives 50.
-            int proz = (int) (iCurrentSize * 100 / m_burnSize);
+            int proz = (int) (iCurrentSize * 100 / m_discFreeBytes);
 
             // Above 100 percent the bar is capped at 100 and turns red. The flag is set here and
             // cleared in the else branch.
@@ -243,7 +242,7 @@ namespace FreeTunes4
 
             // The handler is attached only while items are added. An equal delegate detaches it
             // again.
-            iso.Update += new IMAPI2.Interop.DFileSystemImage_EventHandler(burnData_Update);
+            iso.Update += new IMAPI2.Interop.DFileSystemImage_EventHandler(fileSystemImage_Update);
 
             // Importing the previous session makes the new image append to it.
             if (multisessionInterfaces != null)
@@ -261,10 +260,10 @@ namespace FreeTunes4
                 if (backgroundBurnWorker.CancellationPending)
                     break;
 
-                a.AddTo(rootItem);
+                a.AddToFileSystem(rootItem);
             }
 
-            iso.Update -= new IMAPI2.Interop.DFileSystemImage_EventHandler(burnData_Update);
+            iso.Update -= new IMAPI2.Interop.DFileSystemImage_EventHandler(fileSystemImage_Update);
 
             if (backgroundBurnWorker.CancellationPending)
             {
@@ -272,7 +271,7 @@ namespace FreeTunes4
                 return false;
             }
 
-            outStream = (System.Runtime.InteropServices.ComTypes.IStream)iso.CreateResultImage().ImageStream;
+            outStream = iso.CreateResultImage().ImageStream;
 
             return true;
         }

@@ -25,7 +25,7 @@ namespace FreeTunes4
         /// string leaves the status and task unchanged.
         /// </summary>
         [MethodImpl(MethodImplOptions.NoInlining)]
-        private void burnData_Update(
+        private void fileSystemImage_Update(
         [In, MarshalAs(UnmanagedType.IDispatch)] Object pObject,
         [In, MarshalAs(UnmanagedType.BStr)] String pszString,
         [In]Int32 nCurrentIndex,

@@ -29,7 +29,7 @@ namespace FreeTunes4
 
         private string m_burnName;
         private string m_burnPath;
-        private long m_burnSize;
+        private long m_discFreeBytes;
         private bool m_burnPending;
         public bool m_isBurning;
         public bool m_isFormatting;

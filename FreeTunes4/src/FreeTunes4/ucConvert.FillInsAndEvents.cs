@@ -235,7 +235,7 @@ namespace FreeTunes4
                 return;
             }
             intProgress = e.Progress;
-            this.OnConvertProgress( intProgress, e.Message );
+            this.OnConvertProgress( intProgress, e.OutputFile );
         }
 
         private void ConvertErrorEventHandler( object d, MediaConverterWrapper.MediaConverterErrorEventArgs e )

@@ -102,8 +102,8 @@ namespace FreeTunes4
 
             // The chosen stream number is capped at the stream count: number 5 with count 3 gives
             // 3.
-            int audioStream = (int)Math.Min(input.uiStreamNumberAudio, input.uiStreamCountAudio);
-            int titleStream = (int)Math.Min(input.iSelectedSubpicture, input.uiStreamCountSubtitle);
+            int audioStream = Math.Min(input.uiStreamNumberAudio, input.uiStreamCountAudio);
+            int titleStream = Math.Min(input.iSelectedSubpicture, input.uiStreamCountSubtitle);
 
             string output = null;
             var rename = mainWindow.ctrlSettings.checkRename.IsChecked;
@@ -212,8 +212,8 @@ namespace FreeTunes4
             }
 
             // The stream number is capped at the available count, as it is for titles.
-            int audioStream = (int)Math.Min(input.uiStreamNumberAudio, input.uiStreamCountAudio);
-            int titleStream = (int)Math.Min(input.iSelectedSubpicture, input.uiStreamCountSubtitle);
+            int audioStream = Math.Min(input.uiStreamNumberAudio, input.uiStreamCountAudio);
+            int titleStream = Math.Min(input.iSelectedSubpicture, input.uiStreamCountSubtitle);
 
             string output = null;
             var rename = mainWindow.ctrlSettings.checkRename.IsChecked;

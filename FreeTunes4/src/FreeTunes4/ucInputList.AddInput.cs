@@ -172,7 +172,7 @@ namespace FreeTunes4
 				return;
 			}
 
-			addFolder(OpenFolderDlg.SelectedPath);
+			AddCDTracks(OpenFolderDlg.SelectedPath);
 		}
 
 		private void FolderBrowserInitialized(EMFolderBrowserDialog d, EMFolderBrowserDialog.InitializedEventArgs e)

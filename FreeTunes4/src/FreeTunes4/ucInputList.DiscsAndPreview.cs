@@ -13,7 +13,7 @@ namespace FreeTunes4
     /// </summary>
     public partial class ucInputList : UserControl
     {
-        private void addFolder(string d)
+        private void AddCDTracks(string d)
         {
             DirectoryInfo directory = new DirectoryInfo(d);
             FileInfo[] files = null;
@@ -75,7 +75,7 @@ namespace FreeTunes4
                 try
                 {
                     // Disc text is optional. If Open or ReadTrack failed or found nothing, the
-                    // item keeps the file-derived DisplayName and has no tag fields.
+                    // item keeps the file-derived FileName and has no tag fields.
                     if (cdText.ReadTrack(nTrack))
                     {
                         item.MetaArtist = cdText.Artist;
