@@ -1,7 +1,7 @@
 // Stand-in for HDX4MediaPlayer2Lib, the maker's video/audio renderer (COM), which cannot be had
 // here. Plain stand-in: it keeps the opened item; it shows and plays nothing. The duration of an
 // opened file is read with ffprobe (Debian package ffmpeg).
-// Only the members the program calls (ucMediaPlayer.xaml.cs; ucBurn.xaml.cs names the type).
+// Only the members the program calls (ucMediaPlayer.xaml.cs; ucBurn.Recorders.cs names the type).
 using System.Runtime.InteropServices;
 
 namespace HDX4MediaPlayer2Lib
@@ -27,7 +27,7 @@ namespace HDX4MediaPlayer2Lib
     {
     }
 
-    /// <summary>The renderer as ucBurn.xaml.cs names it (a field type only).</summary>
+    /// <summary>The renderer as ucBurn.Recorders.cs names it (a field type only).</summary>
     public interface HDX4MediaPlayer2 : IHDX4MediaPlayer2
     {
     }

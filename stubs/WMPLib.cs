@@ -2,7 +2,7 @@
 // Plain stand-in: it keeps the URL and plays nothing; play() raises
 // PlayStateChange Playing (3) and, once the file's duration (read with ffprobe) has passed,
 // MediaEnded (8). Only the members the program calls
-// (AudioRecorder.cs; ucBurn.xaml.cs names the type).
+// (AudioRecorder.cs; ucBurn.Recorders.cs names the type).
 using System;
 using System.Threading;
 

@@ -10,7 +10,7 @@ using HDX4MediaConverter2;
 namespace FreeTunes4
 {
 	/// <summary>
-	/// ucBurn.xaml 的交互逻辑
+	/// Burn panel: an audio CD, its tracks converted first where needed.
 	/// </summary>
 	public partial class ucBurn : UserControl
 	{

@@ -14,7 +14,7 @@ using FMO = FreeTunes4.FreeMediaObject.MediaItem;
 namespace FreeTunes4
 {
     /// <summary>
-    /// Interaction logic for ucBurn.xaml
+    /// Burn panel: starting, running and cancelling the burn.
     /// </summary>
     public partial class ucBurn : System.Windows.Controls.UserControl
     {

@@ -12,7 +12,7 @@ using BurnAudio;
 namespace FreeTunes4
 {
     /// <summary>
-    /// Interaction logic for ucBurn.xaml
+    /// Burn panel: the recorder's media, its file system image and the disc's capacity.
     /// </summary>
     public partial class ucBurn : UserControl
     {

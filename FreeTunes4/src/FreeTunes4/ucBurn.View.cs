@@ -8,7 +8,7 @@ namespace FreeTunes4
     public partial class ucBurn
     {
         /// <summary>
-        /// Builds the burn panel in code over the element fields of ucBurn.xaml.cs: disc type,
+        /// Builds the burn panel in code over the element fields of ucBurn.Recorders.cs: disc type,
         /// recorder and disc name on top, the media type and capacity, the list, and the buttons.
         /// </summary>
         public void InitializeComponent()

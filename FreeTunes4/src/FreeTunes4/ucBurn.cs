@@ -16,7 +16,7 @@ using MediaRevealWrapper;
 namespace FreeTunes4
 {
     /// <summary>
-    /// Interaction logic for ucBurn.xaml
+    /// Burn panel: the burn list, its drop, keys and menus.
     /// </summary>
     public partial class ucBurn : UserControl
     {

@@ -11,7 +11,7 @@ using Ralbevel.ApplicationUtils;
 namespace FreeTunes4
 {
     /// <summary>
-    /// Interaction logic for _2_Convert.xaml
+    /// Convert panel: progress, done and cancel, and the panel's view.
     /// </summary>
     public partial class ucConvert : UserControl
     {

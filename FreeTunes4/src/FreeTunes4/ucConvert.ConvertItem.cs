@@ -11,7 +11,7 @@ using System.Windows.Forms;
 namespace FreeTunes4
 {
     /// <summary>
-    /// Interaction logic for ucConvert.xaml
+    /// Convert panel: the conversion of one input row of each kind.
     /// </summary>
     public partial class ucConvert : System.Windows.Controls.UserControl
     {
